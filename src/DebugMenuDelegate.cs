@@ -1,0 +1,4 @@
+/// <summary>
+/// Receives the new value, of type T, of a debug menu item.
+/// </summary>
+public delegate void DebugMenuDelegate<T>(T newValue);

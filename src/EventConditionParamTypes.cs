@@ -1,0 +1,9 @@
+/// <summary>
+/// The parameter kinds that an event condition can compare.
+/// </summary>
+public enum EventConditionParamTypes
+{
+	Int,
+	Float,
+	Boolean,
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Carries no data; its type alone is the signal.
+/// </summary>
+public class FacebookCachePermissionsEvent : ZGameEvent
+{
+	public FacebookCachePermissionsEvent()
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using Soomla.Store;
+
+/// <summary>
+/// Empty event; its type alone tells listeners the game event state was restarted.
+/// </summary>
+public class GameEventStateRestartedEvent : ZGameEvent
+{
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+using Soomla.Store;
+using Facebook;
+using GameDataEditor;
+
+public class GameEventStateUpdatedEvent : ZGameEvent
+{
+	public bool m_bActive;
+
+	/// <summary>
+	/// bActive is stored as given, so listeners read the event's new active state from m_bActive.
+	/// </summary>
+	public GameEventStateUpdatedEvent(bool bActive)
+	{
+		m_bActive = bActive;
+	}
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Receives a stat increment together with optional int and string extra data.
+/// </summary>
+public interface IStatListener
+{
+    void UpdateListener(double dValueIncrement, int nIntExtraData, string sStringExtraData);
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Carries no data; raising it is the whole signal.
+/// </summary>
+public class ShowAnytimeFeedbackButtonEvent : ZGameEvent
+{
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Whether a UI entry switches to a target or runs an action.
+/// </summary>
+public enum UIActionTypes
+{
+    SwitchTo,
+    Action
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Takes all its behaviour from UIHideForPopupCancelable.
+/// </summary>
+public class UIGameStreakInfoButton : UIHideForPopupCancelable
+{
+}

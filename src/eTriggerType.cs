@@ -1,0 +1,10 @@
+/// <summary>
+/// Trigger timing kinds; no is 0, the default.
+/// </summary>
+public enum eTriggerType
+{
+    no,
+    instant,
+    post,
+    postPassThru
+}
