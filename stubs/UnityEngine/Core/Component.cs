@@ -13,6 +13,18 @@ namespace UnityEngine
 			get { return m_GameObject; }
 		}
 
+		public override string name
+		{
+			get { return m_GameObject != null ? m_GameObject.name : base.name; }
+			set
+			{
+				if (m_GameObject != null)
+				{
+					m_GameObject.name = value;
+				}
+			}
+		}
+
 		public Transform transform
 		{
 			get { return m_GameObject != null ? m_GameObject.transform : null; }

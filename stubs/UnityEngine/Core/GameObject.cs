@@ -34,7 +34,6 @@ namespace UnityEngine
 			this.name = name;
 			m_Transform = new Transform();
 			m_Transform.m_GameObject = this;
-			m_Transform.name = name;
 			m_Components.Add(m_Transform);
 			if (register)
 			{
@@ -156,7 +155,6 @@ namespace UnityEngine
 			}
 			Component c = (Component)Activator.CreateInstance(componentType, true);
 			c.m_GameObject = this;
-			c.name = name;
 			m_Components.Add(c);
 			EngineLoop.Register(c);
 			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
@@ -519,7 +517,6 @@ namespace UnityEngine
 				}
 				Component copy = (Component)Activator.CreateInstance(c.GetType(), true);
 				copy.m_GameObject = go;
-				copy.name = go.name;
 				Behaviour b = c as Behaviour;
 				if ((object)b != null)
 				{

@@ -13,7 +13,7 @@ namespace UnityEngine
 		internal bool m_DestroyQueued;
 		string m_Name = "";
 
-		public string name
+		public virtual string name
 		{
 			get { return m_Name; }
 			set { m_Name = value ?? ""; }
