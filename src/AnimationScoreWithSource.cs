@@ -1,4 +1,3 @@
-using More;
 
 
 using UnityEngine;

@@ -4,11 +4,8 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using More;
 
-using MoreStandardShaders;
 
-using FullSerializer;
 
 /// <summary>
 /// Loads the comma-separated asset bundle list from the special configuration, fetching bundles

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using Ab;
 
 /// <summary>
 /// Builds a chef body under m_Anchor on Awake or on demand, choosing the prefab in priority order:

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Wellezo.Core.Util;
-using Wellezo.Dravalin.Util;
 
 /// <summary>
 /// Model object for:

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Soomla.Store;
 
 /// <summary>
 /// Empty event; its type alone tells listeners the game event state was restarted.

@@ -1,7 +1,5 @@
 using UnityEngine;
-using Soomla.Store;
 using Facebook;
-using GameDataEditor;
 
 public class GameEventStateUpdatedEvent : ZGameEvent
 {

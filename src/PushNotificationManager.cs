@@ -1,7 +1,5 @@
 using UnityEngine;
-using Wellezo.PushNotifications;
 using System.Collections.Generic;
-using Game.Data;
 
 /// <summary>
 /// Responsibility: holds the template ids for gifts and any push event and handles dispatching a notification for sent gifts.

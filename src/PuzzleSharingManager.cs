@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ZFriendFlix;
-using Mailbox;
 
 /// <summary>
 /// Runs a shared-puzzle session: loads a friend's level into a PuzzleContext, reports completion

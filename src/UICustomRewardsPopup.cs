@@ -1,4 +1,3 @@
-using Zests.MessageManager;
 using UnityEngine;
 using System;
 

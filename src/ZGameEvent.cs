@@ -1,4 +1,3 @@
-using CQEnums;
 using UnityEngine;
 
 public class EnterCutsceneStartTitleMusicEvent : ZGameEvent

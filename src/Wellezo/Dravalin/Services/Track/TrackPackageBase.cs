@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Wellezo.Core.Messaging;
-using Wellezo.Core.Platform;
 using Wellezo.Core.Util;
 
 namespace Wellezo.Dravalin.Services.Track
