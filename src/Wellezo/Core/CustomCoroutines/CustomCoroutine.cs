@@ -138,20 +138,6 @@ namespace Wellezo.Core.CustomCoroutines
                 {
                     timeoutTimer = null;
                     Stop(new CoroutineTimeoutException(this));
-                    // Stop moves the parent on only when it was not handled, so a timeout that was
-                    // handled has to resume the first unfinished ancestor itself.
-                    if (Handled)
-                    {
-                        CustomCoroutine parent = Parent;
-                        while (parent != null && parent.Executed)
-                        {
-                            parent = parent.Parent;
-                        }
-                        if (parent != null)
-                        {
-                            parent.MoveNext();
-                        }
-                    }
                 });
             }
 
@@ -476,36 +462,40 @@ namespace Wellezo.Core.CustomCoroutines
                     createdEnumerators.Remove(WrappedEnum);
                 }
                 
-                // The callback didn't handle the exception, so bubble it up the stack so it is eventually
-                // caught by a callback.
-                if (exception != null && !Handled)
-                {
-                    if (Parent != null)
+                // Queued behind the finish callbacks, which the dispatcher runs first, so a TryCatch
+                // has set Handled by the time this looks at it.
+                ThreadDispatcher.Invoke(() => {
+                    // The callback didn't handle the exception, so bubble it up the stack so it is eventually
+                    // caught by a callback.
+                    if (exception != null && !Handled)
                     {
-                        // The parent's own TryCatch and finish callbacks then see this exception.
-                        Parent.Stop(exception);
+                        if (Parent != null)
+                        {
+                            // The parent's own TryCatch and finish callbacks then see this exception.
+                            Parent.Stop(exception);
+                        }
+						else if (UnhandledException != null)
+                        {
+                            UnhandledException(this, new UnhandledCoroutineExceptionEventArgs(exception, stack));
+                        }
                     }
-					else if (UnhandledException != null)
+                    else if (willRunParent == false)
                     {
-                        UnhandledException(this, new UnhandledCoroutineExceptionEventArgs(exception, stack));
-                    }
-                }
-                else if (willRunParent == false)
-                {
-					// With a successful finish move up to the parent's parent (when there are multiple levels of
-					// nesting).
-                    CustomCoroutine parent = Parent;
-                    // Skips ancestors that have already finished, so the first live one resumes.
-                    while (parent != null && parent.Executed)
-                    {
-                        parent = parent.Parent;
-                    }
+						// With a successful finish move up to the parent's parent (when there are multiple levels of
+						// nesting).
+                        CustomCoroutine parent = Parent;
+                        // Skips ancestors that have already finished, so the first live one resumes.
+                        while (parent != null && parent.Executed)
+                        {
+                            parent = parent.Parent;
+                        }
 
-                    if (parent != null)
-                    {
-                        parent.MoveNext();
+                        if (parent != null)
+                        {
+                            parent.MoveNext();
+                        }
                     }
-                }
+                });
             });
         }
     }

@@ -224,7 +224,8 @@ namespace Wellezo.Core.JsonUtil
         /// <summary>
         /// The key goes through BeforeValue for its comma but not AfterValue, so comma stays false
         /// and the value that follows is written right after the colon. The flag is cleared by that
-        /// value's AfterValue.
+        /// value's AfterValue, or when the value opens an array or object, whose own entries need
+        /// their own keys.
         /// </summary>
         public void ObjectKey(string str)
         {
@@ -287,6 +288,7 @@ namespace Wellezo.Core.JsonUtil
         private void BeginSequence(char c)
         {
             BeforeValue();
+            objectKeyWritten = false;
             mWriter.Write(c);
             EmitNewline(groups.Count + 1);
         }
