@@ -99,10 +99,11 @@ namespace UnityEngine
 			s_Roots.Remove(go);
 		}
 
+		// A prefab's scripts (asset objects) never wake, so the loop doesn't hold them; their clones register.
 		internal static void Register(Component c)
 		{
 			MonoBehaviour mb = c as MonoBehaviour;
-			if ((object)mb != null)
+			if ((object)mb != null && !c.gameObject.isAsset)
 			{
 				s_Behaviours.Add(mb);
 			}

@@ -70,11 +70,18 @@ namespace UnityEngine
 			{
 				return depth == 0 && IsSerializableType(t.GetGenericArguments()[0], 1);
 			}
-			if (t.IsAbstract || t.IsInterface || typeof(Delegate).IsAssignableFrom(t) || t.IsGenericTypeDefinition)
+			if (t.IsAbstract || t.IsInterface || typeof(Delegate).IsAssignableFrom(t) || t.IsGenericTypeDefinition || IsFrameworkType(t))
 			{
 				return false;
 			}
 			return t.IsDefined(typeof(SerializableAttribute), false) && (t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null);
+		}
+
+		// .NET's own types (Dictionary, HashSet, DateTime...) carry [Serializable] but Unity's serializer skips them.
+		static bool IsFrameworkType(Type t)
+		{
+			string n = t.Assembly.GetName().Name;
+			return t.Assembly == typeof(object).Assembly || n.StartsWith("System.", StringComparison.Ordinal) || n == "System" || n == "mscorlib" || n == "netstandard";
 		}
 
 		// Copies the serialized state of one object into another, re-pointing references found in map.
