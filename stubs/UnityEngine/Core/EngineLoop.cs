@@ -35,6 +35,7 @@ namespace UnityEngine
 			CallAll("Update");
 			RunInvokes();
 			Coroutine.Step(false);
+			ComponentClock.Step();
 			RunStarts();
 			CallAll("LateUpdate");
 			Coroutine.Step(true);
@@ -78,6 +79,7 @@ namespace UnityEngine
 			s_Destroy.Clear();
 			s_Invokes.Clear();
 			Coroutine.Clear();
+			ComponentClock.Clear();
 			Time.Reset();
 		}
 

@@ -1,5 +1,6 @@
 // Unity engine stand-in: Camera, the screen/viewport/world arithmetic of an orthographic camera; it draws nothing.
 using System.Collections.Generic;
+using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
@@ -103,6 +104,19 @@ namespace UnityEngine
 		public Vector3 ViewportToScreenPoint(Vector3 position)
 		{
 			return new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z);
+		}
+
+		// Command buffers the camera holds at each point of its (never run) rendering; not copied by Instantiate.
+		readonly List<KeyValuePair<CameraEvent, CommandBuffer>> m_CommandBuffers = new List<KeyValuePair<CameraEvent, CommandBuffer>>();
+
+		public void AddCommandBuffer(CameraEvent evt, CommandBuffer buffer)
+		{
+			m_CommandBuffers.Add(new KeyValuePair<CameraEvent, CommandBuffer>(evt, buffer));
+		}
+
+		public void RemoveCommandBuffer(CameraEvent evt, CommandBuffer buffer)
+		{
+			m_CommandBuffers.RemoveAll(p => p.Key == evt && p.Value == buffer);
 		}
 
 		public Ray ScreenPointToRay(Vector3 position)
