@@ -96,7 +96,7 @@ namespace Player
 			EngineLoop.Step();
 		}
 
-		// Presses the active button whose click command this is, as NGUI does: the OnClick message.
+		// Presses the active, enabled button whose click command this is, as NGUI does: the OnClick message.
 		public static bool Click(string command)
 		{
 			foreach (GameObject root in EngineLoop.RootObjects())
@@ -104,7 +104,8 @@ namespace Player
 				foreach (MonoBehaviour mb in root.GetComponentsInChildren<MonoBehaviour>(false))
 				{
 					FieldInfo f = mb.GetType().GetField("m_ClickCommand", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-					if (f != null && mb.isActiveAndEnabled && command.Equals(f.GetValue(mb)))
+					UIButton button = mb.GetComponent<UIButton>();
+					if (f != null && mb.isActiveAndEnabled && command.Equals(f.GetValue(mb)) && (button == null || button.isEnabled))
 					{
 						mb.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 						EngineLoop.Step();
