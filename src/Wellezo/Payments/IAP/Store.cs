@@ -33,6 +33,8 @@ namespace Wellezo.Payments.IAP
         /// <summary>
         /// Simulator.
         /// </summary>
-        Simulator
+        Simulator,
+
+        Unknown
     }
 }

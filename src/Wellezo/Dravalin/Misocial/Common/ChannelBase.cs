@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using System.Runtime.CompilerServices;
+using Wellezo.Core.Tasks;
 using Wellezo.Core.Util;
 using Wellezo.Dravalin.Services.Common;
 using Wellezo.Dravalin.Services.Auth;
@@ -134,16 +135,13 @@ namespace Wellezo.Dravalin.Misocial.Common
         // @copydoc
         public virtual Task<Result<AssignPlayerIdError>> AssignPlayerId(Pid pid)
         {
-            // Read before the null check, so a null Session throws NullReferenceException here
-            // rather than the exception below.
-            Pid? oldPid = Session.HasPlayerId ? (Pid?)Session.PlayerId : null; 
-
             if (Session == null || !Session.HasToken)
             {
                 // This is a programming error, the following method will throw an exception if
                 // the channel hasn't been properly set up.
                 throw new Exception("Cannot assign PlayerID to Channel because Channel's session either does not exist or has no token");
             }
+            Pid? oldPid = Session.HasPlayerId ? (Pid?)Session.PlayerId : null; 
             return playerIdService.Assign(pid, Session).CallbackOrForwardErrors((Task<Result<AssignPlayerIdError>> task) =>
             {
                 if (task.Result.IsSuccessful)

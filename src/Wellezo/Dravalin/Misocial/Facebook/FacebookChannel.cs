@@ -148,8 +148,7 @@ namespace Wellezo.Dravalin.Misocial.Facebook
         {
             if (!IsEnabled)
             {
-                // Reported with Snid.Anonymous rather than Facebook when the channel is disabled.
-                return Task.FromResult(new ConnectResult(ConnectError.NotEnabled, Snid.Anonymous));
+                return Task.FromResult(new ConnectResult(ConnectError.NotEnabled, Snid.Facebook));
             }
 
             return InitFacebook().CallbackOrForwardErrors(initTask =>

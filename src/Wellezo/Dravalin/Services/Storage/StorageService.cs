@@ -127,7 +127,8 @@ namespace Wellezo.Dravalin.Services.Storage
         public override Task<Result<StorageError>> DeleteBlob(BlobId blobId, BlobType type, Cas? cas)
         {
             var url = MakeUrl(blobId, type);
-            return serviceClient.RequestJson(url, Wellezo.Core.Net.WebMethod.Delete, null)
+            var payload = cas == null ? null : Payload(new Dictionary<string, object> {{"cas", cas.Value.ToStringInvariant()}});
+            return serviceClient.RequestJson(url, Wellezo.Core.Net.WebMethod.Delete, payload)
                 .CallbackOrForwardErrors(task =>
                     {
                         // DoesNotExist is the default, so an unrecognised failure reason on delete

@@ -1,0 +1,12 @@
+namespace Wellezo.Dravalin.Services.Common
+{
+    public enum AssociateError
+    {
+        Unknown,
+        Internal,
+        InvalidToken,
+        TokenNotIssuedForUser,
+        TokenNotIssuedForApp,
+        InvalidSessionFormat
+    }
+}

@@ -1,0 +1,9 @@
+namespace Wellezo.Dravalin.Services.Common
+{
+    public interface IServicesCommonPackage
+    {
+        IServiceClient Client { get; }
+
+        ServicesSettings Settings { get; }
+    }
+}
