@@ -1,0 +1,9 @@
+/// <summary>
+/// Raised by zApplication when the application quits.
+/// </summary>
+public class ApplicationQuitEvent : ZGameEvent
+{
+	public ApplicationQuitEvent()
+	{
+	}
+}

@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	[Collection("Engine")]
+	public class ConfigTests
+	{
+		public ConfigTests()
+		{
+			EngineLoop.Reset();
+			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "core2-tests", Guid.NewGuid().ToString("N"));
+			GameConfig.Reset();
+		}
+
+		[Fact]
+		public void ConfigReadsTypedValuesFromTheSettingsFile()
+		{
+			// Before the load every key reads as its default.
+			Assert.Equal(0, Config.getValue("DynamicSalesRequiredLevel", 0));
+			Assert.False(Config.isLoaded);
+
+			Assert.True(GameConfig.Load());
+
+			Assert.True(Config.isLoaded);
+			Assert.Equal(13, Config.getValue("DynamicSalesRequiredLevel", 0));
+			Assert.Equal(48, Config.getValue<int>("InGameSurveyMaxFrequencyHours", 0));
+			Assert.False(Config.getValue<bool>("EnableNanigansClient", true));
+			Assert.Equal("cutscene", Config.getValue("CutsceneAssetBundle", "none"));
+			Assert.Equal("fallback", Config.getValue("NoSuchKey", "fallback"));
+			bool bAllowQuest;
+			Assert.True(GameConfig.TryGetValue("GateAllowQuest", out bAllowQuest));
+			Assert.True(bAllowQuest);
+		}
+
+		[Fact]
+		public void PrefixSetHoldsEveryKeyWithThePrefixAsText()
+		{
+			GameConfig.Load();
+
+			Dictionary<string, string> oSet = GameConfig.GetPrefixSet("PuzzleSharing");
+
+			Assert.Equal(new[] { "MaxLives", "MinFails", "NewFlow", "SuccessThroughMessages", "WaitHours" }, new SortedSet<string>(oSet.Keys));
+			Assert.Equal("-1", oSet["MaxLives"]);
+			Assert.Equal("false", oSet["NewFlow"]);
+			Assert.Empty(GameConfig.GetPrefixSet("GameEvent"));
+		}
+
+		[Fact]
+		public void QualifiesOnlyForTheQualificationsTheSettingsFileGives()
+		{
+			GameConfig.Load();
+
+			Assert.True(GameConfig.qualifies(new List<string> { "default" }));
+			Assert.False(GameConfig.qualifies(new List<string> { "default", "payer" }));
+			Assert.True(GameConfig.qualifies(new List<string>()));
+		}
+
+		[Fact]
+		public void AfterLoadCallbacksWaitForTheLoadThenTheUpdateEventFollows()
+		{
+			List<string> oOrder = new List<string>();
+			ZEventSystem.EventDelegate<GameConfigUpdatedEvent> oListener = e => oOrder.Add("updated");
+			ZEventSystem.AddListener(oListener);
+			try
+			{
+				GameConfig.ExecuteAfterLoad(() => oOrder.Add("first " + Config.isLoaded));
+				GameConfig.ExecuteAfterLoad(() => oOrder.Add("second"));
+				Assert.Empty(oOrder);
+
+				GameConfig.Load();
+				GameConfig.ExecuteAfterLoad(() => oOrder.Add("late"));
+
+				Assert.Equal(new[] { "first True", "second", "updated", "late" }, oOrder);
+			}
+			finally
+			{
+				ZEventSystem.RemoveListener(oListener);
+			}
+		}
+	}
+}
