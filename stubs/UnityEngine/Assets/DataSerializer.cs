@@ -509,6 +509,10 @@ namespace UnityEngine
 			catch (MissingMethodException)
 			{
 			}
+			if (type.Assembly != typeof(Object).Assembly)
+			{
+				return EngineSerializer.NewSerializable(type);
+			}
 			ConstructorInfo best = null;
 			foreach (ConstructorInfo c in type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 			{

@@ -74,7 +74,7 @@ namespace UnityEngine
 			{
 				return false;
 			}
-			return t.IsDefined(typeof(SerializableAttribute), false) && (t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null);
+			return t.IsDefined(typeof(SerializableAttribute), false);
 		}
 
 		// .NET's own types (Dictionary, HashSet, DateTime...) carry [Serializable] but Unity's serializer skips them.
@@ -131,7 +131,7 @@ namespace UnityEngine
 			}
 			if (t.IsDefined(typeof(SerializableAttribute), false) && !t.IsValueType && t.Assembly != s_Engine && !(value is Delegate))
 			{
-				object copy = Activator.CreateInstance(t, true);
+				object copy = NewSerializable(t);
 				foreach (FieldInfo f in SerializedFields(t))
 				{
 					f.SetValue(copy, CopyValue(f.GetValue(value), map, depth + 1));
@@ -139,6 +139,17 @@ namespace UnityEngine
 				return copy;
 			}
 			return value;
+		}
+
+		// A new instance of a serialized class: through its parameterless constructor, or, as Unity does
+		// for a class without one, with no constructor run.
+		public static object NewSerializable(Type t)
+		{
+			if (t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+			{
+				return Activator.CreateInstance(t, true);
+			}
+			return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 		}
 
 		// The copy Instantiate makes of an asset (a material, a scriptable object).
