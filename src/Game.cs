@@ -338,7 +338,7 @@ public class Game : MonoBehaviour
 	private eStates ResolveState(eStates eRequest, eStates eFallback, out string sResource)
 	{
 		sResource = null;
-		for (int guard = 0; guard < 8; guard++)
+		for (int guard = 0; guard < 32; guard++)
 		{
 			switch (eRequest)
 			{
@@ -356,6 +356,14 @@ public class Game : MonoBehaviour
 						eRequest = eRequest == eStates.intro_cutscene ? eStates.puzzle
 							: eRequest == eStates.outro_cutscene ? CalcReturnState()
 							: eFallback;
+						continue;
+					}
+					if (!Prefabber.IsAssetAvailable(sResource))
+					{
+						// A cutscene that can't be loaded is dropped from the queue, so the ones
+						// after it (or the state after them) still come.
+						Debug.LogWarning("Game: cutscene \"" + sResource + "\" can't be loaded; skipped.");
+						cutscenes.CutscenePlaying();
 						continue;
 					}
 					break;

@@ -1,0 +1,131 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The program's start and the flow map -> puzzle -> map, through Game as the host starts it.
+	[Collection("Engine")]
+	public class GameFlowTests
+	{
+		static void StartGame()
+		{
+			EngineLoop.Reset();
+			string folder = Path.Combine(Path.GetTempPath(), "gameflow-" + System.Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			Application.persistentDataPath = folder;
+			Player.Host.Start(folder);
+			EngineLoop.Step(5);
+		}
+
+		static bool IsLocked(int nLevel)
+		{
+			PuzzleLevel.CollectibleRequirement.CTypes type;
+			bool bLocked;
+			int nStars;
+			Map.Get.MapNodeProgressCallback(nLevel, out type, out bLocked, out nStars);
+			return bLocked;
+		}
+
+		[Fact]
+		public void ANewPlayerStartsOnTheMapWithLevelOneUnlocked()
+		{
+			StartGame();
+
+			global::Game game = global::Game.Get;
+			Assert.NotNull(game);
+			Assert.Equal(global::Game.eStates.map, game.gameState);
+			Assert.NotNull(GameObject.Find("ZProcessor"));
+			Assert.True(Map.Get != null);
+			// No intro art ships, so the first run's intro passes on to the map.
+			Assert.False(IsLocked(0));
+			Assert.True(IsLocked(1));
+			Assert.Equal(3, Map.Get.GetNode(2).levelIndex + 1);
+		}
+
+		[Fact]
+		public void PickingLevelOneOnTheMapEntersThePuzzleWithIt()
+		{
+			StartGame();
+
+			Assert.True(Player.Host.Click("map point"));
+			EngineLoop.Step(5);
+
+			global::Game game = global::Game.Get;
+			Assert.Equal(global::Game.eStates.puzzle, game.gameState);
+			Assert.Equal(0, game.selectedLevelIndex);
+			Assert.Null(game.puzzleContext);
+			Assert.True(game.puzzleRoundInProgress);
+			Assert.True(Map.Get == null);
+		}
+
+		[Fact]
+		public void AFinishedRoundGoesBackToTheMap()
+		{
+			StartGame();
+			global::Game game = global::Game.Get;
+			game.SetSelected(LevelInfo.GetLevelInfo(0));
+			game.RequestPuzzleState(null);
+			EngineLoop.Step(5);
+			Assert.Equal(global::Game.eStates.puzzle, game.gameState);
+
+			Assert.Equal(global::Game.eStates.map, game.CalcPostPuzzleState());
+			game.Next();
+			EngineLoop.Step(5);
+
+			Assert.Equal(global::Game.eStates.map, game.gameState);
+			Assert.False(game.puzzleRoundInProgress);
+			Assert.True(Map.Get != null);
+		}
+
+		[Fact]
+		public void AnOutroCutsceneThatCantLoadIsSkippedOnTheWayToTheMap()
+		{
+			StartGame();
+			global::Game game = global::Game.Get;
+			game.SetSelected(LevelInfo.GetLevelInfo(0));
+			game.RequestPuzzleState(null);
+			EngineLoop.Step(5);
+
+			LevelCutscenes.Get.EnqueueCutscene("Cutscenes/NoSuchCutscene", global::Game.eStates.map);
+			Assert.Equal(global::Game.eStates.outro_cutscene, game.CalcPostPuzzleState());
+			game.Next();
+			EngineLoop.Step(5);
+
+			Assert.Equal(global::Game.eStates.map, game.gameState);
+			Assert.False(LevelCutscenes.Get.HasQueuedCutscene());
+		}
+
+		[Fact]
+		public void LevelInfoAnswersALevelsChapterAndPlace()
+		{
+			EngineLoop.Reset();
+			PuzzleLevelGame levels = Resources.Load<PuzzleLevelGame>("Levels/PuzzleLevelGame");
+			// A second chapter of two levels ending in a viral gate.
+			PuzzleLevelGame game = ScriptableObject.CreateInstance<PuzzleLevelGame>();
+			PuzzleLevelSet second = new PuzzleLevelSet(levels.m_Chapters[0]);
+			second.m_Puzzles = new List<string> { "Levels/Chapter1/Level_001", "Levels/Chapter1/Level_002" };
+			second.m_Quests = new List<string> { "Levels/Chapter1/Level_003" };
+			game.m_Chapters = new List<PuzzleLevelSet> { levels.m_Chapters[0], second };
+
+			LevelInfo info = LevelInfo.GetLevelInfo(game, 4);
+			Assert.Equal(1, info.levelSetIndex);
+			Assert.Equal(1, info.levelIndexWithinSet);
+			Assert.Equal(5, info.level);
+			Assert.True(info.isLastLevelOfChapter);
+			Assert.True(info.hasQuests);
+			Assert.Equal("Levels/Chapter1/Level_002", info.levelPath);
+			Assert.Equal(0, LevelInfo.GetLevelInfo(game, 3).levelIndexWithinSet);
+			Assert.Null(LevelInfo.GetLevelInfo(game, 5));
+
+			// Nodes: three levels, then two levels and the gate, which stands for the chapter's last.
+			Assert.True(game.IsNodeViralGate(5));
+			Assert.False(game.IsNodeViralGate(4));
+			Assert.Equal(4, game.GetNodeLevelIndex(5));
+			Assert.Equal(3, game.GetNodeLevelIndex(3));
+			Assert.Equal(5, game.GetLevelNodeIndex(4, true));
+			Assert.Equal(3, game.GetChapterFirstLevelIndex(1));
+		}
+	}
+}
