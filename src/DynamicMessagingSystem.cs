@@ -424,7 +424,7 @@ public class DynamicMessagingSystem : MonoBehaviour
 
 	private void OnContentPlacementEvent(ContentPlacementEvent e) {
         switch (e.action) {
-            case ContentPlacementEvent.Action.Refresh:
+            case ContentPlacementEvent.eActions.content:
                 StartCoroutine(crShowDynamicMessagesForContentPlacement(e));
                 break;
         }

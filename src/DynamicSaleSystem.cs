@@ -209,7 +209,7 @@ public class DynamicSaleSystem : MonoBehaviour
 			// if the prefab doesn't exist, or we don't require it to be downloaded return the sale
 			if (string.IsNullOrEmpty(m_oCurrentSale.PrefabName) ||
 				!m_oCurrentSale.RequireDynamicPrefab ||
-				ZAssetBundleSystem.IsFetched(m_oCurrentSale.PrefabName))
+				ZAssetBundleSystem.IsFetched(m_oCurrentSale.AssetBundleName))
 			{
 				// we should always have a store record at this point.
 				StoredSaleInfo oStoredSaleInfo = GetStoredSaleInfo(m_oCurrentSale.SaleID);

@@ -69,9 +69,9 @@ public class InGameSurveySystem : MonoBehaviour
 
     private void OnContentPlacementEvent(ContentPlacementEvent e)
     {
-        // Only ShowPlacement events are matched; the first survey whose UpsightEvent equals the
+        // Only content requests are matched; the first survey whose UpsightEvent equals the
         // placement wins, and an existing ActiveSurvey is replaced.
-        if (e.action == ContentPlacementEvent.eAction.ShowPlacement) {
+        if (e.action == ContentPlacementEvent.eActions.content) {
             // Match with our known survey UpSight Placements to see if we should decide to show an in-game survey instead.
             for (int i = 0; i < ms_Surveys.Count; i++) {
                 if (ms_Surveys[i].UpsightEvent == e.placement) {

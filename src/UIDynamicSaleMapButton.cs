@@ -1,5 +1,5 @@
 using UnityEngine;
-using DynamicSaleSystem;
+using static DynamicSaleSystem;
 
 /// <summary>
 /// Passes the sale to the timer; without a timer assigned the button shows no countdown.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using DynamicSaleSystem;
+using static DynamicSaleSystem;
 
 public class UIDynamicSalePopup : MonoBehaviour
 {

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using DynamicSaleSystem;
+using static DynamicSaleSystem;
 
 public class UIDynamicSaleTimer : UIDayTimer
 {
