@@ -1,0 +1,57 @@
+using System;
+using System.Collections;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+
+namespace Game.Tests
+{
+	// The live-event tests' remote config: the shipped settings file with the test's own keys added,
+	// as the config server would send them. The file is put back as shipped once GameConfig has
+	// read it, so the shipped config (live ops off) is what every other test sees.
+	internal static class LiveEventConfig
+	{
+		public static void Load(Hashtable oTestKeys)
+		{
+			string sPath = Path.Combine(AppContext.BaseDirectory, "Resources", GameConfig.SETTINGS_RESOURCE + ".json");
+			string sShipped = File.ReadAllText(sPath);
+			Hashtable oSettings = (Hashtable)ZMiniJSON.Decode(sShipped, ZMiniJSON.EJSONNumberDecoding.eDecodeAsDouble);
+			foreach (DictionaryEntry oEntry in oTestKeys)
+			{
+				oSettings[oEntry.Key] = oEntry.Value;
+			}
+
+			try
+			{
+				File.WriteAllText(sPath, ZMiniJSON.Encode(oSettings));
+				ForgetCachedSettings();
+				GameConfig.Load();
+			}
+			finally
+			{
+				File.WriteAllText(sPath, sShipped);
+				ForgetCachedSettings();
+			}
+		}
+
+		// Dates as the live-ops config writes them: device local time, or UTC for the sales.
+		public static string Local(TimeSpan oFromNow)
+		{
+			return DateTime.Now.Add(oFromNow).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+		}
+
+		public static string Utc(TimeSpan oFromNow)
+		{
+			return DateTime.UtcNow.Add(oFromNow).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+		}
+
+		private static void ForgetCachedSettings()
+		{
+			TextAsset oSettings = Resources.Load<TextAsset>(GameConfig.SETTINGS_RESOURCE);
+			if (oSettings != null)
+			{
+				Resources.UnloadAsset(oSettings);
+			}
+		}
+	}
+}

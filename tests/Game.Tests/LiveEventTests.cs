@@ -1,0 +1,203 @@
+using System;
+using System.Collections;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	[Collection("Engine")]
+	public class LiveEventTests
+	{
+		private const string SALE_PRODUCT = "coins_pack_1";
+
+		public LiveEventTests()
+		{
+			EngineLoop.Reset();
+			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "events-tests", Guid.NewGuid().ToString("N"));
+			GameConfig.Reset();
+		}
+
+		private static Hashtable GameEventEntry(string sName, TimeSpan oStart, TimeSpan oEnd, int nMinLevel = 0, TimeSpan? oAnnounce = null)
+		{
+			Hashtable oData = new Hashtable
+			{
+				{ "Name", sName },
+				{ "EventType", "Streak" },
+				{ "StartDate", LiveEventConfig.Local(oStart) },
+				{ "EndDate", LiveEventConfig.Local(oEnd) },
+				{ "MinLevel", (double)nMinLevel },
+			};
+			if (oAnnounce != null)
+			{
+				oData["AnnouncementDate"] = LiveEventConfig.Local(oAnnounce.Value);
+			}
+			return new Hashtable { { "Data", oData } };
+		}
+
+		private static GameEvent FindEvent(string sName)
+		{
+			return GameEventManager.get.events.Find(e => e.m_Data.m_Name == sName);
+		}
+
+		[Fact]
+		public void AGameEventIsAvailableOnlyInsideItsDatesAndAtItsLevelAndAnnouncedBefore()
+		{
+			new GameObject("Systems").AddComponent<GameEventManager>();
+			LiveEventConfig.Load(new Hashtable
+			{
+				{ "GameEventNow", GameEventEntry("Now", TimeSpan.FromDays(-1), TimeSpan.FromDays(2)) },
+				{ "GameEventSoon", GameEventEntry("Soon", TimeSpan.FromDays(1), TimeSpan.FromDays(3), 0, TimeSpan.FromDays(-1)) },
+				{ "GameEventOver", GameEventEntry("Over", TimeSpan.FromDays(-5), TimeSpan.FromDays(-1)) },
+				{ "GameEventHighLevel", GameEventEntry("HighLevel", TimeSpan.FromDays(-1), TimeSpan.FromDays(2), 100000) },
+			});
+
+			Assert.Equal(4, GameEventManager.get.events.Count);
+			Assert.True(FindEvent("Now").IsAvailable(true));
+			Assert.False(FindEvent("Soon").IsAvailable(true));
+			Assert.True(FindEvent("Soon").IsAvailableForAnnouncements(true));
+			Assert.False(FindEvent("Over").IsAvailable(true));
+			Assert.False(FindEvent("Over").IsAvailableForAnnouncements(true));
+			Assert.False(FindEvent("HighLevel").IsUserAtMinLevel());
+			Assert.False(FindEvent("HighLevel").IsAvailable(true));
+
+			GameEvent oActive = GameEventManager.get.ActivateEvent();
+
+			Assert.Same(FindEvent("Now"), oActive);
+			Assert.Same(oActive, GameEventManager.get.availableEvent);
+			Assert.NotSame(oActive, GameEventManager.get.announceableEvent);
+			Assert.NotNull(GameEventManager.get.announceableEvent);
+		}
+
+		[Fact]
+		public void AGameEventsProgressIsSavedAndReadBackUnderItsOwnName()
+		{
+			Hashtable oStreak = GameEventEntry("Streak1", TimeSpan.FromDays(-1), TimeSpan.FromDays(2));
+			Hashtable oOther = GameEventEntry("Streak2", TimeSpan.FromDays(-1), TimeSpan.FromDays(2));
+			GameEvent oEvent = new GameEvent();
+			oEvent.Parse(oStreak);
+			GameEvent oOtherEvent = new GameEvent();
+			oOtherEvent.Parse(oOther);
+
+			oEvent.m_Progress.playedCount = 2;
+			oEvent.m_Progress.purchasedContent.Add("premium_moves");
+			oEvent.m_Progress.rewards.Add(new RewardProgress { collected = true });
+			oEvent.m_Progress.collectionTierProgressList.Add(new CollectionTierProgress { itemsCollected = 7 });
+			oEvent.SaveProgress();
+			oOtherEvent.m_Progress.failedCount = 1;
+			oOtherEvent.SaveProgress();
+			oEvent.InfoPopupSurfaced();
+
+			GameEvent oReloaded = new GameEvent();
+			oReloaded.Parse(oStreak);
+			GameEvent oOtherReloaded = new GameEvent();
+			oOtherReloaded.Parse(oOther);
+
+			Assert.Equal(2, oReloaded.m_Progress.playedCount);
+			Assert.Equal(new[] { "premium_moves" }, oReloaded.m_Progress.purchasedContent);
+			Assert.True(oReloaded.m_Progress.rewards[0].collected);
+			Assert.Equal(7, oReloaded.m_Progress.collectionTierProgressList[0].itemsCollected);
+			Assert.True(oReloaded.m_Progress.infoPopupSurfaced);
+			Assert.Equal(0, oReloaded.m_Progress.failedCount);
+			Assert.Equal(1, oOtherReloaded.m_Progress.failedCount);
+			Assert.Equal(0, oOtherReloaded.m_Progress.playedCount);
+		}
+
+		[Fact]
+		public void ADailyChallengeCountsTheStatItsConfigNamesAndCompletes()
+		{
+			Hashtable oReward = new Hashtable { { "RewardType", "Coins" }, { "RewardQuantity", 10.0 }, { "RewardPercentage", 100.0 } };
+			new GameObject("Systems").AddComponent<DailyChallengeEventManager>();
+			LiveEventConfig.Load(new Hashtable
+			{
+				{ "DailyChallengeEventHearts", new Hashtable
+					{
+						{ "SystemVersion", 1.0 },
+						{ "UniqueID", "hearts_week" },
+						{ "StartDate", LiveEventConfig.Local(TimeSpan.FromHours(-1)) },
+						{ "EndDate", LiveEventConfig.Local(TimeSpan.FromDays(6)) },
+						{ "Challenges", new ArrayList { new Hashtable { { "StatType", "SendFriendHearts" }, { "RequiredAmount", 3.0 } } } },
+						{ "EventCompleteRewardAmount", 1.0 },
+						{ "NormalRewards", new ArrayList { oReward } },
+						{ "GoldRewards", new ArrayList { oReward } },
+					}
+				},
+			});
+
+			DailyChallengeEvent oEvent = DailyChallengeEventManager.instance.m_ActiveEvent;
+			Assert.NotNull(oEvent);
+			DailyChallenge oChallenge = oEvent.GetCurrentChallenge();
+			Assert.Equal(Stat.StatType.SendFriendHearts, oChallenge.m_StatType);
+
+			StatWatcherManager.instance.ReportStat(Stat.StatType.SendFriendHearts, 2);
+			StatWatcherManager.instance.ReportStat(Stat.StatType.CollectAnyGem, 5, 0, "p1");
+			Assert.Equal(2.0, oChallenge.m_dCurrentAmount);
+			Assert.False(oEvent.m_bPendingGoldReward);
+
+			StatWatcherManager.instance.ReportStat(Stat.StatType.SendFriendHearts, 4);
+
+			Assert.Equal(3.0, oChallenge.m_dCurrentAmount);
+			Assert.True(oEvent.m_bPendingGoldReward);
+		}
+
+		private static Hashtable Sale(string sSaleID, TimeSpan oStart, TimeSpan oEnd)
+		{
+			return new Hashtable
+			{
+				{ "SaleID", sSaleID },
+				{ "AnalyticsID", sSaleID + "_analytics" },
+				{ "Dates", new Hashtable { { "Method", "StartAndEndDates" }, { "Data", new Hashtable { { "StartDate", LiveEventConfig.Utc(oStart) }, { "EndDate", LiveEventConfig.Utc(oEnd) } } } } },
+				{ "SaleProducts", new Hashtable { { "Method", "ProductList" }, { "Data", new Hashtable { { "Products", new ArrayList { SALE_PRODUCT } } } } } },
+				{ "RequireDynamicPrefab", false },
+				{ "MaxPurchases", 1.0 },
+			};
+		}
+
+		[Fact]
+		public void ADynamicSaleFromConfigIsOfferedInItsWindowOnly()
+		{
+			GameObject oSystems = new GameObject("Systems");
+			oSystems.AddComponent<zApplication>();
+			oSystems.AddComponent<DynamicSaleSystem>();
+			LiveEventConfig.Load(new Hashtable
+			{
+				{ "DynamicSalesRequiredLevel", 0.0 },
+				{ "DynamicSalesCurrentSale", Sale("spring_sale", TimeSpan.FromDays(-1), TimeSpan.FromDays(2)) },
+			});
+			EngineLoop.Step(2);
+
+			DynamicSaleSystem.Sale oSale = DynamicSaleSystem.instance.GetCurrentAvailableSale();
+			Assert.NotNull(oSale);
+			Assert.Equal("spring_sale", oSale.SaleID);
+			Assert.Equal(new[] { SALE_PRODUCT }, oSale.Products);
+			Assert.NotNull(SpecialOfferRes.FindOutsideOffer(SALE_PRODUCT));
+
+			LiveEventConfig.Load(new Hashtable
+			{
+				{ "DynamicSalesRequiredLevel", 0.0 },
+				{ "DynamicSalesCurrentSale", Sale("summer_sale", TimeSpan.FromDays(3), TimeSpan.FromDays(5)) },
+			});
+			DynamicSaleSystem.instance.BuildSales();
+
+			Assert.Null(DynamicSaleSystem.instance.GetCurrentAvailableSale());
+		}
+
+		[Fact]
+		public void AnUnlimitedLivesMicroEventIsRedeemedInItsWindowAndNotBefore()
+		{
+			new GameObject("Systems").AddComponent<MicroEvents>();
+			LiveEventConfig.Load(new Hashtable
+			{
+				{ "MicroEventsConfig", new ArrayList
+					{
+						new Hashtable { { "SystemVersion", 1.0 }, { "Type", "UnlimitedLives" }, { "UniqueID", "lives_now" }, { "StartDate", LiveEventConfig.Local(TimeSpan.FromHours(-1)) }, { "EndDate", LiveEventConfig.Local(TimeSpan.FromDays(1)) }, { "ActiveWhileEventIs", true } },
+						new Hashtable { { "SystemVersion", 1.0 }, { "Type", "UnlimitedLives" }, { "UniqueID", "lives_later" }, { "StartDate", LiveEventConfig.Local(TimeSpan.FromDays(2)) }, { "EndDate", LiveEventConfig.Local(TimeSpan.FromDays(3)) }, { "Duration", 3600.0 } },
+					}
+				},
+			});
+			EngineLoop.Step(3);
+
+			Assert.Equal("lives_now", zCurrentUser.instance.getString("RedeemedMicroEvents", string.Empty, UserDataStore.LocalAndServer));
+		}
+	}
+}
