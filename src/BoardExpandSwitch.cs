@@ -18,10 +18,9 @@ public class BoardExpandSwitch : MonoBehaviour
     }
 
     /// <summary>
-    /// Unity does not call a method named OnAwake by itself, so this runs only if something calls
-    /// it; otherwise boardExpandIndex starts at 0.
+    /// A switch never set up has no expansion (-1), which TriggerExpansion ignores.
     /// </summary>
-    void OnAwake()
+    void Awake()
     {
         boardExpandIndex = -1;
     }
