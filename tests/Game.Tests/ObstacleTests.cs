@@ -1,0 +1,100 @@
+using System.Collections.Generic;
+using UnityEngine;
+using MatchThree;
+using Xunit;
+using Assert = Xunit.Assert;
+
+namespace Game.Tests
+{
+	[Collection("Engine")]
+	public class ObstacleTests
+	{
+		static readonly CRPair ms_crCenter = new CRPair("2,2");
+
+		[Fact]
+		public void IceBlockTakesAHitFromEachMatchNextToItAndBreaksIntoItsObjective()
+		{
+			Puzzle puzzle = ObstacleRound.Start("Levels/Obstacles/Ice");
+			IceBlock ice = IceBlock.GetIceBlock(ms_crCenter);
+			Assert.NotNull(ice);
+			Assert.Equal(2, ice.hitsLeft);
+			Assert.True(puzzle.GetBoardSpot(ms_crCenter).isInIceBlock);
+			Collectible collectible = puzzle.puzzleLevelData.collectibleManager.collectible;
+
+			List<IceBlockEvent.eActions> events = new List<IceBlockEvent.eActions>();
+			ZEventSystem.EventDelegate<IceBlockEvent> listener = e => events.Add(e.action);
+			ZEventSystem.AddListener(listener);
+			try
+			{
+				CBoardAnalyzer.CPotentialMatch near = ObstacleRound.FindMove(bs => ice.IsOnOrNextTo(bs.coordinates));
+				Assert.NotNull(near);
+				ObstacleRound.Move(near);
+				Assert.Equal(1, ice.hitsLeft);
+				Assert.Contains(IceBlockEvent.eActions.hit, events);
+				Assert.Equal(0, collectible.collected);
+
+				near = ObstacleRound.FindMove(bs => ice.IsOnOrNextTo(bs.coordinates));
+				Assert.NotNull(near);
+				ObstacleRound.Move(near);
+				Assert.True(ice.broken);
+				Assert.Contains(IceBlockEvent.eActions.destroyed, events);
+				Assert.False(puzzle.GetBoardSpot(ms_crCenter).isInIceBlock);
+				Assert.Equal(1, collectible.collected);
+				Assert.True(collectible.complete);
+			}
+			finally
+			{
+				ZEventSystem.RemoveListener(listener);
+			}
+		}
+
+		[Fact]
+		public void DropperOnTheBottomRowIsCollectedAndCounted()
+		{
+			Puzzle puzzle = ObstacleRound.Start("Levels/Obstacles/Egg");
+			Collectible collectible = puzzle.puzzleLevelData.collectibleManager.collectible;
+			Assert.Equal(2, collectible.left);
+
+			PuzzlePiece dropper = puzzle.GetBoardSpot(new CRPair("5,2")).puzzlePiece;
+			Assert.True(dropper != null && dropper.IsDropper);
+
+			// Any move ends with a fill, which collects droppers that have reached the bottom.
+			ObstacleRound.Move(ObstacleRound.FindMove(bs => true));
+
+			Assert.True(dropper == null);
+			Assert.Equal(1, collectible.collected);
+			Assert.Equal(1, collectible.left);
+			Assert.False(collectible.complete);
+		}
+
+		[Fact]
+		public void PieFilledByAMatchNextToItIsServedByATap()
+		{
+			Puzzle puzzle = ObstacleRound.Start("Levels/Obstacles/Pie");
+			Pie pie = Pie.GetPie(ms_crCenter);
+			Assert.NotNull(pie);
+			Assert.True(puzzle.GetBoardSpot(ms_crCenter).isInPie);
+			Collectible collectible = puzzle.puzzleLevelData.collectibleManager.collectible;
+
+			// An empty pie does not take a tap, and the tap costs no move.
+			int nMoves = puzzle.movesEvent.movesLeft;
+			ObstacleRound.Tap(ms_crCenter);
+			ObstacleRound.Step(ObstacleRound.Idle, 600);
+			Assert.False(pie.served);
+			Assert.Equal(nMoves, puzzle.movesEvent.movesLeft);
+
+			CBoardAnalyzer.CPotentialMatch near = ObstacleRound.FindMove(bs => ObstacleRound.IsNextTo(bs.coordinates, ms_crCenter));
+			Assert.NotNull(near);
+			ObstacleRound.Move(near);
+			Assert.True(pie.isReady);
+
+			ObstacleRound.Tap(ms_crCenter);
+			ObstacleRound.Step(ObstacleRound.Idle, 3000);
+			Assert.Equal(1, collectible.collected);
+			Assert.True(collectible.complete);
+			// Its last serving leaves the board, and its cell takes a piece again.
+			Assert.True(pie.destroyed);
+			Assert.False(puzzle.GetBoardSpot(ms_crCenter).isInPie);
+		}
+	}
+}
