@@ -3,16 +3,18 @@ using System.Collections.Generic;
 
 /// <summary>
 /// On levels with switch controls the board grows when a switch piece is destroyed: each switch
-/// (BoardExpandSwitch) names the expansion it opens, and an expansion opens once. Opening one
-/// pushes the full board into view and refills it.
+/// (BoardExpandSwitch) names the expansion it opens (a level switch control's m_Index), and an
+/// expansion opens once. Opening one pushes the full board into view, refills it and counts
+/// toward a board-expansion objective.
 /// </summary>
 public class BoardExpansionManager : MonoBehaviour
 {
 	static BoardExpansionManager ms_Instance = null;
 
 	HashSet<int> m_Triggered = new HashSet<int>();
+	HashSet<int> m_Expansions = new HashSet<int>();
 
-	public int expansionCount { get; private set; }
+	public int expansionCount { get { return m_Expansions.Count; } }
 	public int expansionsTriggered { get { return m_Triggered.Count; } }
 
 	void Awake()
@@ -30,7 +32,11 @@ public class BoardExpansionManager : MonoBehaviour
 	{
 		ms_Instance = this;
 		m_Triggered.Clear();
-		expansionCount = Puzzle.get.puzzleLevelData.puzzleLevel.m_SwitchControls.Count;
+		m_Expansions.Clear();
+		foreach (PuzzleLevel.SwitchControl sc in Puzzle.get.puzzleLevelData.puzzleLevel.m_SwitchControls)
+		{
+			m_Expansions.Add(sc.m_Index);
+		}
 	}
 
 	public bool IsTriggered(int nIndex)
@@ -39,8 +45,8 @@ public class BoardExpansionManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Opens expansion nIndex; an index out of range (a switch never set up) or already open
-	/// does nothing.
+	/// Opens expansion nIndex; an index the level has no switch control for (-1: a switch never
+	/// set up) or one already open does nothing.
 	/// </summary>
 	public static void TriggerExpansion(int nIndex)
 	{
@@ -52,11 +58,12 @@ public class BoardExpansionManager : MonoBehaviour
 
 	bool Expand(int nIndex)
 	{
-		if (nIndex < 0 || nIndex >= expansionCount || m_Triggered.Contains(nIndex))
+		if (!m_Expansions.Contains(nIndex) || m_Triggered.Contains(nIndex))
 			return false;
 		m_Triggered.Add(nIndex);
 		ZEventSystem.Raise(new PuzzleViewEvent(PuzzleViewEvent.actions.OverridePush_FullView));
 		Puzzle.get.MatchThree_RequestFill();
+		Puzzle.get.puzzleLevelData.collectibleManager.collectible.Collect(Collectible.SpecialCaseCollectible.BoardExpansion, 1);
 		return true;
 	}
 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Places a board-reveal level's hidden items and reveals each once its cells are uncovered.
 /// The items come from the objective's sub-requirements: each of their m_ValidSpawns is
-/// "r,c:Type", the item's top-left cell and its type (size from the objective's reveal info,
+/// "col:row:Type", the item's top-left cell and its type (size from the objective's reveal info,
 /// 1x1 without it). Each item revealed counts toward the objective.
 /// </summary>
 public class BoardRevealManager : MonoBehaviour
@@ -30,13 +30,13 @@ public class BoardRevealManager : MonoBehaviour
 			{
 				string[] parts = sSpawn.Split(':');
 				BoardReveal.Type eType = BoardReveal.Type.Small;
-				if (parts.Length > 1)
-					eType = (BoardReveal.Type)System.Enum.Parse(typeof(BoardReveal.Type), parts[1].Trim());
+				if (parts.Length > 2)
+					eType = (BoardReveal.Type)System.Enum.Parse(typeof(BoardReveal.Type), parts[2].Trim());
 
 				ObjectiveBoardRevealRes.RevealInfo info = res != null ? res.GetRevealInfo(eType) : null;
 				int nWidth = info != null ? info.m_Width : 1;
 				int nHeight = info != null ? info.m_Height : 1;
-				CRPair crTopLeft = new CRPair(parts[0].Trim());
+				CRPair crTopLeft = new CRPair(sSpawn);
 				CRPair crBottomRight = crTopLeft;
 				crBottomRight.row += nHeight - 1;
 				crBottomRight.col += nWidth - 1;

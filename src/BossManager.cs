@@ -3,10 +3,10 @@ using System.Collections;
 
 /// <summary>
 /// A rival chef fighting over the board. Every match made hurts the boss by one; while the boss
-/// still stands, after each move it throws at a random piece of the board, which is spoiled and
-/// replaced by a fresh piece from the fill. The move is not done until the throw has landed.
-/// When the boss has taken m_HitsToBeat it is beaten (BossEvent.finish), which a boss objective
-/// counts.
+/// still stands, every m_MovesBetweenAttacks moves it throws at a random piece of the board, which
+/// is spoiled and replaced by a fresh piece from the fill. The move is not done until the throw
+/// has landed. When the boss has taken its hits (the level's m_BossData.m_Hits, else
+/// m_HitsToBeat) it is beaten (BossEvent.finish), which a boss objective counts.
 /// </summary>
 public class BossManager : MonoBehaviour
 {
@@ -14,6 +14,8 @@ public class BossManager : MonoBehaviour
 	public float m_ThrowTime = 0.5f;
 
 	bool m_bThrowing = false;
+	int m_nMovesSinceAttack = 0;
+	int m_nMovesBetweenAttacks = 1;
 	ZEventBank m_EventBank = null;
 
 	public int hitsLeft { get; private set; }
@@ -21,7 +23,9 @@ public class BossManager : MonoBehaviour
 
 	void Start()
 	{
-		hitsLeft = m_HitsToBeat;
+		PuzzleLevel.BossData data = Puzzle.get.puzzleLevelData.puzzleLevel.m_BossData;
+		hitsLeft = data != null && data.m_Hits > 0 ? data.m_Hits : m_HitsToBeat;
+		m_nMovesBetweenAttacks = data != null ? Mathf.Max(1, data.m_MovesBetweenAttacks) : 1;
 		m_EventBank = new ZEventBank(new[] {
 			ZEventBank.Listener<DestroyBlockEvent>(OnDestroyBlockEvent),
 			ZEventBank.Listener<PuzzleMoveCompleteEvent>(OnPuzzleMoveCompleteEvent),
@@ -56,8 +60,11 @@ public class BossManager : MonoBehaviour
 
 	void OnPuzzleMoveCompleteEvent(PuzzleMoveCompleteEvent e)
 	{
-		if (!beaten && !m_bThrowing)
+		if (beaten || m_bThrowing)
+			return;
+		if (++m_nMovesSinceAttack >= m_nMovesBetweenAttacks)
 		{
+			m_nMovesSinceAttack = 0;
 			m_bThrowing = true;
 			StartCoroutine(crThrow());
 		}

@@ -21,11 +21,12 @@ public class Collectible
 		Cake,
 		BoardReveal,
 		PathFollower,
-		IceBlock,
+		Ice,
 		Climber,
 		Pie,
 		Walker,
 		Boss,
+		BoardExpansion,
 	}
 
 	public class sub
@@ -79,18 +80,12 @@ public class Collectible
 			return n;
 		}
 
+		/// <summary>
+		/// An order lists the piece types it wants by name ("p1") in m_ValidSpawns.
+		/// </summary>
 		public bool Matches(PuzzlePiece pp)
 		{
-			if (pp.m_MatchingPieceType != subRequirement.m_MatchingType)
-			{
-				return false;
-			}
-			// A sub naming a mod wants that special piece of the colour.
-			if (subRequirement.m_ModType != PuzzlePieceMod.eTypes.invalid)
-			{
-				return pp.specialPieceLogicMod != null && pp.specialPieceLogicMod.m_Type == subRequirement.m_ModType;
-			}
-			return true;
+			return subRequirement.m_ValidSpawns != null && subRequirement.m_ValidSpawns.Contains(pp.m_MatchingPieceType.ToString());
 		}
 	}
 
@@ -317,7 +312,7 @@ public class Collectible
 			case PuzzleLevel.CollectibleRequirement.CTypes.BoardReveal: return SpecialCaseCollectible.BoardReveal;
 			case PuzzleLevel.CollectibleRequirement.CTypes.BuildPath: return SpecialCaseCollectible.PathFollower;
 		}
-		// The obstacle objectives share their names with the special cases (IceBlock, Climber, ...).
+		// The obstacle objectives share their names with the special cases (Ice, Climber, ...).
 		SpecialCaseCollectible eKind;
 		if (System.Enum.TryParse(eType.ToString(), out eKind))
 		{
@@ -385,7 +380,7 @@ public class Collectible
 	void OnIceBlockEvent(IceBlockEvent e)
 	{
 		if (e.action == IceBlockEvent.eActions.destroyed)
-			Collect(SpecialCaseCollectible.IceBlock, 1);
+			Collect(SpecialCaseCollectible.Ice, 1);
 	}
 
 	void OnClimberEvent(ClimberEvent e)

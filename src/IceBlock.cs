@@ -11,14 +11,6 @@ using System.Collections.Generic;
 /// </summary>
 public class IceBlock
 {
-	[System.Serializable]
-	public class Data
-	{
-		public string m_TopLeft;
-		public string m_BottomRight;
-		public int m_Hits = 1;
-	}
-
 	public static List<IceBlock> iceBlocks { get; private set; }
 	static ZEventBank ms_EventBank = null;
 
@@ -29,7 +21,7 @@ public class IceBlock
 	public GameObject view { get; private set; }
 	public bool broken { get { return hitsLeft <= 0; } }
 
-	public IceBlock(Data data)
+	public IceBlock(PuzzleLevel.IceBlockData data)
 	{
 		crBlock = new CRBlock(new CRPair[] { new CRPair(data.m_TopLeft), new CRPair(data.m_BottomRight) });
 		hitsLeft = Mathf.Max(1, data.m_Hits);
@@ -38,7 +30,7 @@ public class IceBlock
 	/// <summary>
 	/// Freezes every block of the level onto the board. Blocks of an earlier round are dropped.
 	/// </summary>
-	public static List<IceBlock> BuildAll(List<Data> dataList)
+	public static List<IceBlock> BuildAll(List<PuzzleLevel.IceBlockData> dataList)
 	{
 		ClearAll();
 		iceBlocks = new List<IceBlock>();
@@ -47,7 +39,7 @@ public class IceBlock
 			return iceBlocks;
 		}
 
-		foreach (Data data in dataList)
+		foreach (PuzzleLevel.IceBlockData data in dataList)
 		{
 			IceBlock ib = new IceBlock(data);
 			ib.AddToBoard();

@@ -10,13 +10,6 @@ using System.Collections.Generic;
 /// </summary>
 public class PathFollower : MonoBehaviour
 {
-	[System.Serializable]
-	public class Data
-	{
-		public string m_Entrance;
-		public string m_Exit;
-	}
-
 	public Animator m_Animator;
 	public float m_StepTime = 0.3f;
 

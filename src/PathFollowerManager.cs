@@ -30,7 +30,7 @@ public class PathFollowerManager
 		}
 	}
 
-	public List<PathFollower> BuildAll(List<PathFollower.Data> dataList)
+	public List<PathFollower> BuildAll(List<PuzzleLevel.PathFollowerData> dataList)
 	{
 		m_Followers = new List<PathFollower>();
 		m_Exits = new List<PathExit>();
@@ -41,9 +41,9 @@ public class PathFollowerManager
 		ObjectiveBuildPathRes res = ObjectiveResManager.instance != null ?
 			ObjectiveResManager.instance.GetLoadedObjectiveRes(PuzzleLevel.CollectibleRequirement.CTypes.BuildPath.ToString()) as ObjectiveBuildPathRes : null;
 
-		foreach (PathFollower.Data data in dataList)
+		foreach (PuzzleLevel.PathFollowerData data in dataList)
 		{
-			CRPair crEntrance = new CRPair(data.m_Entrance);
+			CRPair crEntrance = new CRPair(data.m_Start);
 			CRPair crExit = new CRPair(data.m_Exit);
 
 			// Followers sharing an exit share its object.

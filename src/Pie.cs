@@ -4,49 +4,40 @@ using System.Collections.Generic;
 /// <summary>
 /// A pie dish over a rectangle of board cells, which hold no pieces. Each match made next to the
 /// pie puts a slice in it; when all m_Slices are in, the pie is ready, and tapping it serves it:
-/// it counts toward a pie objective and blasts the spots around it. A pie with servings left comes
-/// back empty after the move (TryReset); the last serving leaves the board during the fill
-/// (TryDestroy), freeing its cells.
+/// it counts toward a pie objective and blasts the spots around it, and it leaves the board
+/// during the move's fill (TryDestroy), freeing its cells. A tap on a pie not yet ready only
+/// shakes it until the move is over (TryReset) and costs no move.
 /// </summary>
 public class Pie
 {
-	[System.Serializable]
-	public class Data
-	{
-		public string m_TopLeft;
-		public string m_BottomRight;
-		public int m_Slices = 4;
-		public int m_Servings = 1;
-	}
-
 	public static List<Pie> pies { get; private set; }
 	static ZEventBank ms_EventBank = null;
 
-	Data m_Data;
+	PuzzleLevel.PieData m_Data;
 
 	public CRBlock crBlock { get; private set; }
 	public int slices { get; private set; }
 	public int slicesNeeded { get { return m_Data.m_Slices; } }
-	public int servingsLeft { get; private set; }
+	// Tapped while not ready; shaking until the move is over.
+	public bool shaking { get; private set; }
 	public bool isReady { get { return slices >= slicesNeeded; } }
 	// Served this move and not yet reset or removed.
 	public bool served { get; private set; }
 	public bool destroyed { get; private set; }
 	public GameObject view { get; private set; }
 
-	public Pie(Data data)
+	public Pie(PuzzleLevel.PieData data)
 	{
 		m_Data = data;
 		crBlock = new CRBlock(new CRPair[] { new CRPair(data.m_TopLeft), new CRPair(data.m_BottomRight) });
-		servingsLeft = Mathf.Max(1, data.m_Servings);
 	}
 
-	public static List<Pie> BuildAll(List<Data> dataList)
+	public static List<Pie> BuildAll(List<PuzzleLevel.PieData> dataList)
 	{
 		ClearAll();
 		if (dataList != null)
 		{
-			foreach (Data data in dataList)
+			foreach (PuzzleLevel.PieData data in dataList)
 			{
 				Pie pie = new Pie(data);
 				pie.AddToBoard();
@@ -142,16 +133,20 @@ public class Pie
 	}
 
 	/// <summary>
-	/// A tap on the pie. Only a ready pie is served; returns true when it was, which makes the
-	/// tap a move.
+	/// A tap on one of the pie's spots. Only a ready pie is served; returns true when it was,
+	/// which makes the tap a move.
 	/// </summary>
-	public bool Click()
+	public bool Clicked(BoardSpot bsTapped)
 	{
-		if (destroyed || served || !isReady)
+		if (destroyed || served)
 			return false;
+		if (!isReady)
+		{
+			shaking = true;
+			return false;
+		}
 
 		served = true;
-		--servingsLeft;
 		ZEventSystem.Raise(new PieEvent(PieEvent.eActions.destroyed));
 
 		// Serving blasts every spot next to the pie as one scored hit.
@@ -184,26 +179,31 @@ public class Pie
 	}
 
 	/// <summary>
-	/// After the move: a served pie with servings left comes back empty.
+	/// After the move: a pie tapped before it was ready stops shaking.
 	/// </summary>
 	public bool TryReset()
 	{
-		if (!served || destroyed || servingsLeft <= 0)
+		if (!shaking)
 			return false;
-		served = false;
-		slices = 0;
+		shaking = false;
 		return true;
 	}
 
 	/// <summary>
-	/// During the fill: the last serving leaves the board and its cells take pieces again.
+	/// During the fill: a served pie leaves the board and its cells take pieces again.
 	/// </summary>
 	public bool TryDestroy()
 	{
-		if (!served || destroyed || servingsLeft > 0)
+		if (!served || destroyed)
 			return false;
 		destroyed = true;
 		served = false;
+		foreach (CRPair cr in crBlock.cre)
+		{
+			BoardSpot bs = Puzzle.get.GetBoardSpot(cr);
+			if (bs != null && bs.pie == this)
+				bs.pie = null;
+		}
 		if (view != null)
 		{
 			ZDestroy.Destroy(view);
@@ -224,6 +224,7 @@ public class Pie
 			if (bs == null)
 				continue;
 			// The dish takes the cells: pieces built there before the pie are removed.
+			bs.pie = this;
 			if (bs.puzzlePiece != null)
 			{
 				bs.puzzlePiece.m_DieMode = PuzzlePiece.eDieModes.silent;

@@ -9,7 +9,7 @@ namespace Game.Tests
 	[Collection("Engine")]
 	public class ObstacleTests
 	{
-		static readonly CRPair ms_crCenter = new CRPair("2,2");
+		static readonly CRPair ms_crCenter = new CRPair("2:2");
 
 		[Fact]
 		public void IceBlockTakesAHitFromEachMatchNextToItAndBreaksIntoItsObjective()
@@ -55,7 +55,7 @@ namespace Game.Tests
 			Collectible collectible = puzzle.puzzleLevelData.collectibleManager.collectible;
 			Assert.Equal(2, collectible.left);
 
-			PuzzlePiece dropper = puzzle.GetBoardSpot(new CRPair("5,2")).puzzlePiece;
+			PuzzlePiece dropper = puzzle.GetBoardSpot(new CRPair("2:5")).puzzlePiece;
 			Assert.True(dropper != null && dropper.IsDropper);
 
 			// Any move ends with a fill, which collects droppers that have reached the bottom.
