@@ -485,7 +485,7 @@ public class GameEventMap : MonoBehaviour
 		CPurchaseResult oPurchaseResult = new CPurchaseResult();
 		yield return StartCoroutine( CoinPurchaseProducts.instance.tryPurchaseProductCR(sID, oPurchaseResult) );
 
-		bool bSuccess = (oPurchaseResult.m_oPurchaseResult == CoinPurchaseProducts.PurchaseResult.Success);
+		bool bSuccess = (oPurchaseResult.m_oPurchaseResult == CPurchaseResult.EResult.Success);
 		
 		if ( bSuccess )
 		{
