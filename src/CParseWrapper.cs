@@ -206,6 +206,14 @@ public class CParseWrapper : MonoBehaviour
 	public bool lastSaveSucceeded { get; private set; }
 
 	/// <summary>
+	/// Saves or cloud calls are waiting or running.
+	/// </summary>
+	public bool hasPendingWork
+	{
+		get { return m_bBusy || m_PendingUserData != null || m_CloudCalls.Count > 0; }
+	}
+
+	/// <summary>
 	/// Reads the player's user back from the back end (coins, saved data), keeping local changes not
 	/// yet sent on top.
 	/// </summary>
