@@ -397,7 +397,7 @@ public class ActorManager : MonoBehaviour
 		// Build and setup the characters body.
 		Actor actor = null;										// Body prefab.
 		bool setController = false;
-		if (s != null && s.subRequirement.m_Character != CharacterRes.Character.Types.None && CharacterRes.Get.IsAvailable(s.subRequirement.m_Character))
+		if (s != null && s.subRequirement.m_Character != CharacterType.None && CharacterRes.Get.IsAvailable(s.subRequirement.m_Character))
 		{
 			actor = Game.Get.bodyPool.GetBody(Environment.get.m_CustomerAnchor, s.subRequirement.m_Character, HeadUse.customerOrder);
 			actor.headBase.ShowCutsceneCharacterHat(s.subRequirement.m_Character);
@@ -425,7 +425,7 @@ public class ActorManager : MonoBehaviour
 				}
 			}
 		}
-		else if (s != null && s.subRequirement.m_OtherCustomerType != OtherCustomerTypes.Types.None)
+		else if (s != null && s.subRequirement.m_OtherCustomerType != CustomerTypes.Default)
 		{
 			OtherCustomerTypes.Info info = OtherCustomerTypes.GetInfo(s.subRequirement.m_OtherCustomerType);
 			GameObject customerInstance = Prefabber.Build(info.m_Prefab, Environment.get.m_CustomerAnchor, true, false);
@@ -666,7 +666,7 @@ public class ActorManager : MonoBehaviour
 
 		//Setup timing values
 		CustomerTimingInfo timinginfo = m_CustomerTimingInfo;
-		if(subs[0].subRequirement.m_Character != CharacterRes.Character.Types.None)
+		if(subs[0].subRequirement.m_Character != CharacterType.None)
 		{
 			CharacterRes.Character character = CharacterRes.Get.GetCharacter(subs[0].subRequirement.m_Character);
 			if(character != null)
@@ -679,7 +679,7 @@ public class ActorManager : MonoBehaviour
 		}
 		// This check runs after the character check, so when a sub sets both a character and
 		// another customer type, the other type's timing wins.
-		if(subs[0].subRequirement.m_OtherCustomerType != OtherCustomerTypes.Types.None)
+		if(subs[0].subRequirement.m_OtherCustomerType != CustomerTypes.Default)
 		{
 			OtherCustomerTypes.Info info = OtherCustomerTypes.GetInfo(subs[0].subRequirement.m_OtherCustomerType);
 			if(info != null)
@@ -835,7 +835,7 @@ public class ActorManager : MonoBehaviour
 		Destroy(moveFtueFocus);
 		// Only actors built from OtherCustomerTypes prefabs are destroyed here; pooled or
 		// character bodies are left alone.
-		if(actor.customerType != OtherCustomerTypes.Types.None)
+		if(actor.customerType != CustomerTypes.Default)
 		{
 			ZDestroy.Destroy(actor.gameObject, 0f, true);
 		}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Raised when a customer starts walking in.
+/// </summary>
+public class CustomerEnterEvent : ZGameEvent
+{
+}
