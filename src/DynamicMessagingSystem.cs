@@ -796,7 +796,7 @@ public class DynamicMessagingSystem : MonoBehaviour
 		// The data is prepared only after the map accepts the popup, so a popup that is refused
 		// does not count as a view or use up the gifts.
 		if(prefabToUse != null && Map.Get.showPopup(prefabToUse, false)) {
-			UIDialog dialog = UIGlobal.instance.topPopup();
+			GameObject dialog = UIGlobal.instance.topPopup();
 			if(dialog != null) {
 				UIDynamicMessagePopup popup = dialog.GetComponentInChildren<UIDynamicMessagePopup>();
                 bool shouldGiveRewards = false;

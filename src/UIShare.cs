@@ -1,0 +1,105 @@
+using System;
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// The share screen over a screenshot (a cutscene's, a level end's): its buttons send the share by
+/// Facebook, email or text, "close" takes it away. LoginHelper waits for the player to be logged in
+/// before a share or request that needs it, with the busy dialog up meanwhile.
+/// </summary>
+public class UIShare : MonoBehaviour
+{
+	public enum ShareType
+	{
+		Unknown,
+		Cutscene,
+		LevelEnd
+	}
+
+	public class LoginHelper : IDisposable
+	{
+		public float m_TimeOut = 10f;
+
+		bool m_bBusyShown;
+
+		public IEnumerator Login()
+		{
+			if (zCurrentUser.instance.isLoggedIn())
+			{
+				yield break;
+			}
+			m_bBusyShown = true;
+			ZEventSystem.Raise(new ShowBusyDialogEvent(true, true, true));
+			float fEnd = Time.unscaledTime + m_TimeOut;
+			while (!zCurrentUser.instance.isLoggedIn() && Time.unscaledTime < fEnd)
+			{
+				yield return null;
+			}
+			HideBusy();
+		}
+
+		void HideBusy()
+		{
+			if (m_bBusyShown)
+			{
+				m_bBusyShown = false;
+				ZEventSystem.Raise(new ShowBusyDialogEvent(false, true, true));
+			}
+		}
+
+		public void Dispose()
+		{
+			HideBusy();
+		}
+	}
+
+	public ShareType m_ShareType = ShareType.Unknown;
+	public string m_ShareName = "Unknown";
+	public string m_Subject = "#Share_Subject";
+	public string m_Message = "#Share_Message";
+
+	[NonSerialized]
+	public StageSet m_StageSet;
+
+	private ShareScreenshotHelper m_Helper;
+	private ZEventBank m_EventBank;
+
+	public void SetupWithHelper(ShareScreenshotHelper helper)
+	{
+		m_Helper = helper;
+	}
+
+	void OnEnable()
+	{
+		m_EventBank = new ZEventBank(ZEventBank.Listener<UIMessageEvent>(OnUIMessageEvent));
+	}
+
+	void OnDisable()
+	{
+		m_EventBank.RemoveAll();
+	}
+
+	void OnUIMessageEvent(UIMessageEvent e)
+	{
+		switch (e.buttonZ.m_ClickCommand)
+		{
+			case "share_facebook":
+				Share(ShareMessageEvent.MsgType.facebook);
+				break;
+			case "share_email":
+				Share(ShareMessageEvent.MsgType.email);
+				break;
+			case "share_sms":
+				Share(ShareMessageEvent.MsgType.sms);
+				break;
+			case "close":
+				Destroy(gameObject);
+				break;
+		}
+	}
+
+	void Share(ShareMessageEvent.MsgType eType)
+	{
+		ZEventSystem.Raise(new ShareMessageEvent(m_ShareName, eType, null, UIGlobal.Localize(m_Subject), UIGlobal.Localize(m_Message), null, null, m_Helper != null, "", null, null, null, true, m_ShareType, m_ShareName));
+	}
+}
