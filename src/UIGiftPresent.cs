@@ -28,7 +28,7 @@ public class UIGiftPresent : MonoBehaviour
 		m_Gift = gift;
 		m_bAccepted = false;
 		m_bFinished = false;
-		UIGlobal.setLabelTextSafe(m_TitleLabel, UIGlobal.Localize(gift.m_Title));
+		UIGlobal.setLabelTextSafe(m_TitleLabel, UIGlobal.Localize(gift.m_TitleKey));
 		if (m_Reward != null)
 		{
 			m_Reward.Setup(gift.m_GiftType, gift.m_Quantity, true);
@@ -80,17 +80,18 @@ public class UIGiftPresent : MonoBehaviour
 		}
 	}
 
+	// A popup taken away by other means (the back key, a screen change) still gives its gift.
+	void OnDestroy()
+	{
+		AcceptOnce();
+	}
+
 	void AcceptOnce()
 	{
 		if (!m_bAccepted && m_Gift != null)
 		{
 			m_bAccepted = true;
-			Accept(m_Gift);
+			m_Gift.Accept();
 		}
-	}
-
-	public static void Accept(GiftParameters gift)
-	{
-		zFriendFlixUser.acceptGift(gift.m_GiftType, gift.m_Quantity, false, gift.m_Title);
 	}
 }

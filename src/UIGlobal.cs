@@ -31,6 +31,7 @@ public class UIGlobal : MonoBehaviour
 	public float m_ForcedPopupDelay = 0.5f;
 	public GameObject m_CoinStorePrefab;
 	public GameObject m_GiftPopupPrefab;
+	public string m_GiftPopupPath = "UI/GiftCollect";
 	public GameObject m_ReceiptValidationWarningPrefab;
 	public GameObject m_BusyDialogPrefab;
 	public float m_AnimateToTargetTime = 0.6f;
@@ -91,6 +92,10 @@ public class UIGlobal : MonoBehaviour
 			cam.transform.SetParent(transform, false);
 			cam.AddComponent<Camera>().orthographic = true;
 			m_PrimaryUICamera = cam.AddComponent<UICamera>();
+		}
+		if (m_GiftPopupPrefab == null && !string.IsNullOrEmpty(m_GiftPopupPath))
+		{
+			m_GiftPopupPrefab = Resources.Load(m_GiftPopupPath) as GameObject;
 		}
 		if (m_BackKey == null)
 		{
@@ -460,7 +465,7 @@ public class UIGlobal : MonoBehaviour
 		{
 			while (m_QueuedGifts.Count > 0)
 			{
-				UIGiftPresent.Accept(m_QueuedGifts.Dequeue());
+				m_QueuedGifts.Dequeue().Accept();
 			}
 			return;
 		}
@@ -477,7 +482,7 @@ public class UIGlobal : MonoBehaviour
 		}
 		else
 		{
-			UIGiftPresent.Accept(m_QueuedGifts.Dequeue());
+			m_QueuedGifts.Dequeue().Accept();
 		}
 	}
 

@@ -19,6 +19,15 @@ public class UIRewardConnector : MonoBehaviour
 
 	public static GameObject BuildDisplay(Transform parent, zFriendFlixUser.GiftTypes type, int quantity, bool bShowQuantity)
 	{
+		// Without the gift display data there is nothing to show (GetGiftInfo would throw).
+		if (GiftDisplayRes.instance == null)
+		{
+			GiftDisplayRes.LoadInstance("GiftDisplay/GiftDisplayRes", true);
+		}
+		if (GiftDisplayRes.instance == null)
+		{
+			return null;
+		}
 		GiftDisplayRes.GiftInfo info = GiftDisplayRes.GetGiftInfo(type);
 		if (info == null || string.IsNullOrEmpty(info.m_ListDisplayPrefab))
 		{

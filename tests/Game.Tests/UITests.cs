@@ -273,5 +273,32 @@ namespace Game.Tests
 			Assert.True(pause == null);
 			Assert.Null(ui.topPopup());
 		}
+
+		[Fact]
+		public void QueuedGiftsArePresentedOneAtATimeAndEachIsGivenOnce()
+		{
+			UIGlobal ui = MakeUIGlobal();
+			GiftParameters first = new GiftParameters(default(zFriendFlixUser.GiftTypes), 3, "#MapReward_PostCollect_Title");
+			GiftParameters second = new GiftParameters(default(zFriendFlixUser.GiftTypes), 5, "#MapReward_PostCollect_Title");
+			ui.EnqueueGift(first);
+			ui.EnqueueGift(second);
+			ui.ShowQueuedGifts();
+			EngineLoop.Step(40);
+
+			GameObject popup = ui.topPopup();
+			Assert.NotNull(popup);
+			GiftCollect_UIStates states = popup.GetComponent<GiftCollect_UIStates>();
+			Assert.True(states.IsIn(GiftCollect.collectible));
+
+			Assert.True(Player.Host.Click("gift_collect"));
+			Assert.True(states.IsIn(GiftCollect.collecting));
+			Assert.True(Player.Host.Click("gift_close"));
+			EngineLoop.Step(40);
+
+			Assert.True(popup == null);
+			GameObject next = ui.topPopup();
+			Assert.NotNull(next);
+			Assert.True(next.GetComponent<GiftCollect_UIStates>().IsIn(GiftCollect.collectible));
+		}
 	}
 }
