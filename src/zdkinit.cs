@@ -173,7 +173,9 @@ public class zdkinit : MonoBehaviour
 	/// </summary>
 	public Task ConnectFacebook()
 	{
-		return m_Flow.Connect(m_Facebook);
+		// The monitor's check logs the connected channel in; it runs now rather than at the
+		// monitor's next pass.
+		return m_Flow.Connect(m_Facebook).ContinueWith(oTask => m_Monitor.Check()).Unwrap();
 	}
 
 	public Task DisconnectFacebook()
@@ -252,6 +254,10 @@ public class zdkinit : MonoBehaviour
 	{
 		if (oChannel.Session != null)
 		{
+			if (oChannel.Snid == Snid.Facebook)
+			{
+				m_FacebookZids[oChannel.Session.Snuid.ToString()] = oChannel.Session.Zid.ToString();
+			}
 			ZEventSystem.Raise(new DRAVALINUserZidAvailableEvent(oChannel.Session.Zid, oChannel.Snid == Snid.Facebook));
 		}
 		OnSessionChanged();

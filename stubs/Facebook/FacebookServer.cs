@@ -2,7 +2,8 @@
 // (the player, the player's friends, app requests sent between them). It keeps its users,
 // friendships, tokens and requests in memory and in a file under Application.persistentDataPath,
 // so a later run finds them again. Asked to log in, it logs in this device's user, made on first
-// use; a new device user is made friends with the users listed in the FacebookFriends resource.
+// use; a new device user is made friends with the users the FacebookFriends resource names (a
+// JSON list of names: people who play the game too).
 // Nothing leaves the process.
 using System;
 using System.Collections;

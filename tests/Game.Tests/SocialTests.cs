@@ -1,0 +1,178 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using FacebookBackend;
+using UnityEngine;
+using Xunit;
+using Assert = Xunit.Assert;
+
+namespace Game.Tests
+{
+	[Collection("Engine")]
+	public class SocialTests : IDisposable
+	{
+		public SocialTests()
+		{
+			EngineLoop.Reset();
+			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "social-tests", Guid.NewGuid().ToString("N"));
+		}
+
+		public void Dispose()
+		{
+			ZFacebook.Logout();
+			EngineLoop.Reset();
+		}
+
+		static List<Dictionary<string, object>> Friends()
+		{
+			List<Dictionary<string, object>> oFriends = null;
+			ZFacebook.GetFriends(oList => oFriends = oList);
+			return oFriends;
+		}
+
+		// Runs frames until the condition holds; the SDK works on other threads, so frames are
+		// given real time too.
+		static void RunUntil(Func<bool> condition)
+		{
+			System.Diagnostics.Stopwatch oWatch = System.Diagnostics.Stopwatch.StartNew();
+			while (!condition() && oWatch.Elapsed < TimeSpan.FromSeconds(10))
+			{
+				EngineLoop.Step(1);
+				System.Threading.Thread.Sleep(2);
+			}
+		}
+
+		// Starts the SDK as the game's start does and runs frames until its services are up.
+		static zdkinit StartSdk()
+		{
+			new GameObject("ZProcessor").AddComponent<ZProcessor>();
+			zdkinit oSdk = new GameObject("zdkinit").AddComponent<zdkinit>();
+			RunUntil(() => dravalinUtils.IsOnline);
+			Assert.True(dravalinUtils.IsOnline);
+			return oSdk;
+		}
+
+		[Fact]
+		public void AFacebookLoginLogsTheLocalUserInAndListsItsFriends()
+		{
+			ZFacebook.Init("app", null);
+			Assert.False(ZFacebook.IsLoggedIn);
+			Assert.Null(Friends());
+
+			bool bLoggedIn = false;
+			ZFacebook.Login(new[] { "user_friends" }, b => bLoggedIn = b);
+
+			Assert.True(bLoggedIn);
+			Assert.Equal(FacebookServer.instance.deviceUserId, Facebook.Unity.AccessToken.CurrentAccessToken.UserId);
+			List<string> oNames = Friends().ConvertAll(f => (string)f["name"]);
+			Assert.Equal(new[] { "Ana Lima", "Ben Okafor", "Chloe Martin" }, oNames.ToArray());
+		}
+
+		[Fact]
+		public void TheFacebookLoginIsKeptForTheNextRunUntilLogout()
+		{
+			ZFacebook.Init("app", null);
+			ZFacebook.Login(null, null);
+
+			ZFacebook.Init("app", null);
+			Assert.True(ZFacebook.IsLoggedIn);
+
+			ZFacebook.Logout();
+			ZFacebook.Init("app", null);
+			Assert.False(ZFacebook.IsLoggedIn);
+		}
+
+		[Fact]
+		public void AnAppRequestSentToAFriendIsReadOnTheFriendsSide()
+		{
+			ZFacebook.Init("app", null);
+			ZFacebook.Login(null, null);
+			string sMe = ZFacebook.UserId;
+			string sFriend = (string)Friends()[1]["id"];
+			bool bSent = false;
+			List<string> oReached = null;
+			ZFacebook.SendAppRequest("Help!", "Beat level 5 for me", Facebook.Unity.OGActionType.SEND, "lifeline", new[] { sFriend, "999" }, "{\"beatpuzzle\":5,\"isrequest\":true}",
+				(b, sId, oTo) => { bSent = b; oReached = oTo; });
+			Assert.True(bSent);
+			Assert.Equal(new[] { sFriend }, oReached.ToArray());
+
+			FacebookServer.instance.SwitchDeviceUser(sFriend);
+			ZFacebook.Login(null, null);
+			List<Dictionary<string, object>> oRequests = null;
+			ZFacebook.GetAppRequests(o => oRequests = o);
+
+			Dictionary<string, object> oRequest = Assert.Single(oRequests);
+			Assert.Equal(sMe, ((Dictionary<string, object>)oRequest["from"])["id"]);
+			Assert.Equal("Beat level 5 for me", oRequest["message"]);
+			Assert.True(ZFacebook.DeleteAppRequest((string)oRequest["id"]));
+			ZFacebook.GetAppRequests(o => oRequests = o);
+			Assert.Empty(oRequests);
+		}
+
+		[Fact]
+		public void ConnectingFacebookThroughTheSdkGivesTheFacebookZid()
+		{
+			zdkinit oSdk = StartSdk();
+			List<DRAVALINUserZidAvailableEvent> oZids = new List<DRAVALINUserZidAvailableEvent>();
+			ZEventSystem.EventDelegate<DRAVALINUserZidAvailableEvent> onZid = e => oZids.Add(e);
+			ZEventSystem.AddListener(onZid);
+			try
+			{
+				oSdk.ConnectFacebook();
+				RunUntil(() => oZids.Exists(e => e.IsFBZid));
+			}
+			finally
+			{
+				ZEventSystem.RemoveListener(onZid);
+			}
+
+			Assert.True(ZFacebook.IsLoggedIn);
+			DRAVALINUserZidAvailableEvent oFacebookZid = oZids.Find(e => e.IsFBZid);
+			Assert.NotNull(oFacebookZid);
+			Assert.Equal(oFacebookZid.UserZid, dravalinUtils.getZid(ZFacebook.UserId, false));
+		}
+
+		[Fact]
+		public void FriendsHighScoresComeBackFromTheFriendsServerAfterAScoreIsPosted()
+		{
+			StartSdk();
+			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("ZGameServer"));
+			string sPid = zdkinit.GetPid();
+
+			ZGameServer.ZOperation oPost = ZGameServer.GetFriendsHighScores(new ArrayList(), 3, new ArrayList { 1200, 0, 3400 });
+			ZGameServer.ZOperation oRead = ZGameServer.GetFriendsHighScores(new ArrayList { sPid, "unknown-pid" }, 3, null);
+			RunUntil(() => oRead.IsDone);
+
+			Assert.Null(oPost.Error);
+			Assert.Null(oRead.Error);
+			ArrayList oLevels = (ArrayList)((Hashtable)oRead.Result)["HighScores"];
+			Assert.Equal(2, oLevels.Count);
+			Hashtable oLevel2 = (Hashtable)oLevels[1];
+			Assert.Equal(2.0, oLevel2["Level"]);
+			Hashtable oScore = (Hashtable)Assert.Single((ArrayList)oLevel2["Scores"]);
+			Assert.Equal(sPid, oScore["Pid"]);
+			Assert.Equal(3400.0, oScore["Score"]);
+		}
+
+		[Fact]
+		public void GooglePlayGamesSignsInAndKeepsTheBestScore()
+		{
+			ZGooglePlayGamesPlatform oPlatform = new ZGooglePlayGamesPlatform();
+			bool bSilent = true;
+			oPlatform.localUser.Authenticate(b => bSilent = b, true);
+			Assert.False(bSilent);
+
+			bool bSignedIn = false;
+			oPlatform.localUser.Authenticate(b => bSignedIn = b);
+			Assert.True(bSignedIn);
+			Assert.True(oPlatform.localUser.authenticated);
+
+			oPlatform.ReportScore(5000, "high_score", null);
+			oPlatform.ReportScore(4200, "high_score", null);
+			oPlatform.ReportProgress("first_win", 100, null);
+			Assert.Equal(5000, GooglePlayGamesBackend.PlayGamesServer.instance.GetBestScore("high_score"));
+			Assert.Equal(100, GooglePlayGamesBackend.PlayGamesServer.instance.GetAchievementProgress("first_win"));
+		}
+	}
+}
