@@ -178,7 +178,7 @@ public class Game : MonoBehaviour
 
 	private void BuildPools()
 	{
-		headPool = new HeadPool();
+		headPool = new HeadPool(m_PFBaseHead, tBodiesAndHeads);
 		bodyPool = new BodyPool();
 		bodyPool.Build(CalcMaxLevelInfo().levelIndex);
 		HeadRebuildRequested = false;
@@ -298,7 +298,7 @@ public class Game : MonoBehaviour
 			ProgressTracking.Level level = progressTracking.GetLevel(i);
 			if (level != null)
 			{
-				nStars += level.stars;
+				nStars += level.progress.stars;
 			}
 		}
 		return nStars;

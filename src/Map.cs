@@ -285,7 +285,7 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 		type = puzzleLevel != null ? puzzleLevel.m_CollectibleInfo.m_Type : default(PuzzleLevel.CollectibleRequirement.CTypes);
 		bLocked = nLevel > CalcMaxLevelIndex();
 		ProgressTracking.Level level = Game.Get.progressTracking.GetLevel(nLevel);
-		nStars = level != null ? level.stars : 0;
+		nStars = level != null ? level.progress.stars : 0;
 		return levelInfo != null;
 	}
 

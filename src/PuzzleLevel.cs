@@ -36,8 +36,8 @@ public class PuzzleLevel : ScriptableObject
 			public List<string> m_ValidSpawns = new List<string>();
 			public int m_Count;
 			// The customer who orders it, for order levels.
-			public CharacterRes.Character.Types m_Character;
-			public OtherCustomerTypes.Types m_OtherCustomerType;
+			public CharacterType m_Character;
+			public CustomerTypes m_OtherCustomerType;
 		}
 
 		public enum CTypes
