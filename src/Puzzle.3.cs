@@ -458,7 +458,13 @@ public partial class Puzzle
 		PuzzleLevel.CollectibleRequirement.CTypes eType = puzzleLevelData.collectibleType;
 		if (eType == PuzzleLevel.CollectibleRequirement.CTypes.None)
 		{
-			return progressEvent.score >= Mathf.Max(1, puzzleLevelData.scoreGoal);
+			// A level info without a score goal leaves the first star score as the goal.
+			int nGoal = puzzleLevelData.scoreGoal;
+			if (nGoal <= 0 && puzzleLevelData.puzzleLevel.m_StarScores.Count > 0)
+			{
+				nGoal = puzzleLevelData.puzzleLevel.m_StarScores[0];
+			}
+			return progressEvent.score >= Mathf.Max(1, nGoal);
 		}
 		Collectible c = puzzleLevelData.collectibleManager.collectible;
 		return c != null && c.complete;
@@ -1532,6 +1538,7 @@ public partial class Puzzle
 			}
 		}
 		int nTries = 0;
+		bool bHasMatches = false;
 		do
 		{
 			for (int i = pieces.Count - 1; i > 0; --i)
@@ -1547,7 +1554,8 @@ public partial class Puzzle
 			}
 			m_pSimpleBoard.Fill(this);
 			m_pBoardAnalyzer.BuildInitialBoard(m_pSimpleBoard, true);
-			if (m_pBoardAnalyzer.CalcHasMatches(m_pSimpleBoard))
+			bHasMatches = m_pBoardAnalyzer.CalcHasMatches(m_pSimpleBoard);
+			if (bHasMatches)
 			{
 				MatchThree_ReplacePiecesToRemoveMatches(m_pBoardAnalyzer, m_pSimpleBoard);
 				pieces.Clear();
@@ -1555,11 +1563,15 @@ public partial class Puzzle
 				{
 					pieces.Add(bs.puzzlePiece);
 				}
+				m_pSimpleBoard.Fill(this);
+				m_pBoardAnalyzer.BuildInitialBoard(m_pSimpleBoard, true);
+				// Spots with a single colour can't be changed, so a match may be left.
+				bHasMatches = m_pBoardAnalyzer.CalcHasMatches(m_pSimpleBoard);
 			}
 			BuildAllPotentialMoves();
 			++nTries;
 		}
-		while (m_pBoardAnalyzer.potentialMatchCount == 0 && nTries < 32 && pieces.Count > 1);
+		while ((bHasMatches || m_pBoardAnalyzer.potentialMatchCount == 0) && nTries < 64 && pieces.Count > 1);
 
 		// Too few colours to ever make a move: new pieces are dealt from the sets.
 		if (m_pBoardAnalyzer.potentialMatchCount == 0)
