@@ -27,7 +27,7 @@ namespace Game.Tests
 			// What the game's puzzle state has set up before it builds the board.
 			global::Game game = new GameObject("Game").AddComponent<global::Game>();
 			global::Game.Get = game;
-			game.levelSetPrefabs = Resources.Load("Puzzle/HarnessLevelSetPrefabs") as CommonLevelSetRes;
+			game.levelSetPrefabs = Resources.Load("Puzzle/LevelSetPrefabs") as CommonLevelSetRes;
 			game.selected = new LevelInfo();
 			game.selected.loadPuzzleSetRes = Resources.Load("Puzzle/LevelSets/Chapter1") as PuzzleLevelSetRes;
 			game.selected.scoreGoal = nScoreGoal;
