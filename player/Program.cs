@@ -8,10 +8,10 @@ namespace Player
 	{
 		public static int Main(string[] args)
 		{
-			string data = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+			string data = System.Environment.GetEnvironmentVariable("GAME_DATA_PATH");
 			if (string.IsNullOrEmpty(data))
 			{
-				data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "cooking-game");
+				data = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "cooking-game");
 			}
 			Host.Start(data);
 			string line;

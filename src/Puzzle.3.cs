@@ -1654,16 +1654,15 @@ public partial class Puzzle
 
 	public IEnumerator crCheckPaths()
 	{
-		if (followers == null)
+		if (followerManager == null)
 		{
 			yield break;
 		}
-		foreach (PathFollower pf in followers.ToArray())
+		bool bWalked = false;
+		yield return StartCoroutine(followerManager.crCheckPaths(b => bWalked = b));
+		if (bWalked)
 		{
-			if (pf != null && pf.TryWalk())
-			{
-				m_bSpotsHit = true;
-			}
+			m_bSpotsHit = true;
 		}
 		yield return StartCoroutine(MatchThree_crWaitForPathFollowersToStop());
 	}
@@ -1702,7 +1701,7 @@ public partial class Puzzle
 		{
 			if (pie != null)
 			{
-				pie.ResetForMove();
+				pie.TryReset();
 			}
 		}
 	}
@@ -1731,7 +1730,7 @@ public partial class Puzzle
 		}
 		foreach (Pie pie in pies)
 		{
-			if (pie != null && pie.isActive)
+			if (pie != null && pie.served && !pie.destroyed)
 			{
 				return true;
 			}
@@ -1764,8 +1763,9 @@ public partial class Puzzle
 		}
 		foreach (Climber climber in climbers.ToArray())
 		{
-			if (climber != null && climber.TryFinish())
+			if (climber != null && climber.onBoard && climber.IsOnTop() && climber.pendingClimbs > 0)
 			{
+				yield return StartCoroutine(climber.crClimb());
 				m_bSpotsHit = true;
 				MatchThree_RequestFill();
 			}
@@ -1801,9 +1801,9 @@ public partial class Puzzle
 			{
 				continue;
 			}
-			if (Climber.CanEnter(bs))
+			if (bs.canHoldPiece)
 			{
-				climbers.Add(climberManager.BuildClimber(cr, CharacterType.NOCHARACTER));
+				climberManager.BuildClimber(cr, CharacterType.NOCHARACTER).AddToBoard(true);
 				m_bSpotsHit = true;
 			}
 		}

@@ -1,3 +1,5 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
@@ -46,5 +48,46 @@ public class Transport
 			cells.Add(cr);
 		}
 		return cells;
+	}
+
+	List<BoardSpot> m_Spots;
+
+	// Finds the board spots of the run.
+	public void Build(Puzzle puzzle)
+	{
+		m_Spots = new List<BoardSpot>();
+		foreach (CRPair cr in GetCells())
+		{
+			BoardSpot bs = puzzle.GetBoardSpot(cr);
+			if (bs != null)
+			{
+				m_Spots.Add(bs);
+			}
+		}
+	}
+
+	// A conveyor belt carries each piece one cell along, the last one round to the start; onDone says whether any moved.
+	public IEnumerator crMove(Puzzle puzzle, Action<bool> onDone)
+	{
+		bool bMoved = false;
+		if (m_Type == eTypes.ConveyorBelt && m_Spots != null && m_Spots.Count > 1)
+		{
+			List<PuzzlePiece> pieces = m_Spots.ConvertAll(bs => bs.puzzlePiece);
+			for (int i = 0; i < m_Spots.Count; i++)
+			{
+				PuzzlePiece piece = pieces[(i + m_Spots.Count - 1) % m_Spots.Count];
+				m_Spots[i].puzzlePiece = piece;
+				if (piece != null)
+				{
+					piece.transform.localPosition = m_Spots[i].localPosition;
+					bMoved = true;
+				}
+			}
+		}
+		if (onDone != null)
+		{
+			onDone(bMoved);
+		}
+		yield break;
 	}
 }

@@ -6,7 +6,7 @@ using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
-namespace Game.Tests
+namespace GameTests
 {
 	// Characters: the chef's requested animations, the head pool, the cutscene's end and a customer's visit.
 	// They run once the core (ZEventSystem, AIUtils, Prefabber), user (zUser and kin) and game areas are in.

@@ -7,7 +7,7 @@ using Wellezo.Core.Util;
 using Xunit;
 using Assert = Xunit.Assert;
 
-namespace Game.Tests
+namespace GameTests
 {
 	[Collection("Engine")]
 	public class CoroutineTests : IDisposable

@@ -2,7 +2,7 @@ using System.Linq;
 using System.Text;
 using Xunit;
 
-namespace Game.Tests
+namespace GameTests
 {
 	public class CryptoTests
 	{

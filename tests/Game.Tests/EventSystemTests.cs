@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using Assert = Xunit.Assert;
 
-namespace Game.Tests
+namespace GameTests
 {
 	[Collection("Engine")]
 	public class EventSystemTests : IDisposable

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-namespace Game.Tests
+namespace GameTests
 {
 	// The program's start and the flow map -> puzzle -> map, through Game as the host starts it.
 	[Collection("Engine")]

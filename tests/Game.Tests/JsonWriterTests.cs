@@ -3,7 +3,7 @@ using System.IO;
 using Wellezo.Core.JsonUtil;
 using Xunit;
 
-namespace Game.Tests
+namespace GameTests
 {
 	public class JsonWriterTests
 	{

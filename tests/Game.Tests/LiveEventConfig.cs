@@ -4,7 +4,7 @@ using System.Globalization;
 using System.IO;
 using UnityEngine;
 
-namespace Game.Tests
+namespace GameTests
 {
 	// The live-event tests' remote config: the shipped settings file with the test's own keys added,
 	// as the config server would send them. The file is put back as shipped once GameConfig has

@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 using MatchThree;
 
-namespace Game.Tests
+namespace GameTests
 {
 	// Starts a puzzle round on one level the way the game launches a custom level (as
 	// PuzzleSharingManager does): the host starts Game, a PuzzleContext names the level, and

@@ -4,7 +4,7 @@ using MatchThree;
 using Xunit;
 using Assert = Xunit.Assert;
 
-namespace Game.Tests
+namespace GameTests
 {
 	[Collection("Engine")]
 	public class ObstacleTests

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using Assert = Xunit.Assert;
 
-namespace Game.Tests
+namespace GameTests
 {
 	// A round played on the shipped test levels (Resources/Levels/Test): Swap has exactly one move,
 	// swapping 0:1 with 1:1 lines up three G in column 1; Four's move, 4:1 with 4:2, lines up four

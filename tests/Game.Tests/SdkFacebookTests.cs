@@ -10,7 +10,7 @@ using Wellezo.Dravalin.Services.Common;
 using Xunit;
 using Assert = Xunit.Assert;
 
-namespace Game.Tests
+namespace GameTests
 {
 	public class SdkFacebookTests
 	{

@@ -3,7 +3,7 @@ using Wellezo.Dravalin.Services.Auth;
 using Wellezo.Dravalin.Services.Common;
 using Xunit;
 
-namespace Game.Tests
+namespace GameTests
 {
 	public class SdkLoginTests
 	{

@@ -10,7 +10,7 @@ using Wellezo.Dravalin.Services.Storage;
 using Wellezo.Dravalin.Services.Track;
 using WellezoBackend;
 
-namespace Game.Tests
+namespace GameTests
 {
 	// Preferences kept in memory, shared by the runs of one test.
 	class SdkPreferences : PreferencesBase

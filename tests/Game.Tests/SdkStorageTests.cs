@@ -3,7 +3,7 @@ using Wellezo.Dravalin.Services.Storage;
 using Xunit;
 using Assert = Xunit.Assert;
 
-namespace Game.Tests
+namespace GameTests
 {
 	public class SdkStorageTests
 	{

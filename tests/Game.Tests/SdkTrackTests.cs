@@ -3,7 +3,7 @@ using Wellezo.Core.UnityUtil;
 using WellezoBackend;
 using Xunit;
 
-namespace Game.Tests
+namespace GameTests
 {
 	public class SdkTrackTests
 	{

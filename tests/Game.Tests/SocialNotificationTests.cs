@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using Assert = Xunit.Assert;
 
-namespace Game.Tests
+namespace GameTests
 {
 	// Needs zLocalNotification in the build (RewardSet, ProgressTracking, PuzzleLevel, MapRewards,
 	// zCrazyKitchenCredits, zCurrentUser and Analytics of other areas).

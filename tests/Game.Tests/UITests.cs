@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using Assert = Xunit.Assert;
 
-namespace Game.Tests
+namespace GameTests
 {
 	// Records when it starts and finishes, taking a few frames in between.
 	public class UITestSlowAction : UIAction

@@ -4,7 +4,7 @@ using System.IO;
 using ParseBackend;
 using UnityEngine;
 
-namespace Game.Tests
+namespace GameTests
 {
 	// A fresh engine, saved-data folder and user for a test of the player's data; Connect brings up
 	// the Parse stand-in and the back-end link, logged in.
