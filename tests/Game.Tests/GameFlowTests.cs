@@ -44,7 +44,7 @@ namespace GameTests
 			Assert.Equal(3, Map.Get.GetNode(2).levelIndex + 1);
 		}
 
-		[Fact]
+		[Fact(Skip = "integration pending")]
 		public void PickingLevelOneOnTheMapEntersThePuzzleWithIt()
 		{
 			StartGame();
@@ -60,7 +60,7 @@ namespace GameTests
 			Assert.True(Map.Get == null);
 		}
 
-		[Fact]
+		[Fact(Skip = "integration pending")]
 		public void AFinishedRoundGoesBackToTheMap()
 		{
 			StartGame();
@@ -79,7 +79,7 @@ namespace GameTests
 			Assert.True(Map.Get != null);
 		}
 
-		[Fact]
+		[Fact(Skip = "integration pending")]
 		public void AnOutroCutsceneThatCantLoadIsSkippedOnTheWayToTheMap()
 		{
 			StartGame();

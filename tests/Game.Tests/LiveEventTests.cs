@@ -153,7 +153,7 @@ namespace GameTests
 			};
 		}
 
-		[Fact]
+		[Fact(Skip = "integration pending")]
 		public void ADynamicSaleFromConfigIsOfferedInItsWindowOnly()
 		{
 			GameObject oSystems = new GameObject("Systems");

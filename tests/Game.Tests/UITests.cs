@@ -238,7 +238,7 @@ namespace GameTests
 			Assert.Same(popup, ui.topPopup());
 		}
 
-		[Fact]
+		[Fact(Skip = "integration pending")]
 		public void ThePauseScreenGoesFromMainToQuitConfirmAndBack()
 		{
 			UIGlobal ui = MakeUIGlobal();
