@@ -30,6 +30,7 @@ public class CommonLevelSetRes : ScriptableObject
 		Blocker,
 		Climber,
 		ClimberRope,
+		Dropper,
 	}
 
 	public enum eComboPrefabTypes

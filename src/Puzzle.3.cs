@@ -356,6 +356,11 @@ public partial class Puzzle
 		puzzleLevelData.BuildMapPieceSetData();
 		puzzleView = new PuzzleView(this, m_ViewRows);
 		puzzleAssistance = new PuzzleAssistance(level);
+		if (m_cam == null)
+		{
+			// The state's camera may wake after the board.
+			m_cam = Camera.main;
+		}
 		CalcLayout();
 
 		movesEvent = new PuzzleMovesEvent(level.m_Moves);

@@ -17,7 +17,9 @@ namespace GameTests
 			string sDataPath = Path.Combine(Path.GetTempPath(), "obstacle-tests-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(sDataPath);
 			Player.Host.Start(sDataPath);
-			Step(() => global::Game.Get != null, 600);
+			// The same board every run, whichever test ran before.
+			UnityEngine.Random.InitState(1);
+			Step(() => global::Game.Get != null && global::Game.Get.gameState == global::Game.eStates.map, 600);
 
 			CustomLevelInfo levelInfo = new CustomLevelInfo();
 			levelInfo.levelPath = sLevelPath;
@@ -36,8 +38,14 @@ namespace GameTests
 		public static bool Idle()
 		{
 			Puzzle p = Puzzle.get;
-			return p != null && !p.isCascading && !p.anyMoving && !p.anyMovingBS && !p.roundSuspended &&
+			return p != null && !p.isCascading && !p.anyMoving && !p.anyMovingBS && !p.roundSuspended && !p.inputHeld && p.selectedList.Count == 0 &&
 				p.MatchThree_GetBoardAnalyzer() != null && p.MatchThree_GetBoardAnalyzer().potentialMatchCount > 0;
+		}
+
+		// Idle, or the round is over (a won or lost round stays suspended).
+		public static bool Settled()
+		{
+			return Idle() || (Puzzle.get != null && Puzzle.get.isRoundOver && !Puzzle.get.isCascading);
 		}
 
 		public static void Step(Func<bool> done, int nMaxFrames)
@@ -78,7 +86,7 @@ namespace GameTests
 			EngineLoop.Step(2);
 			Tap(pm.m_crTo);
 			EngineLoop.Step(2);
-			Step(Idle, 3000);
+			Step(Settled, 3000);
 		}
 
 		public static void Tap(CRPair cr)

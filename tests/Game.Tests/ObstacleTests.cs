@@ -11,7 +11,7 @@ namespace GameTests
 	{
 		static readonly CRPair ms_crCenter = new CRPair("2:2");
 
-		[Fact(Skip = "integration pending")]
+		[Fact]
 		public void IceBlockTakesAHitFromEachMatchNextToItAndBreaksIntoItsObjective()
 		{
 			Puzzle puzzle = ObstacleRound.Start("Levels/Obstacles/Ice");
@@ -48,7 +48,7 @@ namespace GameTests
 			}
 		}
 
-		[Fact(Skip = "integration pending")]
+		[Fact]
 		public void DropperOnTheBottomRowIsCollectedAndCounted()
 		{
 			Puzzle puzzle = ObstacleRound.Start("Levels/Obstacles/Egg");
@@ -67,7 +67,7 @@ namespace GameTests
 			Assert.False(collectible.complete);
 		}
 
-		[Fact(Skip = "integration pending")]
+		[Fact]
 		public void PieFilledByAMatchNextToItIsServedByATap()
 		{
 			Puzzle puzzle = ObstacleRound.Start("Levels/Obstacles/Pie");
@@ -89,7 +89,7 @@ namespace GameTests
 			Assert.True(pie.isReady);
 
 			ObstacleRound.Tap(ms_crCenter);
-			ObstacleRound.Step(ObstacleRound.Idle, 3000);
+			ObstacleRound.Step(ObstacleRound.Settled, 3000);
 			Assert.Equal(1, collectible.collected);
 			Assert.True(collectible.complete);
 			// Its last serving leaves the board, and its cell takes a piece again.
