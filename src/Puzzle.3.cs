@@ -364,7 +364,15 @@ public partial class Puzzle
 		CalcLayout();
 
 		movesEvent = new PuzzleMovesEvent(level.m_Moves);
-		progressEvent = new PuzzleProgressEvent(puzzleLevelData.scoreGoal, level.m_StarScores);
+		// A custom level (events, shared puzzles) is passed at its own first star, not the selected
+		// main level's.
+		int nScoreGoal = puzzleLevelData.scoreGoal;
+		PuzzleContext pc = Game.Get.puzzleContext;
+		if (pc != null && pc.activeCustomLevelInfo != null && level.m_StarScores.Count > 0)
+		{
+			nScoreGoal = level.m_StarScores[0];
+		}
+		progressEvent = new PuzzleProgressEvent(nScoreGoal, level.m_StarScores);
 		timerEvent = new PuzzleTimerEvent(level);
 		isFTUE = level.m_FTUESteps.Count > 0;
 
@@ -464,7 +472,7 @@ public partial class Puzzle
 		if (eType == PuzzleLevel.CollectibleRequirement.CTypes.None)
 		{
 			// A level info without a score goal leaves the first star score as the goal.
-			int nGoal = puzzleLevelData.scoreGoal;
+			int nGoal = progressEvent.scoreGoal;
 			if (nGoal <= 0 && puzzleLevelData.puzzleLevel.m_StarScores.Count > 0)
 			{
 				nGoal = puzzleLevelData.puzzleLevel.m_StarScores[0];

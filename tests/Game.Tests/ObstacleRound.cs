@@ -6,20 +6,40 @@ using MatchThree;
 
 namespace GameTests
 {
-	// Starts a puzzle round on one level the way the game launches a custom level (as
-	// PuzzleSharingManager does): the host starts Game, a PuzzleContext names the level, and
+	// Starts a puzzle round the way the game does: the host starts Game; a main level is selected,
+	// or a PuzzleContext names a custom level (as PuzzleSharingManager does); then
 	// Game.RequestPuzzleState opens the puzzle. Moves are made by tapping the two pieces on screen,
-	// as the player does.
+	// or swiping from one to the other, as the player does.
 	static class ObstacleRound
 	{
-		public static Puzzle Start(string sLevelPath)
+		static void StartGame()
 		{
 			string sDataPath = Path.Combine(Path.GetTempPath(), "obstacle-tests-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(sDataPath);
 			Player.Host.Start(sDataPath);
 			// The same board every run, whichever test ran before.
 			UnityEngine.Random.InitState(1);
+			// Input keeps the frame numbers of an earlier run's last press and release, which the
+			// new run's clock would meet again as a tap: press and release off screen to move them.
+			Input.SetPointer(new Vector2(-10000f, -10000f), true);
+			EngineLoop.Step(1);
+			Input.SetPointer(new Vector2(-10000f, -10000f), false);
 			Step(() => global::Game.Get != null && global::Game.Get.gameState == global::Game.eStates.map, 600);
+		}
+
+		// A main-game level, as the map starts it: selected, then the puzzle state requested.
+		public static Puzzle StartMain(int nLevelIndex)
+		{
+			StartGame();
+			global::Game.Get.SetSelected(LevelInfo.GetLevelInfo(nLevelIndex));
+			global::Game.Get.RequestPuzzleState(null);
+			Settle();
+			return Puzzle.get;
+		}
+
+		public static Puzzle Start(string sLevelPath)
+		{
+			StartGame();
 
 			CustomLevelInfo levelInfo = new CustomLevelInfo();
 			levelInfo.levelPath = sLevelPath;
@@ -31,21 +51,38 @@ namespace GameTests
 			global::Game.Get.puzzleContext = ctx;
 			global::Game.Get.RequestPuzzleState(ctx);
 
-			Step(() => Puzzle.get != null && Puzzle.get.board != null && Idle(), 3000);
+			Settle();
 			return Puzzle.get;
 		}
 
+		// The board waits for the player: nothing moving or selected, no tip showing after the
+		// last move (the selector takes no touch until it is gone), its moves known.
 		public static bool Idle()
 		{
 			Puzzle p = Puzzle.get;
-			return p != null && !p.isCascading && !p.anyMoving && !p.anyMovingBS && !p.roundSuspended && !p.inputHeld && p.selectedList.Count == 0 &&
+			if (p == null || p.board == null)
+			{
+				return false;
+			}
+			PuzzleHints hints = p.GetComponentInChildren<PuzzleHints>();
+			return !p.isCascading && !p.anyMoving && !p.anyMovingBS && !p.roundSuspended && !p.inputHeld && p.selectedList.Count == 0 &&
+				(hints == null || hints.showing == null) &&
 				p.MatchThree_GetBoardAnalyzer() != null && p.MatchThree_GetBoardAnalyzer().potentialMatchCount > 0;
 		}
 
 		// Idle, or the round is over (a won or lost round stays suspended).
 		public static bool Settled()
 		{
-			return Idle() || (Puzzle.get != null && Puzzle.get.isRoundOver && !Puzzle.get.isCascading);
+			Puzzle p = Puzzle.get;
+			return p != null && p.board != null && (Idle() || (p.isRoundOver && !p.isCascading));
+		}
+
+		// Steps until the round has settled for a few frames in a row: the selector takes its
+		// next touch only once the coroutines of the last move have all returned.
+		public static void Settle()
+		{
+			int nSettled = 0;
+			Step(() => (nSettled = Settled() ? nSettled + 1 : 0) >= 5, 3000);
 		}
 
 		public static void Step(Func<bool> done, int nMaxFrames)
@@ -82,19 +119,44 @@ namespace GameTests
 
 		public static void Move(CBoardAnalyzer.CPotentialMatch pm)
 		{
-			Tap(pm.m_crFrom);
+			Move(pm.m_crFrom, pm.m_crTo);
+		}
+
+		public static void Move(CRPair crFrom, CRPair crTo)
+		{
+			Tap(crFrom);
 			EngineLoop.Step(2);
-			Tap(pm.m_crTo);
+			Tap(crTo);
 			EngineLoop.Step(2);
-			Step(Settled, 3000);
+			Settle();
 		}
 
 		public static void Tap(CRPair cr)
 		{
-			Vector3 vWorld = Puzzle.get.transform.TransformPoint(Puzzle.get.GetBoardSpot(cr).localPosition);
-			Vector3 vScreen = Camera.main.WorldToScreenPoint(vWorld);
-			Player.Host.Execute(string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0} {1}", vScreen.x, vScreen.y), TextWriter.Null);
+			Vector3 v = Screen(cr);
+			Execute("tap {0} {1}", v.x, v.y);
 			EngineLoop.Step(1);
+		}
+
+		// The player's drag from one piece onto its neighbour.
+		public static void Swipe(CRPair crFrom, CRPair crTo)
+		{
+			Vector3 a = Screen(crFrom);
+			Vector3 b = Screen(crTo);
+			Execute("swipe {0} {1} {2} {3}", a.x, a.y, b.x, b.y);
+			EngineLoop.Step(2);
+			Settle();
+		}
+
+		static Vector3 Screen(CRPair cr)
+		{
+			Vector3 vWorld = Puzzle.get.transform.TransformPoint(Puzzle.get.GetBoardSpot(cr).localPosition);
+			return Camera.main.WorldToScreenPoint(vWorld);
+		}
+
+		static void Execute(string sFormat, params object[] args)
+		{
+			Player.Host.Execute(string.Format(System.Globalization.CultureInfo.InvariantCulture, sFormat, args), TextWriter.Null);
 		}
 
 		public static bool IsNextTo(CRPair a, CRPair b)

@@ -79,7 +79,7 @@ namespace GameTests
 			// An empty pie does not take a tap, and the tap costs no move.
 			int nMoves = puzzle.movesEvent.movesLeft;
 			ObstacleRound.Tap(ms_crCenter);
-			ObstacleRound.Step(ObstacleRound.Idle, 600);
+			ObstacleRound.Settle();
 			Assert.False(pie.served);
 			Assert.Equal(nMoves, puzzle.movesEvent.movesLeft);
 
@@ -89,7 +89,7 @@ namespace GameTests
 			Assert.True(pie.isReady);
 
 			ObstacleRound.Tap(ms_crCenter);
-			ObstacleRound.Step(ObstacleRound.Settled, 3000);
+			ObstacleRound.Settle();
 			Assert.Equal(1, collectible.collected);
 			Assert.True(collectible.complete);
 			// Its last serving leaves the board, and its cell takes a piece again.

@@ -1,0 +1,150 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using MatchThree;
+using Xunit;
+using Assert = Xunit.Assert;
+
+namespace GameTests
+{
+	// The round as the game plays it: level 1 from the start, and the test levels
+	// (Resources/Levels/Test) as custom levels. Swap holds exactly one move, 0:1 with 1:1, which
+	// lines up three in column 1 for its goal of 30; Four's move, 4:1 with 4:2, lines up four in row
+	// 1; NoMoves holds no move at all. Their colours are shuffled each round, their layout is not.
+	[Collection("Engine")]
+	public class PuzzleRoundTests
+	{
+		static PuzzlePiece Piece(Puzzle puzzle, CRPair cr)
+		{
+			return puzzle.GetBoardSpot(cr).puzzlePiece;
+		}
+
+		static bool BoardFull(Puzzle puzzle)
+		{
+			return puzzle.board.All(bs => bs.offBoard || bs.puzzlePiece != null);
+		}
+
+		[Fact]
+		public void ASwipeOnLevelOneMatchesThreeClearsThemRefillsAndCountsAMove()
+		{
+			Puzzle puzzle = ObstacleRound.StartMain(0);
+			Assert.Equal(49, puzzle.allPieces.Count);
+			CBoardAnalyzer.CPotentialMatch pm = puzzle.MatchThree_GetBoardAnalyzer().GetPotentialMatches()
+				.First(m => !m.m_bTap && !m.m_bMerge && m.m_pBlocks.Count == 1 && m.m_pBlocks[0].ToList(puzzle).Count == 3);
+			// The block's spots are those after the swap: the two swapped pieces trade places.
+			List<PuzzlePiece> matched = pm.m_pBlocks[0].ToList(puzzle).Select(bs =>
+				Piece(puzzle, bs.coordinates == pm.m_crTo ? pm.m_crFrom : bs.coordinates == pm.m_crFrom ? pm.m_crTo : bs.coordinates)).ToList();
+			Assert.Single(matched.Select(pp => pp.m_MatchingPieceType).Distinct());
+
+			ObstacleRound.Swipe(pm.m_crFrom, pm.m_crTo);
+
+			Assert.All(matched, pp => Assert.True(pp == null));
+			Assert.True(BoardFull(puzzle));
+			Assert.Equal(49, puzzle.allPieces.Count);
+			Assert.Equal(1, puzzle.movesEvent.movesMade);
+			Assert.Equal(19, puzzle.movesEvent.movesLeft);
+			Assert.True(puzzle.progressEvent.score > 0);
+		}
+
+		[Fact]
+		public void ASwapThatMatchesNothingIsUndoneAndCostsNoMove()
+		{
+			Puzzle puzzle = ObstacleRound.Start("Levels/Test/Swap");
+			CRPair a = new CRPair(0, 4);
+			CRPair b = new CRPair(1, 4);
+			PuzzlePiece ppA = Piece(puzzle, a);
+			PuzzlePiece ppB = Piece(puzzle, b);
+
+			ObstacleRound.Move(a, b);
+
+			Assert.Same(ppA, Piece(puzzle, a));
+			Assert.Same(ppB, Piece(puzzle, b));
+			Assert.Equal(puzzle.CalcLocalPosition(a).x, ppA.transform.localPosition.x, 3);
+			Assert.Equal(1, puzzle.movesEvent.movesLeft);
+			Assert.Equal(0, puzzle.progressEvent.score);
+			Assert.False(puzzle.isRoundOver);
+		}
+
+		[Fact]
+		public void ALineOfFourMakesARowClearThatClearsItsRowWhenHit()
+		{
+			Puzzle puzzle = ObstacleRound.Start("Levels/Test/Four");
+
+			ObstacleRound.Move(new CRPair(4, 1), new CRPair(4, 2));
+
+			// The special sits where the swap put the fourth piece.
+			PuzzlePiece special = Piece(puzzle, new CRPair(4, 1));
+			Assert.Equal(PuzzlePieceMod.eTypes.RowClear, special.specialPieceLogicType);
+			Assert.True(BoardFull(puzzle));
+
+			PuzzlePiece[] row = Enumerable.Range(0, 6).Where(c => c != 4).Select(c => Piece(puzzle, new CRPair(c, 1))).ToArray();
+			PuzzlePiece below = Piece(puzzle, new CRPair(4, 3));
+			int nScore = puzzle.progressEvent.score;
+			puzzle.HitPuzzlePiece(special, new Puzzle.HitInfo(0, null, 0f, true, false, false, true, 0));
+			ObstacleRound.Step(() => special == null && !puzzle.anyMoving, 600);
+			puzzle.MatchThree_RequestFill();
+			ObstacleRound.Step(() => BoardFull(puzzle) && !puzzle.anyMoving, 600);
+
+			Assert.All(row, pp => Assert.True(pp == null));
+			Assert.True(below != null, "a row clear leaves the other rows");
+			Assert.True(puzzle.progressEvent.score > nScore);
+		}
+
+		[Fact]
+		public void TheRoundIsLostWhenTheMovesRunOut()
+		{
+			Puzzle puzzle = ObstacleRound.Start("Levels/Test/Four");
+
+			while (!puzzle.isRoundOver)
+			{
+				ObstacleRound.Move(ObstacleRound.FindMove(bs => true));
+			}
+			EngineLoop.Step(60);
+
+			Assert.Equal(0, puzzle.movesEvent.movesLeft);
+			Assert.False(puzzle.progressEvent.goalAchieved);
+			Assert.False(global::Game.Get.puzzleRoundInProgress);
+		}
+
+		[Fact]
+		public void TheRoundIsWonWhenTheGoalIsReached()
+		{
+			Puzzle puzzle = ObstacleRound.Start("Levels/Test/Swap");
+
+			ObstacleRound.Move(new CRPair(0, 1), new CRPair(1, 1));
+			EngineLoop.Step(60);
+
+			Assert.True(puzzle.isRoundOver);
+			Assert.True(puzzle.progressEvent.goalAchieved);
+			Assert.True(puzzle.progressEvent.score >= 30);
+			Assert.False(global::Game.Get.puzzleRoundInProgress);
+		}
+
+		[Fact]
+		public void PotentialMovesFindTheBoardsOneMove()
+		{
+			Puzzle puzzle = ObstacleRound.Start("Levels/Test/Swap");
+
+			List<CBoardAnalyzer.CPotentialMatch> moves = puzzle.MatchThree_GetBoardAnalyzer().GetPotentialMatches();
+
+			CBoardAnalyzer.CPotentialMatch move = Assert.Single(moves);
+			Assert.Equal(new[] { new CRPair(0, 1), new CRPair(1, 1) }.OrderBy(cr => cr.col), new[] { move.m_crFrom, move.m_crTo }.OrderBy(cr => cr.col));
+		}
+
+		[Fact]
+		public void ABoardWithNoMoveIsShuffledIntoOneWithAMoveAndNoMatch()
+		{
+			// Start waits for the board to have a move.
+			Puzzle puzzle = ObstacleRound.Start("Levels/Test/NoMoves");
+
+			Assert.True(puzzle.potentialMoveCount > 0);
+			Assert.Equal(36, puzzle.allPieces.Count);
+			Assert.True(BoardFull(puzzle));
+			CBoardAnalyzer analyzer = puzzle.MatchThree_GetBoardAnalyzer();
+			CBoardAnalyzer.CSimpleBoard sb = analyzer.CreateSimpleBoard();
+			analyzer.BuildInitialBoard(sb, true);
+			Assert.False(analyzer.CalcHasMatches(sb));
+			Assert.Equal(5, puzzle.movesEvent.movesLeft);
+		}
+	}
+}
