@@ -9,7 +9,7 @@ namespace GameTests
 	[Collection("Engine")]
 	public class LiveEventTests
 	{
-		private const string SALE_PRODUCT = "coins_pack_1";
+		private const string SALE_PRODUCT = "coins_tier1";
 
 		public LiveEventTests()
 		{
@@ -153,12 +153,13 @@ namespace GameTests
 			};
 		}
 
-		[Fact(Skip = "integration pending")]
+		[Fact]
 		public void ADynamicSaleFromConfigIsOfferedInItsWindowOnly()
 		{
 			GameObject oSystems = new GameObject("Systems");
 			oSystems.AddComponent<zApplication>();
 			oSystems.AddComponent<DynamicSaleSystem>();
+			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("IAPManager"));
 			LiveEventConfig.Load(new Hashtable
 			{
 				{ "DynamicSalesRequiredLevel", 0.0 },

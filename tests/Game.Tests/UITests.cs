@@ -238,7 +238,7 @@ namespace GameTests
 			Assert.Same(popup, ui.topPopup());
 		}
 
-		[Fact(Skip = "integration pending")]
+		[Fact]
 		public void ThePauseScreenGoesFromMainToQuitConfirmAndBack()
 		{
 			UIGlobal ui = MakeUIGlobal();
@@ -252,7 +252,7 @@ namespace GameTests
 			PauseScreen_UIStates states = pause.GetComponent<PauseScreen_UIStates>();
 			Assert.True(states.IsIn(PauseScreen.main));
 			Assert.True(pause.transform.Find("Main").gameObject.activeSelf);
-			Assert.Equal("#Quit", pause.transform.Find("QuitConfirm/Title").GetComponent<UILabel>().text);
+			Assert.Equal("Quit Level?", pause.transform.Find("QuitConfirm/Title").GetComponent<UILabel>().text);
 
 			Assert.True(Player.Host.Click("quit"));
 			Assert.True(states.IsIn(PauseScreen.quitconfirm));
