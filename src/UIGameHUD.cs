@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The HUD of a round: the anchors props fly to, the event counters, and the pause button, which opens the
-/// pause screen ("pause"); its main page's "resume" closes it again.
+/// pause screen ("pause"); its main page's "resume" closes it again, its quit confirm's "quit_confirmed" gives up the round.
 /// </summary>
 public class UIGameHUD : MonoBehaviour
 {
@@ -75,6 +75,14 @@ public class UIGameHUD : MonoBehaviour
 				break;
 			case "resume":
 				HidePauseScreen();
+				break;
+			case "quit_confirmed":
+				// Quitting gives up the round; the puzzle ends it as failed.
+				HidePauseScreen();
+				if (Puzzle.get != null)
+				{
+					Puzzle.get.QuitRound();
+				}
 				break;
 		}
 	}
