@@ -15,6 +15,8 @@ namespace GameTests
 		{
 			EngineLoop.Reset();
 			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "events-tests", Guid.NewGuid().ToString("N"));
+			// The player's data is read afresh from this test's folder, not kept from an earlier test.
+			zUserManager.Reset();
 			GameConfig.Reset();
 		}
 

@@ -23,6 +23,7 @@ namespace GameTests
 			AppStore.ResetForTest();
 			string sFolder = Path.Combine(Path.GetTempPath(), "store-purchase-tests", Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(sFolder);
+			zUserManager.Reset();
 			Player.Host.Start(sFolder);
 			EngineLoop.Step(5);
 			ZEventSystem.AddListener<DynamicSaleSystem.SaleProductPurchasedEvent>(OnSalePurchased);
