@@ -8,8 +8,6 @@ using Assert = Xunit.Assert;
 
 namespace GameTests
 {
-	// Needs zLocalNotification in the build (RewardSet, ProgressTracking, PuzzleLevel, MapRewards,
-	// zCrazyKitchenCredits, zCurrentUser and Analytics of other areas).
 	[Collection("Engine")]
 	public class SocialNotificationTests : IDisposable
 	{
@@ -17,6 +15,7 @@ namespace GameTests
 		{
 			EngineLoop.Reset();
 			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "social-notification-tests", Guid.NewGuid().ToString("N"));
+			zUserManager.Reset();
 			GameConfig.Reset();
 			GameConfig.Load();
 		}
@@ -33,6 +32,7 @@ namespace GameTests
 			oNotification.m_Event = zLocalNotification.Notification.eEvent.LapsedOnSessionEnd;
 			oNotification.m_DisplayDataList = new List<zLocalNotification.DisplayData> { new zLocalNotification.DisplayData() };
 			oNotification.m_Rewards = new RewardSet();
+			oNotification.m_Rewards.m_Items.Add(new RewardItem { m_GiftType = zFriendFlixUser.GiftTypes.Coins, m_Quantity = 30 });
 			oNotification.m_OverrideRewards = new List<zLocalNotification.QualifiedRewardSet>();
 			oNotification.m_ExcludedIDs = new List<string>();
 			oNotification.m_Qualifications = new List<string>();
@@ -77,6 +77,8 @@ namespace GameTests
 			Hashtable oEntry = Assert.Single(oFired);
 			Assert.Equal("lapsed_1d_NewV2", oEntry["kind"]);
 			Assert.False(LocalSaveData.hasKey("PostedLocalNotifications"));
+			// Only the fired one's coins are credited (kept for the wallet until a login).
+			Assert.Equal(30, zCurrentUser.instance.getInt("PendingGiftCoins", 0, UserDataStore.Local));
 		}
 	}
 }
