@@ -498,6 +498,16 @@ namespace UnityEngine
 		// A new value of a serializable class or struct, or of an engine type without a plain constructor.
 		internal static object CreateValue(Type type)
 		{
+			object value = NewValue(type);
+			if (value != null && !type.IsValueType)
+			{
+				EngineSerializer.FillNulls(value);
+			}
+			return value;
+		}
+
+		static object NewValue(Type type)
+		{
 			if (type.IsValueType)
 			{
 				return Activator.CreateInstance(type);

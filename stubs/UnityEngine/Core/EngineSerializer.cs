@@ -152,6 +152,45 @@ namespace UnityEngine
 			return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 		}
 
+		// Unity's serializer leaves no serialized list, array or serializable class null: a script's such
+		// fields that nothing set are made empty when the object is made or loaded.
+		public static void FillNulls(object target)
+		{
+			FillNulls(target, 0);
+		}
+
+		static void FillNulls(object target, int depth)
+		{
+			Type type = target.GetType();
+			if (type.Assembly == s_Engine || depth > 7)
+			{
+				return;
+			}
+			foreach (FieldInfo f in SerializedFields(type))
+			{
+				Type ft = f.FieldType;
+				if (f.GetValue(target) != null || typeof(Object).IsAssignableFrom(ft) || ft == typeof(string) || ft.IsValueType)
+				{
+					continue;
+				}
+				object value;
+				if (ft.IsArray)
+				{
+					value = Array.CreateInstance(ft.GetElementType(), 0);
+				}
+				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+				{
+					value = Activator.CreateInstance(ft);
+				}
+				else
+				{
+					value = NewSerializable(ft);
+					FillNulls(value, depth + 1);
+				}
+				f.SetValue(target, value);
+			}
+		}
+
 		// The copy Instantiate makes of an asset (a material, a scriptable object).
 		internal static Object CloneAsset(Object original)
 		{

@@ -154,6 +154,7 @@ namespace UnityEngine
 				return m_Transform;
 			}
 			Component c = (Component)Activator.CreateInstance(componentType, true);
+			EngineSerializer.FillNulls(c);
 			c.m_GameObject = this;
 			m_Components.Add(c);
 			EngineLoop.Register(c);

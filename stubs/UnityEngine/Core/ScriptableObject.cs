@@ -13,6 +13,7 @@ namespace UnityEngine
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+			EngineSerializer.FillNulls(so);
 			so.Wake();
 			return so;
 		}
