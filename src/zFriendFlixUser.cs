@@ -266,7 +266,8 @@ public class zFriendFlixUser : MonoBehaviour
 	public static void DoIAPPurchase(IAPManager.zIAPProduct oProduct, int nTotalPurchaseCents, float fExtraDollars)
 	{
 		zCurrentUser oUser = zCurrentUser.instance;
-		float fDollars = nTotalPurchaseCents / 100f + fExtraDollars;
+		// nTotalPurchaseCents is the running total of every purchase; the spend booked is this product's price.
+		float fDollars = (oProduct != null ? oProduct.priceCents : 0) / 100f + fExtraDollars;
 		if (fDollars > oUser.getFloat("HighestAmountSpent", 0f, UserDataStore.LocalAndServer))
 		{
 			oUser.setFloat("HighestAmountSpent", fDollars, UserDataStore.LocalAndServer);
