@@ -9,12 +9,14 @@ namespace GameTests
 	[Collection("Engine")]
 	public class LiveEventTests
 	{
-		private const string SALE_PRODUCT = "coins_pack_1";
+		private const string SALE_PRODUCT = "coins_tier1";
 
 		public LiveEventTests()
 		{
 			EngineLoop.Reset();
 			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "events-tests", Guid.NewGuid().ToString("N"));
+			// The player's data is read afresh from this test's folder, not kept from an earlier test.
+			zUserManager.Reset();
 			GameConfig.Reset();
 		}
 
@@ -153,12 +155,13 @@ namespace GameTests
 			};
 		}
 
-		[Fact(Skip = "integration pending")]
+		[Fact]
 		public void ADynamicSaleFromConfigIsOfferedInItsWindowOnly()
 		{
 			GameObject oSystems = new GameObject("Systems");
 			oSystems.AddComponent<zApplication>();
 			oSystems.AddComponent<DynamicSaleSystem>();
+			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("IAPManager"));
 			LiveEventConfig.Load(new Hashtable
 			{
 				{ "DynamicSalesRequiredLevel", 0.0 },
