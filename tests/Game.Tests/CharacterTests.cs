@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+namespace GameTests
+{
+	// Characters as the game runs them: the host starts Game, which builds its head and body pools
+	// from its data; the chef, the customers and the cutscenes come from the character data.
+	[Collection("Engine")]
+	public class CharacterTests
+	{
+		static void StartGame()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "chars-tests-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			Player.Host.Start(folder);
+			Step(() => global::Game.Get != null && global::Game.Get.gameState == global::Game.eStates.map, 600);
+		}
+
+		static void Step(Func<bool> done, int nMaxFrames)
+		{
+			for (int i = 0; i < nMaxFrames && !done(); ++i)
+			{
+				EngineLoop.Step(1);
+			}
+			Assert.True(done(), "not reached in " + nMaxFrames + " frames");
+		}
+
+		static List<T> Record<T>() where T : ZGameEvent
+		{
+			List<T> seen = new List<T>();
+			ZEventSystem.AddListener<T>(e => seen.Add(e));
+			return seen;
+		}
+
+		[Fact]
+		public void TheChefPlaysTheRequestedAnimationAndPutsItsPropOnTheCounter()
+		{
+			StartGame();
+			GameObject restaurant = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Characters/Restaurant"));
+			EngineLoop.Step(2);
+			Chef chef = restaurant.GetComponentInChildren<ChefBuilder>().chef;
+			Assert.NotNull(chef.headBase);
+
+			ZEventSystem.Raise(new ChefRequestAnimEvent(Chef.eParams.PlaceDoggyBag, Resources.Load<GameObject>("Characters/Props/pf_doggy_bag")));
+			EngineLoop.Step(2);
+
+			Animator animator = chef.GetAnimator();
+			Assert.True(animator.GetBool("PlaceDoggyBag"));
+			Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("PlaceDoggyBag"));
+			Assert.Equal(1, CounterProps.get.Count);
+		}
+
+		[Fact]
+		public void TheHeadPoolHandsOutAHeadAndTakesItBackForTheNextBody()
+		{
+			StartGame();
+			HeadPool pool = global::Game.Get.headPool;
+			Transform anchor = new GameObject("Anchor").transform;
+			Actor body = global::Game.Get.bodyPool.GetBody(anchor);
+			HeadBase head = body.headBase;
+			Assert.NotNull(head);
+			Assert.Same(body.GetAnchor(Body.Attachment.joints.neck_joint), head.transform.parent);
+			Assert.Equal(1, pool.inuse);
+
+			body.RemoveHead();
+			Assert.Null(body.headBase);
+			Assert.False(head.gameObject.activeSelf);
+			Assert.Equal(0, pool.inuse);
+
+			// A returned head is handed out again before a new one is built for its prefab.
+			HeadBase again = null;
+			for (int i = 0; i < 20 && again != head; i++)
+			{
+				again = pool.GetHead(head.m_Type, null, HeadUse.defaultUse, true);
+				if (again != head)
+				{
+					pool.ReturnHead(again);
+				}
+			}
+			Assert.Same(head, again);
+			Assert.True(head.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void AHeadReturnedTwiceIsHandedOutOnce()
+		{
+			StartGame();
+			HeadPool pool = global::Game.Get.headPool;
+			HeadBase head = pool.GetHead(eGender.female, null, HeadUse.defaultUse, true);
+			pool.ReturnHead(head);
+			pool.ReturnHead(head);
+
+			Assert.NotSame(pool.GetHead(head.m_Type, null, HeadUse.defaultUse, true), pool.GetHead(head.m_Type, null, HeadUse.defaultUse, true));
+			Assert.Equal(2, pool.inuse);
+		}
+
+		[Fact]
+		public void TheLastLevelsCutscenePlaysItsStepsToTheEndAndTheMapFollows()
+		{
+			StartGame();
+			LevelCutscenes cutscenes = LevelCutscenes.Get;
+			Assert.NotNull(cutscenes.EnqueueLevelCutscene(0, 2, eLevelCutsceneType.Outro));
+			List<AnimatorEvent> steps = Record<AnimatorEvent>();
+
+			cutscenes.LaunchQueuedCutscene();
+			Step(() => global::Game.Get.gameState == global::Game.eStates.queued_cutscene, 10);
+			Step(() => global::Game.Get.gameState == global::Game.eStates.map, (int)(6f / EngineLoop.FrameTime));
+
+			Assert.Equal(new[] { "ChefEnters", "SousChefWaves", "CutsceneEnd" }, steps.FindAll(e => e.gameObject.name == "Scene").ConvertAll(e => e.animatorEvent).ToArray());
+			Assert.False(cutscenes.HasQueuedCutscene());
+		}
+
+		[Fact]
+		public void ACustomerEntersForTheRoundsOrderAndIsServedWhenItIsFilled()
+		{
+			StartGame();
+			List<CustomerEnterEvent> entered = Record<CustomerEnterEvent>();
+			List<CustomerServedEvent> served = Record<CustomerServedEvent>();
+			CustomLevelInfo levelInfo = new CustomLevelInfo();
+			levelInfo.levelPath = "Levels/Test/Customers";
+			PuzzleContext ctx = new PuzzleContext();
+			ctx.activeCustomLevelInfo = levelInfo;
+			ctx.customLevelProgress = new List<LevelProgress> { new LevelProgress() };
+			global::Game.Get.RequestPuzzleState(ctx);
+			// The round's restaurant cast stands in the puzzle scene's set.
+			Step(() => global::Environment.get != null, 600);
+			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Characters/Restaurant"), global::Environment.get.transform, false);
+
+			Step(() => entered.Count > 0, 1200);
+			Actor customer = global::Environment.get.m_CustomerAnchor.GetComponentInChildren<Actor>();
+			Assert.NotNull(customer.headBase);
+			Assert.Equal("Customer", customer.GetAnimator().runtimeAnimatorController.name);
+			Step(() => customer.GetAnimator().GetCurrentAnimatorStateInfo(0).IsName("Order"), (int)(5f / EngineLoop.FrameTime));
+			Assert.Empty(served);
+
+			// The board's destroyed pieces fill the first order; its customer is served and the
+			// second one comes to the counter.
+			Collectible order = Puzzle.get.puzzleLevelData.collectibleManager.collectible;
+			PuzzlePiece piece = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Puzzle/Pieces/Piece1")).GetComponent<PuzzlePiece>();
+			for (int i = 0; i < 3; i++)
+			{
+				ZEventSystem.Raise(new PuzzlePieceDestroyed(piece, PuzzlePieceDestroyed.types.normal));
+			}
+			Step(() => served.Count > 0, 600);
+			Assert.True(customer.GetAnimator().GetBool("Exit"));
+			Assert.Equal(3, order.left);
+			Assert.Equal(2, entered.Count);
+		}
+	}
+}
