@@ -89,11 +89,12 @@ namespace GameTests
 		{
 			StartGame();
 			HeadPool pool = global::Game.Get.headPool;
-			HeadBase head = pool.GetHead(eGender.female, null, HeadUse.defaultUse, true);
+			// The player's head is always built from the base head.
+			HeadBase head = pool.GetHeadUser();
 			pool.ReturnHead(head);
 			pool.ReturnHead(head);
 
-			Assert.NotSame(pool.GetHead(head.m_Type, null, HeadUse.defaultUse, true), pool.GetHead(head.m_Type, null, HeadUse.defaultUse, true));
+			Assert.NotSame(pool.GetHeadUser(), pool.GetHeadUser());
 			Assert.Equal(2, pool.inuse);
 		}
 
