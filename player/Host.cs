@@ -12,19 +12,19 @@ namespace Player
 {
 	public static class Host
 	{
-		// Starts the game as the first scene would: a root object carrying the Game component.
+		// Starts the game as the first scene would: its root object (Resources/Game) comes to life.
 		public static GameObject Start(string dataPath)
 		{
 			Application.persistentDataPath = dataPath;
 			EngineLoop.Reset();
-			Type game = Assembly.Load("Assembly-CSharp").GetType("Game");
-			if (game == null)
+			GameObject scene = Resources.Load<GameObject>("Game");
+			if (scene == null)
 			{
-				UnityEngine.Debug.Log("No Game class in the build: running an empty scene.");
+				UnityEngine.Debug.Log("No first scene (Resources/Game) in the build: running an empty scene.");
 				return null;
 			}
-			GameObject root = new GameObject("Game");
-			root.AddComponent(game);
+			GameObject root = UnityEngine.Object.Instantiate(scene);
+			root.name = scene.name;
 			return root;
 		}
 
@@ -49,8 +49,12 @@ namespace Player
 					Swipe(Number(words[1]), Number(words[2]), Number(words[3]), Number(words[4]));
 					return true;
 				case "click":
-					output.WriteLine(Click(words[1]) ? "clicked " + words[1] : "no button " + words[1]);
+				{
+					// A click command may hold spaces ("map point"): it is the rest of the line.
+					string command = string.Join(" ", words, 1, words.Length - 1);
+					output.WriteLine(Click(command) ? "clicked " + command : "no button " + command);
 					return true;
+				}
 				case "tree":
 					foreach (GameObject root in EngineLoop.RootObjects())
 					{
@@ -96,7 +100,8 @@ namespace Player
 			EngineLoop.Step();
 		}
 
-		// Presses the active, enabled button whose click command this is, as NGUI does: the OnClick message.
+		// Presses the first active, enabled button whose click command this is (a disabled collider takes
+		// no touch), as NGUI does: the OnClick message.
 		public static bool Click(string command)
 		{
 			foreach (GameObject root in EngineLoop.RootObjects())
@@ -105,7 +110,8 @@ namespace Player
 				{
 					FieldInfo f = mb.GetType().GetField("m_ClickCommand", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 					UIButton button = mb.GetComponent<UIButton>();
-					if (f != null && mb.isActiveAndEnabled && command.Equals(f.GetValue(mb)) && (button == null || button.isEnabled))
+					Collider collider = mb.GetComponent<Collider>();
+					if (f != null && mb.isActiveAndEnabled && command.Equals(f.GetValue(mb)) && (button == null || button.isEnabled) && (collider == null || collider.enabled))
 					{
 						mb.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 						EngineLoop.Step();

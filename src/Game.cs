@@ -4,9 +4,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The program's start and its state machine. The first scene's root object carries it: the host
-/// adds a bare Game to an empty root, which loads the scene's root from the "Game" prefab (the
-/// Game with its inspector values, the persistent system objects as children) and steps aside.
+/// The program's start and its state machine. The first scene's root object (Resources/Game) carries
+/// it, with its inspector values and the persistent system objects as children; it builds the
+/// system prefabs that live beside them, loads the config, the user's progress and the pools.
 /// States are built from prefabs under the Game and torn down when the next state begins.
 /// </summary>
 public class Game : MonoBehaviour
@@ -43,11 +43,7 @@ public class Game : MonoBehaviour
 
 	public static eQuality qualityLevel = eQuality.normal;
 
-	private const string SCENE_PREFAB = "Game";
 	private const string INTRO_PLAYED_KEY = "GameIntroPlayed";
-
-	// Set in the scene prefab's data; a Game without it is the bare one the host creates.
-	[SerializeField] private bool m_SceneRoot = false;
 
 	public List<StateInfo> m_States = new List<StateInfo>();
 	public string m_IntroCutscene;
@@ -58,6 +54,11 @@ public class Game : MonoBehaviour
 	public GameObject m_PFBaseHead;
 	public Transform tBodiesAndHeads;
 	public Transform m_StateParent;
+	// The persistent system objects kept as prefabs of their own, built under m_SystemParent.
+	public List<GameObject> m_SystemPrefabs = new List<GameObject>();
+	public Transform m_SystemParent;
+	// Seconds the end of a round shows before the game moves on, when no round-over screen does.
+	public float m_RoundOverWait = 1.5f;
 
 	[NonSerialized] public CutsceneAnimInfo m_pCurrentCutsceneAnimInfo;
 
@@ -87,22 +88,6 @@ public class Game : MonoBehaviour
 
 	void Awake()
 	{
-		if (!m_SceneRoot)
-		{
-			// The bare Game the host put on the first scene's root: load the scene's root in its
-			// place.
-			GameObject pfScene = Resources.Load<GameObject>(SCENE_PREFAB);
-			if (pfScene == null)
-			{
-				Debug.LogError("Game: no \"" + SCENE_PREFAB + "\" prefab in Resources; nothing to start.");
-				return;
-			}
-			GameObject scene = Instantiate(pfScene);
-			scene.name = pfScene.name;
-			Destroy(gameObject);
-			return;
-		}
-
 		Get = this;
 		gameState = eStates.none;
 		queuedState = eStates.none;
@@ -117,8 +102,15 @@ public class Game : MonoBehaviour
 			m_StateParent = transform;
 		}
 
+		// The input tracker makes itself on first use; the board and the map read its events.
+		_ = InputTracker.Get;
+		foreach (GameObject pfSystem in m_SystemPrefabs)
+		{
+			Instantiate(pfSystem, m_SystemParent != null ? m_SystemParent : transform, false).name = pfSystem.name;
+		}
+
 		progressTracking = new ProgressTracking();
-		powerupInventory = new PowerupInventoryEvent();
+		powerupInventory = PowerupInventoryEvent.instance;
 		BuildPools();
 
 		m_EventBank = new ZEventBank(
@@ -133,6 +125,11 @@ public class Game : MonoBehaviour
 		{
 			return;
 		}
+
+		// Every system is awake and listening now: the config arrives (running the callbacks that
+		// waited for it), then the CDN's manifest.
+		GameConfig.Load();
+		ZAssetBundleSystem.UpdateManifest();
 
 		// The main level a new session starts on is the furthest one reached.
 		SetSelected(CalcMaxLevelInfo());
@@ -308,15 +305,42 @@ public class Game : MonoBehaviour
 	{
 		puzzleRoundInProgress = false;
 
-		// A passed main-game level queues its end-of-level cutscenes, which CalcPostPuzzleState
-		// then plays before the map.
-		if (puzzleContext == null && selected != null && !selected.isQuest && e.puzzle != null && e.puzzle.progressEvent.goalAchieved)
+		// A main-game level's result: a pass records its stars and score (which opens the next
+		// level) and queues its end-of-level cutscenes, which CalcPostPuzzleState then plays before
+		// the map; a failure costs a life.
+		if (puzzleContext == null && selected != null && !selected.isQuest && e.puzzle != null)
 		{
-			LevelCutscenes cutscenes = LevelCutscenes.Get;
-			if (cutscenes != null)
+			PuzzleProgressEvent progress = e.puzzle.progressEvent;
+			if (progress.goalAchieved)
 			{
-				cutscenes.EnqueueLevelCutscene(selected.levelSetIndex, selected.levelIndexWithinSet, eLevelCutsceneType.Outro);
+				progressTracking.RecordResult(selected.levelIndex, Mathf.Max(1, progress.stars), progress.score);
+				LevelCutscenes cutscenes = LevelCutscenes.Get;
+				if (cutscenes != null)
+				{
+					cutscenes.EnqueueLevelCutscene(selected.levelSetIndex, selected.levelIndexWithinSet, eLevelCutsceneType.Outro);
+				}
 			}
+			else
+			{
+				progressTracking.life.LostLife("FailLevel");
+			}
+		}
+		if (e.puzzle != null)
+		{
+			StartCoroutine(crAfterRoundOver(e.puzzle));
+		}
+	}
+
+	/// <summary>
+	/// A round-over screen with a StageSet moves on when the player is done with it; with none the
+	/// game moves on by itself once the result has shown.
+	/// </summary>
+	private IEnumerator crAfterRoundOver(Puzzle puzzle)
+	{
+		yield return new WaitForSeconds(m_RoundOverWait);
+		if (puzzle != null && gameState == eStates.puzzle && !m_bChanging && puzzle.GetComponentInChildren<StageSet>() == null)
+		{
+			Next();
 		}
 	}
 

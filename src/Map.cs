@@ -134,6 +134,8 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 
 		Game game = Game.Get;
 		int nMaxLevel = CalcMaxLevelIndex();
+		// The map opens on the furthest level, where the chef stands: the play button starts it.
+		game.SetSelected(LevelInfo.GetLevelInfo(nMaxLevel));
 		m_fChefPos = game.puzzleLevelGame.GetLevelNodeIndex(nMaxLevel, false);
 		m_PlayerChef.transform.position = CalcWorldPos(m_fChefPos, m_vChefOffset, out m_ChefPositionValid);
 		CalcViewSections(true);

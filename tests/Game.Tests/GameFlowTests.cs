@@ -15,6 +15,8 @@ namespace GameTests
 			string folder = Path.Combine(Path.GetTempPath(), "gameflow-" + System.Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
 			Application.persistentDataPath = folder;
+			// A new run: no user of an earlier test is still loaded.
+			zUserManager.Reset();
 			Player.Host.Start(folder);
 			EngineLoop.Step(5);
 		}
@@ -26,6 +28,24 @@ namespace GameTests
 			int nStars;
 			Map.Get.MapNodeProgressCallback(nLevel, out type, out bLocked, out nStars);
 			return bLocked;
+		}
+
+		static void StepUntil(System.Func<bool> done, int nMaxFrames)
+		{
+			for (int i = 0; i < nMaxFrames && !done(); i++)
+			{
+				EngineLoop.Step();
+			}
+			Assert.True(done(), "not reached in " + nMaxFrames + " frames");
+		}
+
+		// Clicks level 1 on the map and waits for its round to start.
+		static Puzzle EnterLevelOne()
+		{
+			StartGame();
+			Assert.True(Player.Host.Execute("click map point", System.IO.TextWriter.Null));
+			StepUntil(() => Puzzle.get != null && Puzzle.get.roundStarted, 600);
+			return Puzzle.get;
 		}
 
 		[Fact]
@@ -42,15 +62,15 @@ namespace GameTests
 			Assert.False(IsLocked(0));
 			Assert.True(IsLocked(1));
 			Assert.Equal(3, Map.Get.GetNode(2).levelIndex + 1);
+			Assert.True(Camera.main != null && Camera.main.orthographic);
+			// The start logs in through the company back end and the Parse back end.
+			StepUntil(() => zdkinit.instance.servicesAvailable && zdkinit.GetSession() != null && CParseWrapper.IsLoggedIn, 600);
 		}
 
-		[Fact(Skip = "integration pending")]
+		[Fact]
 		public void PickingLevelOneOnTheMapEntersThePuzzleWithIt()
 		{
-			StartGame();
-
-			Assert.True(Player.Host.Click("map point"));
-			EngineLoop.Step(5);
+			Puzzle puzzle = EnterLevelOne();
 
 			global::Game game = global::Game.Get;
 			Assert.Equal(global::Game.eStates.puzzle, game.gameState);
@@ -58,28 +78,44 @@ namespace GameTests
 			Assert.Null(game.puzzleContext);
 			Assert.True(game.puzzleRoundInProgress);
 			Assert.True(Map.Get == null);
+			Assert.Same(Resources.Load<PuzzleLevel>(game.puzzleLevelGame.CalcPuzzleLevelPath(0)), puzzle.puzzleLevelData.puzzleLevel);
 		}
 
-		[Fact(Skip = "integration pending")]
-		public void AFinishedRoundGoesBackToTheMap()
+		[Fact]
+		public void AWonRoundRecordsItsStarsAndOpensLevelTwoOnTheMap()
 		{
-			StartGame();
+			Puzzle puzzle = EnterLevelOne();
 			global::Game game = global::Game.Get;
-			game.SetSelected(LevelInfo.GetLevelInfo(0));
-			game.RequestPuzzleState(null);
-			EngineLoop.Step(5);
-			Assert.Equal(global::Game.eStates.puzzle, game.gameState);
 
-			Assert.Equal(global::Game.eStates.map, game.CalcPostPuzzleState());
-			game.Next();
-			EngineLoop.Step(5);
+			// The score handler's credit for matches reaches the first star; the round sees its goal met.
+			puzzle.progressEvent.AdjustScore(puzzle.puzzleLevelData.puzzleLevel.m_StarScores[0]);
+			puzzle.CheckRoundOver();
+			StepUntil(() => game.gameState == global::Game.eStates.map && Map.Get != null, 600);
 
-			Assert.Equal(global::Game.eStates.map, game.gameState);
 			Assert.False(game.puzzleRoundInProgress);
-			Assert.True(Map.Get != null);
+			Assert.Equal(1, game.progressTracking.GetLevel(0).progress.stars);
+			Assert.False(IsLocked(1));
+			Assert.True(IsLocked(2));
+			// The map opens on the level just unlocked.
+			Assert.Equal(1, game.selectedLevelIndex);
 		}
 
-		[Fact(Skip = "integration pending")]
+		[Fact]
+		public void AGivenUpRoundCostsALifeAndLeavesLevelTwoLocked()
+		{
+			Puzzle puzzle = EnterLevelOne();
+			global::Game game = global::Game.Get;
+			int nLives = game.progressTracking.life.lives;
+
+			puzzle.QuitRound();
+			StepUntil(() => game.gameState == global::Game.eStates.map && Map.Get != null, 600);
+
+			Assert.Equal(nLives - 1, game.progressTracking.life.lives);
+			Assert.Equal(0, game.progressTracking.GetLevel(0).progress.stars);
+			Assert.True(IsLocked(1));
+		}
+
+		[Fact]
 		public void AnOutroCutsceneThatCantLoadIsSkippedOnTheWayToTheMap()
 		{
 			StartGame();
