@@ -311,6 +311,7 @@ public class Game : MonoBehaviour
 		if (puzzleContext == null && selected != null && !selected.isQuest && e.puzzle != null)
 		{
 			PuzzleProgressEvent progress = e.puzzle.progressEvent;
+			Debug.Log("Game: level " + selected.level + (progress.goalAchieved ? " passed with " + Mathf.Max(1, progress.stars) + " stars, score " : " failed, score ") + progress.score);
 			if (progress.goalAchieved)
 			{
 				progressTracking.RecordResult(selected.levelIndex, Mathf.Max(1, progress.stars), progress.score);
@@ -446,7 +447,7 @@ public class Game : MonoBehaviour
 		eStates eNext = ResolveState(eRequest, eFallback, out sResource);
 		eStates eEnding = gameState;
 		queuedState = eNext;
-		Debug.Log("Game: " + eEnding + " -> " + eNext);
+		Debug.Log("Game: " + eEnding + " -> " + eNext + (eNext == eStates.puzzle && puzzleContext == null && selected != null ? " (level " + selected.level + ")" : ""));
 
 		ZEventSystem.Raise(new GameStateBeginTransition(eEnding, eNext));
 		ZEventSystem.Raise(new GameStateEndingEvent(eEnding, eNext));
