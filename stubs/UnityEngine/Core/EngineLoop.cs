@@ -81,6 +81,8 @@ namespace UnityEngine
 			Coroutine.Clear();
 			ComponentClock.Clear();
 			Time.Reset();
+			Input.Reset();
+			Random.Reset();
 		}
 
 		public static GameObject[] RootObjects()

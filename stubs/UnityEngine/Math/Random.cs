@@ -24,6 +24,11 @@ namespace UnityEngine
 			InitState(DefaultSeed);
 		}
 
+		internal static void Reset()
+		{
+			InitState(DefaultSeed);
+		}
+
 		public static void InitState(int seed)
 		{
 			s_Seed = seed;

@@ -44,6 +44,18 @@ namespace UnityEngine
 
 		public static bool multiTouchEnabled { get; set; }
 
+		internal static void Reset()
+		{
+			for (int i = 0; i < s_Held.Length; i++)
+			{
+				s_Held[i] = false;
+				s_DownFrame[i] = -1;
+				s_UpFrame[i] = -1;
+			}
+			s_Touches.Clear();
+			mousePosition = Vector3.zero;
+		}
+
 		// Host side: the pointer for the frame about to run (frame = Time.frameCount + 1).
 		public static void SetPointer(Vector2 position, bool held)
 		{
