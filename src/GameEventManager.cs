@@ -159,6 +159,7 @@ public class GameEventManager : MonoBehaviour
 		}
 
 		StartFetchAssetBundles();
+		ActivateEvent();
 	}
 
 	private void TryAddEvent(Hashtable oEventInfo)

@@ -10,7 +10,8 @@ public class GameEventState : MonoBehaviour
 	/// </summary>
 	void Start()
 	{
-		GameEvent evt = GameEventManager.get.activeEvent;
+		// Entering the event map makes the available event the active one.
+		GameEvent evt = GameEventManager.get.activeEvent ?? (GameEventManager.get.activeEvent = GameEventManager.get.availableEvent);
 
 		if (evt == null)
 		{

@@ -140,6 +140,7 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 		m_PlayerChef.transform.position = CalcWorldPos(m_fChefPos, m_vChefOffset, out m_ChefPositionValid);
 		CalcViewSections(true);
 		CalcViewSections(false);
+		MapRewards.instance.CollectReached();
 
 		// A puzzle that asked to be followed by another starts it straight from the map.
 		QueuedPuzzle queued = PuzzleToPuzzleFlowManager.PopQueuedPuzzle();

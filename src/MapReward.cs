@@ -180,7 +180,8 @@ public class MapReward
 		if (m_LevelIndex == null)
 			m_LevelIndex = GetRewardLevel() - 1;
 
-		List<int> collectedRewards = zCurrentUser.instance.getListInt("CollectedMapRewards", UserDataStore.LocalAndServer);
+		// The first reward collected starts the list.
+		List<int> collectedRewards = zCurrentUser.instance.getListInt("CollectedMapRewards", UserDataStore.LocalAndServer) ?? new List<int>();
 		collectedRewards.Add((int)m_LevelIndex);
 		zCurrentUser.instance.setListInt("CollectedMapRewards", collectedRewards, UserDataStore.LocalAndServer);
 		zCurrentUser.instance.save(UserDataStore.LocalAndServer);

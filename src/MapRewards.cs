@@ -31,6 +31,28 @@ public class MapRewards : ScriptableObject
 	}
 
 	/// <summary>
+	/// Collects each reward whose requirements are now met (its level, the stars of its chapter)
+	/// and that is not collected yet: its gifts go to the gift queue, which the UI shows.
+	/// </summary>
+	public void CollectReached()
+	{
+		List<MapReward> oRewards = new List<MapReward>(m_LevelRewards);
+		oRewards.AddRange(m_EndChapterRewards);
+		foreach (MapReward reward in oRewards)
+		{
+			if (reward.isCollected() || !reward.isUnlocked() || !reward.SatisfiesRequirements())
+			{
+				continue;
+			}
+			foreach (MapRewardGift gift in reward.m_RewardInfo.m_Rewards)
+			{
+				zFriendFlixUser.acceptGift(gift.m_Gift, gift.m_Quantity, true, "MapReward");
+			}
+			reward.Collect();
+		}
+	}
+
+	/// <summary>
 	/// The furthest chapter whose end reward is still to be collected and is at most
 	/// nStarsRemainingThreshold stars away (more than none). Main-map rewards belong to no streak
 	/// event, so nStreakEvent is always 0.

@@ -13,6 +13,24 @@ namespace GameTests
 	{
 		public static void Load(Hashtable oTestKeys)
 		{
+			Run(oTestKeys, () => GameConfig.Load());
+		}
+
+		// The game started by the host, as the player starts it, with these keys in its settings
+		// file: the file is as shipped again once the game has read it.
+		public static void StartGame(Hashtable oTestKeys)
+		{
+			string sFolder = Path.Combine(Path.GetTempPath(), "events-tests", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(sFolder);
+			Run(oTestKeys, () =>
+			{
+				Player.Host.Start(sFolder);
+				EngineLoop.Step(5);
+			});
+		}
+
+		private static void Run(Hashtable oTestKeys, Action oReadConfig)
+		{
 			string sPath = Path.Combine(AppContext.BaseDirectory, "Resources", GameConfig.SETTINGS_RESOURCE + ".json");
 			string sShipped = File.ReadAllText(sPath);
 			Hashtable oSettings = (Hashtable)ZMiniJSON.Decode(sShipped, ZMiniJSON.EJSONNumberDecoding.eDecodeAsDouble);
@@ -25,7 +43,7 @@ namespace GameTests
 			{
 				File.WriteAllText(sPath, ZMiniJSON.Encode(oSettings));
 				ForgetCachedSettings();
-				GameConfig.Load();
+				oReadConfig();
 			}
 			finally
 			{

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using UnityEngine;
+using MatchThree;
 using Xunit;
 
 namespace GameTests
@@ -201,6 +202,172 @@ namespace GameTests
 			EngineLoop.Step(3);
 
 			Assert.Equal("lives_now", zCurrentUser.instance.getString("RedeemedMicroEvents", string.Empty, UserDataStore.LocalAndServer));
+		}
+	
+
+
+		// The started game: the map is up and idle.
+		private static void WaitForMap()
+		{
+			ObstacleRound.Step(() => global::Game.Get != null && global::Game.Get.gameState == global::Game.eStates.map && Map.Get != null && global::Game.Get.queuedState == global::Game.eStates.none, 600);
+		}
+
+		// Level 1, picked on the map and won with the given star's score.
+		private static void WinLevelOne(int nStar)
+		{
+			Assert.True(Player.Host.Execute("click map point", TextWriter.Null));
+			ObstacleRound.Step(() => Puzzle.get != null && Puzzle.get.roundStarted, 600);
+			Puzzle puzzle = Puzzle.get;
+			puzzle.progressEvent.AdjustScore(puzzle.puzzleLevelData.puzzleLevel.m_StarScores[nStar]);
+			puzzle.CheckRoundOver();
+			WaitForMap();
+		}
+
+		private static int Hammers()
+		{
+			PowerupInventoryEvent.Inventory oInventory = PowerupInventoryEvent.instance.getInv(zFriendFlixUser.GiftTypes.Hammer, false);
+			return oInventory != null ? oInventory.count : 0;
+		}
+
+		// A swap whose match takes a piece that carries a collection badge, or null.
+		private static CBoardAnalyzer.CPotentialMatch MoveOntoABadge(Puzzle puzzle)
+		{
+			foreach (CBoardAnalyzer.CPotentialMatch pm in puzzle.MatchThree_GetBoardAnalyzer().GetPotentialMatches())
+			{
+				if (pm.m_bTap || pm.m_bMerge || pm.m_pBlocks == null)
+					continue;
+				foreach (CBoardAnalyzer.CMatchBlock block in pm.m_pBlocks)
+				{
+					foreach (BoardSpot bs in block.ToList(puzzle))
+					{
+						// The block's spots are those after the swap: the two swapped pieces trade places.
+						CRPair cr = bs.coordinates == pm.m_crTo ? pm.m_crFrom : bs.coordinates == pm.m_crFrom ? pm.m_crTo : bs.coordinates;
+						PuzzlePiece pp = puzzle.GetBoardSpot(cr).puzzlePiece;
+						if (pp != null && pp.GetComponentInChildren<CustomCollectionItemBadge>() != null)
+							return pm;
+					}
+				}
+			}
+			return null;
+		}
+
+		[Fact]
+		public void WinningALevelOfACollectionEventFillsItsTierAndGrantsTheTierRewardOnce()
+		{
+			Hashtable oBadge = new Hashtable { { "puzzlePieceBadgePrefab", "GameEvent/CollectionBadge" }, { "value", 4.0 }, { "weight", 1.0 } };
+			LiveEventConfig.StartGame(new Hashtable
+			{
+				{ "GameEventSpring", new Hashtable
+					{
+						{ "Data", new Hashtable { { "Name", "Spring" }, { "EventType", "Collection" }, { "AlwaysActiveWhenAvailable", true }, { "StartDate", LiveEventConfig.Local(TimeSpan.FromDays(-1)) }, { "EndDate", LiveEventConfig.Local(TimeSpan.FromDays(2)) } } },
+						{ "Rewards", new Hashtable { { "rewardList", new ArrayList
+							{
+								new Hashtable { { "rewardID", "tier1" }, { "gifts", new ArrayList { new Hashtable { { "gift", "hammer" }, { "quantity", 2.0 } } } } },
+								new Hashtable { { "rewardID", "tier2" }, { "gifts", new ArrayList { new Hashtable { { "gift", "hammer" }, { "quantity", 5.0 } } } } },
+							} } } },
+						{ "Collection", new Hashtable
+							{
+								{ "dropDataList", new ArrayList { new Hashtable { { "dropDataID", "flower" }, { "fallbackSimpleDropRate", 1.0 }, { "fallbackExpectedCreateAmount", 1.0 }, { "valueData", new ArrayList { oBadge } } } } },
+								{ "tierList", new ArrayList
+									{
+										new Hashtable { { "requiredCollectibleAmount", 3.0 }, { "customRewardID", "tier1" }, { "dropDataID", "flower" } },
+										new Hashtable { { "requiredCollectibleAmount", 1000.0 }, { "customRewardID", "tier2" }, { "dropDataID", "flower" } },
+									}
+								},
+							}
+						},
+					}
+				},
+			});
+			UnityEngine.Random.InitState(1);
+			WaitForMap();
+			GameEvent oEvent = GameEventManager.get.activeEvent;
+			Assert.Same(GameEventManager.get.availableEvent, oEvent);
+			// The map's collection button shows while the event runs.
+			Assert.True(Map.Get.m_pMapHUDComponent.transform.Find("Collection").gameObject.activeSelf);
+			int nHammers = Hammers();
+
+			// Level 1 starts with a badge on a gem; matches are made until one takes a badge.
+			Assert.True(Player.Host.Execute("click map point", TextWriter.Null));
+			ObstacleRound.Step(() => Puzzle.get != null && Puzzle.get.roundStarted, 600);
+			ObstacleRound.Settle();
+			Puzzle puzzle = Puzzle.get;
+			CustomCollection.PuzzleDropData oDrops = oEvent.m_CustomCollection.GetPuzzleDropDataList()[0];
+			while (oDrops.numCollectedInPuzzle == 0 && !puzzle.isRoundOver)
+			{
+				ObstacleRound.Move(MoveOntoABadge(puzzle) ?? ObstacleRound.FindMove(bs => true));
+			}
+			int nCollected = oDrops.totalValueCollectedInPuzzle;
+			Assert.True(nCollected >= 4);
+			puzzle.progressEvent.AdjustScore(puzzle.puzzleLevelData.puzzleLevel.m_StarScores[0]);
+			puzzle.CheckRoundOver();
+			WaitForMap();
+
+			// The first tier is full, the rest spills into the second; the first tier's reward is given.
+			Assert.Equal(3, oEvent.m_Progress.collectionTierProgressList[0].itemsCollected);
+			Assert.Equal(nCollected - 3, oEvent.m_Progress.collectionTierProgressList[1].itemsCollected);
+			Assert.Equal(1, oEvent.m_Progress.collectionActiveIndex);
+			Assert.True(oEvent.m_Progress.rewards[0].collected);
+			Assert.False(oEvent.m_Progress.rewards[1].collected);
+			Assert.Equal(nHammers + 2, Hammers());
+
+			// Won again, the level adds nothing more: the first tier's reward is not given again.
+			WinLevelOne(0);
+			Assert.Equal(3, oEvent.m_Progress.collectionTierProgressList[0].itemsCollected);
+			Assert.Equal(nHammers + 2, Hammers());
+		}
+
+		[Fact]
+		public void ASaleInTheStartingConfigIsOfferedAndItsPurchaseIsRefusedUnpaid()
+		{
+			LiveEventConfig.StartGame(new Hashtable
+			{
+				{ "DynamicSalesRequiredLevel", 0.0 },
+				{ "DynamicSalesCurrentSale", Sale("spring_sale", TimeSpan.FromDays(-1), TimeSpan.FromDays(2)) },
+			});
+			WaitForMap();
+			DynamicSaleSystem.Sale oSale = DynamicSaleSystem.instance.GetCurrentAvailableSale();
+			Assert.NotNull(oSale);
+
+			bool? bPaid = null;
+			IAPManager.instance.purchaseIAP(oSale.Products[0], (bSuccess, nCents, eStatus) => bPaid = bSuccess);
+			ObstacleRound.Step(() => bPaid != null, 120);
+
+			Assert.False(bPaid.Value);
+			Assert.Same(oSale, DynamicSaleSystem.instance.GetCurrentAvailableSale());
+		}
+
+		[Fact]
+		public void AStarGatedMapRewardIsCollectedOnceItsChapterHasItsStars()
+		{
+			LiveEventConfig.StartGame(new Hashtable());
+			WaitForMap();
+			int nHammers = Hammers();
+			LevelMapReward oReward = MapRewards.instance.m_LevelRewards[0];
+
+			// Level 1 passed with one star: the chest at level 1 wants two in the chapter.
+			WinLevelOne(0);
+			EngineLoop.Step(40);
+			Assert.False(oReward.isCollected());
+			Assert.Null(UIGlobal.instance.topPopup());
+
+			// Level 1 played again for two stars: the chapter holds them, the map opens the chest and
+			// offers its gift.
+			WinLevelOne(1);
+			EngineLoop.Step(40);
+			Assert.True(oReward.isCollected());
+			Assert.True(Player.Host.Click("gift_collect"));
+			Assert.True(Player.Host.Click("gift_close"));
+			EngineLoop.Step(40);
+			Assert.Equal(nHammers + 2, Hammers());
+
+			// Back on the map once more, the chest stays collected and gives nothing more.
+			ZEventSystem.Raise(new GameRequestStateEvent(global::Game.eStates.map, global::Game.eStates.map));
+			EngineLoop.Step(2);
+			WaitForMap();
+			EngineLoop.Step(40);
+			Assert.Null(UIGlobal.instance.topPopup());
+			Assert.Equal(nHammers + 2, Hammers());
 		}
 	}
 }
