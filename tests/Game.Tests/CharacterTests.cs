@@ -128,7 +128,6 @@ namespace GameTests
 			global::Game.Get.RequestPuzzleState(ctx);
 			// The round's restaurant cast stands in the puzzle scene's set.
 			Step(() => global::Environment.get != null, 600);
-			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Characters/Restaurant"), global::Environment.get.transform, false);
 
 			Step(() => entered.Count > 0, 1200);
 			Actor customer = global::Environment.get.m_CustomerAnchor.GetComponentInChildren<Actor>();
