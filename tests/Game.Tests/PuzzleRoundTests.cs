@@ -120,6 +120,29 @@ namespace GameTests
 			Assert.False(global::Game.Get.puzzleRoundInProgress);
 		}
 
+		// The HUD's pause button opens the pause screen; resume closes it, and quit, once
+		// confirmed, gives up the round, which Game ends as failed and leaves for the map.
+		[Fact]
+		public void PauseResumeThenQuitFromTheHUDGivesUpTheRoundAndGoesBackToTheMap()
+		{
+			Puzzle puzzle = ObstacleRound.StartMain(0);
+			int nLives = global::Game.Get.progressTracking.life.lives;
+
+			Assert.True(Player.Host.Click("pause"));
+			Assert.True(UIGameHUD.get.isPaused);
+			Assert.True(Player.Host.Click("resume"));
+			Assert.False(UIGameHUD.get.isPaused);
+			Assert.False(puzzle.isRoundOver);
+
+			Assert.True(Player.Host.Click("pause"));
+			Assert.True(Player.Host.Click("quit"));
+			Assert.True(Player.Host.Click("quit_confirmed"));
+			Assert.True(puzzle.isRoundOver);
+			Assert.False(puzzle.progressEvent.goalAchieved);
+			ObstacleRound.Step(() => global::Game.Get.gameState == global::Game.eStates.map, 600);
+			Assert.Equal(nLives - 1, global::Game.Get.progressTracking.life.lives);
+		}
+
 		[Fact]
 		public void PotentialMovesFindTheBoardsOneMove()
 		{
