@@ -36,6 +36,12 @@ public class BoardExpansionManager : MonoBehaviour
 		foreach (PuzzleLevel.SwitchControl sc in Puzzle.get.puzzleLevelData.puzzleLevel.m_SwitchControls)
 		{
 			m_Expansions.Add(sc.m_Index);
+			// The piece on the switch's spot carries it: breaking the piece opens the expansion.
+			BoardSpot bs = Puzzle.get.GetBoardSpot(new CRPair(sc.m_Coords));
+			if (bs != null && bs.puzzlePiece != null)
+			{
+				bs.puzzlePiece.gameObject.AddComponent<BoardExpandSwitch>().Setup(bs.puzzlePiece, sc.m_Index.ToString());
+			}
 		}
 	}
 
@@ -58,7 +64,7 @@ public class BoardExpansionManager : MonoBehaviour
 
 	bool Expand(int nIndex)
 	{
-		if (!m_Expansions.Contains(nIndex) || m_Triggered.Contains(nIndex))
+		if (!m_Expansions.Contains(nIndex) || m_Triggered.Contains(nIndex) || Puzzle.get == null || Puzzle.get.isRoundOver)
 			return false;
 		m_Triggered.Add(nIndex);
 		ZEventSystem.Raise(new PuzzleViewEvent(PuzzleViewEvent.actions.OverridePush_FullView));

@@ -1012,6 +1012,11 @@ public partial class Puzzle
 		{
 			--bs.m_Jelly;
 		}
+		// On a build-path level each spot a hit clears is laid with path.
+		if (followerManager != null)
+		{
+			bs.ForceAddPath();
+		}
 		if (bs.isOnCake)
 		{
 			bs.GetCake().Decorate(bs.coordinates);

@@ -1,0 +1,91 @@
+using System;
+using UnityEngine;
+using MatchThree;
+using Xunit;
+using Assert = Xunit.Assert;
+
+namespace GameTests
+{
+	// One level for each objective type (Resources/Levels/Obstacles), played through the game's
+	// start and the player's taps until its objective is met and the round is won.
+	[Collection("Engine")]
+	public class ObjectiveTests
+	{
+		static readonly CRPair ms_crCenter = new CRPair("2:2");
+
+		// Makes the first move the board offers whose match passes the test (any move when none
+		// does) until the objective is met; the round is then won.
+		static void PlayToGoal(Puzzle puzzle, Func<BoardSpot, bool> prefer)
+		{
+			Collectible collectible = puzzle.puzzleLevelData.collectibleManager.collectible;
+			Assert.False(collectible.complete);
+			while (!puzzle.isRoundOver)
+			{
+				CBoardAnalyzer.CPotentialMatch pm = ObstacleRound.FindMove(prefer) ?? ObstacleRound.FindMove(bs => true);
+				ObstacleRound.Move(pm);
+			}
+			Assert.True(collectible.complete);
+			Assert.True(puzzle.progressEvent.goalAchieved);
+			Assert.True(puzzle.movesEvent.movesLeft > 0);
+		}
+
+		[Fact]
+		public void TheItemUnderTheJellyIsRevealedByAMatchOnIt()
+		{
+			Puzzle puzzle = ObstacleRound.Start("Levels/Obstacles/BoardReveal");
+			BoardReveal hidden = Assert.Single(puzzle.m_pBoardRevealManager.m_pHiddenBoardReveals);
+			Assert.False(hidden.view.activeSelf);
+
+			PlayToGoal(puzzle, bs => bs.coordinates == ms_crCenter);
+
+			hidden = Assert.Single(puzzle.m_pBoardRevealManager.m_pRevealed);
+			Assert.True(hidden.view.activeSelf);
+			Assert.False(puzzle.GetBoardSpot(ms_crCenter).hasJelly);
+		}
+
+		[Fact]
+		public void TheBossIsBeatenByTheHitsOfTheMatchesMade()
+		{
+			Puzzle puzzle = ObstacleRound.Start("Levels/Obstacles/Boss");
+			PlayToGoal(puzzle, bs => true);
+
+			Assert.True(puzzle.m_pBossManager.beaten);
+			Assert.True(puzzle.m_pBossManager.IsMoveDone());
+		}
+
+		[Fact]
+		public void BreakingTheSwitchPieceOpensTheBoardExpansion()
+		{
+			Puzzle puzzle = ObstacleRound.Start("Levels/Obstacles/BoardExpansion");
+			Assert.NotNull(puzzle.GetBoardSpot(ms_crCenter).puzzlePiece.GetComponent<BoardExpandSwitch>());
+			PlayToGoal(puzzle, bs => bs.coordinates == ms_crCenter);
+
+			Assert.True(puzzle.m_pBoardExpansionManager.IsTriggered(0));
+		}
+
+		[Fact]
+		public void TheClimberClimbsWithTheMatchesNextToItAndJumpsOffTheTop()
+		{
+			Puzzle puzzle = ObstacleRound.Start("Levels/Obstacles/Climber");
+			Climber climber = Assert.Single(puzzle.climbers);
+			Assert.Equal(new CRPair("2:1"), climber.coordinates);
+
+			PlayToGoal(puzzle, bs => Climber.all.Count > 0 && Climber.all[0].IsOnOrNextTo(bs.coordinates));
+
+			Assert.Empty(Climber.all);
+		}
+
+		[Fact]
+		public void TheCustomerWalksOutOnceMatchesHaveLaidThePathToTheExit()
+		{
+			Puzzle puzzle = ObstacleRound.Start("Levels/Obstacles/BuildPath");
+			PathFollower follower = Assert.Single(puzzle.followers);
+			Assert.Equal(1, follower.hitsLeft);
+
+			PlayToGoal(puzzle, bs => !bs.hasPath);
+
+			Assert.True(puzzle.GetBoardSpot(new CRPair("1:5")).hasPath);
+			Assert.True(Assert.Single(puzzle.followers).done);
+		}
+	}
+}
