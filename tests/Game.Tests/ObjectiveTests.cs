@@ -87,5 +87,19 @@ namespace GameTests
 			Assert.True(puzzle.GetBoardSpot(new CRPair("1:5")).hasPath);
 			Assert.True(Assert.Single(puzzle.followers).done);
 		}
+
+		[Fact]
+		public void AMatchOnTheCakesCellDecoratesAndFinishesIt()
+		{
+			Puzzle puzzle = ObstacleRound.Start("Levels/Obstacles/Decorate");
+			Cake cake = Assert.Single(puzzle.cakes);
+			Assert.True(puzzle.GetBoardSpot(ms_crCenter).isOnCake);
+			Assert.Equal(1, cake.hitsLeft);
+
+			PlayToGoal(puzzle, bs => bs.coordinates == ms_crCenter);
+
+			Assert.Equal(0, cake.hitsLeft);
+			Assert.True(cake.transform.Find("Rose").gameObject.activeSelf);
+		}
 	}
 }
