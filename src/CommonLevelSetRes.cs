@@ -31,6 +31,7 @@ public class CommonLevelSetRes : ScriptableObject
 		Climber,
 		ClimberRope,
 		Dropper,
+		Walker,
 	}
 
 	public enum eComboPrefabTypes

@@ -60,7 +60,8 @@ public class PuzzlePieceWalker : MonoBehaviour
 	{
 		if (!m_bWalking)
 			return false;
-		bool bMoving = (piece != null && piece.IsMoving) || (m_ppSwapped != null && m_ppSwapped.IsMoving);
+		// A step glides both pieces to their spots (IsAnimatingTo); a fall moves them (IsMoving).
+		bool bMoving = (piece != null && (piece.IsMoving || piece.IsAnimatingTo)) || (m_ppSwapped != null && (m_ppSwapped.IsMoving || m_ppSwapped.IsAnimatingTo));
 		if (!bMoving)
 		{
 			m_bWalking = false;

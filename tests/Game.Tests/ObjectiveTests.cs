@@ -101,5 +101,23 @@ namespace GameTests
 			Assert.Equal(0, cake.hitsLeft);
 			Assert.True(cake.transform.Find("Rose").gameObject.activeSelf);
 		}
+
+		[Fact]
+		public void AWalkerWalksOnAfterAMoveStepsRightWithEachMoveAndCrossesTheBoard()
+		{
+			Puzzle puzzle = ObstacleRound.Start("Levels/Obstacles/Walker");
+			Assert.Equal(0, puzzle.walkerManager.CalcNumWalkers());
+
+			ObstacleRound.Move(ObstacleRound.FindMove(bs => true));
+			PuzzlePiece walker = puzzle.GetBoardSpot(new CRPair("0:2")).puzzlePiece;
+			Assert.True(walker.isWalker);
+			ObstacleRound.Move(ObstacleRound.FindMove(bs => true));
+			// One step right (a match below may also have let it fall).
+			Assert.Equal(1, walker.coordinates.col);
+
+			PlayToGoal(puzzle, bs => true);
+
+			Assert.True(walker == null);
+		}
 	}
 }
