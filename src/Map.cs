@@ -355,6 +355,10 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 			case "play":
 				TryPlaySelected(EOutOfLivesFlowSource.PlayButton);
 				break;
+			case "showchefshop":
+				ZEventSystem.Raise(new RequestRemoveCoinStoreEvent());
+				ZEventSystem.Raise(new GameRequestStateEvent(Game.eStates.chefshop, Game.eStates.map));
+				break;
 			case "map viral gate":
 				game.SetSelected(LevelInfo.GetLevelInfo(e.buttonZ.m_IntData));
 				ShowViralGatePopup();

@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+namespace GameTests
+{
+	// The chef shop as the player reaches it: the map's chef shop button, then the shop's own buttons;
+	// coins come out of the user's Parse wallet.
+	[Collection("Engine")]
+	public class ChefShopTests
+	{
+		static void Step(Func<bool> done, int nMaxFrames)
+		{
+			for (int i = 0; i < nMaxFrames && !done(); ++i)
+			{
+				EngineLoop.Step(1);
+			}
+			Assert.True(done(), "not reached in " + nMaxFrames + " frames");
+		}
+
+		static bool Settled()
+		{
+			return CParseWrapper.IsLoggedIn && !CParseWrapper.User.HasChanges && !CParseWrapper.instance.hasPendingWork;
+		}
+
+		static int WalletCoins()
+		{
+			int nCoins;
+			Assert.True(CParseWrapper.User.TryGetInt("Coins", out nCoins));
+			return nCoins;
+		}
+
+		[Fact]
+		public void BuyingAnOutfitWithEnoughCoinsOwnsAndEquipsItWithTooFewItIsRefused()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "chefshop-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			zUserManager.Reset();
+			Player.Host.Start(folder);
+			Step(() => global::Game.Get.gameState == global::Game.eStates.map && Settled(), 600);
+			zFriendFlixUser.acceptGift(zFriendFlixUser.GiftTypes.Coins, 100, false, "Test");
+			Step(Settled, 600);
+
+			Assert.True(Player.Host.Execute("click showchefshop", TextWriter.Null));
+			Step(() => global::Game.Get.gameState == global::Game.eStates.chefshop, 60);
+			// The shop holds input while its first-visit help would open.
+			EngineLoop.Step(30);
+			ChefShopManager.ChefOutfit gourmet = ChefShopManager.Get.GetOutfit("gourmet");
+			Assert.Equal("+" + gourmet.DailyBonus, GameObject.Find("Outfit/DailyBonus").GetComponent<UILabel>().text);
+
+			// The outfit costs 150: with 100 the wallet refuses and nothing changes.
+			Assert.True(Player.Host.Execute("click confirmBuyCharacter", TextWriter.Null));
+			Step(Settled, 600);
+			EngineLoop.Step(10);
+			Assert.False(zFriendFlixUser.OwnsChefOutfit(zCurrentUser.instance, gourmet.m_Identifier));
+			Assert.Equal(100, WalletCoins());
+			Assert.NotNull(GameObject.Find("ChefShop/Buy"));
+
+			zFriendFlixUser.acceptGift(zFriendFlixUser.GiftTypes.Coins, 100, false, "Test");
+			Step(Settled, 600);
+			Assert.True(Player.Host.Execute("click confirmBuyCharacter", TextWriter.Null));
+			Step(() => zFriendFlixUser.OwnsChefOutfit(zCurrentUser.instance, gourmet.m_Identifier) && Settled(), 600);
+			// The hearts and the coin bonus fly to the totals.
+			EngineLoop.Step(120);
+
+			int nOutfit, nVariation;
+			zFriendFlixUser.GetEquippedOutfit(zCurrentUser.instance, out nOutfit, out nVariation);
+			Assert.Equal(gourmet.m_Identifier, nOutfit);
+			Assert.Equal(50, WalletCoins());
+			Assert.Null(GameObject.Find("ChefShop/Buy"));
+			Assert.NotNull(GameObject.Find("ChefShop/Equip"));
+			Assert.Equal((gourmet.DailyBonus).ToString(), GameObject.Find("Total/DailyBonus").GetComponent<UILabel>().text);
+		}
+	}
+}
