@@ -11,12 +11,18 @@ namespace GameTests
 	[Collection("Engine")]
 	public class CharacterTests
 	{
-		static void StartGame()
+		static string StartGame(string folder = null)
 		{
-			string folder = Path.Combine(Path.GetTempPath(), "chars-tests-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
+			if (folder == null)
+			{
+				folder = Path.Combine(Path.GetTempPath(), "chars-tests-" + Guid.NewGuid().ToString("N"));
+				Directory.CreateDirectory(folder);
+			}
+			// A new run: no user of an earlier run is still loaded.
+			zUserManager.Reset();
 			Player.Host.Start(folder);
 			Step(() => global::Game.Get != null && global::Game.Get.gameState == global::Game.eStates.map, 600);
+			return folder;
 		}
 
 		static void Step(Func<bool> done, int nMaxFrames)
@@ -99,19 +105,34 @@ namespace GameTests
 		}
 
 		[Fact]
-		public void TheLastLevelsCutscenePlaysItsStepsToTheEndAndTheMapFollows()
+		public void WinningTheChaptersLastLevelPlaysItsCutsceneBeforeTheMap()
 		{
-			StartGame();
-			LevelCutscenes cutscenes = LevelCutscenes.Get;
-			Assert.NotNull(cutscenes.EnqueueLevelCutscene(0, 2, eLevelCutsceneType.Outro));
+			// A player who has won levels 1 and 2 comes back and plays level 3, the chapter's last.
+			string folder = StartGame();
+			global::Game.Get.progressTracking.RecordResult(0, 1, 100);
+			global::Game.Get.progressTracking.RecordResult(1, 1, 100);
+			StartGame(folder);
+			global::Game game = global::Game.Get;
+			Assert.True(Player.Host.Execute("click play", TextWriter.Null));
+			Step(() => Puzzle.get != null && Puzzle.get.roundStarted, 600);
+			Assert.Equal(2, game.selectedLevelIndex);
+			List<GameStateEvent> states = Record<GameStateEvent>();
 			List<AnimatorEvent> steps = Record<AnimatorEvent>();
 
-			cutscenes.LaunchQueuedCutscene();
-			Step(() => global::Game.Get.gameState == global::Game.eStates.queued_cutscene, 10);
-			Step(() => global::Game.Get.gameState == global::Game.eStates.map, (int)(6f / EngineLoop.FrameTime));
+			// Level 3 asks for three eggs: the eggs the baskets take are counted, and the round sees
+			// its goal met.
+			Puzzle puzzle = Puzzle.get;
+			Collectible eggs = puzzle.puzzleLevelData.collectibleManager.collectible;
+			Assert.Equal(3, eggs.Collect(Collectible.SpecialCaseCollectible.Dropper, 3));
+			puzzle.CheckRoundOver();
+			Step(() => game.gameState == global::Game.eStates.outro_cutscene, 600);
+			Assert.NotNull(GameObject.Find("Chapter1End/Scene/Chef"));
+			Step(() => game.gameState == global::Game.eStates.map && Map.Get != null, (int)(8f / EngineLoop.FrameTime));
 
+			Assert.Equal(new[] { global::Game.eStates.outro_cutscene, global::Game.eStates.map }, states.ConvertAll(e => e.state).ToArray());
 			Assert.Equal(new[] { "ChefEnters", "SousChefWaves", "CutsceneEnd" }, steps.FindAll(e => e.gameObject.name == "Scene").ConvertAll(e => e.animatorEvent).ToArray());
-			Assert.False(cutscenes.HasQueuedCutscene());
+			Assert.False(LevelCutscenes.Get.HasQueuedCutscene());
+			Assert.Equal(1, game.progressTracking.GetLevel(2).progress.stars);
 		}
 
 		[Fact]
