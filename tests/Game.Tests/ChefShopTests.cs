@@ -70,7 +70,13 @@ namespace GameTests
 			Assert.Equal(50, WalletCoins());
 			Assert.Null(GameObject.Find("ChefShop/Buy"));
 			Assert.NotNull(GameObject.Find("ChefShop/Equip"));
-			Assert.Equal((gourmet.DailyBonus).ToString(), GameObject.Find("Total/DailyBonus").GetComponent<UILabel>().text);
+			Assert.Equal(gourmet.DailyBonus.ToString(), GameObject.Find("Total/DailyBonus").GetComponent<UILabel>().text);
+			// The outfit's preview chef cheers; the player's chef is built in the outfit from now on.
+			Chef preview = GameObject.Find("Slot2/pf_local_friend_avatar/position01").GetComponentInChildren<Chef>();
+			Assert.Equal("pf_chef_gourmet_a(Clone)", preview.name);
+			Assert.True(preview.GetAnimator().GetBool("Cheer"));
+			GameObject restaurant = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Characters/Restaurant"));
+			Assert.Equal("pf_chef_gourmet_a(Clone)", restaurant.GetComponentInChildren<ChefBuilder>().chef.name);
 		}
 	}
 }
