@@ -28,8 +28,38 @@ public class GameEventManager : MonoBehaviour
 		m_EventBank = new ZEventBank(
 			ZEventBank.Listener<ZAssetBundleManifestUpdateStart>(OnManifestUpdateStart),
 			ZEventBank.Listener<ZAssetBundleManifestUpdateComplete>(OnManifestUpdateComplete),
-			ZEventBank.Listener<GameConfigUpdatedEvent>(OnGameConfigUpdatedEvent)
+			ZEventBank.Listener<GameConfigUpdatedEvent>(OnGameConfigUpdatedEvent),
+			ZEventBank.Listener<PuzzleRoundOverEvent>(OnPuzzleRoundOverEvent)
 		);
+	}
+
+	/// <summary>
+	/// An event level's result goes into its event's progress: a pass records its stars and score,
+	/// a loss costs a life and, when the event's progression says so, starts the event over.
+	/// </summary>
+	private void OnPuzzleRoundOverEvent(PuzzleRoundOverEvent e)
+	{
+		PuzzleContext context = Game.Get != null ? Game.Get.puzzleContext : null;
+		if (e.puzzle == null || context == null || context.activeEvent == null || context.activeCustomLevelInfo == null || context.customLevelProgress == null)
+		{
+			return;
+		}
+		GameEvent evt = context.activeEvent;
+		PuzzleProgressEvent progress = e.puzzle.progressEvent;
+		Debug.Log("GameEvent: " + evt.m_Data.m_Name + " level " + (context.activeCustomLevelInfo.levelIndex + 1) + (progress.goalAchieved ? " passed with " + Mathf.Max(1, progress.stars) + " stars, score " : " failed, score ") + progress.score);
+		if (progress.goalAchieved)
+		{
+			context.customLevelProgress[context.activeCustomLevelInfo.levelIndex].Record(Mathf.Max(1, progress.stars), progress.score);
+		}
+		else
+		{
+			Game.Get.progressTracking.life.LostLife("FailEventLevel");
+			if (evt.m_CustomProgression != null && evt.m_CustomProgression.resetProgressOnLoss)
+			{
+				evt.m_Progress.needsReset = true;
+			}
+		}
+		evt.SaveProgress();
 	}
 
 	private void OnManifestUpdateStart(ZAssetBundleManifestUpdateStart e)

@@ -360,6 +360,9 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 				ZEventSystem.Raise(new RequestRemoveCoinStoreEvent());
 				ZEventSystem.Raise(new GameRequestStateEvent(Game.eStates.chefshop, Game.eStates.map));
 				break;
+			case "gameevent":
+				ZEventSystem.Raise(new GameRequestStateEvent(Game.eStates.gameevent, Game.eStates.map));
+				break;
 			case "map viral gate":
 				game.SetSelected(LevelInfo.GetLevelInfo(e.buttonZ.m_IntData));
 				ShowViralGatePopup();

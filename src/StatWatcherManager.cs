@@ -10,6 +10,28 @@ public class StatWatcherManager
 	private static StatWatcherManager ms_Instance;
 
 	private Dictionary<Stat.StatType, StatWatcher> m_Watchers = new Dictionary<Stat.StatType, StatWatcher>();
+	private ZEventBank m_EventBank;
+
+	// The puzzle's own events feed the gem stats.
+	private StatWatcherManager()
+	{
+		m_EventBank = new ZEventBank(ZEventBank.Listener<PuzzlePieceDestroyed>(OnPuzzlePieceDestroyed));
+	}
+
+	/// <summary>
+	/// A gem taken off the board in play counts as any gem and as its own colour; pieces replaced,
+	/// leaving silently or torn down with the board (they are not dying) do not count.
+	/// </summary>
+	private void OnPuzzlePieceDestroyed(PuzzlePieceDestroyed e)
+	{
+		PuzzlePiece pp = e.pp;
+		if (pp == null || !pp.isDying || e.type == PuzzlePieceDestroyed.types.replaced || pp.m_DieMode == PuzzlePiece.eDieModes.silent || pp.m_MatchingPieceType == PuzzlePiece.eMatchingPieceType.none)
+		{
+			return;
+		}
+		ReportStat(Stat.StatType.CollectAnyGem, 1);
+		ReportStat(Stat.StatType.CollectSingleGem, 1, 0, pp.m_MatchingPieceType.ToString());
+	}
 
 	public static StatWatcherManager instance
 	{

@@ -8,7 +8,7 @@ namespace GameTests
 {
 	// The live-event tests' remote config: the shipped settings file with the test's own keys added,
 	// as the config server would send them. The file is put back as shipped once GameConfig has
-	// read it, so the shipped config (live ops off) is what every other test sees.
+	// read it, so the shipped config is what every other test sees.
 	internal static class LiveEventConfig
 	{
 		public static void Load(Hashtable oTestKeys)
@@ -36,7 +36,15 @@ namespace GameTests
 			Hashtable oSettings = (Hashtable)ZMiniJSON.Decode(sShipped, ZMiniJSON.EJSONNumberDecoding.eDecodeAsDouble);
 			foreach (DictionaryEntry oEntry in oTestKeys)
 			{
-				oSettings[oEntry.Key] = oEntry.Value;
+				// A key given as null is taken out of the shipped settings.
+				if (oEntry.Value == null)
+				{
+					oSettings.Remove(oEntry.Key);
+				}
+				else
+				{
+					oSettings[oEntry.Key] = oEntry.Value;
+				}
 			}
 
 			try
@@ -50,6 +58,20 @@ namespace GameTests
 				File.WriteAllText(sPath, sShipped);
 				ForgetCachedSettings();
 			}
+		}
+
+		// The test's keys with the shipped game events taken out, for tests that set up their own.
+		public static Hashtable WithoutShippedEvents(Hashtable oTestKeys)
+		{
+			string sShipped = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", GameConfig.SETTINGS_RESOURCE + ".json"));
+			foreach (DictionaryEntry oEntry in (Hashtable)ZMiniJSON.Decode(sShipped, ZMiniJSON.EJSONNumberDecoding.eDecodeAsDouble))
+			{
+				if (((string)oEntry.Key).StartsWith("GameEvent", StringComparison.Ordinal) && !oTestKeys.ContainsKey(oEntry.Key))
+				{
+					oTestKeys[oEntry.Key] = null;
+				}
+			}
+			return oTestKeys;
 		}
 
 		// Dates as the live-ops config writes them: device local time, or UTC for the sales.

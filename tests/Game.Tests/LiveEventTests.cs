@@ -47,13 +47,13 @@ namespace GameTests
 		public void AGameEventIsAvailableOnlyInsideItsDatesAndAtItsLevelAndAnnouncedBefore()
 		{
 			new GameObject("Systems").AddComponent<GameEventManager>();
-			LiveEventConfig.Load(new Hashtable
+			LiveEventConfig.Load(LiveEventConfig.WithoutShippedEvents(new Hashtable
 			{
 				{ "GameEventNow", GameEventEntry("Now", TimeSpan.FromDays(-1), TimeSpan.FromDays(2)) },
 				{ "GameEventSoon", GameEventEntry("Soon", TimeSpan.FromDays(1), TimeSpan.FromDays(3), 0, TimeSpan.FromDays(-1)) },
 				{ "GameEventOver", GameEventEntry("Over", TimeSpan.FromDays(-5), TimeSpan.FromDays(-1)) },
 				{ "GameEventHighLevel", GameEventEntry("HighLevel", TimeSpan.FromDays(-1), TimeSpan.FromDays(2), 100000) },
-			});
+			}));
 
 			Assert.Equal(4, GameEventManager.get.events.Count);
 			Assert.True(FindEvent("Now").IsAvailable(true));
