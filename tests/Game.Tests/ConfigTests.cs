@@ -46,7 +46,7 @@ namespace GameTests
 			Assert.Equal(new[] { "MaxLives", "MinFails", "NewFlow", "SuccessThroughMessages", "WaitHours" }, new SortedSet<string>(oSet.Keys));
 			Assert.Equal("-1", oSet["MaxLives"]);
 			Assert.Equal("false", oSet["NewFlow"]);
-			Assert.Empty(GameConfig.GetPrefixSet("GameEvent"));
+			Assert.Equal(new[] { "Collection", "Streak" }, new SortedSet<string>(GameConfig.GetPrefixSet("GameEvent").Keys));
 		}
 
 		[Fact]
