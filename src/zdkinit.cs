@@ -104,6 +104,7 @@ public class zdkinit : MonoBehaviour
 		backend = new BackendServer();
 		m_Client = new BackendServiceClient(backend);
 		FriendsServer.Install(new FriendsServer(backend, System.IO.Path.Combine(Application.persistentDataPath, "WellezoBackend")));
+		RenrobexBackend.RenrobexNotifications.Install();
 
 		PlayerPrefsPreferences oPreferences = new PlayerPrefsPreferences();
 		ServicesCommonPackage oCommon = new ServicesCommonPackage(new ServicesSettings(m_WellezoAppId), m_Client);
