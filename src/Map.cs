@@ -291,12 +291,10 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 		return levelInfo != null;
 	}
 
-	// Friends' places on the map come from the friends server, which the main map does not ask.
+	// Friends' places on the map come from the friends server (zFriendFlixFriendDataManager.crSyncFriends).
 	public bool MapNodeFriendProgressCallback(int nLevelIndex, out zUser friend, out bool bMultiple)
 	{
-		friend = null;
-		bMultiple = false;
-		return false;
+		return zFriendFlixFriendDataManager.instance.FindFriendAtLevel(nLevelIndex, out friend, out bMultiple);
 	}
 
 	public bool MapNodeHasCharacteristic(int nLevelIndex, MapNode.NodeCharacteristic characteristic)

@@ -28,6 +28,14 @@ public class zFriendFlixFriendDataManager
 		}
 	}
 
+	/// <summary>
+	/// Forgets the friends and any sync under way, with the users (zUserManager.Reset).
+	/// </summary>
+	public static void Reset()
+	{
+		ms_Instance = null;
+	}
+
 	public List<zUser> friends
 	{
 		get { return m_Friends; }
@@ -105,16 +113,46 @@ public class zFriendFlixFriendDataManager
 	}
 
 	/// <summary>
-	/// Asks the friends server for the friends' last completed levels; its answer maps each friend's
-	/// player id to a level index.
+	/// The friend whose last completed level this is; bMultiple tells whether more than one is there.
+	/// </summary>
+	public bool FindFriendAtLevel(int nLevelIndex, out zUser friend, out bool bMultiple)
+	{
+		List<zUser> oThere = m_Friends.FindAll(f => f.getInt(LAST_COMPLETED_LEVEL_KEY, -1, UserDataStore.Local) == nLevelIndex);
+		friend = oThere.Count > 0 ? oThere[0] : null;
+		bMultiple = oThere.Count > 1;
+		return friend != null;
+	}
+
+	/// <summary>
+	/// After a Facebook login: the friends Facebook lists become users, their Facebook ids are
+	/// mapped to the zids the friends server knows them by, and the friends server gives each one's
+	/// last completed level (its answer lists the friends past level 0 with their level). The map
+	/// nodes show them once SyncResultEvent is raised.
 	/// </summary>
 	public IEnumerator crSyncFriends()
 	{
-		if (m_bSyncing || m_Friends.Count == 0)
+		if (m_bSyncing || !ZFacebook.IsLoggedIn)
 		{
 			yield break;
 		}
 		m_bSyncing = true;
+		ZFacebook.GetFriends(delegate (List<Dictionary<string, object>> oList)
+		{
+			foreach (Dictionary<string, object> oFriend in oList ?? new List<Dictionary<string, object>>())
+			{
+				CreateUser(oFriend["id"] as string, oFriend.ContainsKey("first_name") ? oFriend["first_name"] as string : null, null, true);
+			}
+		});
+		List<string> oMissing = m_Friends.ConvertAll(f => f.getString(zUser.data.FacebookId)).FindAll(s => dravalinUtils.getZid(s, false) == null);
+		if (oMissing.Count > 0 && zdkinit.instance != null)
+		{
+			zdkinit.instance.MapFacebookIds(oMissing);
+			float fWaitUntil = Time.realtimeSinceStartup + 10f;
+			while (oMissing.Exists(s => dravalinUtils.getZid(s, false) == null) && Time.realtimeSinceStartup < fWaitUntil)
+			{
+				yield return null;
+			}
+		}
 		Dictionary<string, zUser> oByPid = new Dictionary<string, zUser>();
 		ArrayList oPids = new ArrayList();
 		foreach (zUser oFriend in m_Friends)
@@ -126,24 +164,29 @@ public class zFriendFlixFriendDataManager
 				oPids.Add(sPid);
 			}
 		}
-		ZGameServer.ZOperation oOp = ZGameServer.GetFriendsLastCompletedLevel(oPids, zFriendFlixUser.lastCompletedLevelIndex, oPids.Count, GetKeyForCurrentChapterSet());
+		ZGameServer.ZOperation oOp = ZGameServer.GetFriendsLastCompletedLevel(oPids, 0, oPids.Count, GetKeyForCurrentChapterSet());
 		while (!oOp.IsDone)
 		{
 			yield return null;
 		}
-		Hashtable oLevels = oOp.Error == null ? oOp.Result as Hashtable : null;
-		if (oLevels != null)
+		Hashtable oAnswer = oOp.Error == null ? oOp.Result as Hashtable : null;
+		if (oAnswer != null && oAnswer["Friends"] is ArrayList)
 		{
-			foreach (DictionaryEntry e in oLevels)
+			foreach (zUser oFriend in m_Friends)
+			{
+				oFriend.deleteKey(LAST_COMPLETED_LEVEL_KEY, UserDataStore.Local);
+			}
+			foreach (Hashtable oEntry in (ArrayList)oAnswer["Friends"])
 			{
 				zUser oFriend;
-				if (e.Value != null && oByPid.TryGetValue(e.Key.ToString(), out oFriend))
+				if (oEntry["Pid"] != null && oByPid.TryGetValue(oEntry["Pid"].ToString(), out oFriend))
 				{
-					oFriend.setInt(LAST_COMPLETED_LEVEL_KEY, zUser.getInt(e.Value), UserDataStore.Local);
+					oFriend.setInt(LAST_COMPLETED_LEVEL_KEY, zUser.getInt(oEntry["Level"]), UserDataStore.Local);
 				}
 			}
 			zUserManager.instance.saveUsers();
 		}
 		m_bSyncing = false;
+		ZEventSystem.Raise(new SyncResultEvent());
 	}
 }

@@ -30,6 +30,7 @@ public class zUserManager
 	public static void Reset()
 	{
 		ms_Instance = null;
+		zFriendFlixFriendDataManager.Reset();
 	}
 
 	public zCurrentUser currentUser

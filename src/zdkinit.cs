@@ -258,6 +258,7 @@ public class zdkinit : MonoBehaviour
 			if (oChannel.Snid == Snid.Facebook)
 			{
 				m_FacebookZids[oChannel.Session.Snuid.ToString()] = oChannel.Session.Zid.ToString();
+				StartCoroutine(zFriendFlixFriendDataManager.instance.crSyncFriends());
 			}
 			ZEventSystem.Raise(new DRAVALINUserZidAvailableEvent(oChannel.Session.Zid, oChannel.Snid == Snid.Facebook));
 		}

@@ -3,7 +3,8 @@
 // friendships, tokens and requests in memory and in a file under Application.persistentDataPath,
 // so a later run finds them again. Asked to log in, it logs in this device's user, made on first
 // use; a new device user is made friends with the users the FacebookFriends resource names (a
-// JSON list of names: people who play the game too).
+// JSON list of names, or of objects with a name: people who play the game too; the friends-server
+// stand-in holds the high scores an object gives, by chapter set).
 // Nothing leaves the process.
 using System;
 using System.Collections;
@@ -68,7 +69,7 @@ namespace FacebookBackend
 					{
 						foreach (object oName in oNames)
 						{
-							string sName = oName as string;
+							string sName = oName is Hashtable ? ((Hashtable)oName)["name"] as string : oName as string;
 							if (!string.IsNullOrEmpty(sName))
 							{
 								MakeFriends(m_DeviceUserId, AddUser(sName, sName.Split(' ')[0]));
@@ -277,6 +278,19 @@ namespace FacebookBackend
 				}
 			}
 			return false;
+		}
+
+		// The ids of a user's friends (none for an unknown user).
+		public List<string> FriendsOf(string sUserId)
+		{
+			ArrayList oIds = FriendIds(sUserId);
+			return oIds != null ? new List<string>((string[])oIds.ToArray(typeof(string))) : new List<string>();
+		}
+
+		public string NameOf(string sUserId)
+		{
+			Hashtable oUser = m_Users[sUserId] as Hashtable;
+			return oUser != null ? oUser["name"] as string : null;
 		}
 
 		ArrayList FriendIds(string sUserId)

@@ -4,12 +4,14 @@
 // stand-in) and a pid; it answers friends' high scores, level progress, event progress, random
 // friends with heads, friends past a level, and records TrackUser calls, all from the state it
 // keeps: the high scores each player posts with FriendsHighScores, the Facebook id each player
-// tracks, and the event progress recorded for each player. State lives in memory and in a file
+// tracks, and the event progress recorded for each player; the device's Facebook friends that the
+// FacebookFriends resource gives scores to are players too. State lives in memory and in a file
 // under the back end's folder. Nothing leaves the process.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 using WellezoBackend;
@@ -26,6 +28,7 @@ namespace FriendsServerBackend
 		readonly BackendServer m_Backend;
 		readonly string m_StatePath;
 		readonly System.Random m_Random = new System.Random();
+		bool m_bSeeded;
 		Hashtable m_Players = new Hashtable();
 
 		public FriendsServer(BackendServer oBackend, string sFolder)
@@ -91,6 +94,7 @@ namespace FriendsServerBackend
 				sError = "400 Bad Request";
 				return null;
 			}
+			SeedFacebookFriends();
 			ArrayList oFriends = oParams["friend_pids"] as ArrayList ?? new ArrayList();
 			string sSet = oParams["chapter_set_key_suffix"] as string ?? string.Empty;
 			Hashtable oAnswer;
@@ -127,6 +131,34 @@ namespace FriendsServerBackend
 			}
 			Save();
 			return ZMiniJSON.Encode(oAnswer);
+		}
+
+		// The device's Facebook friends who play too (the FacebookFriends resource gives their high
+		// scores) are players here once: each under the zid the back end maps its Facebook id to,
+		// which is its pid, with its Facebook id tracked.
+		void SeedFacebookFriends()
+		{
+			if (m_bSeeded)
+			{
+				return;
+			}
+			m_bSeeded = true;
+			TextAsset oResource = Resources.Load<TextAsset>("FacebookFriends");
+			ArrayList oEntries = oResource != null ? ZMiniJSON.Decode(oResource.text, ZMiniJSON.EJSONNumberDecoding.eDecodeAsInt) as ArrayList : null;
+			FacebookBackend.FacebookServer oFacebook = FacebookBackend.FacebookServer.instance;
+			foreach (string sFriend in oFacebook.FriendsOf(oFacebook.deviceUserId))
+			{
+				Hashtable oEntry = oEntries != null ? oEntries.ToArray().FirstOrDefault(e => e is Hashtable && (string)((Hashtable)e)["name"] == oFacebook.NameOf(sFriend)) as Hashtable : null;
+				BackendResponse oMapped = m_Backend.Handle("POST", "zids/map", "{\"fromNetwork\":1,\"uids\":[\"" + sFriend + "\"]}", null);
+				Hashtable oZids = oMapped.m_Status == 200 ? ZMiniJSON.Decode(oMapped.m_Text, ZMiniJSON.EJSONNumberDecoding.eDecodeAsInt) as Hashtable : null;
+				string sPid = oZids != null && oZids[sFriend] is Hashtable ? ((Hashtable)oZids[sFriend])["18"] as string : null;
+				if (oEntry == null || !(oEntry["scores"] is Hashtable) || sPid == null || Player(sPid).ContainsKey("fbid"))
+				{
+					continue;
+				}
+				Player(sPid)["fbid"] = sFriend;
+				Player(sPid)["scores"] = oEntry["scores"];
+			}
 		}
 
 		// Stores the player's scores (one a level, 0 for a level not won), then gives, for each

@@ -155,6 +155,38 @@ namespace GameTests
 			Assert.Equal(3400.0, oScore["Score"]);
 		}
 
+		// From the game's start: a Facebook login brings the friends Facebook holds, the friends
+		// server gives their progress, and each friend with some shows on the node of the last level
+		// they completed.
+		[Fact]
+		public void AFacebookLoginPutsTheFriendsOnTheMapAtTheirLastCompletedLevels()
+		{
+			zUserManager.Reset();
+			Player.Host.Start(Application.persistentDataPath);
+			RunUntil(() => dravalinUtils.IsOnline);
+
+			zdkinit.instance.ConnectFacebook();
+			List<SyncResultEvent> oSyncs = new List<SyncResultEvent>();
+			ZEventSystem.EventDelegate<SyncResultEvent> onSync = e => oSyncs.Add(e);
+			ZEventSystem.AddListener(onSync);
+			RunUntil(() => oSyncs.Count > 0);
+			ZEventSystem.RemoveListener(onSync);
+
+			Dictionary<int, string> oShown = new Dictionary<int, string>();
+			foreach (GameObject oRoot in EngineLoop.RootObjects())
+			{
+				foreach (MapNode oNode in oRoot.GetComponentsInChildren<MapNode>(false))
+				{
+					zUser oFriend = oNode.GetComponent<UIFacebookFriend>().user;
+					if (oFriend != null)
+					{
+						oShown[oNode.levelIndex] = oFriend.getString(zUser.data.FirstName);
+					}
+				}
+			}
+			Assert.Equal(new Dictionary<int, string> { { 1, "Ben" }, { 2, "Ana" } }, oShown);
+		}
+
 		[Fact]
 		public void GooglePlayGamesSignsInAndKeepsTheBestScore()
 		{
