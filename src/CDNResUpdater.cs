@@ -25,7 +25,8 @@ public class CDNResUpdater : MonoBehaviour
 
     private void Start()
     {
-        m_UpdateRoutine = StartCoroutine(crCheckForUpdates());
+        // The manifest update at the game's start may have begun the scan already.
+        m_UpdateRoutine = m_UpdateRoutine ?? StartCoroutine(crCheckForUpdates());
     }
 
     private void OnEnable()

@@ -128,15 +128,20 @@ public static class ZAssetBundleSystem
 		{
 			return false;
 		}
-		ms_oLoaded.Add(sBundle);
+		if (ms_oLoaded.Add(sBundle))
+		{
+			Debug.Log("ZAssetBundleSystem: loaded bundle \"" + sBundle + "\"");
+		}
 		return true;
 	}
 
 	/// <summary>
-	/// True once the bundle has been downloaded and can be loaded.
+	/// True once the bundle (of a bundle name or "bundle/object" path) has been downloaded and can
+	/// be loaded.
 	/// </summary>
-	public static bool IsFetched(string sBundle)
+	public static bool IsFetched(string sName)
 	{
+		string sBundle = BundleOf(sName);
 		EnsureManifest();
 		return sBundle != null && ms_oManifest.Contains(sBundle) && IsCached(sBundle);
 	}
@@ -171,7 +176,8 @@ public static class ZAssetBundleSystem
 		{
 			return null;
 		}
-		string sObject = sName.Length > sBundle.Length ? sName.Substring(sBundle.Length + 1) : sBundle;
+		int nSlash = sName.IndexOf('/');
+		string sObject = nSlash < 0 ? sBundle : sName.Substring(nSlash + 1);
 		return Resources.Load(CDN_FOLDER + "/" + sBundle + "/" + sObject);
 	}
 
@@ -210,6 +216,8 @@ public static class ZAssetBundleSystem
 		{
 			return null;
 		}
+		// The game's "@bundle/object" paths name the same bundle.
+		sName = sName.TrimStart('@');
 		int nSlash = sName.IndexOf('/');
 		return nSlash < 0 ? sName : sName.Substring(0, nSlash);
 	}

@@ -81,5 +81,24 @@ namespace GameTests
 				ZEventSystem.RemoveListener(oListener);
 			}
 		}
+
+		// From the game's start the bundles the config names come from the CDN stand-in (a folder of
+		// Resources/AssetBundles each) and load; the game then asks whether one is fetched by the
+		// paths of its objects ("bundle/object" in BoardEntryLookup, "@bundle/object" in BodyPool).
+		[Fact]
+		public void TheConfigsBundlesAreFetchedAtTheStartAndKnownByTheirObjectsPaths()
+		{
+			zUserManager.Reset();
+			Player.Host.Start(Application.persistentDataPath);
+			EngineLoop.Step(60);
+
+			foreach (string sKey in new[] { "CharactersAssetBundle", "BoardEntryAssetBundle", "CutsceneAssetBundle" })
+			{
+				Assert.True(ZAssetBundleSystem.IsLoaded(Config.getValue(sKey, string.Empty)), sKey);
+			}
+			Assert.True(ZAssetBundleSystem.IsFetched("boardentries/BoardEntryLookup"));
+			Assert.True(ZAssetBundleSystem.IsFetched("@characters/CharacterRes"));
+			Assert.False(ZAssetBundleSystem.IsFetched("@postgameanims/PostGameAnims"));
+		}
 	}
 }
