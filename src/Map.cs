@@ -140,6 +140,7 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 		m_PlayerChef.transform.position = CalcWorldPos(m_fChefPos, m_vChefOffset, out m_ChefPositionValid);
 		CalcViewSections(true);
 		CalcViewSections(false);
+		MapRewards.instance.CollectReached();
 
 		// A puzzle that asked to be followed by another starts it straight from the map.
 		QueuedPuzzle queued = PuzzleToPuzzleFlowManager.PopQueuedPuzzle();
@@ -352,6 +353,10 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 				break;
 			case "play":
 				TryPlaySelected(EOutOfLivesFlowSource.PlayButton);
+				break;
+			case "showchefshop":
+				ZEventSystem.Raise(new RequestRemoveCoinStoreEvent());
+				ZEventSystem.Raise(new GameRequestStateEvent(Game.eStates.chefshop, Game.eStates.map));
 				break;
 			case "map viral gate":
 				game.SetSelected(LevelInfo.GetLevelInfo(e.buttonZ.m_IntData));
