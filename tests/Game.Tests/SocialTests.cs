@@ -177,10 +177,10 @@ namespace GameTests
 			{
 				foreach (MapNode oNode in oRoot.GetComponentsInChildren<MapNode>(false))
 				{
-					zUser oFriend = oNode.GetComponent<UIFacebookFriend>().user;
-					if (oFriend != null)
+					UIFacebookFriend oFriend = oNode.GetComponent<UIFacebookFriend>();
+					if (oFriend.icon.gameObject.activeInHierarchy)
 					{
-						oShown[oNode.levelIndex] = oFriend.getString(zUser.data.FirstName);
+						oShown[oNode.levelIndex] = oFriend.m_NameLabel.text;
 					}
 				}
 			}
