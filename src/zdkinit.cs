@@ -104,6 +104,7 @@ public class zdkinit : MonoBehaviour
 		backend = new BackendServer();
 		m_Client = new BackendServiceClient(backend);
 		FriendsServer.Install(new FriendsServer(backend, System.IO.Path.Combine(Application.persistentDataPath, "WellezoBackend")));
+		RenrobexBackend.RenrobexNotifications.Install();
 
 		PlayerPrefsPreferences oPreferences = new PlayerPrefsPreferences();
 		ServicesCommonPackage oCommon = new ServicesCommonPackage(new ServicesSettings(m_WellezoAppId), m_Client);
@@ -257,6 +258,7 @@ public class zdkinit : MonoBehaviour
 			if (oChannel.Snid == Snid.Facebook)
 			{
 				m_FacebookZids[oChannel.Session.Snuid.ToString()] = oChannel.Session.Zid.ToString();
+				StartCoroutine(zFriendFlixFriendDataManager.instance.crSyncFriends());
 			}
 			ZEventSystem.Raise(new DRAVALINUserZidAvailableEvent(oChannel.Session.Zid, oChannel.Snid == Snid.Facebook));
 		}
