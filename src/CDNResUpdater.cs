@@ -113,13 +113,15 @@ public class CDNResUpdater : MonoBehaviour
                     // A loaded resource that is not a CDNImportable has its load requested again
                     // and stays in the list, so the loop only ends once every entry has been
                     // imported.
-                    var res = ZAssetBundleSystem.Get(GetResPath(loaded), false) as CDNImportable;
-                    if (res != null)
+                    // A loaded bundle that holds no such resource has nothing to import.
+                    Object obj = ZAssetBundleSystem.Get(GetResPath(loaded), false);
+                    var res = obj as CDNImportable;
+                    if (res != null || obj == null)
                     {
                         loading.RemoveAt(i);
                         i--;
                         
-                        res.Import();
+                        if (res != null) res.Import();
                     }
                     else
                     {
