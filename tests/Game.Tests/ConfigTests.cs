@@ -85,6 +85,8 @@ namespace GameTests
 		// From the game's start the bundles the config names come from the CDN stand-in (a folder of
 		// Resources/AssetBundles each) and load; the game then asks whether one is fetched by the
 		// paths of its objects ("bundle/object" in BoardEntryLookup, "@bundle/object" in BodyPool).
+		// A bundle holding no resource to import (postgameanims and the like) ends CDNResUpdater's
+		// scan too: once it is over, a bundle let go stays unloaded.
 		[Fact]
 		public void TheConfigsBundlesAreFetchedAtTheStartAndKnownByTheirObjectsPaths()
 		{
@@ -92,13 +94,17 @@ namespace GameTests
 			Player.Host.Start(Application.persistentDataPath);
 			EngineLoop.Step(60);
 
-			foreach (string sKey in new[] { "CharactersAssetBundle", "BoardEntryAssetBundle", "CutsceneAssetBundle" })
+			foreach (string sKey in new[] { "CharactersAssetBundle", "PostGameAnimsAssetBundle", "LoadingHintResAssetBundle", "BoardEntryAssetBundle", "StandaloneShareResBundle", "CutsceneAssetBundle", "UIOverridesBundle" })
 			{
 				Assert.True(ZAssetBundleSystem.IsLoaded(Config.getValue(sKey, string.Empty)), sKey);
 			}
+			Assert.False(ZAssetBundleSystem.HasError);
 			Assert.True(ZAssetBundleSystem.IsFetched("boardentries/BoardEntryLookup"));
 			Assert.True(ZAssetBundleSystem.IsFetched("@characters/CharacterRes"));
-			Assert.False(ZAssetBundleSystem.IsFetched("@postgameanims/PostGameAnims"));
+
+			ZAssetBundleSystem.SetLoad("postgameanims", false);
+			EngineLoop.Step(2);
+			Assert.False(ZAssetBundleSystem.IsLoaded("postgameanims"));
 		}
 	}
 }

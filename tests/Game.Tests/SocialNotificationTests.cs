@@ -17,39 +17,6 @@ namespace GameTests
 			EngineLoop.Reset();
 		}
 
-		static zLocalNotification.Notification Notification(string sId, float fAddDays)
-		{
-			zLocalNotification.Notification oNotification = new zLocalNotification.Notification();
-			oNotification.m_ID = sId;
-			oNotification.m_Event = zLocalNotification.Notification.eEvent.LapsedOnSessionEnd;
-			oNotification.m_AddDays = fAddDays;
-			oNotification.m_DisplayDataList = new List<zLocalNotification.DisplayData> { new zLocalNotification.DisplayData { m_Msg = "#UI_GameTitlePlay", m_TitleAndroid = "#UI_GameTitle", m_TickerAndroid = "#UI_GameTitle", m_ActionIOS = "#UI_GameTitlePlay" } };
-			oNotification.m_Rewards = new RewardSet();
-			oNotification.m_Rewards.m_Items.Add(new RewardItem { m_GiftType = zFriendFlixUser.GiftTypes.Coins, m_Quantity = 30 });
-			oNotification.m_OverrideRewards = new List<zLocalNotification.QualifiedRewardSet>();
-			oNotification.m_ExcludedIDs = new List<string>();
-			oNotification.m_Qualifications = new List<string>();
-			oNotification.m_Configurations = new List<zLocalNotification.ConfigurationData>();
-			return oNotification;
-		}
-
-		// The game's notification group (Game.json ships none): two lapsed-player notifications,
-		// one due soon, one in three days; the fixed level, chapter and map ones are off.
-		static zLocalNotification.NotificationGroup Group()
-		{
-			zLocalNotification.NotificationGroup oGroup = new zLocalNotification.NotificationGroup();
-			oGroup.m_GroupType = "NewV2";
-			oGroup.m_Notifications = new List<zLocalNotification.Notification> { Notification("lapsed_1d", 0), Notification("lapsed_3d", 3) };
-			oGroup.m_LevelNotificationLapsed = Notification("level_lapsed", 0);
-			oGroup.m_LevelNotificationRefill = Notification("level_refill", 0);
-			oGroup.m_ChapterNotificationLapsedNearComplete = Notification("chapter_near", 0);
-			oGroup.m_LatestMapRewardNotificationData = new zLocalNotification.MapRewardNotificationData();
-			oGroup.m_LatestMapRewardNotificationData.m_Notification = new zLocalNotification.MapRewardNotification();
-			oGroup.m_LatestMapRewardNotificationData.m_Notification.m_ID = "map_reward";
-			oGroup.m_LatestMapRewardNotificationData.m_Notification.m_Disabled = true;
-			return oGroup;
-		}
-
 		static int Coins()
 		{
 			int nCoins = 0;
@@ -69,9 +36,10 @@ namespace GameTests
 			throw new Exception(sId + " not scheduled");
 		}
 
-		// From the game's start: a pause posts the notifications through the Renrobex plug-in (whose
-		// Java side answers through the engine's AndroidJavaClass); on resume the one whose time has
-		// passed is credited, and the one still to come is cancelled uncredited.
+		// From the game's start: a pause posts the shipped notifications (Game.json's group: a lapsed
+		// player's reminders a day and three days on; lives are full, so no refill one) through the
+		// Renrobex plug-in (whose Java side answers through the engine's AndroidJavaClass); on resume
+		// the one whose time has passed is credited, and the one still to come is cancelled uncredited.
 		[Fact]
 		public void APauseSchedulesNotificationsAndTheResumeCreditsTheFiredOneAndCancelsTheOther()
 		{
@@ -80,7 +48,6 @@ namespace GameTests
 			zUserManager.Reset();
 			Player.Host.Start(sFolder);
 			EngineLoop.Step(5);
-			zLocalNotification.instance.m_NotificationGroupList.Add(Group());
 
 			EngineLoop.SendToAll("OnApplicationPause", true);
 
@@ -114,8 +81,12 @@ namespace GameTests
 			Assert.Contains(nFired, oDevice.cancelled);
 			Assert.Empty(oDevice.scheduled);
 			Assert.False(LocalSaveData.hasKey("PostedLocalNotifications"));
-			// Only the fired one's coins reach the logged-in player's wallet, through the gift popup.
+			// Only the fired one's coins reach the logged-in player's wallet, through the gift popup,
+			// which lists them as a coin row (GiftDisplayRes).
 			EngineLoop.Step(2);
+			UIGiftPresent oPopup = Assert.Single(UnityEngine.Object.FindObjectsOfType<UIGiftPresent>());
+			UIPurchaseContentsListItemGold oRow = oPopup.GetComponentInChildren<UIPurchaseContentsListItemGold>(true);
+			Assert.Equal("30", oRow.m_Label.text);
 			Assert.True(Player.Host.Execute("click gift_collect", TextWriter.Null));
 			Assert.Equal(nCoins + 30, Coins());
 		}
