@@ -133,6 +133,8 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 		BuildNodes();
 
 		Game game = Game.Get;
+		// The main map plays on standard lives; an event's state (GameEventState) switched to its own.
+		game.progressTracking.currentLifeType = ProgressTracking.LifeType.LifeType_Standard;
 		int nMaxLevel = CalcMaxLevelIndex();
 		// The map opens on the furthest level, where the chef stands: the play button starts it.
 		game.SetSelected(LevelInfo.GetLevelInfo(nMaxLevel));
