@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 
 /// <summary>
 /// Holds one StatWatcher for each stat type. The game reports a stat through ReportStat (the
@@ -12,10 +13,34 @@ public class StatWatcherManager
 	private Dictionary<Stat.StatType, StatWatcher> m_Watchers = new Dictionary<Stat.StatType, StatWatcher>();
 	private ZEventBank m_EventBank;
 
-	// The puzzle's own events feed the gem stats.
+	// The round whose result was reported: its progress is raised again on any later score change.
+	private PuzzleProgressEvent m_ReportedRound;
+
+	// The puzzle's own events feed the gem stats and the round's result.
 	private StatWatcherManager()
 	{
-		m_EventBank = new ZEventBank(ZEventBank.Listener<PuzzlePieceDestroyed>(OnPuzzlePieceDestroyed));
+		m_EventBank = new ZEventBank(
+			ZEventBank.Listener<PuzzlePieceDestroyed>(OnPuzzlePieceDestroyed),
+			ZEventBank.Listener<PuzzleProgressEvent>(OnPuzzleProgressEvent));
+	}
+
+	/// <summary>
+	/// A round's result is reported as its progress ends it, before the round-over presentation
+	/// banks the daily challenge: points for a finished round, a level and its stars for a won one.
+	/// </summary>
+	private void OnPuzzleProgressEvent(PuzzleProgressEvent e)
+	{
+		if (!e.roundOver || e.quitFail || e == m_ReportedRound)
+		{
+			return;
+		}
+		m_ReportedRound = e;
+		ReportStat(Stat.StatType.EarnPoints, e.score);
+		if (e.goalAchieved)
+		{
+			ReportStat(Stat.StatType.CompleteLevels, 1);
+			ReportStat(Stat.StatType.EarnStars, Mathf.Max(1, e.stars));
+		}
 	}
 
 	/// <summary>
