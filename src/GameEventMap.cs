@@ -213,7 +213,8 @@ public class GameEventMap : MonoBehaviour
 		{
 			return;
 		}		
-		UIPopupAnimator oAnimator = m_ui.GetComponentInChildren<UIPopupAnimator>();
+		// Inactive included: the UI is hidden while a popup shows (m_HideUIForPopups).
+		UIPopupAnimator oAnimator = m_ui.GetComponentInChildren<UIPopupAnimator>(true);
 		// This throws if the UI has no UIPopupAnimator.
 		if(oAnimator.IsAnimating())
 		{
