@@ -33,7 +33,12 @@ namespace GameTests
 		// premium offer surface, the offer is left up.
 		private static GameEvent EnterStreakMap()
 		{
-			LiveEventConfig.StartGame(new Hashtable());
+			return EnterStreakMap(new Hashtable());
+		}
+
+		private static GameEvent EnterStreakMap(Hashtable oTestKeys)
+		{
+			LiveEventConfig.StartGame(oTestKeys);
 			WaitForState(global::Game.eStates.map);
 			GameEvent oStreak = GameEventManager.get.availableEvent;
 			Assert.Equal(GameEventData.EventType.Streak, oStreak.m_Data.m_EventType);
@@ -70,6 +75,23 @@ namespace GameTests
 			Assert.Equal(0, oStreak.m_Progress.levels[1].stars);
 			Assert.Equal(3, oStreak.m_CustomProgression.levelList.Count);
 			Assert.Null(TopPopup());
+		}
+
+		// A streak on lives of its own: back on the main map, the player's standard lives are used again.
+		[Fact]
+		public void TheMainMapGoesBackToStandardLivesAfterAStreakOnItsOwn()
+		{
+			string sSettings = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", GameConfig.SETTINGS_RESOURCE + ".json"));
+			Hashtable oStreak = (Hashtable)((Hashtable)ZMiniJSON.Decode(sSettings, ZMiniJSON.EJSONNumberDecoding.eDecodeAsDouble))["GameEventStreak"];
+			((Hashtable)oStreak["Data"])["LifeType"] = "LifeType_StreakEvent";
+			EnterStreakMap(new Hashtable { { "GameEventStreak", oStreak } });
+			Assert.Equal(ProgressTracking.LifeType.LifeType_StreakEvent, global::Game.Get.progressTracking.life.type);
+			Assert.True(Player.Host.Click("cancel"));
+			ObstacleRound.Step(() => TopPopup() == null, 120);
+
+			Assert.True(Player.Host.Click("cancel"));
+			WaitForState(global::Game.eStates.map);
+			Assert.Equal(ProgressTracking.LifeType.LifeType_Standard, global::Game.Get.progressTracking.life.type);
 		}
 
 		[Fact]
@@ -153,6 +175,39 @@ namespace GameTests
 			// Two matches took three gems each at least.
 			Assert.True(oChallenge.m_dCurrentAmount >= 6, "counted " + oChallenge.m_dCurrentAmount);
 			Assert.True(oChallenge.m_dCurrentAmount < 500);
+		}
+
+		// The won round's level reaches the challenge before the round's result banks it.
+		[Fact]
+		public void ADailyChallengeCountsTheLevelARoundWins()
+		{
+			Hashtable oReward = new Hashtable { { "RewardType", "Coins" }, { "RewardQuantity", 10.0 }, { "RewardPercentage", 100.0 } };
+			LiveEventConfig.StartGame(new Hashtable
+			{
+				{ "DailyChallengeEventLevels", new Hashtable
+					{
+						{ "SystemVersion", 1.0 },
+						{ "UniqueID", "levels_week" },
+						{ "StartDate", LiveEventConfig.Local(TimeSpan.FromHours(-1)) },
+						{ "EndDate", LiveEventConfig.Local(TimeSpan.FromDays(6)) },
+						{ "Challenges", new ArrayList { new Hashtable { { "StatType", "CompleteLevels" }, { "RequiredAmount", 3.0 } } } },
+						{ "EventCompleteRewardAmount", 1.0 },
+						{ "NormalRewards", new ArrayList { oReward } },
+						{ "GoldRewards", new ArrayList { oReward } },
+					}
+				},
+			});
+			WaitForState(global::Game.eStates.map);
+			DailyChallenge oChallenge = DailyChallengeEventManager.instance.m_ActiveEvent.GetCurrentChallenge();
+
+			Assert.True(Player.Host.Execute("click map point", TextWriter.Null));
+			ObstacleRound.Step(() => Puzzle.get != null && Puzzle.get.roundStarted, 600);
+			Puzzle puzzle = Puzzle.get;
+			puzzle.progressEvent.AdjustScore(puzzle.puzzleLevelData.puzzleLevel.m_StarScores[0]);
+			puzzle.CheckRoundOver();
+			WaitForState(global::Game.eStates.map);
+
+			Assert.Equal(1.0, oChallenge.m_dCurrentAmount);
 		}
 	}
 }
