@@ -84,33 +84,6 @@ namespace UnityEngine
 			return InsertSorted(key);
 		}
 
-		public int MoveKey(int index, Keyframe key)
-		{
-			m_Keys.RemoveAt(index);
-			int existing = FindKey(key.time);
-			if (existing >= 0)
-			{
-				m_Keys[existing] = key;
-				return existing;
-			}
-			return InsertSorted(key);
-		}
-
-		public void RemoveKey(int index)
-		{
-			m_Keys.RemoveAt(index);
-		}
-
-		public void ClearKeys()
-		{
-			m_Keys.Clear();
-		}
-
-		public void CopyFrom(AnimationCurve other)
-		{
-			m_Keys = new List<Keyframe>(other.m_Keys);
-		}
-
 		public void SmoothTangents(int index, float weight)
 		{
 			if (index < 0 || index >= m_Keys.Count)
@@ -183,11 +156,6 @@ namespace UnityEngine
 			float h01 = -2f * s3 + 3f * s2;
 			float h11 = s3 - s2;
 			return h00 * k0.value + h10 * m0 + h01 * k1.value + h11 * m1;
-		}
-
-		public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-		{
-			return Linear(timeStart, value, timeEnd, value);
 		}
 
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)

@@ -49,15 +49,6 @@ namespace UnityEngine
 			m_Extents += amount * 0.5f;
 		}
 
-		public bool Intersects(Bounds bounds)
-		{
-			Vector3 aMin = min;
-			Vector3 aMax = max;
-			Vector3 bMin = bounds.min;
-			Vector3 bMax = bounds.max;
-			return aMin.x <= bMax.x && aMax.x >= bMin.x && aMin.y <= bMax.y && aMax.y >= bMin.y && aMin.z <= bMax.z && aMax.z >= bMin.z;
-		}
-
 		public bool Contains(Vector3 point)
 		{
 			Vector3 aMin = min;
@@ -70,11 +61,6 @@ namespace UnityEngine
 			Vector3 aMin = min;
 			Vector3 aMax = max;
 			return new Vector3(Mathf.Clamp(point.x, aMin.x, aMax.x), Mathf.Clamp(point.y, aMin.y, aMax.y), Mathf.Clamp(point.z, aMin.z, aMax.z));
-		}
-
-		public float SqrDistance(Vector3 point)
-		{
-			return (ClosestPoint(point) - point).sqrMagnitude;
 		}
 
 		public bool IntersectRay(Ray ray)

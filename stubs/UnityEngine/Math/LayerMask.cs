@@ -47,13 +47,6 @@ namespace UnityEngine
 			return mask;
 		}
 
-		public static string LayerToName(int layer)
-		{
-			if (layer < 0 || layer >= s_LayerNames.Length)
-				return "";
-			return s_LayerNames[layer];
-		}
-
 		public static int NameToLayer(string layerName)
 		{
 			if (string.IsNullOrEmpty(layerName))
@@ -64,18 +57,5 @@ namespace UnityEngine
 			return -1;
 		}
 
-		public static int GetMask(params string[] layerNames)
-		{
-			if (layerNames == null)
-				throw new ArgumentNullException("layerNames");
-			int mask = 0;
-			foreach (string name in layerNames)
-			{
-				int layer = NameToLayer(name);
-				if (layer != -1)
-					mask |= 1 << layer;
-			}
-			return mask;
-		}
 	}
 }

@@ -27,7 +27,6 @@ namespace UnityEngine
 		public static float Log(float f, float p) { return (float)Math.Log(f, p); }
 		public static float Log(float f) { return (float)Math.Log(f); }
 		public static float Log10(float f) { return (float)Math.Log10(f); }
-		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static float Floor(float f) { return (float)Math.Floor(f); }
 		public static float Round(float f) { return (float)Math.Round(f); }
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
@@ -121,28 +120,11 @@ namespace UnityEngine
 			return 0f;
 		}
 
-		public static float LerpAngle(float a, float b, float t)
-		{
-			float delta = Repeat(b - a, 360f);
-			if (delta > 180f)
-				delta -= 360f;
-			return a + delta * Clamp01(t);
-		}
-
 		public static float MoveTowards(float current, float target, float maxDelta)
 		{
 			if (Abs(target - current) <= maxDelta)
 				return target;
 			return current + Sign(target - current) * maxDelta;
-		}
-
-		public static float MoveTowardsAngle(float current, float target, float maxDelta)
-		{
-			float delta = DeltaAngle(current, target);
-			if (-maxDelta < delta && delta < maxDelta)
-				return target;
-			target = current + delta;
-			return MoveTowards(current, target, maxDelta);
 		}
 
 		public static float DeltaAngle(float current, float target)
@@ -151,13 +133,6 @@ namespace UnityEngine
 			if (delta > 180f)
 				delta -= 360f;
 			return delta;
-		}
-
-		public static float SmoothStep(float from, float to, float t)
-		{
-			t = Clamp01(t);
-			t = -2f * t * t * t + 3f * t * t;
-			return to * t + from * (1f - t);
 		}
 
 		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
@@ -182,12 +157,6 @@ namespace UnityEngine
 			return output;
 		}
 
-		public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-		{
-			target = current + DeltaAngle(current, target);
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, deltaTime);
-		}
-
 		public static float Repeat(float t, float length)
 		{
 			return Clamp(t - Floor(t / length) * length, 0f, length);
@@ -204,11 +173,6 @@ namespace UnityEngine
 			return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
 		}
 
-		public static bool IsPowerOfTwo(int value)
-		{
-			return value > 0 && (value & (value - 1)) == 0;
-		}
-
 		public static int NextPowerOfTwo(int value)
 		{
 			if (value <= 0)
@@ -220,17 +184,6 @@ namespace UnityEngine
 			value |= value >> 8;
 			value |= value >> 16;
 			return value + 1;
-		}
-
-		public static int ClosestPowerOfTwo(int value)
-		{
-			if (value <= 0)
-				return 0;
-			int next = NextPowerOfTwo(value);
-			int prev = next >> 1;
-			if (next <= 0)
-				return 1 << 30;
-			return next - value <= value - prev ? next : prev;
 		}
 
 		public static float GammaToLinearSpace(float value)
@@ -314,9 +267,5 @@ namespace UnityEngine
 			return Clamp01(0.5f + n * 0.5f);
 		}
 
-		public static float PerlinNoise1D(float x)
-		{
-			return PerlinNoise(x, 0f);
-		}
 	}
 }

@@ -80,16 +80,6 @@ namespace UnityEngine
 			return minInclusive;
 		}
 
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				float angle = value * Mathf.PI * 2f;
-				float radius = Mathf.Sqrt(value);
-				return new Vector2(Mathf.Cos(angle) * radius, Mathf.Sin(angle) * radius);
-			}
-		}
-
 		public static Vector3 onUnitSphere
 		{
 			get
@@ -98,15 +88,6 @@ namespace UnityEngine
 				float angle = value * Mathf.PI * 2f;
 				float r = Mathf.Sqrt(Mathf.Max(0f, 1f - z * z));
 				return new Vector3(Mathf.Cos(angle) * r, Mathf.Sin(angle) * r, z);
-			}
-		}
-
-		public static Vector3 insideUnitSphere
-		{
-			get
-			{
-				Vector3 dir = onUnitSphere;
-				return dir * (float)Math.Pow(value, 1.0 / 3.0);
 			}
 		}
 
@@ -125,8 +106,6 @@ namespace UnityEngine
 				return q;
 			}
 		}
-
-		public static Quaternion rotationUniform { get { return rotation; } }
 
 		public static Color ColorHSV() { return ColorHSV(0f, 1f, 0f, 1f, 0f, 1f, 1f, 1f); }
 		public static Color ColorHSV(float hueMin, float hueMax) { return ColorHSV(hueMin, hueMax, 0f, 1f, 0f, 1f, 1f, 1f); }

@@ -89,7 +89,6 @@ namespace UnityEngine
 		public static float SqrMagnitude(Vector2 a) { return a.x * a.x + a.y * a.y; }
 		public static Vector2 Min(Vector2 lhs, Vector2 rhs) { return new Vector2(Mathf.Min(lhs.x, rhs.x), Mathf.Min(lhs.y, rhs.y)); }
 		public static Vector2 Max(Vector2 lhs, Vector2 rhs) { return new Vector2(Mathf.Max(lhs.x, rhs.x), Mathf.Max(lhs.y, rhs.y)); }
-		public static Vector2 Perpendicular(Vector2 inDirection) { return new Vector2(-inDirection.y, inDirection.x); }
 
 		public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
 		{
