@@ -82,11 +82,6 @@ namespace UnityEngine
 			return States().ToArray().GetEnumerator();
 		}
 
-		public int GetClipCount()
-		{
-			return States().Count;
-		}
-
 		public AnimationClip GetClip(string name)
 		{
 			AnimationState s = this[name];
@@ -106,15 +101,6 @@ namespace UnityEngine
 				return;
 			}
 			AddState(clip, newName);
-		}
-
-		public void RemoveClip(string clipName)
-		{
-			AnimationState s = this[clipName];
-			if (s != null)
-			{
-				m_States.Remove(s);
-			}
 		}
 
 		public bool isPlaying
@@ -182,14 +168,6 @@ namespace UnityEngine
 			if (s != null)
 			{
 				s.StopState();
-			}
-		}
-
-		public void Rewind()
-		{
-			foreach (AnimationState s in m_States)
-			{
-				s.m_Time = 0f;
 			}
 		}
 

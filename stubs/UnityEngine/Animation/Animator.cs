@@ -61,11 +61,6 @@ namespace UnityEngine
 			set { m_Speed = value; }
 		}
 
-		public int layerCount
-		{
-			get { return m_Controller ? Math.Max(1, m_Controller.m_LayerCount) : 0; }
-		}
-
 		// Unity's name hash: the CRC-32 of the UTF-8 text.
 		public static int StringToHash(string name)
 		{
@@ -228,12 +223,6 @@ namespace UnityEngine
 		public void SetLayerWeight(int layerIndex, float weight)
 		{
 			m_LayerWeights[layerIndex] = weight;
-		}
-
-		public float GetLayerWeight(int layerIndex)
-		{
-			float w;
-			return m_LayerWeights.TryGetValue(layerIndex, out w) ? w : (layerIndex == 0 ? 1f : 0f);
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -670,10 +659,6 @@ namespace UnityEngine
 			return h == m_FullPathHash || h == m_ShortNameHash;
 		}
 
-		public bool IsTag(string tag)
-		{
-			return Animator.StringToHash(tag) == m_TagHash;
-		}
 	}
 
 	public enum AnimatorCullingMode

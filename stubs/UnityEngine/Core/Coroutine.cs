@@ -76,7 +76,6 @@ namespace UnityEngine
 
 		public int priority { get; set; }
 
-		public bool allowSceneActivation { get; set; }
 	}
 
 	public sealed class Coroutine : YieldInstruction

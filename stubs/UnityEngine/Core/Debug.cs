@@ -79,14 +79,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void Break()
-		{
-		}
-
-		public static bool isDebugBuild
-		{
-			get { return true; }
-		}
 	}
 
 	public enum LogType

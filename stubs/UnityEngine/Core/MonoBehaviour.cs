@@ -78,11 +78,6 @@ namespace UnityEngine
 			EngineLoop.AddInvoke(this, methodName, time, -1f);
 		}
 
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			EngineLoop.AddInvoke(this, methodName, time, repeatRate);
-		}
-
 		public void CancelInvoke()
 		{
 			EngineLoop.CancelInvoke(this, null);
@@ -98,9 +93,5 @@ namespace UnityEngine
 			return EngineLoop.IsInvoking(this, methodName);
 		}
 
-		public static void print(object message)
-		{
-			Debug.Log(message);
-		}
 	}
 }

@@ -83,14 +83,6 @@ namespace UnityEngine
 			EngineLoop.QueueDestroy(obj, t);
 		}
 
-		public static void DestroyImmediate(Object obj)
-		{
-			if (!IsNull(obj))
-			{
-				obj.DestroyNow();
-			}
-		}
-
 		public static void DontDestroyOnLoad(Object target)
 		{
 		}

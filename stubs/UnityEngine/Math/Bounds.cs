@@ -56,13 +56,6 @@ namespace UnityEngine
 			return point.x >= aMin.x && point.x <= aMax.x && point.y >= aMin.y && point.y <= aMax.y && point.z >= aMin.z && point.z <= aMax.z;
 		}
 
-		public Vector3 ClosestPoint(Vector3 point)
-		{
-			Vector3 aMin = min;
-			Vector3 aMax = max;
-			return new Vector3(Mathf.Clamp(point.x, aMin.x, aMax.x), Mathf.Clamp(point.y, aMin.y, aMax.y), Mathf.Clamp(point.z, aMin.z, aMax.z));
-		}
-
 		public bool IntersectRay(Ray ray)
 		{
 			float distance;

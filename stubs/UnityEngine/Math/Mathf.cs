@@ -173,19 +173,6 @@ namespace UnityEngine
 			return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
 		}
 
-		public static int NextPowerOfTwo(int value)
-		{
-			if (value <= 0)
-				return 0;
-			value--;
-			value |= value >> 1;
-			value |= value >> 2;
-			value |= value >> 4;
-			value |= value >> 8;
-			value |= value >> 16;
-			return value + 1;
-		}
-
 		public static float GammaToLinearSpace(float value)
 		{
 			if (value <= 0.04045f)
@@ -193,17 +180,6 @@ namespace UnityEngine
 			if (value < 1f)
 				return Pow((value + 0.055f) / 1.055f, 2.4f);
 			return Pow(value, 2.2f);
-		}
-
-		public static float LinearToGammaSpace(float value)
-		{
-			if (value <= 0f)
-				return 0f;
-			if (value <= 0.0031308f)
-				return value * 12.92f;
-			if (value < 1f)
-				return 1.055f * Pow(value, 0.4166667f) - 0.055f;
-			return Pow(value, 0.45454545f);
 		}
 
 		static readonly int[] perm = BuildPermutation();
@@ -245,26 +221,6 @@ namespace UnityEngine
 				case 6: return y;
 				default: return -y;
 			}
-		}
-
-		public static float PerlinNoise(float x, float y)
-		{
-			float fx = Floor(x);
-			float fy = Floor(y);
-			int xi = (int)((long)fx & 255);
-			int yi = (int)((long)fy & 255);
-			x -= fx;
-			y -= fy;
-			float u = Fade(x);
-			float v = Fade(y);
-			int aa = perm[perm[xi] + yi];
-			int ab = perm[perm[xi] + yi + 1];
-			int ba = perm[perm[xi + 1] + yi];
-			int bb = perm[perm[xi + 1] + yi + 1];
-			float x1 = LerpUnclamped(Grad(aa, x, y), Grad(ba, x - 1f, y), u);
-			float x2 = LerpUnclamped(Grad(ab, x, y - 1f), Grad(bb, x - 1f, y - 1f), u);
-			float n = LerpUnclamped(x1, x2, v);
-			return Clamp01(0.5f + n * 0.5f);
 		}
 
 	}

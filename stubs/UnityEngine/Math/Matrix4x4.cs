@@ -102,18 +102,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Matrix4x4 transpose
-		{
-			get
-			{
-				Matrix4x4 t = new Matrix4x4();
-				for (int r = 0; r < 4; r++)
-					for (int c = 0; c < 4; c++)
-						t[c, r] = this[r, c];
-				return t;
-			}
-		}
-
 		public Matrix4x4 inverse { get { return Inverse(this); } }
 
 		public Quaternion rotation

@@ -80,17 +80,6 @@ namespace UnityEngine
 			return minInclusive;
 		}
 
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				float z = Range(-1f, 1f);
-				float angle = value * Mathf.PI * 2f;
-				float r = Mathf.Sqrt(Mathf.Max(0f, 1f - z * z));
-				return new Vector3(Mathf.Cos(angle) * r, Mathf.Sin(angle) * r, z);
-			}
-		}
-
 		public static Quaternion rotation
 		{
 			get

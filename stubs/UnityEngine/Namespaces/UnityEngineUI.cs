@@ -3,10 +3,5 @@ namespace UnityEngine.UI
 {
 	public class LayoutElement : UnityEngine.EventSystems.UIBehaviour
 	{
-		public bool ignoreLayout;
-		public float minWidth = -1f;
-		public float minHeight = -1f;
-		public float preferredWidth = -1f;
-		public float preferredHeight = -1f;
 	}
 }

@@ -49,11 +49,6 @@ namespace UnityEngine
 			get { return true; }
 		}
 
-		public static bool isEditor
-		{
-			get { return false; }
-		}
-
 		// The stand-in has no network: the game's servers are in-process stand-ins, reached as on a LAN.
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 

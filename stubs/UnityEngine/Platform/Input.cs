@@ -22,11 +22,6 @@ namespace UnityEngine
 			return s_DownFrame[button] == Time.frameCount;
 		}
 
-		public static bool GetMouseButtonUp(int button)
-		{
-			return s_UpFrame[button] == Time.frameCount;
-		}
-
 		public static int touchCount
 		{
 			get { return s_Touches.Count; }
@@ -41,8 +36,6 @@ namespace UnityEngine
 		{
 			get { return s_Touches.ToArray(); }
 		}
-
-		public static bool multiTouchEnabled { get; set; }
 
 		internal static void Reset()
 		{
