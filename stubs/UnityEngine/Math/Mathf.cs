@@ -27,7 +27,6 @@ namespace UnityEngine
 		public static float Log(float f, float p) { return (float)Math.Log(f, p); }
 		public static float Log(float f) { return (float)Math.Log(f); }
 		public static float Log10(float f) { return (float)Math.Log10(f); }
-		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static float Floor(float f) { return (float)Math.Floor(f); }
 		public static float Round(float f) { return (float)Math.Round(f); }
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
@@ -121,28 +120,11 @@ namespace UnityEngine
 			return 0f;
 		}
 
-		public static float LerpAngle(float a, float b, float t)
-		{
-			float delta = Repeat(b - a, 360f);
-			if (delta > 180f)
-				delta -= 360f;
-			return a + delta * Clamp01(t);
-		}
-
 		public static float MoveTowards(float current, float target, float maxDelta)
 		{
 			if (Abs(target - current) <= maxDelta)
 				return target;
 			return current + Sign(target - current) * maxDelta;
-		}
-
-		public static float MoveTowardsAngle(float current, float target, float maxDelta)
-		{
-			float delta = DeltaAngle(current, target);
-			if (-maxDelta < delta && delta < maxDelta)
-				return target;
-			target = current + delta;
-			return MoveTowards(current, target, maxDelta);
 		}
 
 		public static float DeltaAngle(float current, float target)
@@ -151,13 +133,6 @@ namespace UnityEngine
 			if (delta > 180f)
 				delta -= 360f;
 			return delta;
-		}
-
-		public static float SmoothStep(float from, float to, float t)
-		{
-			t = Clamp01(t);
-			t = -2f * t * t * t + 3f * t * t;
-			return to * t + from * (1f - t);
 		}
 
 		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
@@ -182,12 +157,6 @@ namespace UnityEngine
 			return output;
 		}
 
-		public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-		{
-			target = current + DeltaAngle(current, target);
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, deltaTime);
-		}
-
 		public static float Repeat(float t, float length)
 		{
 			return Clamp(t - Floor(t / length) * length, 0f, length);
@@ -204,35 +173,6 @@ namespace UnityEngine
 			return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
 		}
 
-		public static bool IsPowerOfTwo(int value)
-		{
-			return value > 0 && (value & (value - 1)) == 0;
-		}
-
-		public static int NextPowerOfTwo(int value)
-		{
-			if (value <= 0)
-				return 0;
-			value--;
-			value |= value >> 1;
-			value |= value >> 2;
-			value |= value >> 4;
-			value |= value >> 8;
-			value |= value >> 16;
-			return value + 1;
-		}
-
-		public static int ClosestPowerOfTwo(int value)
-		{
-			if (value <= 0)
-				return 0;
-			int next = NextPowerOfTwo(value);
-			int prev = next >> 1;
-			if (next <= 0)
-				return 1 << 30;
-			return next - value <= value - prev ? next : prev;
-		}
-
 		public static float GammaToLinearSpace(float value)
 		{
 			if (value <= 0.04045f)
@@ -240,17 +180,6 @@ namespace UnityEngine
 			if (value < 1f)
 				return Pow((value + 0.055f) / 1.055f, 2.4f);
 			return Pow(value, 2.2f);
-		}
-
-		public static float LinearToGammaSpace(float value)
-		{
-			if (value <= 0f)
-				return 0f;
-			if (value <= 0.0031308f)
-				return value * 12.92f;
-			if (value < 1f)
-				return 1.055f * Pow(value, 0.4166667f) - 0.055f;
-			return Pow(value, 0.45454545f);
 		}
 
 		static readonly int[] perm = BuildPermutation();
@@ -294,29 +223,5 @@ namespace UnityEngine
 			}
 		}
 
-		public static float PerlinNoise(float x, float y)
-		{
-			float fx = Floor(x);
-			float fy = Floor(y);
-			int xi = (int)((long)fx & 255);
-			int yi = (int)((long)fy & 255);
-			x -= fx;
-			y -= fy;
-			float u = Fade(x);
-			float v = Fade(y);
-			int aa = perm[perm[xi] + yi];
-			int ab = perm[perm[xi] + yi + 1];
-			int ba = perm[perm[xi + 1] + yi];
-			int bb = perm[perm[xi + 1] + yi + 1];
-			float x1 = LerpUnclamped(Grad(aa, x, y), Grad(ba, x - 1f, y), u);
-			float x2 = LerpUnclamped(Grad(ab, x, y - 1f), Grad(bb, x - 1f, y - 1f), u);
-			float n = LerpUnclamped(x1, x2, v);
-			return Clamp01(0.5f + n * 0.5f);
-		}
-
-		public static float PerlinNoise1D(float x)
-		{
-			return PerlinNoise(x, 0f);
-		}
 	}
 }
