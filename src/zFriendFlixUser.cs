@@ -108,7 +108,7 @@ public class zFriendFlixUser : MonoBehaviour
 				StandardLife().AddLives(nQuantity);
 				break;
 			case GiftTypes.UnlimitedHeart:
-				StandardLife().AddUnlimitedTime(TimeSpan.FromMinutes(nQuantity));
+				StandardLife().AddUnlimitedTime(TimeSpan.FromHours(nQuantity));
 				break;
 			case GiftTypes.UnlimitedHeartSeconds:
 				StandardLife().AddUnlimitedTime(TimeSpan.FromSeconds(nQuantity));
