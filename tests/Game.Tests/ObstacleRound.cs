@@ -19,11 +19,6 @@ namespace GameTests
 			Player.Host.Start(sDataPath);
 			// The same board every run, whichever test ran before.
 			UnityEngine.Random.InitState(1);
-			// Input keeps the frame numbers of an earlier run's last press and release, which the
-			// new run's clock would meet again as a tap: press and release off screen to move them.
-			Input.SetPointer(new Vector2(-10000f, -10000f), true);
-			EngineLoop.Step(1);
-			Input.SetPointer(new Vector2(-10000f, -10000f), false);
 			Step(() => global::Game.Get != null && global::Game.Get.gameState == global::Game.eStates.map, 600);
 		}
 
