@@ -99,61 +99,41 @@ namespace UnityEngine
 			{
 				return;
 			}
-			bool received = false;
-			foreach (Component c in target.m_Components.ToArray())
-			{
-				if (!(c is MonoBehaviour) || c.m_Destroyed)
-				{
-					continue;
-				}
-				MethodInfo m = EngineLoop.FindMethod(c.GetType(), e.functionName);
-				if (m == null)
-				{
-					continue;
-				}
-				received = true;
-				ParameterInfo[] ps = m.GetParameters();
-				object[] args = null;
-				if (ps.Length == 1)
-				{
-					Type t = ps[0].ParameterType;
-					object arg;
-					if (t == typeof(string))
-					{
-						arg = e.stringParameter;
-					}
-					else if (t == typeof(int))
-					{
-						arg = e.intParameter;
-					}
-					else if (t == typeof(float))
-					{
-						arg = e.floatParameter;
-					}
-					else if (t.IsEnum)
-					{
-						arg = Enum.ToObject(t, e.intParameter);
-					}
-					else if (t == typeof(AnimationEvent))
-					{
-						arg = e;
-					}
-					else if (t.IsInstanceOfType(e.objectReferenceParameter))
-					{
-						arg = e.objectReferenceParameter;
-					}
-					else
-					{
-						arg = t.IsValueType ? Activator.CreateInstance(t) : null;
-					}
-					args = new object[] { arg };
-				}
-				EngineLoop.Invoke(c, m, args);
-			}
+			bool received = target.Deliver(e.functionName, t => Argument(e, t));
 			if (!received && e.messageOptions == SendMessageOptions.RequireReceiver)
 			{
 				Debug.LogError("'" + target.name + "' AnimationEvent '" + e.functionName + "' has no receiver! Are you missing a component?");
 			}
+		}
+
+		// The parameter of the event that a receiver's signature asks for.
+		static object Argument(AnimationEvent e, Type t)
+		{
+			if (t == typeof(string))
+			{
+				return e.stringParameter;
+			}
+			if (t == typeof(int))
+			{
+				return e.intParameter;
+			}
+			if (t == typeof(float))
+			{
+				return e.floatParameter;
+			}
+			if (t.IsEnum)
+			{
+				return Enum.ToObject(t, e.intParameter);
+			}
+			if (t == typeof(AnimationEvent))
+			{
+				return e;
+			}
+			if (t.IsInstanceOfType(e.objectReferenceParameter))
+			{
+				return e.objectReferenceParameter;
+			}
+			return t.IsValueType ? Activator.CreateInstance(t) : null;
 		}
 	}
 

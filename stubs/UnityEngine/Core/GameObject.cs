@@ -373,6 +373,12 @@ namespace UnityEngine
 		// Calls the method of that name on every script of this object; true if one had it.
 		bool Deliver(string methodName, object value)
 		{
+			return Deliver(methodName, t => value == null && t.IsValueType ? Activator.CreateInstance(t) : value);
+		}
+
+		// The same, with the argument a one-parameter method gets chosen from that parameter's type.
+		internal bool Deliver(string methodName, Func<Type, object> argumentFor)
+		{
 			if (!activeInHierarchy)
 			{
 				return false;
@@ -391,12 +397,7 @@ namespace UnityEngine
 				}
 				received = true;
 				ParameterInfo[] ps = m.GetParameters();
-				object[] args = null;
-				if (ps.Length == 1)
-				{
-					args = new object[] { value == null && ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : value };
-				}
-				EngineLoop.Invoke(c, m, args);
+				EngineLoop.Invoke(c, m, ps.Length == 1 ? new object[] { argumentFor(ps[0].ParameterType) } : null);
 			}
 			return received;
 		}
