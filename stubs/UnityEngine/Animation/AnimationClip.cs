@@ -1,7 +1,6 @@
 // Unity engine stand-in: AnimationClip (a blank placeholder with a length, wrap mode and the events it fires), AnimationEvent, WrapMode.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
