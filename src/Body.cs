@@ -57,7 +57,7 @@ public class Body : AnimatorUtils
 		Transform t;
 		if (!m_Anchors.TryGetValue(joint, out t) || t == null)
 		{
-			t = FindRecursive(transform, joint.ToString());
+			t = AIUtils.FindChildRecursive(transform, joint.ToString());
 			if (t == null)
 			{
 				t = transform;
@@ -65,23 +65,6 @@ public class Body : AnimatorUtils
 			m_Anchors[joint] = t;
 		}
 		return t;
-	}
-
-	static Transform FindRecursive(Transform parent, string sName)
-	{
-		foreach (Transform child in parent)
-		{
-			if (child.name == sName)
-			{
-				return child;
-			}
-			Transform found = FindRecursive(child, sName);
-			if (found != null)
-			{
-				return found;
-			}
-		}
-		return null;
 	}
 
 	public void Attach(List<Attachment> attachments)

@@ -45,26 +45,9 @@ public class HeadBase : MonoBehaviour
 	{
 		get
 		{
-			Transform t = FindRecursive(transform, "accessories_point");
+			Transform t = AIUtils.FindChildRecursive(transform, "accessories_point");
 			return t != null ? t : transform;
 		}
-	}
-
-	static Transform FindRecursive(Transform parent, string sName)
-	{
-		foreach (Transform child in parent)
-		{
-			if (child.name == sName)
-			{
-				return child;
-			}
-			Transform found = FindRecursive(child, sName);
-			if (found != null)
-			{
-				return found;
-			}
-		}
-		return null;
 	}
 
 	/// <summary>
