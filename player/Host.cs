@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 using System.Text;
 using UnityEngine;
 
@@ -106,14 +105,13 @@ namespace Player
 		{
 			foreach (GameObject root in EngineLoop.RootObjects())
 			{
-				foreach (MonoBehaviour mb in root.GetComponentsInChildren<MonoBehaviour>(false))
+				foreach (UIButtonZ buttonZ in root.GetComponentsInChildren<UIButtonZ>(false))
 				{
-					FieldInfo f = mb.GetType().GetField("m_ClickCommand", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-					UIButton button = mb.GetComponent<UIButton>();
-					Collider collider = mb.GetComponent<Collider>();
-					if (f != null && mb.isActiveAndEnabled && command.Equals(f.GetValue(mb)) && (button == null || button.isEnabled) && (collider == null || collider.enabled))
+					UIButton button = buttonZ.GetComponent<UIButton>();
+					Collider collider = buttonZ.GetComponent<Collider>();
+					if (buttonZ.isActiveAndEnabled && buttonZ.m_ClickCommand == command && (button == null || button.isEnabled) && (collider == null || collider.enabled))
 					{
-						mb.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+						buttonZ.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 						EngineLoop.Step();
 						return true;
 					}
