@@ -21,17 +21,8 @@ namespace GameTests
 			// A new run: no user of an earlier run is still loaded.
 			zUserManager.Reset();
 			Player.Host.Start(folder);
-			Step(() => global::Game.Get != null && global::Game.Get.gameState == global::Game.eStates.map, 600);
+			ObstacleRound.Step(() => global::Game.Get != null && global::Game.Get.gameState == global::Game.eStates.map, 600);
 			return folder;
-		}
-
-		static void Step(Func<bool> done, int nMaxFrames)
-		{
-			for (int i = 0; i < nMaxFrames && !done(); ++i)
-			{
-				EngineLoop.Step(1);
-			}
-			Assert.True(done(), "not reached in " + nMaxFrames + " frames");
 		}
 
 		static List<T> Record<T>() where T : ZGameEvent
@@ -114,7 +105,7 @@ namespace GameTests
 			StartGame(folder);
 			global::Game game = global::Game.Get;
 			Assert.True(Player.Host.Execute("click play", TextWriter.Null));
-			Step(() => Puzzle.get != null && Puzzle.get.roundStarted, 600);
+			ObstacleRound.Step(() => Puzzle.get != null && Puzzle.get.roundStarted, 600);
 			Assert.Equal(2, game.selectedLevelIndex);
 			List<GameStateEvent> states = Record<GameStateEvent>();
 			List<AnimatorEvent> steps = Record<AnimatorEvent>();
@@ -125,9 +116,9 @@ namespace GameTests
 			Collectible eggs = puzzle.puzzleLevelData.collectibleManager.collectible;
 			Assert.Equal(3, eggs.Collect(Collectible.SpecialCaseCollectible.Dropper, 3));
 			puzzle.CheckRoundOver();
-			Step(() => game.gameState == global::Game.eStates.outro_cutscene, 600);
+			ObstacleRound.Step(() => game.gameState == global::Game.eStates.outro_cutscene, 600);
 			Assert.NotNull(GameObject.Find("Chapter1End/Scene/Chef"));
-			Step(() => game.gameState == global::Game.eStates.map && Map.Get != null, (int)(8f / EngineLoop.FrameTime));
+			ObstacleRound.Step(() => game.gameState == global::Game.eStates.map && Map.Get != null, (int)(8f / EngineLoop.FrameTime));
 
 			Assert.Equal(new[] { global::Game.eStates.outro_cutscene, global::Game.eStates.map }, states.ConvertAll(e => e.state).ToArray());
 			Assert.Equal(new[] { "ChefEnters", "SousChefWaves", "CutsceneEnd" }, steps.FindAll(e => e.gameObject.name == "Scene").ConvertAll(e => e.animatorEvent).ToArray());
@@ -148,13 +139,13 @@ namespace GameTests
 			ctx.customLevelProgress = new List<LevelProgress> { new LevelProgress() };
 			global::Game.Get.RequestPuzzleState(ctx);
 			// The round's restaurant cast stands in the puzzle scene's set.
-			Step(() => global::Environment.get != null, 600);
+			ObstacleRound.Step(() => global::Environment.get != null, 600);
 
-			Step(() => entered.Count > 0, 1200);
+			ObstacleRound.Step(() => entered.Count > 0, 1200);
 			Actor customer = global::Environment.get.m_CustomerAnchor.GetComponentInChildren<Actor>();
 			Assert.NotNull(customer.headBase);
 			Assert.Equal("Customer", customer.GetAnimator().runtimeAnimatorController.name);
-			Step(() => customer.GetAnimator().GetCurrentAnimatorStateInfo(0).IsName("Order"), (int)(5f / EngineLoop.FrameTime));
+			ObstacleRound.Step(() => customer.GetAnimator().GetCurrentAnimatorStateInfo(0).IsName("Order"), (int)(5f / EngineLoop.FrameTime));
 			Assert.Empty(served);
 
 			// The board's destroyed pieces fill the first order; its customer is served and the
@@ -165,7 +156,7 @@ namespace GameTests
 			{
 				ZEventSystem.Raise(new PuzzlePieceDestroyed(piece, PuzzlePieceDestroyed.types.normal));
 			}
-			Step(() => served.Count > 0, 600);
+			ObstacleRound.Step(() => served.Count > 0, 600);
 			Assert.True(customer.GetAnimator().GetBool("Exit"));
 			Assert.Equal(3, order.left);
 			Assert.Equal(2, entered.Count);

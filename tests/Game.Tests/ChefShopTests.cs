@@ -10,15 +10,6 @@ namespace GameTests
 	[Collection("Engine")]
 	public class ChefShopTests
 	{
-		static void Step(Func<bool> done, int nMaxFrames)
-		{
-			for (int i = 0; i < nMaxFrames && !done(); ++i)
-			{
-				EngineLoop.Step(1);
-			}
-			Assert.True(done(), "not reached in " + nMaxFrames + " frames");
-		}
-
 		static bool Settled()
 		{
 			return CParseWrapper.IsLoggedIn && !CParseWrapper.User.HasChanges && !CParseWrapper.instance.hasPendingWork;
@@ -38,12 +29,12 @@ namespace GameTests
 			Directory.CreateDirectory(folder);
 			zUserManager.Reset();
 			Player.Host.Start(folder);
-			Step(() => global::Game.Get.gameState == global::Game.eStates.map && Settled(), 600);
+			ObstacleRound.Step(() => global::Game.Get.gameState == global::Game.eStates.map && Settled(), 600);
 			zFriendFlixUser.acceptGift(zFriendFlixUser.GiftTypes.Coins, 100, false, "Test");
-			Step(Settled, 600);
+			ObstacleRound.Step(Settled, 600);
 
 			Assert.True(Player.Host.Execute("click showchefshop", TextWriter.Null));
-			Step(() => global::Game.Get.gameState == global::Game.eStates.chefshop, 60);
+			ObstacleRound.Step(() => global::Game.Get.gameState == global::Game.eStates.chefshop, 60);
 			// The shop holds input while its first-visit help would open.
 			EngineLoop.Step(30);
 			ChefShopManager.ChefOutfit gourmet = ChefShopManager.Get.GetOutfit("gourmet");
@@ -51,16 +42,16 @@ namespace GameTests
 
 			// The outfit costs 150: with 100 the wallet refuses and nothing changes.
 			Assert.True(Player.Host.Execute("click confirmBuyCharacter", TextWriter.Null));
-			Step(Settled, 600);
+			ObstacleRound.Step(Settled, 600);
 			EngineLoop.Step(10);
 			Assert.False(zFriendFlixUser.OwnsChefOutfit(zCurrentUser.instance, gourmet.m_Identifier));
 			Assert.Equal(100, WalletCoins());
 			Assert.NotNull(GameObject.Find("ChefShop/Buy"));
 
 			zFriendFlixUser.acceptGift(zFriendFlixUser.GiftTypes.Coins, 100, false, "Test");
-			Step(Settled, 600);
+			ObstacleRound.Step(Settled, 600);
 			Assert.True(Player.Host.Execute("click confirmBuyCharacter", TextWriter.Null));
-			Step(() => zFriendFlixUser.OwnsChefOutfit(zCurrentUser.instance, gourmet.m_Identifier) && Settled(), 600);
+			ObstacleRound.Step(() => zFriendFlixUser.OwnsChefOutfit(zCurrentUser.instance, gourmet.m_Identifier) && Settled(), 600);
 			// The hearts and the coin bonus fly to the totals.
 			EngineLoop.Step(120);
 

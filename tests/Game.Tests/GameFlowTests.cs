@@ -30,21 +30,12 @@ namespace GameTests
 			return bLocked;
 		}
 
-		static void StepUntil(System.Func<bool> done, int nMaxFrames)
-		{
-			for (int i = 0; i < nMaxFrames && !done(); i++)
-			{
-				EngineLoop.Step();
-			}
-			Assert.True(done(), "not reached in " + nMaxFrames + " frames");
-		}
-
 		// Clicks level 1 on the map and waits for its round to start.
 		static Puzzle EnterLevelOne()
 		{
 			StartGame();
 			Assert.True(Player.Host.Execute("click map point", System.IO.TextWriter.Null));
-			StepUntil(() => Puzzle.get != null && Puzzle.get.roundStarted, 600);
+			ObstacleRound.Step(() => Puzzle.get != null && Puzzle.get.roundStarted, 600);
 			return Puzzle.get;
 		}
 
@@ -64,7 +55,7 @@ namespace GameTests
 			Assert.Equal(3, Map.Get.GetNode(2).levelIndex + 1);
 			Assert.True(Camera.main != null && Camera.main.orthographic);
 			// The start logs in through the company back end and the Parse back end.
-			StepUntil(() => zdkinit.instance.servicesAvailable && zdkinit.GetSession() != null && CParseWrapper.IsLoggedIn, 600);
+			ObstacleRound.Step(() => zdkinit.instance.servicesAvailable && zdkinit.GetSession() != null && CParseWrapper.IsLoggedIn, 600);
 		}
 
 		[Fact]
@@ -90,7 +81,7 @@ namespace GameTests
 			// The score handler's credit for matches reaches the first star; the round sees its goal met.
 			puzzle.progressEvent.AdjustScore(puzzle.puzzleLevelData.puzzleLevel.m_StarScores[0]);
 			puzzle.CheckRoundOver();
-			StepUntil(() => game.gameState == global::Game.eStates.map && Map.Get != null, 600);
+			ObstacleRound.Step(() => game.gameState == global::Game.eStates.map && Map.Get != null, 600);
 
 			Assert.False(game.puzzleRoundInProgress);
 			Assert.Equal(1, game.progressTracking.GetLevel(0).progress.stars);
@@ -108,7 +99,7 @@ namespace GameTests
 			int nLives = game.progressTracking.life.lives;
 
 			puzzle.QuitRound();
-			StepUntil(() => game.gameState == global::Game.eStates.map && Map.Get != null, 600);
+			ObstacleRound.Step(() => game.gameState == global::Game.eStates.map && Map.Get != null, 600);
 
 			Assert.Equal(nLives - 1, game.progressTracking.life.lives);
 			Assert.Equal(0, game.progressTracking.GetLevel(0).progress.stars);

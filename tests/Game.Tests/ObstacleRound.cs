@@ -86,10 +86,7 @@ namespace GameTests
 			{
 				EngineLoop.Step(1);
 			}
-			if (!done())
-			{
-				throw new TimeoutException("the board did not settle in " + nMaxFrames + " frames");
-			}
+			Xunit.Assert.True(done(), "not reached in " + nMaxFrames + " frames");
 		}
 
 		// The first swap the analyzer offers whose match has a spot passing the test.
