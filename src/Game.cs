@@ -137,7 +137,6 @@ public class Game : MonoBehaviour
 		bool bFirstRun = !LocalSaveData.getBool(INTRO_PLAYED_KEY, false);
 		if (bFirstRun && !string.IsNullOrEmpty(m_IntroCutscene))
 		{
-			LocalSaveData.setBool(INTRO_PLAYED_KEY, true);
 			ChangeState(eStates.intro, eStates.map);
 		}
 		else
@@ -465,6 +464,11 @@ public class Game : MonoBehaviour
 		yield return null;
 
 		gameState = eNext;
+		if (eNext == eStates.intro)
+		{
+			// Played once the intro has begun, not when it was asked for and can't be shown.
+			LocalSaveData.setBool(INTRO_PLAYED_KEY, true);
+		}
 
 		if (HeadRebuildRequested)
 		{

@@ -1,8 +1,9 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// The platform's game services (Google Play Games): signs the player in without asking once a
-/// story moment calls for it, and unlocks achievements, holding them until sign-in succeeds.
+/// The platform's game services (Google Play Games): signs the player in once a story moment
+/// calls for it (without asking once the player has signed in before), and unlocks achievements,
+/// holding them until sign-in succeeds.
 /// </summary>
 public class GameMetaPlatform
 {
@@ -25,16 +26,22 @@ public class GameMetaPlatform
 		}
 	}
 
+	const string SIGNED_IN_KEY = "GameMetaPlatformSignedIn";
+
 	public bool m_bAutoAuthenticateRequested;
 
 	ZGooglePlayGamesPlatform m_Platform = new ZGooglePlayGamesPlatform();
 	List<Achievement> m_Pending = new List<Achievement>();
 	HashSet<Achievement> m_Unlocked = new HashSet<Achievement>();
 
+	/// <summary>
+	/// Silent for a player who signed in before; one who never has gets the normal sign-in, as a
+	/// silent one can't succeed for them.
+	/// </summary>
 	public void AttemptAutoAuthenticate()
 	{
 		m_bAutoAuthenticateRequested = true;
-		m_Platform.Authenticate(OnAuthenticated, true);
+		m_Platform.Authenticate(OnAuthenticated, LocalSaveData.getBool(SIGNED_IN_KEY, false));
 	}
 
 	public void UnlockAchievement(Achievement achievement)
@@ -71,6 +78,7 @@ public class GameMetaPlatform
 		{
 			return;
 		}
+		LocalSaveData.setBool(SIGNED_IN_KEY, true);
 		List<Achievement> pending = new List<Achievement>(m_Pending);
 		m_Pending.Clear();
 		foreach (Achievement achievement in pending)

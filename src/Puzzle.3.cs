@@ -344,13 +344,14 @@ public partial class Puzzle
 			GameObjectPools.get = m_gameObjectManager;
 			m_gameObjectManager.Setup(m_ObjectManagerObjects);
 		}
+		// The round's data is there in the frame the puzzle starts: the restaurant's Start reads it.
+		puzzleLevelData = new PuzzleLevelData(level, puzzleLevelGameRes);
 		if (ObjectiveResManager.instance != null)
 		{
 			yield return StartCoroutine(ObjectiveResManager.instance.crLoadRequiredObjectiveRes(level));
 			ObjectiveResManager.instance.TrySetupObjectPoolsForAllLoaded();
 		}
 
-		puzzleLevelData = new PuzzleLevelData(level, puzzleLevelGameRes);
 		rows = puzzleLevelData.rows;
 		cols = puzzleLevelData.columns;
 		puzzleLevelData.BuildMapPieceSetData();

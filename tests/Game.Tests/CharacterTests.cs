@@ -20,7 +20,7 @@ namespace GameTests
 			}
 			// A new run: no user of an earlier run is still loaded.
 			zUserManager.Reset();
-			Player.Host.Start(folder);
+			UserWorld.StartPastTheIntro(folder);
 			ObstacleRound.Step(() => global::Game.Get != null && global::Game.Get.gameState == global::Game.eStates.map, 600);
 			return folder;
 		}

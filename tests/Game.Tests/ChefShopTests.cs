@@ -28,7 +28,7 @@ namespace GameTests
 			string folder = Path.Combine(Path.GetTempPath(), "chefshop-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
 			zUserManager.Reset();
-			Player.Host.Start(folder);
+			UserWorld.StartPastTheIntro(folder);
 			ObstacleRound.Step(() => global::Game.Get.gameState == global::Game.eStates.map && Settled(), 600);
 			zFriendFlixUser.acceptGift(zFriendFlixUser.GiftTypes.Coins, 100, false, "Test");
 			ObstacleRound.Step(Settled, 600);

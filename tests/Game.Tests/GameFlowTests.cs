@@ -17,7 +17,7 @@ namespace GameTests
 			Application.persistentDataPath = folder;
 			// A new run: no user of an earlier test is still loaded.
 			zUserManager.Reset();
-			Player.Host.Start(folder);
+			UserWorld.StartPastTheIntro(folder);
 			EngineLoop.Step(5);
 		}
 

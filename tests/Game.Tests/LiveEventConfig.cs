@@ -24,7 +24,7 @@ namespace GameTests
 			Directory.CreateDirectory(sFolder);
 			Run(oTestKeys, () =>
 			{
-				Player.Host.Start(sFolder);
+				UserWorld.StartPastTheIntro(sFolder);
 				EngineLoop.Step(5);
 			});
 		}

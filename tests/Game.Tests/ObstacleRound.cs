@@ -16,7 +16,7 @@ namespace GameTests
 		{
 			string sDataPath = Path.Combine(Path.GetTempPath(), "obstacle-tests-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(sDataPath);
-			Player.Host.Start(sDataPath);
+			UserWorld.StartPastTheIntro(sDataPath);
 			// The same board every run, whichever test ran before.
 			UnityEngine.Random.InitState(1);
 			Step(() => global::Game.Get != null && global::Game.Get.gameState == global::Game.eStates.map, 600);

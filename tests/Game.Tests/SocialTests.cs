@@ -162,7 +162,7 @@ namespace GameTests
 		public void AFacebookLoginPutsTheFriendsOnTheMapAtTheirLastCompletedLevels()
 		{
 			zUserManager.Reset();
-			Player.Host.Start(Application.persistentDataPath);
+			UserWorld.StartPastTheIntro(Application.persistentDataPath);
 			RunUntil(() => dravalinUtils.IsOnline);
 
 			zdkinit.instance.ConnectFacebook();

@@ -60,6 +60,13 @@ namespace GameTests
 			return wrapper == null || CParseWrapper.User.HasChanges || wrapper.hasPendingWork;
 		}
 
+		// The host starts the game of a player who played its intro on an earlier run: it opens on the map.
+		public static void StartPastTheIntro(string sFolder)
+		{
+			Player.Host.Start(sFolder);
+			LocalSaveData.setBool("GameIntroPlayed", true);
+		}
+
 		public static void RunUntil(Func<bool> condition)
 		{
 			for (int i = 0; i < 600; ++i)

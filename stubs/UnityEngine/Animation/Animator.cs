@@ -586,12 +586,16 @@ namespace UnityEngine
 		{
 			if (active && m_Enabled && !m_Destroyed && !gameObject.isAsset)
 			{
-				// Enabling an Animator starts its controller again from the default state.
-				m_StateReady = false;
 				ComponentClock.Add(this);
 			}
 			else
 			{
+				// Its object going inactive starts the controller again from the default state;
+				// disabling the component only pauses it where it is.
+				if (!gameObject.activeInHierarchy)
+				{
+					m_StateReady = false;
+				}
 				ComponentClock.Remove(this);
 			}
 		}
