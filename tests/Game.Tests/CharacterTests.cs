@@ -161,5 +161,54 @@ namespace GameTests
 			Assert.Equal(3, order.left);
 			Assert.Equal(2, entered.Count);
 		}
+
+		[Fact]
+		public void AFirstRunPlaysTheIntroWhoseGuestHeadLeadsOnToLevelOneAndASecondStartGoesToTheMap()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "chars-tests-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			zUserManager.Reset();
+			Player.Host.Start(folder);
+			List<AnimatorEvent> steps = Record<AnimatorEvent>();
+			ObstacleRound.Step(() => GameObject.Find("PhotoBooth(Clone)") != null, 600);
+			global::Game game = global::Game.Get;
+			Assert.Equal(global::Game.eStates.intro, game.gameState);
+
+			// A guest head instead of a photo: the scene runs on to its end, then level 1's round.
+			Assert.True(Player.Host.Execute("click premade", TextWriter.Null));
+			Assert.True(Player.Host.Execute("click head_chosen", TextWriter.Null));
+			ObstacleRound.Step(() => game.gameState == global::Game.eStates.puzzle && Puzzle.get != null, 600);
+			Assert.Equal(new[] { "CutsceneToPhotoBooth", "CutsceneEnd" }, steps.FindAll(e => e.gameObject.name == "Scene").ConvertAll(e => e.animatorEvent).ToArray());
+			Assert.Equal("Guest01", zCurrentUser.instance.getString("GuestHeadName", "none", UserDataStore.LocalAndServer));
+			Assert.Equal(0, game.selectedLevelIndex);
+			Assert.True(LocalSaveData.getBool("GameIntroPlayed"));
+			// A player who never signed in to Google Play got the sign-in.
+			Assert.True(GooglePlayGamesBackend.PlayGamesServer.instance.signedIn);
+
+			zUserManager.Reset();
+			Player.Host.Start(folder);
+			ObstacleRound.Step(() => global::Game.Get.gameState == global::Game.eStates.map, 600);
+		}
+
+		[Fact]
+		public void AmbientCustomersKeepComingAfterTheRareCustomerHasPassed()
+		{
+			// A new session, in which the rare customer may come once; this round's actor manager
+			// tries him after the first match, for sure.
+			typeof(ActorManager).GetField("m_bRareEventTriggeredThisSession", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+			Puzzle puzzle = ObstacleRound.StartMain(0);
+			ActorManager actors = global::Environment.get.GetComponent<ActorManager>();
+			actors.m_RareEventPieceCountBeforeCheck = 0;
+			actors.m_RareEventPercentage = 1f;
+			List<AnimatorEvent> steps = Record<AnimatorEvent>();
+			List<CustomerEnterEvent> entered = Record<CustomerEnterEvent>();
+			ObstacleRound.Move(ObstacleRound.FindMove(bs => true));
+
+			ObstacleRound.Step(() => steps.Exists(e => e.animatorEvent == "HamburglarFinished"), (int)(15f / EngineLoop.FrameTime));
+			Assert.NotNull(GameObject.Find("Puzzle/Environment/Customers/pf_hamburglar(Clone)"));
+			int nBefore = entered.Count;
+			ObstacleRound.Step(() => entered.Count > nBefore, (int)(10f / EngineLoop.FrameTime));
+			Assert.True(puzzle.roundStarted && !puzzle.isRoundOver);
+		}
 	}
 }

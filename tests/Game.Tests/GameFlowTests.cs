@@ -40,7 +40,7 @@ namespace GameTests
 		}
 
 		[Fact]
-		public void ANewPlayerStartsOnTheMapWithLevelOneUnlocked()
+		public void APlayerPastTheIntroStartsOnTheMapWithLevelOneUnlocked()
 		{
 			StartGame();
 
@@ -49,7 +49,6 @@ namespace GameTests
 			Assert.Equal(global::Game.eStates.map, game.gameState);
 			Assert.NotNull(GameObject.Find("ZProcessor"));
 			Assert.True(Map.Get != null);
-			// No intro art ships, so the first run's intro passes on to the map.
 			Assert.False(IsLocked(0));
 			Assert.True(IsLocked(1));
 			Assert.Equal(3, Map.Get.GetNode(2).levelIndex + 1);
