@@ -1125,6 +1125,9 @@ public partial class Puzzle
 		m_bMatchesDestected = m_pTryHitSpotsMatchBlocks.Count > 0;
 		if (!m_bMatchesDestected)
 		{
+			// A piece still moving is left out of the check, so it tells nothing yet: the fill
+			// runs another pass once the pieces have landed.
+			m_bMatchesDestected = anyMoving;
 			return;
 		}
 		if (swapInfo == null)

@@ -46,6 +46,23 @@ namespace GameTests
 			Assert.True(puzzle.progressEvent.score > 0);
 		}
 
+		// Five's move, 2:2 with 2:3, lines up five in row 2; the pieces falling into it line up three
+		// more in column 0 and row 1, which the fill clears once they have landed.
+		[Fact]
+		public void AFiveInARowLeavesNoLineOfThreeOnceTheBoardSettles()
+		{
+			Puzzle puzzle = ObstacleRound.Start("Levels/Test/Five");
+
+			ObstacleRound.Swipe(new CRPair(2, 3), new CRPair(2, 2));
+
+			CBoardAnalyzer analyzer = puzzle.MatchThree_GetBoardAnalyzer();
+			List<CBoardAnalyzer.CMatchBlock> blocks = new List<CBoardAnalyzer.CMatchBlock>();
+			analyzer.CalcMatches(blocks, analyzer.CreateSimpleBoard());
+			Assert.Empty(blocks);
+			Assert.True(BoardFull(puzzle));
+			Assert.Equal(PuzzlePieceMod.eTypes.ColorBomb, Piece(puzzle, new CRPair(2, 2)).specialPieceLogicType);
+		}
+
 		[Fact]
 		public void ASwapThatMatchesNothingIsUndoneAndCostsNoMove()
 		{
