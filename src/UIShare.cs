@@ -4,8 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// The share screen over a screenshot (a cutscene's, a level end's): its buttons send the share by
-/// Facebook, email or text, "close" takes it away. LoginHelper waits for the player to be logged in
-/// before a share or request that needs it, with the busy dialog up meanwhile.
+/// Facebook, email or text, "close" takes it away. LoginHelper logs the player in to Facebook
+/// before a share or request that needs it, and waits for it with the busy dialog up meanwhile.
 /// </summary>
 public class UIShare : MonoBehaviour
 {
@@ -30,6 +30,7 @@ public class UIShare : MonoBehaviour
 			}
 			m_bBusyShown = true;
 			ZEventSystem.Raise(new ShowBusyDialogEvent(true, true, true));
+			zdkinit.instance.ConnectFacebook();
 			float fEnd = Time.unscaledTime + m_TimeOut;
 			while (!zCurrentUser.instance.isLoggedIn() && Time.unscaledTime < fEnd)
 			{

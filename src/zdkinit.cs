@@ -258,6 +258,15 @@ public class zdkinit : MonoBehaviour
 			if (oChannel.Snid == Snid.Facebook)
 			{
 				m_FacebookZids[oChannel.Session.Snuid.ToString()] = oChannel.Session.Zid.ToString();
+				// The player is the channel's Facebook user from now on.
+				Dictionary<string, object> oMe = ZFacebook.GetMe();
+				zCurrentUser oUser = zCurrentUser.instance;
+				oUser.setString(zUser.data.FacebookId, oChannel.Session.Snuid.ToString(), UserDataStore.LocalAndServer);
+				if (oMe != null && oMe.ContainsKey("first_name"))
+				{
+					oUser.setString(zUser.data.FirstName, oMe["first_name"] as string, UserDataStore.LocalAndServer);
+				}
+				oUser.save(UserDataStore.LocalAndServer);
 				StartCoroutine(zFriendFlixFriendDataManager.instance.crSyncFriends());
 			}
 			ZEventSystem.Raise(new DRAVALINUserZidAvailableEvent(oChannel.Session.Zid, oChannel.Snid == Snid.Facebook));

@@ -185,6 +185,7 @@ namespace GameTests
 				}
 			}
 			Assert.Equal(new Dictionary<int, string> { { 1, "Ben" }, { 2, "Ana" } }, oShown);
+			Assert.True(zCurrentUser.instance.isLoggedIn());
 		}
 
 		[Fact]
