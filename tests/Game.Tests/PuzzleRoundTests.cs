@@ -134,6 +134,22 @@ namespace GameTests
 			Assert.False(UIGameHUD.get.isPaused);
 			Assert.False(puzzle.isRoundOver);
 
+			// Quit asks first; cancel, or the back key, steps back to the main page, and the back key
+			// then closes the screen.
+			Assert.True(Player.Host.Click("pause"));
+			Assert.True(Player.Host.Click("quit"));
+			PauseScreen_UIStates states = UIGameHUD.get.pauseScreen.GetComponent<PauseScreen_UIStates>();
+			Assert.True(states.IsIn(PauseScreen.quitconfirm));
+			Assert.True(Player.Host.Click("quit_cancel"));
+			Assert.True(states.IsIn(PauseScreen.main));
+			Assert.True(Player.Host.Click("quit"));
+			EngineLoop.Step(30);
+			Assert.True(Player.Host.Click(UIGlobal.BACKBUTTON_COMMAND));
+			Assert.True(states.IsIn(PauseScreen.main));
+			Assert.True(Player.Host.Click(UIGlobal.BACKBUTTON_COMMAND));
+			EngineLoop.Step(30);
+			Assert.False(UIGameHUD.get.isPaused);
+
 			Assert.True(Player.Host.Click("pause"));
 			Assert.True(Player.Host.Click("quit"));
 			Assert.True(Player.Host.Click("quit_confirmed"));

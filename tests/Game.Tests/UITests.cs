@@ -239,47 +239,13 @@ namespace GameTests
 		}
 
 		[Fact]
-		public void ThePauseScreenGoesFromMainToQuitConfirmAndBack()
-		{
-			UIGlobal ui = MakeUIGlobal();
-			UIGameHUD hud = new GameObject("HUD").AddComponent<UIGameHUD>();
-			MakeButton(hud.gameObject, "Pause", "pause");
-			EngineLoop.Step();
-
-			Assert.True(Player.Host.Click("pause"));
-			GameObject pause = hud.pauseScreen;
-			Assert.NotNull(pause);
-			PauseScreen_UIStates states = pause.GetComponent<PauseScreen_UIStates>();
-			Assert.True(states.IsIn(PauseScreen.main));
-			Assert.True(pause.transform.Find("Main").gameObject.activeSelf);
-			Assert.Equal("Quit Level?", pause.transform.Find("QuitConfirm/Title").GetComponent<UILabel>().text);
-
-			Assert.True(Player.Host.Click("quit"));
-			Assert.True(states.IsIn(PauseScreen.quitconfirm));
-			Assert.False(pause.transform.Find("Main").gameObject.activeSelf);
-			Assert.True(pause.transform.Find("QuitConfirm").gameObject.activeSelf);
-
-			Assert.True(Player.Host.Click("quit_cancel"));
-			Assert.True(states.IsIn(PauseScreen.main));
-			Assert.True(pause.transform.Find("Main").gameObject.activeSelf);
-
-			// The back key steps the screen back first, then closes it.
-			Assert.True(Player.Host.Click("quit"));
-			EngineLoop.Step(30);
-			Assert.True(Player.Host.Click(UIGlobal.BACKBUTTON_COMMAND));
-			Assert.True(states.IsIn(PauseScreen.main));
-			Assert.True(Player.Host.Click(UIGlobal.BACKBUTTON_COMMAND));
-			EngineLoop.Step(30);
-			Assert.True(pause == null);
-			Assert.Null(ui.topPopup());
-		}
-
-		[Fact]
 		public void QueuedGiftsArePresentedOneAtATimeAndEachIsGivenOnce()
 		{
+			zUserManager.Reset();
 			UIGlobal ui = MakeUIGlobal();
-			GiftParameters first = new GiftParameters(default(zFriendFlixUser.GiftTypes), 3, "#MapReward_PostCollect_Title");
-			GiftParameters second = new GiftParameters(default(zFriendFlixUser.GiftTypes), 5, "#MapReward_PostCollect_Title");
+			GiftParameters first = new GiftParameters(zFriendFlixUser.GiftTypes.Hammer, 3, "#MapReward_PostCollect_Title");
+			GiftParameters second = new GiftParameters(zFriendFlixUser.GiftTypes.Hammer, 5, "#MapReward_PostCollect_Title");
+			PowerupInventoryEvent.Inventory hammers = PowerupInventoryEvent.instance.getInv(zFriendFlixUser.GiftTypes.Hammer);
 			ui.EnqueueGift(first);
 			ui.EnqueueGift(second);
 			ui.ShowQueuedGifts();
@@ -292,13 +258,19 @@ namespace GameTests
 
 			Assert.True(Player.Host.Click("gift_collect"));
 			Assert.True(states.IsIn(GiftCollect.collecting));
+			Assert.Equal(3, hammers.count);
 			Assert.True(Player.Host.Click("gift_close"));
 			EngineLoop.Step(40);
 
 			Assert.True(popup == null);
+			Assert.Equal(3, hammers.count);
 			GameObject next = ui.topPopup();
 			Assert.NotNull(next);
 			Assert.True(next.GetComponent<GiftCollect_UIStates>().IsIn(GiftCollect.collectible));
+			Assert.True(Player.Host.Click("gift_collect"));
+			Assert.True(Player.Host.Click("gift_close"));
+			EngineLoop.Step(40);
+			Assert.Equal(8, hammers.count);
 		}
 	}
 }
