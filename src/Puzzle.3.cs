@@ -305,7 +305,15 @@ public partial class Puzzle
 		{
 			return;
 		}
-		puzzleTime += Time.deltaTime;
+		// The back key closes the pause menu without the HUD: its going resumes the round.
+		if (m_bPaused && m_PauseMenuDialog == null)
+		{
+			Resume();
+		}
+		if (!m_bPaused)
+		{
+			puzzleTime += Time.deltaTime;
+		}
 
 		if (m_bInputDown)
 		{
@@ -486,6 +494,7 @@ public partial class Puzzle
 	IEnumerator crRoundOver(bool bPassed)
 	{
 		isRoundOver = true;
+		++m_DisablePauseMenu;
 		roundSuspended = true;
 		HoldInput(m_GameHold);
 		hintManager.ClearAndDisableHints();
@@ -544,6 +553,43 @@ public partial class Puzzle
 	}
 
 	public bool inputHeld { get { return m_HoldInput.isHeld; } }
+
+	// The pause menu stays shut once the round is over.
+	public bool pauseMenuEnabled { get { return m_DisablePauseMenu == 0; } }
+
+	// The pause menu is up: the board takes no input and the round's clock stands still.
+	public void Pause(GameObject goPauseMenu)
+	{
+		if (m_bPaused)
+		{
+			return;
+		}
+		m_bPaused = true;
+		m_PauseMenuDialog = goPauseMenu;
+		selectedList.Clear();
+		HoldInput(m_ModalHold);
+		if (timerEvent != null)
+		{
+			timerEvent.Pause();
+		}
+	}
+
+	// The pause menu has gone: the touches made on it were not the board's.
+	public void Resume()
+	{
+		if (!m_bPaused)
+		{
+			return;
+		}
+		m_bPaused = false;
+		m_PauseMenuDialog = null;
+		m_InputQueue.Clear();
+		EnableInput(m_ModalHold);
+		if (timerEvent != null)
+		{
+			timerEvent.PauseResume();
+		}
+	}
 
 	// A touch down on the screen: the selector turns it into a selection or a move.
 	public void QueueInput(Vector2 vScreenPos)

@@ -89,7 +89,7 @@ public class UIGameHUD : MonoBehaviour
 
 	public GameObject ShowPauseScreen()
 	{
-		if (m_PauseScreen != null || UIGlobal.instance == null)
+		if (m_PauseScreen != null || UIGlobal.instance == null || (Puzzle.get != null && !Puzzle.get.pauseMenuEnabled))
 		{
 			return m_PauseScreen;
 		}
@@ -104,6 +104,11 @@ public class UIGameHUD : MonoBehaviour
 			{
 				SetupConfirm(states.FindState(PauseScreen.quitconfirm), false);
 				SetupConfirm(states.FindState(PauseScreen.retryconfirm), true);
+			}
+			// The puzzle holds its board and clock while the screen is up.
+			if (Puzzle.get != null)
+			{
+				Puzzle.get.Pause(m_PauseScreen);
 			}
 		}
 		return m_PauseScreen;
@@ -142,5 +147,9 @@ public class UIGameHUD : MonoBehaviour
 			Destroy(m_PauseScreen);
 		}
 		m_PauseScreen = null;
+		if (Puzzle.get != null)
+		{
+			Puzzle.get.Resume();
+		}
 	}
 }

@@ -130,14 +130,18 @@ namespace GameTests
 			EngineLoop.Step(1);
 		}
 
-		// The player's drag from one piece onto its neighbour.
-		public static void Swipe(CRPair crFrom, CRPair crTo)
+		// The player's drag from one piece onto its neighbour; the board settles after it unless
+		// bSettle is false (under the pause screen it never does).
+		public static void Swipe(CRPair crFrom, CRPair crTo, bool bSettle = true)
 		{
 			Vector3 a = Screen(crFrom);
 			Vector3 b = Screen(crTo);
 			Execute("swipe {0} {1} {2} {3}", a.x, a.y, b.x, b.y);
 			EngineLoop.Step(2);
-			Settle();
+			if (bSettle)
+			{
+				Settle();
+			}
 		}
 
 		static Vector3 Screen(CRPair cr)

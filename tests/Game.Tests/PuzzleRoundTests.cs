@@ -137,6 +137,29 @@ namespace GameTests
 			Assert.False(global::Game.Get.puzzleRoundInProgress);
 		}
 
+		// Under the pause screen the board takes no swipe and the round's clock stands still;
+		// resume lets both go.
+		[Fact]
+		public void ASwipeUnderThePauseScreenMovesNothingAndCostsNoMove()
+		{
+			Puzzle puzzle = ObstacleRound.Start("Levels/Test/Swap");
+			PuzzlePiece pp = Piece(puzzle, new CRPair(0, 1));
+
+			Assert.True(Player.Host.Click("pause"));
+			double dTime = puzzle.puzzleTime;
+			ObstacleRound.Swipe(new CRPair(0, 1), new CRPair(1, 1), false);
+			EngineLoop.Step(60);
+
+			Assert.Same(pp, Piece(puzzle, new CRPair(0, 1)));
+			Assert.Equal(1, puzzle.movesEvent.movesLeft);
+			Assert.Equal(dTime, puzzle.puzzleTime);
+
+			Assert.True(Player.Host.Click("resume"));
+			ObstacleRound.Swipe(new CRPair(0, 1), new CRPair(1, 1));
+			Assert.Equal(0, puzzle.movesEvent.movesLeft);
+			Assert.True(puzzle.puzzleTime > dTime);
+		}
+
 		// The HUD's pause button opens the pause screen; resume closes it, and quit, once
 		// confirmed, gives up the round, which Game ends as failed and leaves for the map.
 		[Fact]
@@ -166,6 +189,7 @@ namespace GameTests
 			Assert.True(Player.Host.Click(UIGlobal.BACKBUTTON_COMMAND));
 			EngineLoop.Step(30);
 			Assert.False(UIGameHUD.get.isPaused);
+			Assert.False(puzzle.inputHeld);
 
 			Assert.True(Player.Host.Click("pause"));
 			Assert.True(Player.Host.Click("quit"));
