@@ -520,6 +520,11 @@ public partial class Puzzle
 			m_UIRoundOver = Instantiate(goRoundOver, transform, false);
 		}
 		ZEventSystem.Raise(new PuzzleRoundOverEvent(this));
+		// A retry plays the same level again, as the map would start it: only with a life left.
+		if (bPauseRetry && !Game.Get.progressTracking.life.outOfLives)
+		{
+			Game.Get.RequestPuzzleState(Game.Get.puzzleContext);
+		}
 	}
 
 	// The player gives up the round.
@@ -531,6 +536,13 @@ public partial class Puzzle
 		}
 		progressEvent.QuitFail();
 		StartCoroutine(crRoundOver(false));
+	}
+
+	// The pause screen's retry: the round is given up as by a quit, then started again.
+	public void RetryRound()
+	{
+		bPauseRetry = !isRoundOver;
+		QuitRound();
 	}
 
 	#endregion

@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The HUD of a round: the anchors props fly to, the event counters, and the pause button, which opens the
-/// pause screen ("pause"); its main page's "resume" closes it again, its quit confirm's "quit_confirmed" gives up the round.
+/// pause screen ("pause"); its main page's "resume" closes it again, its quit confirm's "quit_confirmed" gives up the round,
+/// its retry confirm's "retry_confirmed" gives it up and plays the level again.
 /// </summary>
 public class UIGameHUD : MonoBehaviour
 {
@@ -82,6 +83,14 @@ public class UIGameHUD : MonoBehaviour
 				if (Puzzle.get != null)
 				{
 					Puzzle.get.QuitRound();
+				}
+				break;
+			case "retry_confirmed":
+				// A retry gives up the round as a quit does, and the puzzle starts it again.
+				HidePauseScreen();
+				if (Puzzle.get != null)
+				{
+					Puzzle.get.RetryRound();
 				}
 				break;
 		}

@@ -200,6 +200,25 @@ namespace GameTests
 			Assert.Equal(nLives - 1, global::Game.Get.progressTracking.life.lives);
 		}
 
+		// The pause screen's retry, once confirmed, gives up the round as quit does (a life is lost)
+		// and starts the same level again.
+		[Fact]
+		public void RetryFromThePauseScreenLosesALifeAndStartsTheSameLevelAgain()
+		{
+			Puzzle puzzle = ObstacleRound.StartMain(0);
+			int nLives = global::Game.Get.progressTracking.life.lives;
+
+			Assert.True(Player.Host.Click("pause"));
+			Assert.True(Player.Host.Click("retry"));
+			Assert.True(Player.Host.Click("retry_confirmed"));
+			ObstacleRound.Step(() => puzzle == null && Puzzle.get != null && ObstacleRound.Idle(), 600);
+
+			Assert.Equal(nLives - 1, global::Game.Get.progressTracking.life.lives);
+			Assert.Equal(global::Game.eStates.puzzle, global::Game.Get.gameState);
+			Assert.Equal(0, global::Game.Get.selected.levelIndex);
+			Assert.Equal(20, Puzzle.get.movesEvent.movesLeft);
+		}
+
 		[Fact]
 		public void PotentialMovesFindTheBoardsOneMove()
 		{
