@@ -501,6 +501,15 @@ public partial class Puzzle
 		selectedList.Clear();
 		if (bPassed)
 		{
+			// A passed round turns each move left into points before its result is recorded.
+			int nMovesLeft = puzzleLevelData.isTimed ? 0 : movesEvent.movesLeft;
+			if (nMovesLeft > 0)
+			{
+				int nScoreID = m_ScoreHandler.getID();
+				m_ScoreHandler.addScore(nMovesLeft * ScoreRes.Get.m_MovesLeftReward, nScoreID);
+				m_ScoreHandler.flushScore(nScoreID, transform.position);
+			}
+			ZEventSystem.Raise(new PuzzlePresentationEvent(PuzzlePresentationEvent.types.MovesLeftRewardSpawnComplete, true));
 			progressEvent.GoalAchieved();
 		}
 		else

@@ -123,7 +123,8 @@ namespace GameTests
 			Assert.Equal(new[] { global::Game.eStates.outro_cutscene, global::Game.eStates.map }, states.ConvertAll(e => e.state).ToArray());
 			Assert.Equal(new[] { "ChefEnters", "SousChefWaves", "CutsceneEnd" }, steps.FindAll(e => e.gameObject.name == "Scene").ConvertAll(e => e.animatorEvent).ToArray());
 			Assert.False(LevelCutscenes.Get.HasQueuedCutscene());
-			Assert.Equal(1, game.progressTracking.GetLevel(2).progress.stars);
+			// The moves left, turned into points, earn all three stars.
+			Assert.Equal(3, game.progressTracking.GetLevel(2).progress.stars);
 		}
 
 		[Fact]

@@ -84,7 +84,8 @@ namespace GameTests
 			ObstacleRound.Step(() => game.gameState == global::Game.eStates.map && Map.Get != null, 600);
 
 			Assert.False(game.puzzleRoundInProgress);
-			Assert.Equal(1, game.progressTracking.GetLevel(0).progress.stars);
+			// Its 20 moves left, turned into points, make up the other two stars.
+			Assert.Equal(3, game.progressTracking.GetLevel(0).progress.stars);
 			Assert.False(IsLocked(1));
 			Assert.True(IsLocked(2));
 			// The map opens on the level just unlocked.

@@ -68,10 +68,11 @@ namespace GameTests
 			puzzle.progressEvent.AdjustScore(puzzle.puzzleLevelData.puzzleLevel.m_StarScores[1]);
 			puzzle.CheckRoundOver();
 
-			// Back on the event's map, the level holds its two stars; the next one has none.
+			// Back on the event's map, the level holds its stars (the moves left, turned into points,
+			// make the third); the next one has none.
 			WaitForState(global::Game.eStates.gameevent);
 			Assert.Same(oStreak, GameEventManager.get.activeEvent);
-			Assert.Equal(2, oStreak.m_Progress.levels[0].stars);
+			Assert.Equal(3, oStreak.m_Progress.levels[0].stars);
 			Assert.Equal(0, oStreak.m_Progress.levels[1].stars);
 			Assert.Equal(3, oStreak.m_CustomProgression.levelList.Count);
 			Assert.Null(TopPopup());

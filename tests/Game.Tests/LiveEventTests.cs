@@ -218,6 +218,11 @@ namespace GameTests
 			Assert.True(Player.Host.Execute("click map point", TextWriter.Null));
 			ObstacleRound.Step(() => Puzzle.get != null && Puzzle.get.roundStarted, 600);
 			Puzzle puzzle = Puzzle.get;
+			// Won on its last move: no moves are left to turn into points.
+			while (puzzle.movesEvent.movesLeft > 0)
+			{
+				puzzle.movesEvent.IncMoveCount();
+			}
 			puzzle.progressEvent.AdjustScore(puzzle.puzzleLevelData.puzzleLevel.m_StarScores[nStar]);
 			puzzle.CheckRoundOver();
 			WaitForMap();

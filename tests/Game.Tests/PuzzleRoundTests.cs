@@ -160,6 +160,29 @@ namespace GameTests
 			Assert.True(puzzle.puzzleTime > dTime);
 		}
 
+		// Level 1 played until it is passed: each move left is turned into points
+		// (ScoreRes.m_MovesLeftReward) in one last score before the result is recorded.
+		[Fact]
+		public void APassedRoundTurnsEachMoveLeftIntoPointsBeforeItsResultIsRecorded()
+		{
+			Puzzle puzzle = ObstacleRound.StartMain(0);
+			List<int> scores = new List<int>();
+			ZEventSystem.AddListener<PuzzleProgressEvent>(e => { if (!e.roundOver) scores.Add(e.score); });
+
+			while (!puzzle.isRoundOver)
+			{
+				ObstacleRound.Move(ObstacleRound.FindMove(bs => true));
+			}
+			ObstacleRound.Step(() => global::Game.Get.gameState == global::Game.eStates.map, 600);
+
+			Assert.True(puzzle.progressEvent.goalAchieved);
+			int nMovesLeft = puzzle.movesEvent.movesLeft;
+			Assert.True(nMovesLeft > 0);
+			Assert.Equal(nMovesLeft * ScoreRes.Get.m_MovesLeftReward, scores[scores.Count - 1] - scores[scores.Count - 2]);
+			Assert.Equal(puzzle.progressEvent.score, scores[scores.Count - 1]);
+			Assert.Equal(puzzle.progressEvent.score, global::Game.Get.progressTracking.GetLevel(0).progress.highScore);
+		}
+
 		// The HUD's pause button opens the pause screen; resume closes it, and quit, once
 		// confirmed, gives up the round, which Game ends as failed and leaves for the map.
 		[Fact]
