@@ -308,7 +308,7 @@ public partial class Puzzle
 		// The back key closes the pause menu without the HUD: its going resumes the round.
 		if (m_bPaused && m_PauseMenuDialog == null)
 		{
-			Resume();
+			SetPauseMenu(null);
 		}
 		if (!m_bPaused)
 		{
@@ -575,39 +575,30 @@ public partial class Puzzle
 
 	public bool inputHeld { get { return m_HoldInput.isHeld; } }
 
-	// The pause menu stays shut once the round is over.
-	public bool pauseMenuEnabled { get { return m_DisablePauseMenu == 0; } }
+	// The pause menu opens once the round has started, and stays shut once it is over.
+	public bool pauseMenuEnabled { get { return roundStarted && m_DisablePauseMenu == 0; } }
 
-	// The pause menu is up: the board takes no input and the round's clock stands still.
-	public void Pause(GameObject goPauseMenu)
+	// The pause menu is up (goPauseMenu) or gone (null). While it is up the board takes no input
+	// and the round's clock stands still; the touches made on it were not the board's.
+	public void SetPauseMenu(GameObject goPauseMenu)
 	{
-		if (m_bPaused)
+		bool bPaused = goPauseMenu != null;
+		if (bPaused == m_bPaused)
 		{
 			return;
 		}
-		m_bPaused = true;
+		m_bPaused = bPaused;
 		m_PauseMenuDialog = goPauseMenu;
 		selectedList.Clear();
-		HoldInput(m_ModalHold);
-		if (timerEvent != null)
+		m_InputQueue.Clear();
+		if (bPaused)
 		{
+			HoldInput(m_ModalHold);
 			timerEvent.Pause();
 		}
-	}
-
-	// The pause menu has gone: the touches made on it were not the board's.
-	public void Resume()
-	{
-		if (!m_bPaused)
+		else
 		{
-			return;
-		}
-		m_bPaused = false;
-		m_PauseMenuDialog = null;
-		m_InputQueue.Clear();
-		EnableInput(m_ModalHold);
-		if (timerEvent != null)
-		{
+			EnableInput(m_ModalHold);
 			timerEvent.PauseResume();
 		}
 	}

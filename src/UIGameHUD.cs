@@ -117,7 +117,7 @@ public class UIGameHUD : MonoBehaviour
 			// The puzzle holds its board and clock while the screen is up.
 			if (Puzzle.get != null)
 			{
-				Puzzle.get.Pause(m_PauseScreen);
+				Puzzle.get.SetPauseMenu(m_PauseScreen);
 			}
 		}
 		return m_PauseScreen;
@@ -158,7 +158,7 @@ public class UIGameHUD : MonoBehaviour
 		m_PauseScreen = null;
 		if (Puzzle.get != null)
 		{
-			Puzzle.get.Resume();
+			Puzzle.get.SetPauseMenu(null);
 		}
 	}
 }
