@@ -1,13 +1,15 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Facebook.Unity;
 using UnityEngine;
 
 /// <summary>
 /// The game's link to its Parse back end. On start it logs the player in with the account this
-/// device made for itself (signing up on the first run), then syncs the saved data. Server saves and
-/// cloud calls queue here and go out one at a time while logged in; a save replaces a save that has
-/// not gone out yet.
+/// device made for itself (signing up on the first run), then syncs the saved data; a Facebook
+/// login ties the player's account to the Facebook id, or takes the account already tied to it.
+/// Server saves and cloud calls queue here and go out one at a time while logged in; a save
+/// replaces a save that has not gone out yet.
 /// </summary>
 public class CParseWrapper : MonoBehaviour
 {
@@ -120,14 +122,26 @@ public class CParseWrapper : MonoBehaviour
 			sPassword = Guid.NewGuid().ToString("N");
 		}
 
-		ZParseOperation oOp = new ZParseOperation();
-		oOp.Timeout = 30f;
-		oOp.AddParam("username", sUsername);
-		oOp.AddParam("password", sPassword);
-		oOp.Method = bSignUp ? "POST" : "GET";
-		oOp.PartialURL = bSignUp ? "users" : "login";
-		ZParse.AddOperation(oOp);
-		oOp.Start();
+		// A player who logged in to Facebook is the user tied to that login (crLogInWithFacebook)
+		// while Facebook keeps it.
+		AccessToken oFacebook = zCurrentUser.instance.isConnected ? AccessToken.CurrentAccessToken : null;
+		ZParseOperation oOp;
+		if (oFacebook != null)
+		{
+			bSignUp = false;
+			oOp = StartAuthDataOperation("POST", "users", FacebookAuthData(oFacebook));
+		}
+		else
+		{
+			oOp = new ZParseOperation();
+			oOp.Timeout = 30f;
+			oOp.AddParam("username", sUsername);
+			oOp.AddParam("password", sPassword);
+			oOp.Method = bSignUp ? "POST" : "GET";
+			oOp.PartialURL = bSignUp ? "users" : "login";
+			ZParse.AddOperation(oOp);
+			oOp.Start();
+		}
 		while (!oOp.IsDone)
 		{
 			yield return null;
@@ -151,6 +165,87 @@ public class CParseWrapper : MonoBehaviour
 		}
 		m_bLoggingIn = false;
 		ZEventSystem.Raise(new CParseOperationEvent(EOperation.Login, m_User != null));
+	}
+
+	/// <summary>
+	/// Ties the player's Parse user to the Facebook login, once a Facebook login has been made.
+	/// </summary>
+	public static void LogInWithFacebook(AccessToken oToken)
+	{
+		if (ms_Instance != null && oToken != null)
+		{
+			ms_Instance.StartCoroutine(ms_Instance.crLogInWithFacebook(oToken));
+		}
+	}
+
+	/// <summary>
+	/// Links this device's user to the Facebook id. When another user already has that id (the
+	/// player's account from another device), that user becomes the player's and Sync brings its
+	/// saved data down, merged with this device's.
+	/// </summary>
+	IEnumerator crLogInWithFacebook(AccessToken oToken)
+	{
+		while (m_User == null || m_bBusy || Sync.isSyncing)
+		{
+			yield return null;
+		}
+		m_bBusy = true;
+		ZEventSystem.Raise(new CParseOperationBeginEvent(EOperation.Login));
+		Hashtable oAuthData = FacebookAuthData(oToken);
+		ZParseOperation oOp = StartAuthDataOperation("PUT", "users/" + m_User.ObjectId, oAuthData);
+		while (!oOp.IsDone)
+		{
+			yield return null;
+		}
+		bool bSwitched = false;
+		if (oOp.Error != null)
+		{
+			oOp = StartAuthDataOperation("POST", "users", oAuthData);
+			while (!oOp.IsDone)
+			{
+				yield return null;
+			}
+			Hashtable oReply = oOp.Error == null ? oOp.ResultTable : null;
+			if (oReply != null && oReply["sessionToken"] is string)
+			{
+				ZParse.SessionToken = (string)oReply["sessionToken"];
+				m_User = new ZParseUser(oReply);
+				// The data waiting to go up was the device user's; Sync merges it into this user's.
+				m_PendingUserData = null;
+				bSwitched = true;
+			}
+		}
+		Debug.Log(oOp.Error != null ? "Parse Facebook login failed: " + oOp.Error
+			: (bSwitched ? "Parse: logged in to the user tied to Facebook id " : "Parse: the player's user is tied to Facebook id ") + oToken.UserId);
+		m_bBusy = false;
+		ZEventSystem.Raise(new CParseOperationEvent(EOperation.Login, oOp.Error == null));
+		if (bSwitched)
+		{
+			yield return StartCoroutine(Sync.SyncCoroutine(null, false, true));
+		}
+	}
+
+	static Hashtable FacebookAuthData(AccessToken oToken)
+	{
+		Hashtable oFacebook = new Hashtable();
+		oFacebook["id"] = oToken.UserId;
+		oFacebook["access_token"] = oToken.TokenString;
+		oFacebook["expiration_date"] = oToken.ExpirationTime.ToString("o");
+		Hashtable oAuthData = new Hashtable();
+		oAuthData["facebook"] = oFacebook;
+		return oAuthData;
+	}
+
+	static ZParseOperation StartAuthDataOperation(string sMethod, string sPartialURL, Hashtable oAuthData)
+	{
+		ZParseOperation oOp = new ZParseOperation();
+		oOp.Timeout = 30f;
+		oOp.Method = sMethod;
+		oOp.PartialURL = sPartialURL;
+		oOp.AddParam("authData", oAuthData);
+		ZParse.AddOperation(oOp);
+		oOp.Start();
+		return oOp;
 	}
 
 	#endregion

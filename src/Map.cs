@@ -363,6 +363,9 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 			case "gameevent":
 				ZEventSystem.Raise(new GameRequestStateEvent(Game.eStates.gameevent, Game.eStates.map));
 				break;
+			case "connect":
+				ZEventSystem.Raise(new GameRequestStateEvent(Game.eStates.login, Game.eStates.map));
+				break;
 			case "map viral gate":
 				game.SetSelected(LevelInfo.GetLevelInfo(e.buttonZ.m_IntData));
 				ShowViralGatePopup();

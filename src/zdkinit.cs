@@ -267,6 +267,7 @@ public class zdkinit : MonoBehaviour
 					oUser.setString(zUser.data.FirstName, oMe["first_name"] as string, UserDataStore.LocalAndServer);
 				}
 				oUser.save(UserDataStore.LocalAndServer);
+				CParseWrapper.LogInWithFacebook(Facebook.Unity.AccessToken.CurrentAccessToken);
 				StartCoroutine(zFriendFlixFriendDataManager.instance.crSyncFriends());
 			}
 			ZEventSystem.Raise(new DRAVALINUserZidAvailableEvent(oChannel.Session.Zid, oChannel.Snid == Snid.Facebook));

@@ -1,5 +1,6 @@
 // Stands in for the game's Parse back end (a re-hosted Parse server with the game's cloud code):
-// users with sign-up, login and session tokens, the user's fields (coins among them, changed with
+// users with sign-up, login and session tokens, Facebook logins (a user linked to a Facebook id
+// through its authData, checked against the Facebook stand-in, is found by it), the user's fields (coins among them, changed with
 // Increment, saved data as the "UserData" field), cloud functions (the friends' mailboxes for app
 // requests and gifts, push requests), class queries and analytics events. It answers the REST calls
 // the game makes through WWW to its base URL, in process, and keeps its state in a file under
@@ -10,6 +11,7 @@ using System.Globalization;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
+using FacebookBackend;
 using UnityEngine;
 using Wellezo.Core.JsonUtil;
 
@@ -188,6 +190,23 @@ namespace ParseBackend
 
 		ParseResponse SignUp(Dictionary<string, object> parameters)
 		{
+			// A sign-up with a Facebook login logs in the user linked to that Facebook id, or makes
+			// one with a name and password of its own.
+			if (parameters.ContainsKey("authData"))
+			{
+				string facebookId = FacebookIdOf(parameters["authData"]);
+				if (facebookId == null)
+				{
+					return new ParseResponse(400, Error(251, "invalid Facebook session"));
+				}
+				Dictionary<string, object> linked = UserWithFacebookId(facebookId);
+				if (linked != null)
+				{
+					return new ParseResponse(200, PublicFields(linked, true));
+				}
+				parameters["username"] = Guid.NewGuid().ToString("N");
+				parameters["password"] = Guid.NewGuid().ToString("N");
+			}
 			string username = parameters.GetValueOrDefault("username") as string;
 			string password = parameters.GetValueOrDefault("password") as string;
 			if (string.IsNullOrEmpty(username))
@@ -238,6 +257,19 @@ namespace ParseBackend
 			if (user == null || (string)user["objectId"] != objectId)
 			{
 				return new ParseResponse(400, Error(206, "cannot modify user " + objectId));
+			}
+			if (parameters.ContainsKey("authData"))
+			{
+				string facebookId = FacebookIdOf(parameters["authData"]);
+				if (facebookId == null)
+				{
+					return new ParseResponse(400, Error(251, "invalid Facebook session"));
+				}
+				Dictionary<string, object> linked = UserWithFacebookId(facebookId);
+				if (linked != null && linked != user)
+				{
+					return new ParseResponse(400, Error(208, "this Facebook account is already linked to another user"));
+				}
 			}
 			Dictionary<string, object> reply = new Dictionary<string, object>();
 			foreach (KeyValuePair<string, object> kv in parameters)
@@ -299,7 +331,36 @@ namespace ParseBackend
 			return null;
 		}
 
-		Dictionary<string, object> UserForToken(string sessionToken)
+		// The Facebook part of authData, null when it has none.
+		static Dictionary<string, object> FacebookAuth(object authData)
+		{
+			Dictionary<string, object> all = authData as Dictionary<string, object>;
+			return all != null ? all.GetValueOrDefault("facebook") as Dictionary<string, object> : null;
+		}
+
+		// The Facebook id of authData, if Facebook answers its access token with that id.
+		static string FacebookIdOf(object authData)
+		{
+			Dictionary<string, object> facebook = FacebookAuth(authData);
+			string id = facebook != null ? facebook.GetValueOrDefault("id") as string : null;
+			return id != null && FacebookServer.instance.UserOfToken(facebook.GetValueOrDefault("access_token") as string) == id ? id : null;
+		}
+
+		Dictionary<string, object> UserWithFacebookId(string facebookId)
+		{
+			foreach (object o in List("users"))
+			{
+				Dictionary<string, object> user = (Dictionary<string, object>)o;
+				Dictionary<string, object> facebook = FacebookAuth(user.GetValueOrDefault("authData"));
+				if (facebook != null && (facebook.GetValueOrDefault("id") as string) == facebookId)
+				{
+					return user;
+				}
+			}
+			return null;
+		}
+
+				Dictionary<string, object> UserForToken(string sessionToken)
 		{
 			if (string.IsNullOrEmpty(sessionToken))
 			{

@@ -188,6 +188,80 @@ namespace GameTests
 			Assert.True(zCurrentUser.instance.isLoggedIn());
 		}
 
+		// Starts the game on the data folder and runs frames until it shows the map, logged in to the
+		// back ends.
+		static void StartGame(string sFolder)
+		{
+			zUserManager.Reset();
+			Player.Host.Start(sFolder);
+			RunUntil(() => dravalinUtils.IsOnline && CParseWrapper.IsLoggedIn && !Sync.isSyncing && Map.Get != null);
+		}
+
+		// Presses the map's connect button, as typed in the player; true if it was there.
+		static bool ClickConnect()
+		{
+			StringWriter oOutput = new StringWriter();
+			Player.Host.Execute("click connect", oOutput);
+			RunUntil(() => zCurrentUser.instance.isLoggedIn() && global::Game.Get.gameState == global::Game.eStates.map && Map.Get != null && !Sync.isSyncing);
+			return oOutput.ToString().StartsWith("clicked");
+		}
+
+		[Fact]
+		public void TheMapsConnectButtonLogsThePlayerInAndGoes()
+		{
+			StartGame(Application.persistentDataPath);
+			Assert.False(zCurrentUser.instance.isLoggedIn());
+
+			Assert.True(ClickConnect());
+
+			Assert.True(zCurrentUser.instance.isLoggedIn());
+			Assert.Equal(ZFacebook.UserId, zCurrentUser.instance.getString(zUser.data.FacebookId));
+			Assert.False(ClickConnect());
+		}
+
+		// A second device is a new data folder beside the first one's server files.
+		[Fact]
+		public void ASecondDeviceLoggedInToTheSameFacebookUserGetsTheFirstDevicesCoinsAndProgress()
+		{
+			string sFirst = Application.persistentDataPath;
+			StartGame(sFirst);
+			ClickConnect();
+			global::Game.Get.progressTracking.RecordResult(0, 2, 3200);
+			zFriendFlixUser.acceptGift(zFriendFlixUser.GiftTypes.Coins, 40, false);
+			RunUntil(() => !CParseWrapper.User.HasChanges && !CParseWrapper.instance.hasPendingWork);
+
+			string sSecond = sFirst + "-second";
+			foreach (string sServer in new[] { "Facebook", "ParseBackend", "WellezoBackend" })
+			{
+				Directory.CreateDirectory(sSecond);
+				Directory.CreateSymbolicLink(Path.Combine(sSecond, sServer), Path.Combine(sFirst, sServer));
+			}
+			StartGame(sSecond);
+			Assert.Equal(0, global::Game.Get.progressTracking.GetLevel(0).progress.stars);
+			ClickConnect();
+
+			int nCoins;
+			Assert.True(CParseWrapper.User.TryGetInt("Coins", out nCoins));
+			Assert.Equal(40, nCoins);
+			Assert.Equal(2, global::Game.Get.progressTracking.GetLevel(0).progress.stars);
+		}
+
+		[Fact]
+		public void AGiftSentToAFriendSendsItsPush()
+		{
+			StartGame(Application.persistentDataPath);
+			ClickConnect();
+			string sFriend = (string)Friends()[0]["id"];
+
+			PuzzleSharingManager.BuildPuzzleHelpCompleted(3).SendRequestThroughMessages(new List<string> { sFriend }, null);
+			RunUntil(() => ParseBackend.ParseServer.current.List("pushes").Count > 0);
+
+			Dictionary<string, object> oPush = (Dictionary<string, object>)Assert.Single(ParseBackend.ParseServer.current.List("pushes"));
+			Assert.Equal(new List<object> { sFriend }, oPush["FacebookIDs"]);
+			Assert.Equal("BeatPuzzle", oPush["GiftType"]);
+			Assert.Equal("Send", oPush["Mode"]);
+		}
+
 		[Fact]
 		public void GooglePlayGamesSignsInAndKeepsTheBestScore()
 		{
