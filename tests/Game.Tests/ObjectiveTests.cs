@@ -44,6 +44,20 @@ namespace GameTests
 		}
 
 		[Fact]
+		public void EggsBroughtDownToTheBasketsAreCollectedUntilTheLevelPasses()
+		{
+			Puzzle puzzle = ObstacleRound.Start("Levels/Obstacles/Egg");
+			Collectible collectible = puzzle.puzzleLevelData.collectibleManager.collectible;
+			PuzzlePiece egg = puzzle.GetBoardSpot(new CRPair("2:4")).puzzlePiece;
+			Assert.True(egg != null && egg.IsDropper);
+
+			// Matches below an egg bring it down.
+			PlayToGoal(puzzle, bs => puzzle.allPieces.Exists(pp => pp.IsDropper && pp.boardSpot != null && pp.coordinates.col == bs.coordinates.col && pp.coordinates.row < bs.coordinates.row));
+
+			Assert.Equal(2, collectible.collected);
+		}
+
+		[Fact]
 		public void TheBossIsBeatenByTheHitsOfTheMatchesMade()
 		{
 			Puzzle puzzle = ObstacleRound.Start("Levels/Obstacles/Boss");
