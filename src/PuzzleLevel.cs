@@ -54,7 +54,6 @@ public class PuzzleLevel : ScriptableObject
 			Pie,
 			Boss,
 			BoardExpansion,
-			MysteryBox,
 		}
 
 		public CTypes m_Type = CTypes.None;
