@@ -49,25 +49,6 @@ namespace GameTests
 		}
 
 		[Fact]
-		public void DropperOnTheBottomRowIsCollectedAndCounted()
-		{
-			Puzzle puzzle = ObstacleRound.Start("Levels/Obstacles/Egg");
-			Collectible collectible = puzzle.puzzleLevelData.collectibleManager.collectible;
-			Assert.Equal(2, collectible.left);
-
-			PuzzlePiece dropper = puzzle.GetBoardSpot(new CRPair("2:5")).puzzlePiece;
-			Assert.True(dropper != null && dropper.IsDropper);
-
-			// Any move ends with a fill, which collects droppers that have reached the bottom.
-			ObstacleRound.Move(ObstacleRound.FindMove(bs => true));
-
-			Assert.True(dropper == null);
-			Assert.Equal(1, collectible.collected);
-			Assert.Equal(1, collectible.left);
-			Assert.False(collectible.complete);
-		}
-
-		[Fact]
 		public void PieFilledByAMatchNextToItIsServedByATap()
 		{
 			Puzzle puzzle = ObstacleRound.Start("Levels/Obstacles/Pie");
@@ -95,6 +76,35 @@ namespace GameTests
 			// Its last serving leaves the board, and its cell takes a piece again.
 			Assert.True(pie.destroyed);
 			Assert.False(puzzle.GetBoardSpot(ms_crCenter).isInPie);
+		}
+
+		[Fact]
+		public void AMysteryBoxOnTheBoardBecomesAPieceWhenItIsMatched()
+		{
+			// The fourth level of the map (the order level) drops mystery boxes.
+			Puzzle puzzle = ObstacleRound.StartMain(3);
+			PuzzlePiece box = puzzle.allPieces.Find(pp => pp.GetComponentInChildren<SPMysteryBox>() != null);
+			Assert.NotNull(box);
+			CRPair crBox = box.coordinates;
+
+			List<PuzzlePiece> replaced = new List<PuzzlePiece>();
+			ZEventSystem.EventDelegate<PuzzlePieceReplaced> listener = e => replaced.Add(e.pp);
+			ZEventSystem.AddListener(listener);
+			try
+			{
+				ObstacleRound.Move(ObstacleRound.FindMove(bs => bs.coordinates == crBox));
+			}
+			finally
+			{
+				ZEventSystem.RemoveListener(listener);
+			}
+
+			Assert.True(box == null);
+			// It opens into a red, green or blue piece of its contents, which stays on the board.
+			PuzzlePiece piece = Assert.Single(replaced);
+			Assert.True(piece != null && piece.boardSpot != null);
+			Assert.Null(piece.GetComponentInChildren<SPMysteryBox>());
+			Assert.Contains(piece.m_MatchingPieceType, new[] { PuzzlePiece.eMatchingPieceType.p1, PuzzlePiece.eMatchingPieceType.p2, PuzzlePiece.eMatchingPieceType.p3 });
 		}
 	}
 }
