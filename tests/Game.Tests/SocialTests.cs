@@ -231,9 +231,9 @@ namespace GameTests
 			RunUntil(() => !CParseWrapper.User.HasChanges && !CParseWrapper.instance.hasPendingWork);
 
 			string sSecond = sFirst + "-second";
+			Directory.CreateDirectory(sSecond);
 			foreach (string sServer in new[] { "Facebook", "ParseBackend", "WellezoBackend" })
 			{
-				Directory.CreateDirectory(sSecond);
 				Directory.CreateSymbolicLink(Path.Combine(sSecond, sServer), Path.Combine(sFirst, sServer));
 			}
 			StartGame(sSecond);
