@@ -126,8 +126,9 @@ namespace Player
 			{
 				return;
 			}
+			// The point through the camera that draws the object (the UI camera for NGUI widgets): the one to tap.
 			Vector3 p = t.position;
-			Camera cam = Camera.main;
+			Camera cam = UICamera.FindCameraFor(t.gameObject);
 			if (cam != null)
 			{
 				p = cam.WorldToScreenPoint(p);

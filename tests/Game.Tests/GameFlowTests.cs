@@ -72,8 +72,8 @@ namespace GameTests
 			Assert.Same(Resources.Load<PuzzleLevel>(game.puzzleLevelGame.CalcPuzzleLevelPath(0)), puzzle.puzzleLevelData.puzzleLevel);
 		}
 
-		[Fact]
-		public void AWonRoundRecordsItsStarsAndOpensLevelTwoOnTheMap()
+		// Enters level 1, wins it and waits for the map.
+		static global::Game WinLevelOne()
 		{
 			Puzzle puzzle = EnterLevelOne();
 			global::Game game = global::Game.Get;
@@ -82,12 +82,44 @@ namespace GameTests
 			puzzle.progressEvent.AdjustScore(puzzle.puzzleLevelData.puzzleLevel.m_StarScores[0]);
 			puzzle.CheckRoundOver();
 			ObstacleRound.Step(() => game.gameState == global::Game.eStates.map && Map.Get != null, 600);
+			return game;
+		}
+
+		// The player's tap on a node's button, at the point its tree prints.
+		static void TapNode(int nNode)
+		{
+			GameObject button = Map.Get.GetNode(nNode).m_ButtonZ.gameObject;
+			Vector3 v = UICamera.FindCameraFor(button).WorldToScreenPoint(button.transform.position);
+			Player.Host.Execute(string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0:0} {1:0}", v.x, v.y), TextWriter.Null);
+		}
+
+		[Fact]
+		public void AWonRoundRecordsItsStarsAndOpensLevelTwoOnTheMap()
+		{
+			global::Game game = WinLevelOne();
 
 			Assert.False(game.puzzleRoundInProgress);
 			Assert.Equal(1, game.progressTracking.GetLevel(0).progress.stars);
 			Assert.False(IsLocked(1));
 			Assert.True(IsLocked(2));
 			// The map opens on the level just unlocked.
+			Assert.Equal(1, game.selectedLevelIndex);
+		}
+
+		[Fact]
+		public void AfterLevelOneIsWonATapOnNodeTwoEntersLevelTwoAndALockedNodeTakesNoTap()
+		{
+			global::Game game = WinLevelOne();
+			Map map = Map.Get;
+
+			TapNode(2);
+			EngineLoop.Step(30);
+			Assert.Equal(global::Game.eStates.map, game.gameState);
+			Assert.Same(map, Map.Get);
+			Assert.Equal(1, game.selectedLevelIndex);
+
+			TapNode(1);
+			ObstacleRound.Step(() => Puzzle.get != null && Puzzle.get.roundStarted, 600);
 			Assert.Equal(1, game.selectedLevelIndex);
 		}
 

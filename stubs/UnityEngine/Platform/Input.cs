@@ -22,6 +22,11 @@ namespace UnityEngine
 			return s_DownFrame[button] == Time.frameCount;
 		}
 
+		public static bool GetMouseButtonUp(int button)
+		{
+			return s_UpFrame[button] == Time.frameCount;
+		}
+
 		public static int touchCount
 		{
 			get { return s_Touches.Count; }
