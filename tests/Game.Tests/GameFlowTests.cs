@@ -112,6 +112,7 @@ namespace GameTests
 			global::Game game = WinLevelOne();
 			Map map = Map.Get;
 
+			// Nodes count from 0: level 3's node is locked.
 			TapNode(2);
 			EngineLoop.Step(30);
 			Assert.Equal(global::Game.eStates.map, game.gameState);
