@@ -324,11 +324,33 @@ public class Game : MonoBehaviour
 			else
 			{
 				progressTracking.life.LostLife("FailLevel");
+				OfferHelpRequest();
 			}
+		}
+		// A friend's shared level: a loss costs a life, a win sends the friend its completion.
+		PuzzleSharingManager sharing = PuzzleSharingManager.get;
+		if (puzzleContext != null && puzzleContext.puzzleSharing && sharing != null && e.puzzle != null)
+		{
+			Debug.Log("Game: friend's level " + sharing.currentLevel + (e.puzzle.progressEvent.goalAchieved ? " passed, score " : " failed, score ") + e.puzzle.progressEvent.score);
+			sharing.RoundOver(e, puzzleContext.activeCustomLevelInfo);
+			sharing.SendSuccess(e.puzzle, puzzleContext.activeCustomLevelInfo);
 		}
 		if (e.puzzle != null)
 		{
 			StartCoroutine(crAfterRoundOver(e.puzzle));
+		}
+	}
+
+	/// <summary>
+	/// After a lost level the request-help popup offers to ask friends for help with it, when puzzle
+	/// sharing allows help now.
+	/// </summary>
+	private void OfferHelpRequest()
+	{
+		PuzzleSharingManager sharing = PuzzleSharingManager.get;
+		if (sharing != null && sharing.AllowHelp() && sharing.GetHelpUnlockTime() <= DateTime.Now)
+		{
+			PuzzleSharingManager.ShowPopup(Resources.Load(sharing.m_config.requestHelpPopup) as GameObject);
 		}
 	}
 

@@ -27,6 +27,7 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 		public string m_PregamePopup;
 		public string m_HeartsPopup;
 		public string m_ViralGatePopup;
+		public string m_MailboxPopup;
 	}
 
 	public class MapWall
@@ -362,6 +363,10 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 				break;
 			case "gameevent":
 				ZEventSystem.Raise(new GameRequestStateEvent(Game.eStates.gameevent, Game.eStates.map));
+				break;
+			case "mailbox":
+				GameObject pfMailbox = string.IsNullOrEmpty(m_UI.m_MailboxPopup) ? null : Prefabber.LoadGameObject(m_UI.m_MailboxPopup);
+				showPopup(pfMailbox, false, "Mailbox", true);
 				break;
 			case "map viral gate":
 				game.SetSelected(LevelInfo.GetLevelInfo(e.buttonZ.m_IntData));

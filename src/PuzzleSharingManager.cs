@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Mailbox;
 
 /// <summary>
 /// Runs a shared-puzzle session: loads a friend's level into a PuzzleContext, reports completion
@@ -18,6 +19,7 @@ public class PuzzleSharingManager : MonoBehaviour
 	public  CustomReward			     m_reward;
 	private int						        m_currLevel;
 	private zUser					        m_sharedByUser;
+	private ZEventBank				        m_EventBank;
 	
 	/// <summary>
 	/// Set in OnEnable and cleared in OnDisable, so callers must null-check it while the component
@@ -53,11 +55,20 @@ public class PuzzleSharingManager : MonoBehaviour
 	void OnEnable()
 	{
 		get = this;
+		m_EventBank = new ZEventBank(ZEventBank.Listener<PuzzleSharingLaunchPuzzleEvent>(OnPuzzleSharingLaunchPuzzleEvent));
 	}
 
 	void OnDisable()
 	{
 		get = null;
+		m_EventBank.RemoveAll();
+	}
+
+	// A friend's help request accepted: that friend's level is played.
+	void OnPuzzleSharingLaunchPuzzleEvent(PuzzleSharingLaunchPuzzleEvent e)
+	{
+		SetupLaunch(e.appRequest);
+		Play();
 	}
 
 	public int GetFriendsHelpedCount()

@@ -69,6 +69,14 @@ public static class Sync
 			bRequestsFetched = bOk;
 			bRequestsDone = true;
 		});
+		// The requests friends sent through Facebook come with the messages.
+		ZFacebook.GetAppRequests(delegate (List<Dictionary<string, object>> oRequests)
+		{
+			if (oRequests != null)
+			{
+				zFriendFlixUser.AddReceivedRequests(oRequests);
+			}
+		});
 		float fWaitUntil = Time.realtimeSinceStartup + 30f;
 		while (!bRequestsDone && Time.realtimeSinceStartup < fWaitUntil)
 		{

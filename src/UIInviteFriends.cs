@@ -2,15 +2,20 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The invite popup of a custom app request: it shows the request's title and message, sends it to the
-/// ticked friends ("send") and closes itself when done or cancelled, which the request waits for.
+/// The invite popup of a custom app request: it shows the request's title and message and a row per
+/// friend, sends it to the ticked friends ("send"), tells the request how many it reached, and closes
+/// itself when done or cancelled, which the request waits for.
 /// </summary>
 public class UIInviteFriends : MonoBehaviour
 {
 	public UILabel m_TitleLabel;
 	public UILabel m_MessageLabel;
-	// The rows to pick from; a row is ticked through its UIToggle.
+	// The rows to pick from, one per friend built from m_FriendPrefab under m_FriendGrid, m_RowSpacing
+	// apart; a row is ticked through its UIToggle.
 	public List<UIFacebookFriend> m_Friends = new List<UIFacebookFriend>();
+	public UIFacebookFriend m_FriendPrefab;
+	public Transform m_FriendGrid;
+	public float m_RowSpacing = 80f;
 
 	private CustomAppRequest m_Request;
 	private ZEventBank m_EventBank;
@@ -21,6 +26,15 @@ public class UIInviteFriends : MonoBehaviour
 		m_Request = request;
 		UIGlobal.setLabelTextSafe(m_TitleLabel, UIGlobal.Localize(request.title));
 		UIGlobal.setLabelTextSafe(m_MessageLabel, UIGlobal.Localize(request.msg));
+		foreach (zUser friend in zFriendFlixFriendDataManager.instance.friends)
+		{
+			GameObject row = NGUITools.AddChild(m_FriendGrid.gameObject, m_FriendPrefab.gameObject);
+			row.name = friend.getString(zUser.data.FirstName);
+			row.transform.localPosition = new Vector3(0f, -m_RowSpacing * m_Friends.Count, 0f);
+			UIFacebookFriend friendRow = row.GetComponent<UIFacebookFriend>();
+			friendRow.Setup(friend, zUser.data.FacebookIcon.ToString(), null, true);
+			m_Friends.Add(friendRow);
+		}
 	}
 
 	void OnEnable()
@@ -41,7 +55,14 @@ public class UIInviteFriends : MonoBehaviour
 				if (m_Request != null && !m_bSending)
 				{
 					m_bSending = true;
-					m_Request.SendRequest(SelectedFriendIds(), (bSuccess, nCount, sError) => Close());
+					m_Request.SendRequest(SelectedFriendIds(), (bSuccess, nCount, sError) =>
+					{
+						if (m_Request.callback != null)
+						{
+							m_Request.callback(bSuccess ? nCount : 0, m_Request);
+						}
+						Close();
+					});
 				}
 				break;
 			case "cancel":

@@ -149,9 +149,8 @@ public class zCurrentUser : zUser
 	#region Requests to friends
 
 	/// <summary>
-	/// There is no Facebook server behind this build, so requests travel the way the game's own
-	/// friend messages do: as a message the back end files for each friend, fetched by
-	/// ZStorage.FetchMessages on the friend's side.
+	/// Sends the request through Facebook to each friend given, with its data as JSON; the callback
+	/// gets the number of friends it reached.
 	/// </summary>
 	public void sendFacebookAppRequests(string sTitle, string sMessage, OGActionType eActionType, string sObjectID, Dictionary<string, object> oData, List<string> oFacebookIDs, facebookSendAppRequestCallback fnCallback)
 	{
@@ -164,29 +163,14 @@ public class zCurrentUser : zUser
 			return;
 		}
 
-		Hashtable oAppRequest = oData != null ? new Hashtable(oData) : new Hashtable();
-		oAppRequest["From"] = getString(data.FacebookId);
-		oAppRequest["Name"] = getString(data.FirstName);
-		oAppRequest["Title"] = sTitle;
-		oAppRequest["Message"] = sMessage;
-		oAppRequest["ActionType"] = eActionType.ToString();
-		if (!string.IsNullOrEmpty(sObjectID))
-		{
-			oAppRequest["ObjectID"] = sObjectID;
-		}
-
-		Hashtable oParams = new Hashtable();
-		oParams["FacebookIDs"] = new ArrayList(oFacebookIDs);
-		oParams["AppRequest"] = oAppRequest;
-		int nCount = oFacebookIDs.Count;
-		CParseWrapper.QueueCloudCall("addAppRequestToMessages", oParams, 0, delegate (ZParseOperation oOp)
+		string sData = ZMiniJSON.Encode(oData != null ? new Hashtable(oData) : new Hashtable());
+		ZFacebook.SendAppRequest(sTitle, sMessage, eActionType, sObjectID, oFacebookIDs, sData, delegate (bool bSuccess, string sRequestID, List<string> oTo)
 		{
 			if (fnCallback != null)
 			{
-				fnCallback(oOp.Error == null, oOp.Error == null ? nCount : 0, oOp.Error ?? oOp.Result);
+				fnCallback(bSuccess, oTo.Count, bSuccess ? sRequestID : "no friend reached");
 			}
-			return oOp.Error == null;
-		}, null);
+		});
 	}
 
 	#endregion

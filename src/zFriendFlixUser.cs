@@ -51,6 +51,9 @@ public class zFriendFlixUser : MonoBehaviour
 	void Awake()
 	{
 		instance = this;
+		// A new session has been handed no requests yet.
+		ms_ReceivedRequests.Clear();
+		ms_AppRequests.Clear();
 	}
 
 	void OnDestroy()
@@ -182,13 +185,28 @@ public class zFriendFlixUser : MonoBehaviour
 		get { return ms_AppRequests; }
 	}
 
+	/// <summary>
+	/// Each request becomes an AppRequest from its friend; a Facebook request (it has an id) already
+	/// known is not added twice.
+	/// </summary>
 	public static void AddReceivedRequests(List<Dictionary<string, object>> oRequests)
 	{
 		ms_ReceivedRequests.AddRange(oRequests);
+		foreach (Dictionary<string, object> oRequest in oRequests)
+		{
+			AppRequest oAppRequest = new AppRequest(oRequest, null);
+			if (oAppRequest.m_ID != null && ms_AppRequests.Exists(r => r.m_ID == oAppRequest.m_ID))
+			{
+				continue;
+			}
+			oAppRequest.m_From = zFriendFlixFriendDataManager.CreateUser(oAppRequest.m_FromID, null, null, false);
+			ms_AppRequests.Add(oAppRequest);
+		}
 	}
 
 	/// <summary>
-	/// The back end hands each request over once, so removing handled requests is local.
+	/// The back end hands each message over once, so removing it is local; a Facebook request waits
+	/// there until it is deleted.
 	/// </summary>
 	public static void removeAppRequests(List<AppRequest> oRequests)
 	{
@@ -199,6 +217,10 @@ public class zFriendFlixUser : MonoBehaviour
 		foreach (AppRequest oRequest in oRequests)
 		{
 			ms_AppRequests.Remove(oRequest);
+			if (oRequest.m_ID != null)
+			{
+				ZFacebook.DeleteAppRequest(oRequest.m_ID);
+			}
 		}
 	}
 

@@ -4,7 +4,8 @@
 // so a later run finds them again. Asked to log in, it logs in this device's user, made on first
 // use; a new device user is made friends with the users the FacebookFriends resource names (a
 // JSON list of names, or of objects with a name: people who play the game too; the friends-server
-// stand-in holds the high scores an object gives, by chapter set).
+// stand-in holds the high scores an object gives, by chapter set; the app requests an object lists,
+// each a message and its data, are sent from that friend to the new user).
 // Nothing leaves the process.
 using System;
 using System.Collections;
@@ -72,13 +73,25 @@ namespace FacebookBackend
 							string sName = oName is Hashtable ? ((Hashtable)oName)["name"] as string : oName as string;
 							if (!string.IsNullOrEmpty(sName))
 							{
-								MakeFriends(m_DeviceUserId, AddUser(sName, sName.Split(' ')[0]));
+								string sFriend = AddUser(sName, sName.Split(' ')[0]);
+								MakeFriends(m_DeviceUserId, sFriend);
+								SendFriendsRequests(sFriend, oName as Hashtable);
 							}
 						}
 					}
 					Save();
 				}
 				return m_DeviceUserId;
+			}
+		}
+
+		// The requests a friend's entry of the resource lists, sent from the friend to the device's user.
+		void SendFriendsRequests(string sFriend, Hashtable oEntry)
+		{
+			ArrayList oRequests = oEntry != null ? oEntry["requests"] as ArrayList : null;
+			foreach (Hashtable oRequest in oRequests ?? new ArrayList())
+			{
+				AddRequest(sFriend, m_DeviceUserId, (m_NextRequestId++).ToString(), null, oRequest["message"] as string, ZMiniJSON.Encode(oRequest["data"]), null, null);
 			}
 		}
 
@@ -212,43 +225,50 @@ namespace FacebookBackend
 				{
 					continue;
 				}
-				Hashtable oRequest = new Hashtable();
-				oRequest["id"] = sRequestId + "_" + sTo;
-				oRequest["request"] = sRequestId;
-				oRequest["to"] = sTo;
-				Hashtable oFrom = new Hashtable();
-				oFrom["id"] = sUserId;
-				oFrom["name"] = ((Hashtable)m_Users[sUserId])["name"];
-				oRequest["from"] = oFrom;
-				oRequest["title"] = sTitle;
-				oRequest["message"] = sMessage;
-				oRequest["data"] = sData;
-				oRequest["created_time"] = DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss") + "+00:00";
-				if (!string.IsNullOrEmpty(sObjectId))
-				{
-					Hashtable oObject = new Hashtable();
-					oObject["id"] = sObjectId;
-					oRequest["object"] = oObject;
-				}
-				if (!string.IsNullOrEmpty(sActionType))
-				{
-					oRequest["action_type"] = sActionType;
-				}
-				m_Requests.Add(oRequest);
+				AddRequest(sUserId, sTo, sRequestId, sTitle, sMessage, sData, sObjectId, sActionType);
 				oReached.Add(sTo);
 			}
 			Save();
 			return oReached.Count > 0 ? sRequestId : null;
 		}
 
+		void AddRequest(string sFromId, string sTo, string sRequestId, string sTitle, string sMessage, string sData, string sObjectId, string sActionType)
+		{
+			Hashtable oRequest = new Hashtable();
+			oRequest["id"] = sRequestId + "_" + sTo;
+			oRequest["request"] = sRequestId;
+			oRequest["to"] = sTo;
+			Hashtable oFrom = new Hashtable();
+			oFrom["id"] = sFromId;
+			oFrom["name"] = ((Hashtable)m_Users[sFromId])["name"];
+			oRequest["from"] = oFrom;
+			oRequest["title"] = sTitle;
+			oRequest["message"] = sMessage;
+			oRequest["data"] = sData;
+			oRequest["created_time"] = DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss") + "+00:00";
+			if (!string.IsNullOrEmpty(sObjectId))
+			{
+				Hashtable oObject = new Hashtable();
+				oObject["id"] = sObjectId;
+				oRequest["object"] = oObject;
+			}
+			if (!string.IsNullOrEmpty(sActionType))
+			{
+				oRequest["action_type"] = sActionType;
+			}
+			m_Requests.Add(oRequest);
+		}
+
 		// Graph: /me/apprequests, the requests waiting for the token's user, oldest first.
 		public ArrayList GetRequests(string sToken)
 		{
 			string sUserId = UserOfToken(sToken);
-			if (sUserId == null)
-			{
-				return null;
-			}
+			return sUserId != null ? RequestsTo(sUserId) : null;
+		}
+
+		// The requests waiting for a user (a friend's side: what the player sent them), oldest first.
+		public ArrayList RequestsTo(string sUserId)
+		{
 			ArrayList oRequests = new ArrayList();
 			foreach (Hashtable oRequest in m_Requests)
 			{
