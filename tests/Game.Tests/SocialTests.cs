@@ -33,7 +33,7 @@ namespace GameTests
 
 		// Runs frames until the condition holds; the SDK works on other threads, so frames are
 		// given real time too.
-		static void RunUntil(Func<bool> condition)
+		internal static void RunUntil(Func<bool> condition)
 		{
 			System.Diagnostics.Stopwatch oWatch = System.Diagnostics.Stopwatch.StartNew();
 			while (!condition() && oWatch.Elapsed < TimeSpan.FromSeconds(10))
