@@ -21,9 +21,16 @@ public class GiftParameters
 	public int m_Quantity;
 	public string m_TitleKey;
 	public string m_LoggingDescription;
+	// Run once the gift is given (a map reward is collected then).
+	public System.Action m_OnAccepted;
 
 	public bool Accept()
 	{
-		return zFriendFlixUser.acceptGift(m_GiftType, m_Quantity, false, m_LoggingDescription);
+		bool bAccepted = zFriendFlixUser.acceptGift(m_GiftType, m_Quantity, false, m_LoggingDescription);
+		if (bAccepted && m_OnAccepted != null)
+		{
+			m_OnAccepted();
+		}
+		return bAccepted;
 	}
 }

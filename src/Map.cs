@@ -27,6 +27,8 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 		public string m_PregamePopup;
 		public string m_HeartsPopup;
 		public string m_ViralGatePopup;
+		// The popup of a sale that names none of its own.
+		public string m_DynamicSalePopup;
 	}
 
 	public class MapWall
@@ -110,7 +112,8 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 
 	void OnEnable()
 	{
-		m_EventBank = new ZEventBank(ZEventBank.Listener<UIMessageEvent>(OnUIMessageEvent));
+		// The map's popup sits on the UI panel: it goes when the map's state ends.
+		m_EventBank = new ZEventBank(ZEventBank.Listener<UIMessageEvent>(OnUIMessageEvent), ZEventBank.Listener<GameStateEndingEvent>(e => destroyPopup(false)));
 	}
 
 	void OnDisable()
@@ -143,6 +146,7 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 		CalcViewSections(true);
 		CalcViewSections(false);
 		MapRewards.instance.CollectReached();
+		BuildLiveOpsUI();
 
 		// A puzzle that asked to be followed by another starts it straight from the map.
 		QueuedPuzzle queued = PuzzleToPuzzleFlowManager.PopQueuedPuzzle();
@@ -157,6 +161,57 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 			{
 				TryPlaySelected(EOutOfLivesFlowSource.Unknown);
 			}
+		}
+	}
+
+	/// <summary>
+	/// The live events' parts of the map: the active daily challenge's button and, the first time,
+	/// its launch popup; the current sale's button; the dynamic messages' buttons.
+	/// </summary>
+	private void BuildLiveOpsUI()
+	{
+		DailyChallengeEvent dce = DailyChallengeEventManager.instance != null ? DailyChallengeEventManager.instance.m_ActiveEvent : null;
+		if (dce != null)
+		{
+			AddHUDButton(dce.m_sMapButtonPrefab);
+			if (!dce.m_bHasSeenLaunchPopup && showPopup(Prefabber.LoadGameObject(dce.m_sLaunchPopupPrefab), false, "DailyChallengeLaunchPopup"))
+			{
+				dce.m_bHasSeenLaunchPopup = true;
+				dce.SaveDailyChallengeEventProgress();
+			}
+		}
+
+		DynamicSaleSystem.Sale oSale = DynamicSaleSystem.instance != null ? DynamicSaleSystem.instance.GetCurrentAvailableSale() : null;
+		GameObject saleButton = oSale != null ? AddHUDButton(oSale.ButtonPrefabName) : null;
+		if (saleButton != null)
+		{
+			saleButton.GetComponent<UIDynamicSaleMapButton>().Setup(oSale);
+		}
+
+		if (DynamicMessagingSystem.instance != null)
+		{
+			DynamicMessagingSystem.instance.BuildMapButtons();
+		}
+	}
+
+	private GameObject AddHUDButton(string sPrefab)
+	{
+		GameObject pfButton = string.IsNullOrEmpty(sPrefab) ? null : Prefabber.LoadGameObject(sPrefab);
+		return pfButton != null ? m_pMapHUDComponent.AddButton(pfButton.GetComponent<UIMapHUDDynamicButton>()) : null;
+	}
+
+	// The current sale's popup (the sale's own, else the map's), set up for the sale.
+	private void ShowDynamicSalePopup()
+	{
+		DynamicSaleSystem.Sale oSale = DynamicSaleSystem.instance.GetCurrentAvailableSale();
+		if (oSale == null)
+		{
+			return;
+		}
+		GameObject pfPopup = Prefabber.LoadGameObject(string.IsNullOrEmpty(oSale.PrefabName) ? m_UI.m_DynamicSalePopup : oSale.PrefabName);
+		if (showPopup(pfPopup, false, "DynamicSalePopup", true))
+		{
+			m_Popup.GetComponent<UIDynamicSalePopup>().Setup(oSale, "map");
 		}
 	}
 
@@ -363,6 +418,18 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 			case "gameevent":
 				ZEventSystem.Raise(new GameRequestStateEvent(Game.eStates.gameevent, Game.eStates.map));
 				break;
+			case "dailychallenge":
+				e.buttonZ.GetComponent<UIDailyChallengeEventMapButton>().OnButtonClicked();
+				break;
+			case "dailychallenge collect":
+				m_Popup.GetComponentInChildren<UIDailyChallengeEventMapInfoPopup>().OnCollectButtonClicked();
+				break;
+			case "dynamic sale":
+				ShowDynamicSalePopup();
+				break;
+			case "dynamic message":
+				DynamicMessagingSystem.instance.ShowDynamicMessagePopupExternal(DynamicMessagingSystem.instance.GetMessage(e.buttonZ.m_StringData));
+				break;
 			case "map viral gate":
 				game.SetSelected(LevelInfo.GetLevelInfo(e.buttonZ.m_IntData));
 				ShowViralGatePopup();
@@ -422,6 +489,8 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 		{
 			m_Popup.name = sName;
 		}
+		// On the popup stack, the map's popup is the top popup the screens over it look for.
+		UIGlobal.instance.pushPopup(m_Popup, false);
 		return m_Popup != null;
 	}
 

@@ -14,6 +14,10 @@ public class MapRewards : ScriptableObject
 	public List<LevelMapReward> m_LevelRewards = new List<LevelMapReward>();
 	public List<EndChapterReward> m_EndChapterRewards = new List<EndChapterReward>();
 
+	// The rewards whose gifts wait in this UIGlobal's gift queue.
+	private HashSet<MapReward> m_Queued = new HashSet<MapReward>();
+	private UIGlobal m_QueuedFor;
+
 	public static MapRewards instance
 	{
 		get
@@ -31,24 +35,42 @@ public class MapRewards : ScriptableObject
 	}
 
 	/// <summary>
-	/// Collects each reward whose requirements are now met (its level, the stars of its chapter)
-	/// and that is not collected yet: its gifts go to the gift queue, which the UI shows.
+	/// Offers each reward whose requirements are now met (its level, the stars of its chapter)
+	/// and that is not collected yet: its gifts go to the gift queue, which the UI shows, and the
+	/// reward is collected when its last gift is accepted, so a session ending before that offers
+	/// it again.
 	/// </summary>
 	public void CollectReached()
 	{
+		if (m_QueuedFor != UIGlobal.instance)
+		{
+			m_Queued.Clear();
+			m_QueuedFor = UIGlobal.instance;
+		}
 		List<MapReward> oRewards = new List<MapReward>(m_LevelRewards);
 		oRewards.AddRange(m_EndChapterRewards);
 		foreach (MapReward reward in oRewards)
 		{
-			if (reward.isCollected() || !reward.isUnlocked() || !reward.SatisfiesRequirements())
+			if (reward.isCollected() || m_Queued.Contains(reward) || !reward.isUnlocked() || !reward.SatisfiesRequirements())
 			{
 				continue;
 			}
-			foreach (MapRewardGift gift in reward.m_RewardInfo.m_Rewards)
+			m_Queued.Add(reward);
+			List<MapRewardGift> gifts = reward.m_RewardInfo.m_Rewards;
+			for (int i = 0; i < gifts.Count; i++)
 			{
-				zFriendFlixUser.acceptGift(gift.m_Gift, gift.m_Quantity, true, "MapReward");
+				GiftParameters gift = new GiftParameters(gifts[i].m_Gift, gifts[i].m_Quantity, "#Gift_Received_Title", "MapReward");
+				if (i == gifts.Count - 1)
+				{
+					MapReward collected = reward;
+					gift.m_OnAccepted = () =>
+					{
+						collected.Collect();
+						m_Queued.Remove(collected);
+					};
+				}
+				UIGlobal.instance.EnqueueGift(gift);
 			}
-			reward.Collect();
 		}
 	}
 

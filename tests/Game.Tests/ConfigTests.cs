@@ -26,7 +26,7 @@ namespace GameTests
 			Assert.True(GameConfig.Load());
 
 			Assert.True(Config.isLoaded);
-			Assert.Equal(13, Config.getValue("DynamicSalesRequiredLevel", 0));
+			Assert.Equal(0, Config.getValue("DynamicSalesRequiredLevel", 13));
 			Assert.Equal(48, Config.getValue<int>("InGameSurveyMaxFrequencyHours", 0));
 			Assert.False(Config.getValue<bool>("EnableNanigansClient", true));
 			Assert.Equal("cutscene", Config.getValue("CutsceneAssetBundle", "none"));

@@ -7,7 +7,7 @@ using Xunit;
 namespace GameTests
 {
 	// The live events as the started game offers them: the shipped streak event's map reached from
-	// the main map and played, its premium offer, and a daily challenge fed by a real round.
+	// the main map and played, its premium offer; the daily challenge, sale, message and hearts popup of the map.
 	[Collection("Engine")]
 	public class LiveEventMapTests
 	{
@@ -113,6 +113,12 @@ namespace GameTests
 			ObstacleRound.Step(() => !oStreak.m_Progress.needsReset, 600);
 			Assert.Equal(0, oStreak.m_Progress.levels[0].stars);
 			Assert.Equal(1, oStreak.m_Progress.failedCount);
+
+			// The streak starts over: its first level plays again.
+			EngineLoop.Step(300);
+			Array.Find(UnityEngine.Object.FindObjectsOfType<UIButtonZ>(), b => b.m_ClickCommand == "map point" && b.m_IntData == 0).gameObject.SendMessage("OnClick");
+			ObstacleRound.Step(() => Puzzle.get != null && Puzzle.get.roundStarted, 600);
+			Assert.Equal("Streak 1", Puzzle.get.puzzleLevelData.puzzleLevel.m_DisplayName);
 		}
 
 		[Fact]
@@ -137,77 +143,95 @@ namespace GameTests
 			Assert.False(oPremium.premiumNotPurchased[0].activeSelf);
 		}
 
+		// The shipped daily challenge (two levels to win): its launch popup once and its button on the map;
+		// each won round counts on the round's HUD and in the challenge; its reward is collected from its popup.
 		[Fact]
-		public void ADailyChallengeCountsTheGemsARealRoundTakesOnceItIsWon()
+		public void TheDailyChallengeOnTheMapCountsTheLevelsWonAndItsRewardIsCollectedFromItsPopup()
 		{
-			Hashtable oReward = new Hashtable { { "RewardType", "Coins" }, { "RewardQuantity", 10.0 }, { "RewardPercentage", 100.0 } };
-			LiveEventConfig.StartGame(new Hashtable
-			{
-				{ "DailyChallengeEventGems", new Hashtable
-					{
-						{ "SystemVersion", 1.0 },
-						{ "UniqueID", "gems_week" },
-						{ "StartDate", LiveEventConfig.Local(TimeSpan.FromHours(-1)) },
-						{ "EndDate", LiveEventConfig.Local(TimeSpan.FromDays(6)) },
-						{ "Challenges", new ArrayList { new Hashtable { { "StatType", "CollectAnyGem" }, { "RequiredAmount", 500.0 } } } },
-						{ "EventCompleteRewardAmount", 1.0 },
-						{ "NormalRewards", new ArrayList { oReward } },
-						{ "GoldRewards", new ArrayList { oReward } },
-					}
-				},
-			});
+			LiveEventConfig.StartGame(new Hashtable());
 			WaitForState(global::Game.eStates.map);
+			Assert.Equal("DailyChallengeLaunchPopup", TopPopup().name);
+			Assert.True(Player.Host.Click("cancel"));
 			DailyChallenge oChallenge = DailyChallengeEventManager.instance.m_ActiveEvent.GetCurrentChallenge();
+			int nHammers = LiveEventTests.Hammers();
 
-			Assert.True(Player.Host.Execute("click map point", TextWriter.Null));
-			ObstacleRound.Step(() => Puzzle.get != null && Puzzle.get.roundStarted, 600);
-			ObstacleRound.Settle();
-			Puzzle puzzle = Puzzle.get;
-			ObstacleRound.Move(ObstacleRound.FindMove(bs => true));
-			ObstacleRound.Move(ObstacleRound.FindMove(bs => true));
-			// The round's gems wait in the challenge's bank until the round is won.
-			Assert.Equal(0.0, oChallenge.m_dCurrentAmount);
+			for (int i = 1; i <= 2; ++i)
+			{
+				Assert.True(Player.Host.Execute("click map point", TextWriter.Null));
+				ObstacleRound.Step(() => Puzzle.get != null && Puzzle.get.roundStarted, 600);
+				Puzzle puzzle = Puzzle.get;
+				puzzle.progressEvent.AdjustScore(puzzle.puzzleLevelData.puzzleLevel.m_StarScores[0]);
+				puzzle.CheckRoundOver();
+				Assert.Equal("1", UIGameHUD.get.m_DailyChallengeCountLabel.text);
+				WaitForState(global::Game.eStates.map);
+				Assert.Equal(i, oChallenge.m_dCurrentAmount);
+			}
+			Assert.Null(TopPopup());
 
-			puzzle.progressEvent.AdjustScore(puzzle.puzzleLevelData.puzzleLevel.m_StarScores[0]);
-			puzzle.CheckRoundOver();
-			WaitForState(global::Game.eStates.map);
-
-			// Two matches took three gems each at least.
-			Assert.True(oChallenge.m_dCurrentAmount >= 6, "counted " + oChallenge.m_dCurrentAmount);
-			Assert.True(oChallenge.m_dCurrentAmount < 500);
+			Assert.True(Player.Host.Click("dailychallenge"));
+			Assert.NotNull(TopPopup().GetComponent<UIDailyChallengeEventMapInfoPopup>());
+			Assert.True(Player.Host.Click("dailychallenge collect"));
+			EngineLoop.Step(2);
+			Assert.True(Player.Host.Click("gift_collect"));
+			Assert.True(Player.Host.Click("gift_close"));
+			EngineLoop.Step(40);
+			Assert.Equal(nHammers + 3, LiveEventTests.Hammers());
+			Assert.Null(DailyChallengeEventManager.instance.m_ActiveEvent);
+			Assert.Null(Map.Get.m_pMapHUDComponent.GetComponentInChildren<UIDailyChallengeEventMapButton>());
 		}
 
-		// The won round's level reaches the challenge before the round's result banks it.
 		[Fact]
-		public void ADailyChallengeCountsTheLevelARoundWins()
+		public void TheMessagesButtonOnTheMapOpensItsPopup()
 		{
-			Hashtable oReward = new Hashtable { { "RewardType", "Coins" }, { "RewardQuantity", 10.0 }, { "RewardPercentage", 100.0 } };
-			LiveEventConfig.StartGame(new Hashtable
+			LiveEventConfig.StartGame(new Hashtable());
+			WaitForState(global::Game.eStates.map);
+
+			Assert.True(Player.Host.Click("cancel"));
+			Assert.True(Player.Host.Click("dynamic message"));
+			Assert.Equal("welcome", TopPopup().GetComponent<UIDynamicMessagePopup>().message.UniqueID);
+			Assert.True(Player.Host.Click("close"));
+			EngineLoop.Step(2);
+			Assert.Null(TopPopup());
+		}
+
+		// The shipped sale's button opens its popup; its product's buy goes to the store, which answers
+		// unpaid: the sale stays on offer and its popup up.
+		[Fact]
+		public void TheSalesButtonOnTheMapOpensItsPopupWhoseBuyIsRefusedUnpaid()
+		{
+			LiveEventConfig.StartGame(new Hashtable());
+			WaitForState(global::Game.eStates.map);
+			DynamicSaleSystem.Sale oSale = DynamicSaleSystem.instance.GetCurrentAvailableSale();
+
+			Assert.True(Player.Host.Click("dynamic sale"));
+			GameObject oPopup = TopPopup();
+			Assert.Equal(oSale.Products[0], oPopup.GetComponentInChildren<UIDynamicSaleItemSlot>().m_IAPProduct.m_Identifier);
+			Assert.True(Player.Host.Click("buy_sale_item"));
+			EngineLoop.Step(120);
+			Assert.Same(oSale, DynamicSaleSystem.instance.GetCurrentAvailableSale());
+			Assert.Same(oPopup, TopPopup());
+		}
+
+		[Fact]
+		public void PlayWithNoLivesLeftShowsTheHeartsPopup()
+		{
+			LiveEventConfig.StartGame(new Hashtable());
+			WaitForState(global::Game.eStates.map);
+			ProgressTracking.Life oLife = global::Game.Get.progressTracking.life;
+			while (oLife.lives > 0)
 			{
-				{ "DailyChallengeEventLevels", new Hashtable
-					{
-						{ "SystemVersion", 1.0 },
-						{ "UniqueID", "levels_week" },
-						{ "StartDate", LiveEventConfig.Local(TimeSpan.FromHours(-1)) },
-						{ "EndDate", LiveEventConfig.Local(TimeSpan.FromDays(6)) },
-						{ "Challenges", new ArrayList { new Hashtable { { "StatType", "CompleteLevels" }, { "RequiredAmount", 3.0 } } } },
-						{ "EventCompleteRewardAmount", 1.0 },
-						{ "NormalRewards", new ArrayList { oReward } },
-						{ "GoldRewards", new ArrayList { oReward } },
-					}
-				},
-			});
-			WaitForState(global::Game.eStates.map);
-			DailyChallenge oChallenge = DailyChallengeEventManager.instance.m_ActiveEvent.GetCurrentChallenge();
+				oLife.LostLife("Test");
+			}
 
-			Assert.True(Player.Host.Execute("click map point", TextWriter.Null));
-			ObstacleRound.Step(() => Puzzle.get != null && Puzzle.get.roundStarted, 600);
-			Puzzle puzzle = Puzzle.get;
-			puzzle.progressEvent.AdjustScore(puzzle.puzzleLevelData.puzzleLevel.m_StarScores[0]);
-			puzzle.CheckRoundOver();
-			WaitForState(global::Game.eStates.map);
-
-			Assert.Equal(1.0, oChallenge.m_dCurrentAmount);
+			Assert.True(Player.Host.Click("play"));
+			EngineLoop.Step(2);
+			UIHeartsPopup oHearts = TopPopup().GetComponent<UIHeartsPopup>();
+			Assert.Equal("0", oHearts.m_LivesLabel.text);
+			Assert.NotEmpty(oHearts.m_TimerLabel.text);
+			Assert.True(Player.Host.Click("cancel"));
+			EngineLoop.Step(2);
+			Assert.Null(TopPopup());
+			Assert.Equal(global::Game.eStates.map, global::Game.Get.gameState);
 		}
 	}
 }

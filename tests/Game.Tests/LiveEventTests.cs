@@ -113,6 +113,7 @@ namespace GameTests
 			new GameObject("Systems").AddComponent<DailyChallengeEventManager>();
 			LiveEventConfig.Load(new Hashtable
 			{
+				{ "DailyChallengeEventLevels", null },
 				{ "DailyChallengeEventHearts", new Hashtable
 					{
 						{ "SystemVersion", 1.0 },
@@ -213,7 +214,7 @@ namespace GameTests
 		}
 
 		// Level 1, picked on the map and won with the given star's score.
-		private static void WinLevelOne(int nStar)
+		internal static void WinLevelOne(int nStar)
 		{
 			Assert.True(Player.Host.Execute("click map point", TextWriter.Null));
 			ObstacleRound.Step(() => Puzzle.get != null && Puzzle.get.roundStarted, 600);
@@ -223,7 +224,7 @@ namespace GameTests
 			WaitForMap();
 		}
 
-		private static int Hammers()
+		internal static int Hammers()
 		{
 			PowerupInventoryEvent.Inventory oInventory = PowerupInventoryEvent.instance.getInv(zFriendFlixUser.GiftTypes.Hammer, false);
 			return oInventory != null ? oInventory.count : 0;
@@ -318,26 +319,6 @@ namespace GameTests
 		}
 
 		[Fact]
-		public void ASaleInTheStartingConfigIsOfferedAndItsPurchaseIsRefusedUnpaid()
-		{
-			LiveEventConfig.StartGame(new Hashtable
-			{
-				{ "DynamicSalesRequiredLevel", 0.0 },
-				{ "DynamicSalesCurrentSale", Sale("spring_sale", TimeSpan.FromDays(-1), TimeSpan.FromDays(2)) },
-			});
-			WaitForMap();
-			DynamicSaleSystem.Sale oSale = DynamicSaleSystem.instance.GetCurrentAvailableSale();
-			Assert.NotNull(oSale);
-
-			bool? bPaid = null;
-			IAPManager.instance.purchaseIAP(oSale.Products[0], (bSuccess, nCents, eStatus) => bPaid = bSuccess);
-			ObstacleRound.Step(() => bPaid != null, 120);
-
-			Assert.False(bPaid.Value);
-			Assert.Same(oSale, DynamicSaleSystem.instance.GetCurrentAvailableSale());
-		}
-
-		[Fact]
 		public void AStarGatedMapRewardIsCollectedOnceItsChapterHasItsStars()
 		{
 			LiveEventConfig.StartGame(new Hashtable());
@@ -352,13 +333,14 @@ namespace GameTests
 			Assert.Null(UIGlobal.instance.topPopup());
 
 			// Level 1 played again for two stars: the chapter holds them, the map opens the chest and
-			// offers its gift.
+			// offers its gift; the chest is collected once the gift is accepted.
 			WinLevelOne(1);
 			EngineLoop.Step(40);
-			Assert.True(oReward.isCollected());
+			Assert.False(oReward.isCollected());
 			Assert.True(Player.Host.Click("gift_collect"));
 			Assert.True(Player.Host.Click("gift_close"));
 			EngineLoop.Step(40);
+			Assert.True(oReward.isCollected());
 			Assert.Equal(nHammers + 2, Hammers());
 
 			// Back on the map once more, the chest stays collected and gives nothing more.
