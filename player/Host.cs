@@ -135,6 +135,12 @@ namespace Player
 			StringBuilder line = new StringBuilder();
 			line.Append(' ', depth * 2).Append(t.gameObject.name);
 			line.Append(string.Format(CultureInfo.InvariantCulture, " ({0:0}, {1:0})", p.x, p.y));
+			// A label shows its text.
+			UILabel label = t.GetComponent<UILabel>();
+			if (label != null && !string.IsNullOrEmpty(label.text))
+			{
+				line.Append(" \"").Append(label.text).Append('"');
+			}
 			output.WriteLine(line.ToString());
 			for (int i = 0; i < t.childCount; i++)
 			{

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Drives a countdown label from TimeRemaining: whole days once SimplifiedTimer says so, hh:mm:ss below;
-/// OnTimerEnd runs once when the time runs out or there is nothing to count (TimeSpan.MinValue).
+/// OnTimerEnd runs once each time the time runs out or there is nothing to count (TimeSpan.MinValue).
 /// </summary>
 public abstract class UIDayTimer : MonoBehaviour
 {
@@ -37,20 +37,21 @@ public abstract class UIDayTimer : MonoBehaviour
 		Refresh();
 	}
 
+	// Timed on each frame, so a timer given its time after it is enabled (a sale's) counts it.
 	void Refresh()
 	{
-		if (m_bEnded)
-		{
-			return;
-		}
 		TimeSpan time = TimeRemaining();
 		if (time.Ticks <= 0)
 		{
 			UIGlobal.setLabelTextSafe(m_TimerLabel, "00:00:00");
-			m_bEnded = true;
-			OnTimerEnd();
+			if (!m_bEnded)
+			{
+				m_bEnded = true;
+				OnTimerEnd();
+			}
 			return;
 		}
+		m_bEnded = false;
 		int hoursLeft = 24 * time.Days + time.Hours;
 		string remaining;
 		if (SimplifiedTimer(hoursLeft))
