@@ -160,6 +160,8 @@ namespace GameTests
 				Assert.True(Player.Host.Execute("click map point", TextWriter.Null));
 				ObstacleRound.Step(() => Puzzle.get != null && Puzzle.get.roundStarted, 600);
 				Puzzle puzzle = Puzzle.get;
+				// Once level 1 is won, the shipped micro event gives a round more moves than its level has.
+				Assert.Equal(i == 2, puzzle.movesEvent.movesLeft > puzzle.puzzleLevelData.puzzleLevel.m_Moves);
 				puzzle.progressEvent.AdjustScore(puzzle.puzzleLevelData.puzzleLevel.m_StarScores[0]);
 				puzzle.CheckRoundOver();
 				Assert.Equal("1", UIGameHUD.get.m_DailyChallengeCountLabel.text);
