@@ -7,7 +7,8 @@ using UnityEngine;
 /// chapter's m_MapResource, whose MapPath waypoints hold the nodes), a node per level and per
 /// viral gate, places the player's chef at the furthest level, and answers the nodes: a level
 /// node picks the level and starts it (through the pregame popup when there is one), a gate node
-/// opens the viral gate popup. One popup shows at a time.
+/// opens the viral gate popup. Its HUD carries the live events' buttons (daily challenge, sale,
+/// dynamic messages), which open their popups. One popup shows at a time.
 /// </summary>
 public class Map : MonoBehaviour, MapNode.MapNodeContext
 {
