@@ -419,6 +419,9 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 			case "gameevent":
 				ZEventSystem.Raise(new GameRequestStateEvent(Game.eStates.gameevent, Game.eStates.map));
 				break;
+			case "connect":
+				ZEventSystem.Raise(new GameRequestStateEvent(Game.eStates.login, Game.eStates.map));
+				break;
 			case "dailychallenge":
 				e.buttonZ.GetComponent<UIDailyChallengeEventMapButton>().OnButtonClicked();
 				break;
