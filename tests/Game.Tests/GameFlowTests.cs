@@ -88,7 +88,11 @@ namespace GameTests
 		// The player's tap on a node's button, at the point its tree prints.
 		static void TapNode(int nNode)
 		{
-			GameObject button = Map.Get.GetNode(nNode).m_ButtonZ.gameObject;
+			Tap(Map.Get.GetNode(nNode).m_ButtonZ.gameObject);
+		}
+
+		internal static void Tap(GameObject button)
+		{
 			Vector3 v = UICamera.FindCameraFor(button).WorldToScreenPoint(button.transform.position);
 			Player.Host.Execute(string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0:0} {1:0}", v.x, v.y), TextWriter.Null);
 		}

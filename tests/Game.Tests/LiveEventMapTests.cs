@@ -114,9 +114,9 @@ namespace GameTests
 			Assert.Equal(0, oStreak.m_Progress.levels[0].stars);
 			Assert.Equal(1, oStreak.m_Progress.failedCount);
 
-			// The streak starts over: its first level plays again.
+			// The streak starts over: a tap on its first node plays its first level again.
 			EngineLoop.Step(300);
-			Array.Find(UnityEngine.Object.FindObjectsOfType<UIButtonZ>(), b => b.m_ClickCommand == "map point" && b.m_IntData == 0).gameObject.SendMessage("OnClick");
+			GameFlowTests.Tap(Array.Find(UnityEngine.Object.FindObjectsOfType<UIButtonZ>(), b => b.m_ClickCommand == "map point" && b.m_IntData == 0).gameObject);
 			ObstacleRound.Step(() => Puzzle.get != null && Puzzle.get.roundStarted, 600);
 			Assert.Equal("Streak 1", Puzzle.get.puzzleLevelData.puzzleLevel.m_DisplayName);
 		}
