@@ -68,10 +68,11 @@ namespace GameTests
 			puzzle.progressEvent.AdjustScore(puzzle.puzzleLevelData.puzzleLevel.m_StarScores[1]);
 			puzzle.CheckRoundOver();
 
-			// Back on the event's map, the level holds its two stars; the next one has none.
+			// Back on the event's map, the level holds its stars (the moves left, turned into points,
+			// make the third); the next one has none.
 			WaitForState(global::Game.eStates.gameevent);
 			Assert.Same(oStreak, GameEventManager.get.activeEvent);
-			Assert.Equal(2, oStreak.m_Progress.levels[0].stars);
+			Assert.Equal(3, oStreak.m_Progress.levels[0].stars);
 			Assert.Equal(0, oStreak.m_Progress.levels[1].stars);
 			Assert.Equal(3, oStreak.m_CustomProgression.levelList.Count);
 			Assert.Null(TopPopup());
@@ -153,7 +154,6 @@ namespace GameTests
 			Assert.Equal("DailyChallengeLaunchPopup", TopPopup().name);
 			Assert.True(Player.Host.Click("cancel"));
 			DailyChallenge oChallenge = DailyChallengeEventManager.instance.m_ActiveEvent.GetCurrentChallenge();
-			int nHammers = LiveEventTests.Hammers();
 
 			for (int i = 1; i <= 2; ++i)
 			{
@@ -168,7 +168,12 @@ namespace GameTests
 				WaitForState(global::Game.eStates.map);
 				Assert.Equal(i, oChallenge.m_dCurrentAmount);
 			}
+			// The moves left make two stars: the map's chest for them offers its gift first.
+			Assert.True(Player.Host.Click("gift_collect"));
+			Assert.True(Player.Host.Click("gift_close"));
+			EngineLoop.Step(40);
 			Assert.Null(TopPopup());
+			int nHammers = LiveEventTests.Hammers();
 
 			Assert.True(Player.Host.Click("dailychallenge"));
 			Assert.NotNull(TopPopup().GetComponent<UIDailyChallengeEventMapInfoPopup>());
