@@ -16,6 +16,8 @@ namespace GameTests
 		{
 			string sDataPath = Path.Combine(Path.GetTempPath(), "obstacle-tests-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(sDataPath);
+			// The player's data is read afresh from this folder, not kept from an earlier test.
+			zUserManager.Reset();
 			Player.Host.Start(sDataPath);
 			// The same board every run, whichever test ran before.
 			UnityEngine.Random.InitState(1);
