@@ -123,7 +123,8 @@ namespace GameTests
 			Assert.Equal(new[] { global::Game.eStates.outro_cutscene, global::Game.eStates.map }, states.ConvertAll(e => e.state).ToArray());
 			Assert.Equal(new[] { "ChefEnters", "SousChefWaves", "CutsceneEnd" }, steps.FindAll(e => e.gameObject.name == "Scene").ConvertAll(e => e.animatorEvent).ToArray());
 			Assert.False(LevelCutscenes.Get.HasQueuedCutscene());
-			Assert.Equal(1, game.progressTracking.GetLevel(2).progress.stars);
+			// The moves left, turned into points, earn all three stars.
+			Assert.Equal(3, game.progressTracking.GetLevel(2).progress.stars);
 		}
 
 		[Fact]
@@ -194,9 +195,9 @@ namespace GameTests
 		public void AmbientCustomersKeepComingAfterTheRareCustomerHasPassed()
 		{
 			// A new session, in which the rare customer may come once; this round's actor manager
-			// tries him after the first match, for sure.
+			// tries him after the first match, for sure. Level 3's eggs keep the round going.
 			typeof(ActorManager).GetField("m_bRareEventTriggeredThisSession", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
-			Puzzle puzzle = ObstacleRound.StartMain(0);
+			Puzzle puzzle = ObstacleRound.StartMain(2);
 			ActorManager actors = global::Environment.get.GetComponent<ActorManager>();
 			actors.m_RareEventPieceCountBeforeCheck = 0;
 			actors.m_RareEventPercentage = 1f;
