@@ -183,8 +183,11 @@ namespace GameTests
 			Assert.Equal("Guest01", zCurrentUser.instance.getString("GuestHeadName", "none", UserDataStore.LocalAndServer));
 			Assert.Equal(0, game.selectedLevelIndex);
 			Assert.True(LocalSaveData.getBool("GameIntroPlayed"));
-			// A player who never signed in to Google Play got the sign-in.
+			// A player who never signed in to Google Play got the sign-in, so a booth's achievement (a
+			// rival's photo; no rival scene ships) unlocks.
 			Assert.True(GooglePlayGamesBackend.PlayGamesServer.instance.signedIn);
+			Cutscene.AttemptUnlockAchievements(CharacterType.Rival, PhotoBooth.PhotoChoice.photo);
+			Assert.Equal(100, GooglePlayGamesBackend.PlayGamesServer.instance.GetAchievementProgress("RivalPhoto"));
 
 			zUserManager.Reset();
 			Player.Host.Start(folder);
