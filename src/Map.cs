@@ -91,6 +91,7 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 	private MapNodePool m_NodePool;
 	private GameObject m_Popup;
 	private ZEventBank m_EventBank;
+	private Vector3? m_vCameraStart;
 
 	void Awake()
 	{
@@ -124,6 +125,10 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 		{
 			Get = null;
 		}
+		if (m_vCameraStart.HasValue && Camera.main != null)
+		{
+			Camera.main.transform.position = m_vCameraStart.Value;
+		}
 	}
 
 	void Start()
@@ -142,6 +147,15 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 		m_PlayerChef.transform.position = CalcWorldPos(m_fChefPos, m_vChefOffset, out m_ChefPositionValid);
 		CalcViewSections(true);
 		CalcViewSections(false);
+		// The map's camera handler scrolls the main camera within the sections, from the chef's node; the camera
+		// goes back where it was when the map goes.
+		CameraHandler cameraHandler = GetComponent<CameraHandler>();
+		if (cameraHandler != null && Camera.main != null)
+		{
+			m_vCameraStart = Camera.main.transform.position;
+			cameraHandler.UpdateYLimits(m_SectionsLoaded);
+			cameraHandler.RestartPosition((int)m_fChefPos);
+		}
 		MapRewards.instance.CollectReached();
 
 		// A puzzle that asked to be followed by another starts it straight from the map.

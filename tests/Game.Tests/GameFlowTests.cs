@@ -125,6 +125,43 @@ namespace GameTests
 		}
 
 		[Fact]
+		public void AfterLevelThreeTheMapShowsLevelFourAndASwipeScrollsToChapterTwosLastLevel()
+		{
+			StartGame();
+			global::Game game = global::Game.Get;
+			for (int i = 0; i < 3; i++)
+			{
+				game.progressTracking.RecordResult(i, 1, 100);
+			}
+			// The map is built again, as after a round.
+			Map old = Map.Get;
+			game.ReloadRequested = true;
+			ObstacleRound.Step(() => Map.Get != null && Map.Get != old, 600);
+			EngineLoop.Step(5);
+			System.Func<int, bool> onScreen = n =>
+			{
+				GameObject button = Map.Get.GetNode(n).m_ButtonZ.gameObject;
+				Vector3 v = UICamera.FindCameraFor(button).WorldToScreenPoint(button.transform.position);
+				return v.y >= 0 && v.y <= Screen.height;
+			};
+			Assert.True(onScreen(3));
+			Assert.False(onScreen(11));
+
+			// The map's reward (chapter 1's stars) is collected first: its popup holds the map still.
+			Player.Host.Execute("click gift_collect", TextWriter.Null);
+			EngineLoop.Step(60);
+			Player.Host.Execute("click gift_close", TextWriter.Null);
+			EngineLoop.Step(60);
+
+			for (int i = 0; i < 3; i++)
+			{
+				Player.Host.Execute("swipe 320 800 320 200", TextWriter.Null);
+				EngineLoop.Step(120);
+			}
+			Assert.True(onScreen(11));
+		}
+
+		[Fact]
 		public void AGivenUpRoundCostsALifeAndLeavesLevelTwoLocked()
 		{
 			Puzzle puzzle = EnterLevelOne();
