@@ -381,6 +381,8 @@ public partial class Puzzle
 		MatchThree_SetupBoardPostRound();
 		RebuildPotentialMoves();
 		BuildAllPotentialMoves();
+		// The opening board's mystery boxes start spinning, as the fill's pending step starts those it drops.
+		yield return StartCoroutine(MatchThree_crProcessPendingPieces());
 
 		roundStarted = true;
 		ZEventSystem.Raise(new PuzzlePresentationEvent(PuzzlePresentationEvent.types.IntroBoardSetup, true));

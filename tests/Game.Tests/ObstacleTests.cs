@@ -86,6 +86,10 @@ namespace GameTests
 			PuzzlePiece box = puzzle.allPieces.Find(pp => pp.GetComponentInChildren<SPMysteryBox>() != null);
 			Assert.NotNull(box);
 			CRPair crBox = box.coordinates;
+			// A box on the opening board opens and spins its contents from the start; the third is the one chosen.
+			SPMysteryBox sp = box.GetComponentInChildren<SPMysteryBox>();
+			ObstacleRound.Step(() => sp.m_spinningCube.activeSelf, 60);
+			PuzzlePiece.eMatchingPieceType chosen = sp.m_pieceAttachPoints[2].GetComponentInChildren<PuzzlePiece>().m_MatchingPieceType;
 
 			List<PuzzlePiece> replaced = new List<PuzzlePiece>();
 			ZEventSystem.EventDelegate<PuzzlePieceReplaced> listener = e => replaced.Add(e.pp);
@@ -100,11 +104,11 @@ namespace GameTests
 			}
 
 			Assert.True(box == null);
-			// It opens into a red, green or blue piece of its contents, which stays on the board.
+			// It opens into the chosen piece of its contents, which stays on the board.
 			PuzzlePiece piece = Assert.Single(replaced);
 			Assert.True(piece != null && piece.boardSpot != null);
 			Assert.Null(piece.GetComponentInChildren<SPMysteryBox>());
-			Assert.Contains(piece.m_MatchingPieceType, new[] { PuzzlePiece.eMatchingPieceType.p1, PuzzlePiece.eMatchingPieceType.p2, PuzzlePiece.eMatchingPieceType.p3 });
+			Assert.Equal(chosen, piece.m_MatchingPieceType);
 		}
 	}
 }
