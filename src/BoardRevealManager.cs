@@ -50,9 +50,8 @@ public class BoardRevealManager : MonoBehaviour
 					go = new GameObject("BoardReveal " + eType);
 					go.transform.SetParent(puzzle.transform, false);
 				}
+				// The item lies on the board under its cells' covers from the start, the objective to uncover.
 				go.transform.localPosition = (vTL + vBR) / 2;
-				// Hidden under the covers until revealed.
-				go.SetActive(false);
 				br.view = go;
 				m_pHiddenBoardReveals.Add(br);
 			}

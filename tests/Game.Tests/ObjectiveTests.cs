@@ -34,7 +34,9 @@ namespace GameTests
 		{
 			Puzzle puzzle = ObstacleRound.Start("Levels/Obstacles/BoardReveal");
 			BoardReveal hidden = Assert.Single(puzzle.m_pBoardRevealManager.m_pHiddenBoardReveals);
-			Assert.False(hidden.view.activeSelf);
+			// The item (the objective's prefab) lies on the board under the jelly from the start.
+			Assert.Equal("RevealSmall(Clone)", hidden.view.name);
+			Assert.True(hidden.view.activeInHierarchy);
 
 			PlayToGoal(puzzle, bs => bs.coordinates == ms_crCenter);
 
