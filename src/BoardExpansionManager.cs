@@ -33,6 +33,8 @@ public class BoardExpansionManager : MonoBehaviour
 		ms_Instance = this;
 		m_Triggered.Clear();
 		m_Expansions.Clear();
+		// The switch is the game's piece add-on for it.
+		PuzzlePieceMod pfSwitch = Puzzle.get.puzzleLevelGameRes.m_PieceAddOns[(int)PuzzlePieceSet.WeightedPieceMod.eMod.BoardExpandSwitch];
 		foreach (PuzzleLevel.SwitchControl sc in Puzzle.get.puzzleLevelData.puzzleLevel.m_SwitchControls)
 		{
 			m_Expansions.Add(sc.m_Index);
@@ -40,7 +42,7 @@ public class BoardExpansionManager : MonoBehaviour
 			BoardSpot bs = Puzzle.get.GetBoardSpot(new CRPair(sc.m_Coords));
 			if (bs != null && bs.puzzlePiece != null)
 			{
-				bs.puzzlePiece.gameObject.AddComponent<BoardExpandSwitch>().Setup(bs.puzzlePiece, sc.m_Index.ToString());
+				Prefabber.Build(pfSwitch.gameObject, bs.puzzlePiece.transform, true).GetComponent<BoardExpandSwitch>().Setup(bs.puzzlePiece, sc.m_Index.ToString());
 			}
 		}
 	}

@@ -73,7 +73,7 @@ namespace GameTests
 		public void BreakingTheSwitchPieceOpensTheBoardExpansion()
 		{
 			Puzzle puzzle = ObstacleRound.Start("Levels/Obstacles/BoardExpansion");
-			Assert.NotNull(puzzle.GetBoardSpot(ms_crCenter).puzzlePiece.GetComponent<BoardExpandSwitch>());
+			Assert.NotNull(puzzle.GetBoardSpot(ms_crCenter).puzzlePiece.GetComponentInChildren<BoardExpandSwitch>());
 			PlayToGoal(puzzle, bs => bs.coordinates == ms_crCenter);
 
 			Assert.True(puzzle.m_pBoardExpansionManager.IsTriggered(0));
