@@ -26,6 +26,12 @@ public class BossManager : MonoBehaviour
 		PuzzleLevel.BossData data = Puzzle.get.puzzleLevelData.puzzleLevel.m_BossData;
 		hitsLeft = data != null && data.m_Hits > 0 ? data.m_Hits : m_HitsToBeat;
 		m_nMovesBetweenAttacks = data != null ? Mathf.Max(1, data.m_MovesBetweenAttacks) : 1;
+		// The rival stands in its restaurant (BossRestaurant, where it throws from), the boss objective's base prefab.
+		ObjectiveBossRes res = ObjectiveResManager.instance != null ? ObjectiveResManager.instance.GetLoadedObjectiveRes("Boss") as ObjectiveBossRes : null;
+		if (res != null)
+		{
+			Prefabber.Build(res.GetBasePrefab("BossRestaurant"), transform, true);
+		}
 		m_EventBank = new ZEventBank(new[] {
 			ZEventBank.Listener<DestroyBlockEvent>(OnDestroyBlockEvent),
 			ZEventBank.Listener<PuzzleMoveCompleteEvent>(OnPuzzleMoveCompleteEvent),

@@ -63,6 +63,9 @@ namespace GameTests
 		public void TheBossIsBeatenByTheHitsOfTheMatchesMade()
 		{
 			Puzzle puzzle = ObstacleRound.Start("Levels/Obstacles/Boss");
+			// The rival throws from its restaurant, the boss objective's prefab, on the board.
+			BossRestaurant restaurant = puzzle.GetComponentInChildren<BossRestaurant>();
+			Assert.True(restaurant != null && restaurant.m_RivalThrowAnchor != null);
 			PlayToGoal(puzzle, bs => true);
 
 			Assert.True(puzzle.m_pBossManager.beaten);
