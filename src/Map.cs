@@ -7,7 +7,8 @@ using UnityEngine;
 /// chapter's m_MapResource, whose MapPath waypoints hold the nodes), a node per level and per
 /// viral gate, places the player's chef at the furthest level, and answers the nodes: a level
 /// node picks the level and starts it (through the pregame popup when there is one), a gate node
-/// opens the viral gate popup. One popup shows at a time.
+/// opens the viral gate popup. Its HUD carries the live events' buttons (daily challenge, sale,
+/// dynamic messages), which open their popups. One popup shows at a time.
 /// </summary>
 public class Map : MonoBehaviour, MapNode.MapNodeContext
 {
@@ -27,6 +28,9 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 		public string m_PregamePopup;
 		public string m_HeartsPopup;
 		public string m_ViralGatePopup;
+		public string m_MailboxPopup;
+		// The popup of a sale that names none of its own.
+		public string m_DynamicSalePopup;
 	}
 
 	public class MapWall
@@ -111,7 +115,8 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 
 	void OnEnable()
 	{
-		m_EventBank = new ZEventBank(ZEventBank.Listener<UIMessageEvent>(OnUIMessageEvent));
+		// The map's popup sits on the UI panel: it goes when the map's state ends.
+		m_EventBank = new ZEventBank(ZEventBank.Listener<UIMessageEvent>(OnUIMessageEvent), ZEventBank.Listener<GameStateEndingEvent>(e => destroyPopup(false)));
 	}
 
 	void OnDisable()
@@ -157,6 +162,7 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 			cameraHandler.RestartPosition((int)m_fChefPos);
 		}
 		MapRewards.instance.CollectReached();
+		BuildLiveOpsUI();
 
 		// A puzzle that asked to be followed by another starts it straight from the map.
 		QueuedPuzzle queued = PuzzleToPuzzleFlowManager.PopQueuedPuzzle();
@@ -171,6 +177,57 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 			{
 				TryPlaySelected(EOutOfLivesFlowSource.Unknown);
 			}
+		}
+	}
+
+	/// <summary>
+	/// The live events' parts of the map: the active daily challenge's button and, the first time,
+	/// its launch popup; the current sale's button; the dynamic messages' buttons.
+	/// </summary>
+	private void BuildLiveOpsUI()
+	{
+		DailyChallengeEvent dce = DailyChallengeEventManager.instance != null ? DailyChallengeEventManager.instance.m_ActiveEvent : null;
+		if (dce != null)
+		{
+			AddHUDButton(dce.m_sMapButtonPrefab);
+			if (!dce.m_bHasSeenLaunchPopup && showPopup(Prefabber.LoadGameObject(dce.m_sLaunchPopupPrefab), false, "DailyChallengeLaunchPopup"))
+			{
+				dce.m_bHasSeenLaunchPopup = true;
+				dce.SaveDailyChallengeEventProgress();
+			}
+		}
+
+		DynamicSaleSystem.Sale oSale = DynamicSaleSystem.instance != null ? DynamicSaleSystem.instance.GetCurrentAvailableSale() : null;
+		GameObject saleButton = oSale != null ? AddHUDButton(oSale.ButtonPrefabName) : null;
+		if (saleButton != null)
+		{
+			saleButton.GetComponent<UIDynamicSaleMapButton>().Setup(oSale);
+		}
+
+		if (DynamicMessagingSystem.instance != null)
+		{
+			DynamicMessagingSystem.instance.BuildMapButtons();
+		}
+	}
+
+	private GameObject AddHUDButton(string sPrefab)
+	{
+		GameObject pfButton = string.IsNullOrEmpty(sPrefab) ? null : Prefabber.LoadGameObject(sPrefab);
+		return pfButton != null ? m_pMapHUDComponent.AddButton(pfButton.GetComponent<UIMapHUDDynamicButton>()) : null;
+	}
+
+	// The current sale's popup (the sale's own, else the map's), set up for the sale.
+	private void ShowDynamicSalePopup()
+	{
+		DynamicSaleSystem.Sale oSale = DynamicSaleSystem.instance.GetCurrentAvailableSale();
+		if (oSale == null)
+		{
+			return;
+		}
+		GameObject pfPopup = Prefabber.LoadGameObject(string.IsNullOrEmpty(oSale.PrefabName) ? m_UI.m_DynamicSalePopup : oSale.PrefabName);
+		if (showPopup(pfPopup, false, "DynamicSalePopup", true))
+		{
+			m_Popup.GetComponent<UIDynamicSalePopup>().Setup(oSale, "map");
 		}
 	}
 
@@ -380,6 +437,22 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 			case "connect":
 				ZEventSystem.Raise(new GameRequestStateEvent(Game.eStates.login, Game.eStates.map));
 				break;
+			case "mailbox":
+				GameObject pfMailbox = string.IsNullOrEmpty(m_UI.m_MailboxPopup) ? null : Prefabber.LoadGameObject(m_UI.m_MailboxPopup);
+				showPopup(pfMailbox, false, "Mailbox", true);
+				break;
+			case "dailychallenge":
+				e.buttonZ.GetComponent<UIDailyChallengeEventMapButton>().OnButtonClicked();
+				break;
+			case "dailychallenge collect":
+				m_Popup.GetComponentInChildren<UIDailyChallengeEventMapInfoPopup>().OnCollectButtonClicked();
+				break;
+			case "dynamic sale":
+				ShowDynamicSalePopup();
+				break;
+			case "dynamic message":
+				DynamicMessagingSystem.instance.ShowDynamicMessagePopupExternal(DynamicMessagingSystem.instance.GetMessage(e.buttonZ.m_StringData));
+				break;
 			case "map viral gate":
 				game.SetSelected(LevelInfo.GetLevelInfo(e.buttonZ.m_IntData));
 				ShowViralGatePopup();
@@ -439,6 +512,8 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 		{
 			m_Popup.name = sName;
 		}
+		// On the popup stack, the map's popup is the top popup the screens over it look for.
+		UIGlobal.instance.pushPopup(m_Popup, false);
 		return m_Popup != null;
 	}
 

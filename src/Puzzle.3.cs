@@ -305,7 +305,15 @@ public partial class Puzzle
 		{
 			return;
 		}
-		puzzleTime += Time.deltaTime;
+		// The back key closes the pause menu without the HUD: its going resumes the round.
+		if (m_bPaused && m_PauseMenuDialog == null)
+		{
+			SetPauseMenu(null);
+		}
+		if (!m_bPaused)
+		{
+			puzzleTime += Time.deltaTime;
+		}
 
 		if (m_bInputDown)
 		{
@@ -488,12 +496,22 @@ public partial class Puzzle
 	IEnumerator crRoundOver(bool bPassed)
 	{
 		isRoundOver = true;
+		++m_DisablePauseMenu;
 		roundSuspended = true;
 		HoldInput(m_GameHold);
 		hintManager.ClearAndDisableHints();
 		selectedList.Clear();
 		if (bPassed)
 		{
+			// A passed round turns each move left into points before its result is recorded.
+			int nMovesLeft = puzzleLevelData.isTimed ? 0 : movesEvent.movesLeft;
+			if (nMovesLeft > 0)
+			{
+				int nScoreID = m_ScoreHandler.getID();
+				m_ScoreHandler.addScore(nMovesLeft * ScoreRes.Get.m_MovesLeftReward, nScoreID);
+				m_ScoreHandler.flushScore(nScoreID, transform.position);
+			}
+			ZEventSystem.Raise(new PuzzlePresentationEvent(PuzzlePresentationEvent.types.MovesLeftRewardSpawnComplete, true));
 			progressEvent.GoalAchieved();
 		}
 		else
@@ -513,6 +531,11 @@ public partial class Puzzle
 			m_UIRoundOver = Instantiate(goRoundOver, transform, false);
 		}
 		ZEventSystem.Raise(new PuzzleRoundOverEvent(this));
+		// A retry plays the same level again, as the map would start it: only with a life left.
+		if (bPauseRetry && !Game.Get.progressTracking.life.outOfLives)
+		{
+			Game.Get.RequestPuzzleState(Game.Get.puzzleContext);
+		}
 	}
 
 	// The player gives up the round.
@@ -524,6 +547,13 @@ public partial class Puzzle
 		}
 		progressEvent.QuitFail();
 		StartCoroutine(crRoundOver(false));
+	}
+
+	// The pause screen's retry: the round is given up as by a quit, then started again.
+	public void RetryRound()
+	{
+		bPauseRetry = !isRoundOver;
+		QuitRound();
 	}
 
 	#endregion
@@ -546,6 +576,34 @@ public partial class Puzzle
 	}
 
 	public bool inputHeld { get { return m_HoldInput.isHeld; } }
+
+	// The pause menu opens once the round has started, and stays shut once it is over.
+	public bool pauseMenuEnabled { get { return roundStarted && m_DisablePauseMenu == 0; } }
+
+	// The pause menu is up (goPauseMenu) or gone (null). While it is up the board takes no input
+	// and the round's clock stands still; the touches made on it were not the board's.
+	public void SetPauseMenu(GameObject goPauseMenu)
+	{
+		bool bPaused = goPauseMenu != null;
+		if (bPaused == m_bPaused)
+		{
+			return;
+		}
+		m_bPaused = bPaused;
+		m_PauseMenuDialog = goPauseMenu;
+		selectedList.Clear();
+		m_InputQueue.Clear();
+		if (bPaused)
+		{
+			HoldInput(m_ModalHold);
+			timerEvent.Pause();
+		}
+		else
+		{
+			EnableInput(m_ModalHold);
+			timerEvent.PauseResume();
+		}
+	}
 
 	// A touch down on the screen: the selector turns it into a selection or a move.
 	public void QueueInput(Vector2 vScreenPos)
@@ -1127,6 +1185,9 @@ public partial class Puzzle
 		m_bMatchesDestected = m_pTryHitSpotsMatchBlocks.Count > 0;
 		if (!m_bMatchesDestected)
 		{
+			// A piece still moving is left out of the check, so it tells nothing yet: the fill
+			// runs another pass once the pieces have landed.
+			m_bMatchesDestected = anyMoving;
 			return;
 		}
 		if (swapInfo == null)

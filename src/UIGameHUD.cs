@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The HUD of a round: the anchors props fly to, the event counters, and the pause button, which opens the
-/// pause screen ("pause"); its main page's "resume" closes it again, its quit confirm's "quit_confirmed" gives up the round.
+/// pause screen ("pause"); its main page's "resume" closes it again, its quit confirm's "quit_confirmed" gives up the round,
+/// its retry confirm's "retry_confirmed" gives it up and plays the level again.
 /// </summary>
 public class UIGameHUD : MonoBehaviour
 {
@@ -84,12 +85,20 @@ public class UIGameHUD : MonoBehaviour
 					Puzzle.get.QuitRound();
 				}
 				break;
+			case "retry_confirmed":
+				// A retry gives up the round as a quit does, and the puzzle starts it again.
+				HidePauseScreen();
+				if (Puzzle.get != null)
+				{
+					Puzzle.get.RetryRound();
+				}
+				break;
 		}
 	}
 
 	public GameObject ShowPauseScreen()
 	{
-		if (m_PauseScreen != null || UIGlobal.instance == null)
+		if (m_PauseScreen != null || UIGlobal.instance == null || (Puzzle.get != null && !Puzzle.get.pauseMenuEnabled))
 		{
 			return m_PauseScreen;
 		}
@@ -104,6 +113,11 @@ public class UIGameHUD : MonoBehaviour
 			{
 				SetupConfirm(states.FindState(PauseScreen.quitconfirm), false);
 				SetupConfirm(states.FindState(PauseScreen.retryconfirm), true);
+			}
+			// The puzzle holds its board and clock while the screen is up.
+			if (Puzzle.get != null)
+			{
+				Puzzle.get.SetPauseMenu(m_PauseScreen);
 			}
 		}
 		return m_PauseScreen;
@@ -142,5 +156,9 @@ public class UIGameHUD : MonoBehaviour
 			Destroy(m_PauseScreen);
 		}
 		m_PauseScreen = null;
+		if (Puzzle.get != null)
+		{
+			Puzzle.get.SetPauseMenu(null);
+		}
 	}
 }

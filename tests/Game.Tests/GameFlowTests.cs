@@ -88,7 +88,11 @@ namespace GameTests
 		// The player's tap on a node's button, at the point its tree prints.
 		static void TapNode(int nNode)
 		{
-			GameObject button = Map.Get.GetNode(nNode).m_ButtonZ.gameObject;
+			Tap(Map.Get.GetNode(nNode).m_ButtonZ.gameObject);
+		}
+
+		internal static void Tap(GameObject button)
+		{
 			Vector3 v = UICamera.FindCameraFor(button).WorldToScreenPoint(button.transform.position);
 			Player.Host.Execute(string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0:0} {1:0}", v.x, v.y), TextWriter.Null);
 		}
@@ -99,7 +103,8 @@ namespace GameTests
 			global::Game game = WinLevelOne();
 
 			Assert.False(game.puzzleRoundInProgress);
-			Assert.Equal(1, game.progressTracking.GetLevel(0).progress.stars);
+			// Its 20 moves left, turned into points, make up the other two stars.
+			Assert.Equal(3, game.progressTracking.GetLevel(0).progress.stars);
 			Assert.False(IsLocked(1));
 			Assert.True(IsLocked(2));
 			// The map opens on the level just unlocked.

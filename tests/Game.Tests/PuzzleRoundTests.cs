@@ -46,6 +46,23 @@ namespace GameTests
 			Assert.True(puzzle.progressEvent.score > 0);
 		}
 
+		// Five's move, 2:2 with 2:3, lines up five in row 2; the pieces falling into it line up three
+		// more in column 0 and row 1, which the fill clears once they have landed.
+		[Fact]
+		public void AFiveInARowLeavesNoLineOfThreeOnceTheBoardSettles()
+		{
+			Puzzle puzzle = ObstacleRound.Start("Levels/Test/Five");
+
+			ObstacleRound.Swipe(new CRPair(2, 3), new CRPair(2, 2));
+
+			CBoardAnalyzer analyzer = puzzle.MatchThree_GetBoardAnalyzer();
+			List<CBoardAnalyzer.CMatchBlock> blocks = new List<CBoardAnalyzer.CMatchBlock>();
+			analyzer.CalcMatches(blocks, analyzer.CreateSimpleBoard());
+			Assert.Empty(blocks);
+			Assert.True(BoardFull(puzzle));
+			Assert.Equal(PuzzlePieceMod.eTypes.ColorBomb, Piece(puzzle, new CRPair(2, 2)).specialPieceLogicType);
+		}
+
 		[Fact]
 		public void ASwapThatMatchesNothingIsUndoneAndCostsNoMove()
 		{
@@ -120,6 +137,52 @@ namespace GameTests
 			Assert.False(global::Game.Get.puzzleRoundInProgress);
 		}
 
+		// Under the pause screen the board takes no swipe and the round's clock stands still;
+		// resume lets both go.
+		[Fact]
+		public void ASwipeUnderThePauseScreenMovesNothingAndCostsNoMove()
+		{
+			Puzzle puzzle = ObstacleRound.Start("Levels/Test/Swap");
+			PuzzlePiece pp = Piece(puzzle, new CRPair(0, 1));
+
+			Assert.True(Player.Host.Click("pause"));
+			double dTime = puzzle.puzzleTime;
+			ObstacleRound.Swipe(new CRPair(0, 1), new CRPair(1, 1), false);
+			EngineLoop.Step(60);
+
+			Assert.Same(pp, Piece(puzzle, new CRPair(0, 1)));
+			Assert.Equal(1, puzzle.movesEvent.movesLeft);
+			Assert.Equal(dTime, puzzle.puzzleTime);
+
+			Assert.True(Player.Host.Click("resume"));
+			ObstacleRound.Swipe(new CRPair(0, 1), new CRPair(1, 1));
+			Assert.Equal(0, puzzle.movesEvent.movesLeft);
+			Assert.True(puzzle.puzzleTime > dTime);
+		}
+
+		// Level 1 played until it is passed: each move left is turned into points
+		// (ScoreRes.m_MovesLeftReward) in one last score before the result is recorded.
+		[Fact]
+		public void APassedRoundTurnsEachMoveLeftIntoPointsBeforeItsResultIsRecorded()
+		{
+			Puzzle puzzle = ObstacleRound.StartMain(0);
+			List<int> scores = new List<int>();
+			ZEventSystem.AddListener<PuzzleProgressEvent>(e => { if (!e.roundOver) scores.Add(e.score); });
+
+			while (!puzzle.isRoundOver)
+			{
+				ObstacleRound.Move(ObstacleRound.FindMove(bs => true));
+			}
+			ObstacleRound.Step(() => global::Game.Get.gameState == global::Game.eStates.map, 600);
+
+			Assert.True(puzzle.progressEvent.goalAchieved);
+			int nMovesLeft = puzzle.movesEvent.movesLeft;
+			Assert.True(nMovesLeft > 0);
+			Assert.Equal(nMovesLeft * ScoreRes.Get.m_MovesLeftReward, scores[scores.Count - 1] - scores[scores.Count - 2]);
+			Assert.Equal(puzzle.progressEvent.score, scores[scores.Count - 1]);
+			Assert.Equal(puzzle.progressEvent.score, global::Game.Get.progressTracking.GetLevel(0).progress.highScore);
+		}
+
 		// The HUD's pause button opens the pause screen; resume closes it, and quit, once
 		// confirmed, gives up the round, which Game ends as failed and leaves for the map.
 		[Fact]
@@ -149,6 +212,7 @@ namespace GameTests
 			Assert.True(Player.Host.Click(UIGlobal.BACKBUTTON_COMMAND));
 			EngineLoop.Step(30);
 			Assert.False(UIGameHUD.get.isPaused);
+			Assert.False(puzzle.inputHeld);
 
 			Assert.True(Player.Host.Click("pause"));
 			Assert.True(Player.Host.Click("quit"));
@@ -157,6 +221,25 @@ namespace GameTests
 			Assert.False(puzzle.progressEvent.goalAchieved);
 			ObstacleRound.Step(() => global::Game.Get.gameState == global::Game.eStates.map, 600);
 			Assert.Equal(nLives - 1, global::Game.Get.progressTracking.life.lives);
+		}
+
+		// The pause screen's retry, once confirmed, gives up the round as quit does (a life is lost)
+		// and starts the same level again.
+		[Fact]
+		public void RetryFromThePauseScreenLosesALifeAndStartsTheSameLevelAgain()
+		{
+			Puzzle puzzle = ObstacleRound.StartMain(0);
+			int nLives = global::Game.Get.progressTracking.life.lives;
+
+			Assert.True(Player.Host.Click("pause"));
+			Assert.True(Player.Host.Click("retry"));
+			Assert.True(Player.Host.Click("retry_confirmed"));
+			ObstacleRound.Step(() => puzzle == null && Puzzle.get != null && ObstacleRound.Idle(), 600);
+
+			Assert.Equal(nLives - 1, global::Game.Get.progressTracking.life.lives);
+			Assert.Equal(global::Game.eStates.puzzle, global::Game.Get.gameState);
+			Assert.Equal(0, global::Game.Get.selected.levelIndex);
+			Assert.Equal(20, Puzzle.get.movesEvent.movesLeft);
 		}
 
 		[Fact]
