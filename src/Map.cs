@@ -114,8 +114,9 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 
 	void OnEnable()
 	{
-		// The map's popup sits on the UI panel: it goes when the map's state ends.
-		m_EventBank = new ZEventBank(ZEventBank.Listener<UIMessageEvent>(OnUIMessageEvent), ZEventBank.Listener<GameStateEndingEvent>(e => destroyPopup(false)));
+		// The map's popup sits on the UI panel: it goes when the map's state ends, with the modal dialogs and
+		// popups over the map (a gift left up is given as it goes), as the event map's do.
+		m_EventBank = new ZEventBank(ZEventBank.Listener<UIMessageEvent>(OnUIMessageEvent), ZEventBank.Listener<GameStateEndingEvent>(e => destroyPopup(false, true)));
 	}
 
 	void OnDisable()

@@ -129,6 +129,21 @@ namespace GameTests
 			Assert.Equal(1, game.selectedLevelIndex);
 		}
 
+		// The map chest's gift left up on the map goes with the map, given, so it holds no press of the
+		// event map (which takes none while a popup is up).
+		[Fact]
+		public void AGiftLeftUpOnTheMapIsGivenAsTheMapGoesAndTheEventMapShowsItsOwnPopup()
+		{
+			WinLevelOne();
+			ObstacleRound.Step(() => UIGlobal.instance.topPopup() != null && UIGlobal.instance.topPopup().GetComponent<UIGiftPresent>() != null, 120);
+			// The popup holds input while it opens.
+			EngineLoop.Step(60);
+
+			Assert.True(Player.Host.Click("gameevent"));
+			ObstacleRound.Step(() => UIGlobal.instance.topPopup() != null && UIGlobal.instance.topPopup().name == "StreakInfoPopup(Clone)", 600);
+			Assert.True(MapRewards.instance.m_LevelRewards[0].isCollected());
+		}
+
 		[Fact]
 		public void AGivenUpRoundCostsALifeAndLeavesLevelTwoLocked()
 		{
