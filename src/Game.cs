@@ -324,7 +324,11 @@ public class Game : MonoBehaviour
 			else
 			{
 				progressTracking.life.LostLife("FailLevel");
-				OfferHelpRequest();
+				// A retried level starts again at once: no help is offered over its new round.
+				if (!e.puzzle.isRetried)
+				{
+					OfferHelpRequest();
+				}
 			}
 		}
 		// A friend's shared level: a loss costs a life, a win sends the friend its completion.

@@ -554,6 +554,12 @@ public partial class Puzzle
 		QuitRound();
 	}
 
+	// The round was given up to be played again.
+	public bool isRetried
+	{
+		get { return bPauseRetry; }
+	}
+
 	#endregion
 
 	#region Input
