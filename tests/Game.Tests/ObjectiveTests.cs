@@ -34,7 +34,9 @@ namespace GameTests
 		{
 			Puzzle puzzle = ObstacleRound.Start("Levels/Obstacles/BoardReveal");
 			BoardReveal hidden = Assert.Single(puzzle.m_pBoardRevealManager.m_pHiddenBoardReveals);
-			Assert.False(hidden.view.activeSelf);
+			// The item (the objective's prefab) lies on the board under the jelly from the start.
+			Assert.Equal("RevealSmall(Clone)", hidden.view.name);
+			Assert.True(hidden.view.activeInHierarchy);
 
 			PlayToGoal(puzzle, bs => bs.coordinates == ms_crCenter);
 
@@ -61,6 +63,9 @@ namespace GameTests
 		public void TheBossIsBeatenByTheHitsOfTheMatchesMade()
 		{
 			Puzzle puzzle = ObstacleRound.Start("Levels/Obstacles/Boss");
+			// The rival throws from its restaurant, the boss objective's prefab, on the board.
+			BossRestaurant restaurant = puzzle.GetComponentInChildren<BossRestaurant>();
+			Assert.True(restaurant != null && restaurant.m_RivalThrowAnchor != null);
 			PlayToGoal(puzzle, bs => true);
 
 			Assert.True(puzzle.m_pBossManager.beaten);
@@ -71,7 +76,7 @@ namespace GameTests
 		public void BreakingTheSwitchPieceOpensTheBoardExpansion()
 		{
 			Puzzle puzzle = ObstacleRound.Start("Levels/Obstacles/BoardExpansion");
-			Assert.NotNull(puzzle.GetBoardSpot(ms_crCenter).puzzlePiece.GetComponent<BoardExpandSwitch>());
+			Assert.NotNull(puzzle.GetBoardSpot(ms_crCenter).puzzlePiece.GetComponentInChildren<BoardExpandSwitch>());
 			PlayToGoal(puzzle, bs => bs.coordinates == ms_crCenter);
 
 			Assert.True(puzzle.m_pBoardExpansionManager.IsTriggered(0));
