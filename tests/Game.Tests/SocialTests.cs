@@ -172,6 +172,13 @@ namespace GameTests
 			RunUntil(() => oSyncs.Count > 0);
 			ZEventSystem.RemoveListener(onSync);
 
+			Assert.Equal(new Dictionary<int, string> { { 1, "Ben" }, { 2, "Ana" } }, FriendsOnTheMap());
+			Assert.True(zCurrentUser.instance.isLoggedIn());
+		}
+
+		// The name of the friend each map node shows, by the node's level index.
+		static Dictionary<int, string> FriendsOnTheMap()
+		{
 			Dictionary<int, string> oShown = new Dictionary<int, string>();
 			foreach (GameObject oRoot in EngineLoop.RootObjects())
 			{
@@ -184,8 +191,7 @@ namespace GameTests
 					}
 				}
 			}
-			Assert.Equal(new Dictionary<int, string> { { 1, "Ben" }, { 2, "Ana" } }, oShown);
-			Assert.True(zCurrentUser.instance.isLoggedIn());
+			return oShown;
 		}
 
 		// Starts the game on the data folder and runs frames until it shows the map, logged in to the
@@ -217,6 +223,20 @@ namespace GameTests
 			Assert.True(zCurrentUser.instance.isLoggedIn());
 			Assert.Equal(ZFacebook.UserId, zCurrentUser.instance.getString(zUser.data.FacebookId));
 			Assert.False(ClickConnect());
+		}
+
+		// The next start on the same data folder logs the kept Facebook login in again at once (in
+		// frames, before the login monitor's next pass): the friends are back on the map.
+		[Fact]
+		public void TheNextStartAfterAFacebookLoginShowsTheFriendsOnTheMapAgain()
+		{
+			StartGame(Application.persistentDataPath);
+			ClickConnect();
+
+			StartGame(Application.persistentDataPath);
+			UserWorld.RunUntil(() => FriendsOnTheMap().Count > 0);
+
+			Assert.Equal(new Dictionary<int, string> { { 1, "Ben" }, { 2, "Ana" } }, FriendsOnTheMap());
 		}
 
 		// A second device is a new data folder beside the first one's server files.

@@ -105,11 +105,13 @@ namespace Wellezo.Dravalin.Misocial.Common
                 // 2) Primary channel is logged in:
                 //    Associate this channel with the primary. The callback
                 //    function on channelTask will be triggered once all channels are logged in.
-                return primaryChannel.WaitForConnect()
-                .CallbackOrForwardErrors((Task waitPrimaryTask) =>
+                // The primary's attempt in the same pass is waited for to its end: its connect
+                // alone comes before it counts as logged in, which the pass marks only later.
+                return WaitForConnectAttempt(primaryChannel)
+                .CallbackOrForwardErrors((Task<ConnectResult> waitPrimaryTask) =>
                 {
                     // Associate only if the primary was successfully logged in.
-                    if (IsChannelLoggedIn(primaryChannel))
+                    if (waitPrimaryTask.Result.IsSuccessful && primaryChannel.IsConnected)
                     {
                         return primaryChannel.Associate(channel)
                         .CallbackOrForwardErrors((Task<Result<AssociateError>> associateTask) =>
