@@ -521,7 +521,8 @@ public class Game : MonoBehaviour
 		GameObject pfState = string.IsNullOrEmpty(sResource) ? null : Prefabber.LoadGameObject(sResource);
 		if (pfState != null)
 		{
-			m_StateObject = Prefabber.Build(pfState, m_StateParent, true);
+			// The state keeps its prefab's layers, so a part on the UI layer (the map's HUD) is drawn by the UI camera.
+			m_StateObject = Prefabber.Build(pfState, m_StateParent, true, false);
 			m_StateObject.name = pfState.name;
 		}
 

@@ -180,6 +180,25 @@ namespace GameTests
 			Assert.True(onScreen(11));
 		}
 
+		// The map's HUD is drawn by the UI camera: the map scrolls under it and its play button keeps its point.
+		[Fact]
+		public void AfterTheMapScrollsATapOnTheHUDsPlayPointEntersTheFurthestLevel()
+		{
+			StartGame();
+			GameObject play = Map.Get.m_pMapHUDComponent.transform.Find("Play").gameObject;
+			System.Func<Vector3> point = () => UICamera.FindCameraFor(play).WorldToScreenPoint(play.transform.position);
+			Vector3 vPoint = point();
+			Vector3 vCamera = Camera.main.transform.position;
+			Player.Host.Execute("swipe 320 800 320 200", TextWriter.Null);
+			EngineLoop.Step(120);
+			Assert.NotEqual(vCamera, Camera.main.transform.position);
+			Assert.Equal(vPoint, point());
+
+			Tap(play);
+			ObstacleRound.Step(() => Puzzle.get != null && Puzzle.get.roundStarted, 600);
+			Assert.Equal(0, global::Game.Get.selectedLevelIndex);
+		}
+
 		[Fact]
 		public void AGivenUpRoundCostsALifeAndLeavesLevelTwoLocked()
 		{
