@@ -142,6 +142,12 @@ namespace Player
 			{
 				line.Append(" \"").Append(label.text).Append('"');
 			}
+			// A head shows whose face it wears: its user, and the guest head that user chose.
+			HeadBase head = t.GetComponent<HeadBase>();
+			if (head != null && head.m_User != null)
+			{
+				line.Append(" face: ").Append(head.m_User.localID).Append(' ').Append(head.m_User.getString("GuestHeadName", string.Empty, UserDataStore.LocalAndServer));
+			}
 			output.WriteLine(line.ToString());
 			for (int i = 0; i < t.childCount; i++)
 			{

@@ -11,6 +11,8 @@ public class HeadPool
 	// Chance that a customer wears the photo head of a story character rather than a guest head.
 	public float m_PhotoHeadChance = 0.5f;
 
+	const string CUTSCENE_USER_KEY = "CutsceneCharacterUser_";
+
 	GameObject m_pfBaseHead;
 	Transform m_tParent;
 	Dictionary<GameObject, List<HeadBase>> m_Available = new Dictionary<GameObject, List<HeadBase>>();
@@ -24,9 +26,13 @@ public class HeadPool
 		m_tParent = tParent;
 	}
 
+	/// <summary>
+	/// The chef's head: the face chosen for it in the photo booth (a Facebook friend's), else the player's.
+	/// </summary>
 	public HeadBase GetHeadUser()
 	{
-		return GetUserHead(zCurrentUser.instance);
+		zUser user = GetCutsceneCharacterUser(CharacterType.Chef);
+		return GetUserHead(user != null ? user : zCurrentUser.instance);
 	}
 
 	/// <summary>
@@ -70,8 +76,8 @@ public class HeadPool
 	/// </summary>
 	public HeadBase GetCharacterHead(CharacterType type)
 	{
-		zUser user;
-		if (!m_CharacterUsers.TryGetValue(type, out user) || user == null)
+		zUser user = GetCutsceneCharacterUser(type);
+		if (user == null)
 		{
 			user = type != CharacterType.None && CharacterRes.IsCharacterUnlocked(type) ? CharacterRes.GetCharacterUser(type) : null;
 		}
@@ -84,9 +90,23 @@ public class HeadPool
 		return head;
 	}
 
+	/// <summary>
+	/// The user chosen in a cutscene to play the character; kept with the player's data, so later runs keep it.
+	/// </summary>
 	public void AddCutsceneCharacterHead(zUser user, CharacterType type)
 	{
 		m_CharacterUsers[type] = user;
+		zCurrentUser.instance.setString(CUTSCENE_USER_KEY + CharacterRes.GetCharacterStringFromType(type), user.localID, UserDataStore.LocalAndServer);
+	}
+
+	zUser GetCutsceneCharacterUser(CharacterType type)
+	{
+		zUser user;
+		if (!m_CharacterUsers.TryGetValue(type, out user) || user == null)
+		{
+			user = zUserManager.instance.getUser(zCurrentUser.instance.getString(CUTSCENE_USER_KEY + CharacterRes.GetCharacterStringFromType(type), string.Empty, UserDataStore.LocalAndServer));
+		}
+		return user;
 	}
 
 	/// <summary>
