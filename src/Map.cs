@@ -141,6 +141,8 @@ public class Map : MonoBehaviour, MapNode.MapNodeContext
 	{
 		AltMapStyle.instance.SetStyleSet(null);
 		BuildSections();
+		// The nodes mark the levels whose cutscenes are placed in the chapters (LevelCutscenes' forecast).
+		LevelCutscenes.Get.BuildForcast();
 		BuildNodes();
 
 		Game game = Game.Get;

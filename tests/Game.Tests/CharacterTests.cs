@@ -118,13 +118,74 @@ namespace GameTests
 			puzzle.CheckRoundOver();
 			ObstacleRound.Step(() => game.gameState == global::Game.eStates.outro_cutscene, 600);
 			Assert.NotNull(GameObject.Find("Chapter1End/Scene/Chef"));
+			// The scene stops at the sous chef's photo booth, whose guest head becomes the sous chef's face.
+			ObstacleRound.Step(() => GameObject.Find("PhotoBooth(Clone)") != null, 600);
+			Assert.True(Player.Host.Execute("click premade", TextWriter.Null));
+			Assert.True(Player.Host.Execute("click head_chosen", TextWriter.Null));
 			ObstacleRound.Step(() => game.gameState == global::Game.eStates.map && Map.Get != null, (int)(8f / EngineLoop.FrameTime));
 
 			Assert.Equal(new[] { global::Game.eStates.outro_cutscene, global::Game.eStates.map }, states.ConvertAll(e => e.state).ToArray());
-			Assert.Equal(new[] { "ChefEnters", "SousChefWaves", "CutsceneEnd" }, steps.FindAll(e => e.gameObject.name == "Scene").ConvertAll(e => e.animatorEvent).ToArray());
+			Assert.Equal(new[] { "ChefEnters", "CutsceneToPhotoBooth", "SousChefWaves", "CutsceneEnd" }, steps.FindAll(e => e.gameObject.name == "Scene").ConvertAll(e => e.animatorEvent).ToArray());
 			Assert.False(LevelCutscenes.Get.HasQueuedCutscene());
 			// The moves left, turned into points, earn all three stars.
 			Assert.Equal(3, game.progressTracking.GetLevel(2).progress.stars);
+
+			// The next round's second customer is the sous chef, wearing the guest head chosen for it.
+			List<CustomerEnterEvent> entered = Record<CustomerEnterEvent>();
+			Assert.True(Player.Host.Execute("click play", TextWriter.Null));
+			ObstacleRound.Step(() => entered.Count == 2, 1200);
+			HeadBase head = GameObject.Find("Puzzle/Environment/Customers/pf_body_souschef(Clone)").GetComponent<Actor>().headBase;
+			Assert.Same(CharacterRes.GetCharacterUser(CharacterType.SousChef), head.m_User);
+			Assert.Equal("Guest01", head.m_User.getString("GuestHeadName", "none", UserDataStore.LocalAndServer));
+		}
+
+		[Fact]
+		public void TheRivalsSceneBeforeTheBossLevelTakesItsFaceAndUnlocksTheRivalPhotoAchievement()
+		{
+			// A player signed in to Google Play who has won chapter 2 up to its boss level.
+			string folder = StartGame();
+			for (int i = 0; i < 10; i++)
+			{
+				global::Game.Get.progressTracking.RecordResult(i, 1, 100);
+			}
+			StartGame(folder);
+			GameMetaPlatform.instance.AttemptAutoAuthenticate();
+			// The boss level's node is marked: its scene unlocks the rival.
+			Assert.NotNull(Map.Get.GetNode(10).m_IconParent.Find("CharacterUnlock(Clone)"));
+
+			Assert.True(Player.Host.Execute("click play", TextWriter.Null));
+			ObstacleRound.Step(() => GameObject.Find("PhotoBooth(Clone)") != null, 600);
+			Assert.Equal(global::Game.eStates.intro_cutscene, global::Game.Get.gameState);
+			Assert.True(Player.Host.Execute("click photo", TextWriter.Null));
+			ObstacleRound.Step(() => global::Game.Get.gameState == global::Game.eStates.puzzle && Puzzle.get != null && Puzzle.get.roundStarted, (int)(8f / EngineLoop.FrameTime));
+
+			Assert.Equal(100, GooglePlayGamesBackend.PlayGamesServer.instance.GetAchievementProgress("RivalPhoto"));
+			// The boss's restaurant shows the rival with the photo face.
+			HeadBase head = UnityEngine.Object.FindObjectOfType<BossRestaurant>().GetComponentInChildren<Actor>().headBase;
+			Assert.Same(CharacterRes.GetCharacterUser(CharacterType.Rival), head.m_User);
+			Assert.Equal("0,0,1,1", head.m_User.getString("HeadTextureCoordinates", "none", UserDataStore.LocalAndServer));
+		}
+
+		[Fact]
+		public void AFacebookFriendChosenInTheIntrosBoothIsTheChefsFaceInLevelOneAndAfterARestart()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "chars-tests-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			zUserManager.Reset();
+			Player.Host.Start(folder);
+			ObstacleRound.Step(() => GameObject.Find("PhotoBooth(Clone)") != null, 600);
+			Assert.True(Player.Host.Execute("click facebook", TextWriter.Null));
+			// The Facebook login, then the friends' list: the first friend is chosen.
+			bool bChosen = false;
+			ObstacleRound.Step(() => bChosen = bChosen || Player.Host.Click("friend_chosen"), 1200);
+			string sFriend = zFriendFlixFriendDataManager.instance.friends[0].localID;
+			ObstacleRound.Step(() => global::Game.Get.gameState == global::Game.eStates.puzzle && Puzzle.get != null, 600);
+			Assert.Equal(sFriend, global::Environment.get.GetComponentInChildren<ChefBuilder>().chef.headBase.m_User.localID);
+
+			StartGame(folder);
+			Assert.True(Player.Host.Execute("click map point", TextWriter.Null));
+			ObstacleRound.Step(() => Puzzle.get != null && global::Environment.get != null, 600);
+			Assert.Equal(sFriend, global::Environment.get.GetComponentInChildren<ChefBuilder>().chef.headBase.m_User.localID);
 		}
 
 		[Fact]
@@ -183,11 +244,8 @@ namespace GameTests
 			Assert.Equal("Guest01", zCurrentUser.instance.getString("GuestHeadName", "none", UserDataStore.LocalAndServer));
 			Assert.Equal(0, game.selectedLevelIndex);
 			Assert.True(LocalSaveData.getBool("GameIntroPlayed"));
-			// A player who never signed in to Google Play got the sign-in, so a booth's achievement (a
-			// rival's photo; no rival scene ships) unlocks.
+			// A player who never signed in to Google Play got the sign-in.
 			Assert.True(GooglePlayGamesBackend.PlayGamesServer.instance.signedIn);
-			Cutscene.AttemptUnlockAchievements(CharacterType.Rival, PhotoBooth.PhotoChoice.photo);
-			Assert.Equal(100, GooglePlayGamesBackend.PlayGamesServer.instance.GetAchievementProgress("RivalPhoto"));
 
 			zUserManager.Reset();
 			Player.Host.Start(folder);
