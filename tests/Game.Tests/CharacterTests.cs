@@ -25,6 +25,16 @@ namespace GameTests
 			return folder;
 		}
 
+		// A first run: a new data folder, whose start plays the intro.
+		static string StartFirstRun()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "chars-tests-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			zUserManager.Reset();
+			Player.Host.Start(folder);
+			return folder;
+		}
+
 		static List<T> Record<T>() where T : ZGameEvent
 		{
 			List<T> seen = new List<T>();
@@ -169,10 +179,7 @@ namespace GameTests
 		[Fact]
 		public void AFacebookFriendChosenInTheIntrosBoothIsTheChefsFaceInLevelOneAndAfterARestart()
 		{
-			string folder = Path.Combine(Path.GetTempPath(), "chars-tests-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
-			zUserManager.Reset();
-			Player.Host.Start(folder);
+			string folder = StartFirstRun();
 			ObstacleRound.Step(() => GameObject.Find("PhotoBooth(Clone)") != null, 600);
 			Assert.True(Player.Host.Execute("click facebook", TextWriter.Null));
 			// The Facebook login, then the friends' list: the first friend is chosen.
@@ -227,10 +234,7 @@ namespace GameTests
 		[Fact]
 		public void AFirstRunPlaysTheIntroWhoseGuestHeadLeadsOnToLevelOneAndASecondStartGoesToTheMap()
 		{
-			string folder = Path.Combine(Path.GetTempPath(), "chars-tests-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
-			zUserManager.Reset();
-			Player.Host.Start(folder);
+			string folder = StartFirstRun();
 			List<AnimatorEvent> steps = Record<AnimatorEvent>();
 			ObstacleRound.Step(() => GameObject.Find("PhotoBooth(Clone)") != null, 600);
 			global::Game game = global::Game.Get;
