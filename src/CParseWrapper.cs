@@ -42,6 +42,7 @@ public class CParseWrapper : MonoBehaviour
 	string m_PendingUserData;
 	bool m_bBusy;
 	bool m_bLoggingIn;
+	bool m_bMerged;
 
 	public static bool IsLoggedIn
 	{
@@ -61,10 +62,12 @@ public class CParseWrapper : MonoBehaviour
 	void Awake()
 	{
 		ms_Instance = this;
+		ZEventSystem.AddListener<CParseMergeServerToLocalEvent>(OnMergeServerToLocal);
 	}
 
 	void OnDestroy()
 	{
+		ZEventSystem.RemoveListener<CParseMergeServerToLocalEvent>(OnMergeServerToLocal);
 		if (ms_Instance == this)
 		{
 			ms_Instance = null;
@@ -92,7 +95,9 @@ public class CParseWrapper : MonoBehaviour
 		{
 			return;
 		}
-		if (m_PendingUserData != null || m_User.HasChanges)
+		// Nothing goes up before Sync has merged the server's copy into the player's, nor while it
+		// merges: a save sent then would replace the server's keys unmerged.
+		if ((m_PendingUserData != null || m_User.HasChanges) && m_bMerged && !Sync.isSyncing)
 		{
 			StartCoroutine(crSaveData());
 		}
@@ -100,6 +105,11 @@ public class CParseWrapper : MonoBehaviour
 		{
 			StartCoroutine(crCloudCall(m_CloudCalls.Dequeue()));
 		}
+	}
+
+	void OnMergeServerToLocal(CParseMergeServerToLocalEvent e)
+	{
+		m_bMerged = true;
 	}
 
 	#region Login

@@ -14,6 +14,7 @@ public class UIGiftPresent : MonoBehaviour
 	private GiftParameters m_Gift;
 	private bool m_bAccepted;
 	private bool m_bFinished;
+	private bool m_bQuitting;
 
 	void Awake()
 	{
@@ -80,10 +81,20 @@ public class UIGiftPresent : MonoBehaviour
 		}
 	}
 
+	// The game ending takes the popup away with its gift still to be collected (UIGlobal keeps it
+	// in the saved data for the next start).
+	void OnApplicationQuit()
+	{
+		m_bQuitting = true;
+	}
+
 	// A popup taken away by other means (the back key, a screen change) still gives its gift.
 	void OnDestroy()
 	{
-		AcceptOnce();
+		if (!m_bQuitting)
+		{
+			AcceptOnce();
+		}
 	}
 
 	void AcceptOnce()

@@ -16,6 +16,7 @@ public class UIGlobal : MonoBehaviour
 	}
 
 	public const string BACKBUTTON_COMMAND = "backbutton";
+	private const string KEPT_GIFTS_KEY = "QueuedGifts";
 
 	// A popup to reopen when the map comes back (set before leaving for the login state).
 	public static RequiredPopupTypes m_RequirePopupOnReturnToMap = RequiredPopupTypes.none;
@@ -39,6 +40,7 @@ public class UIGlobal : MonoBehaviour
 	private readonly List<GameObject> m_ModalDialogs = new List<GameObject>();
 	private readonly List<GameObject> m_PopupStack = new List<GameObject>();
 	private readonly Queue<GiftParameters> m_QueuedGifts = new Queue<GiftParameters>();
+	private readonly List<GiftParameters> m_KeptGifts = new List<GiftParameters>();
 	private GameObject m_GiftPopup;
 	private GameObject m_CoinStore;
 	private GameObject m_ReceiptValidationWarning;
@@ -104,6 +106,12 @@ public class UIGlobal : MonoBehaviour
 			m_BackKey = key.AddComponent<UIButtonZ>();
 			m_BackKey.m_ClickCommand = BACKBUTTON_COMMAND;
 			m_BackKey.m_Owner = gameObject;
+		}
+		// The gifts not collected when the game last ended are offered again.
+		ArrayList kept = ZMiniJSON.Decode(LocalSaveData.getString(KEPT_GIFTS_KEY, "[]"), ZMiniJSON.EJSONNumberDecoding.eDecodeAsDouble) as ArrayList;
+		foreach (ArrayList gift in kept ?? new ArrayList())
+		{
+			EnqueueGift(new GiftParameters((zFriendFlixUser.GiftTypes)Enum.Parse(typeof(zFriendFlixUser.GiftTypes), (string)gift[0]), zUser.getInt(gift[1]), (string)gift[2], (string)gift[3]));
 		}
 	}
 
@@ -450,12 +458,35 @@ public class UIGlobal : MonoBehaviour
 
 	// ---- gifts ----
 
+	// A gift stays in the saved data until it is collected (a map reward's gift, with m_OnAccepted,
+	// is offered again by its reward until then).
 	public void EnqueueGift(GiftParameters gift)
 	{
 		if (gift != null)
 		{
+			if (gift.m_OnAccepted == null)
+			{
+				m_KeptGifts.Add(gift);
+				gift.m_OnAccepted = () =>
+				{
+					m_KeptGifts.Remove(gift);
+					SaveKeptGifts();
+				};
+				SaveKeptGifts();
+			}
 			m_QueuedGifts.Enqueue(gift);
 		}
+	}
+
+	void SaveKeptGifts()
+	{
+		ArrayList kept = new ArrayList();
+		foreach (GiftParameters gift in m_KeptGifts)
+		{
+			kept.Add(new ArrayList { gift.m_GiftType.ToString(), gift.m_Quantity, gift.m_TitleKey, gift.m_LoggingDescription });
+		}
+		LocalSaveData.setString(KEPT_GIFTS_KEY, ZMiniJSON.Encode(kept, false));
+		LocalSaveData.save();
 	}
 
 	// Presents the next queued gift; without a gift popup every queued gift is accepted at once.

@@ -17,9 +17,11 @@ public class zCurrentUser : zUser
 	public const string LOCAL_ID = "current";
 	const string COIN_BUCKETS_KEY = "CoinBuckets";
 	const string LOCAL_FRIEND_ID_PREFIX = "localfriend_";
+	const string SERVER_SAVE_KEY = LOCAL_SAVE_KEY_PREFIX + LOCAL_ID + "_Server";
 
 	public zCurrentUser() : base(LOCAL_ID)
 	{
+		m_ServerData.FromJSON(LocalSaveData.getString(SERVER_SAVE_KEY, string.Empty));
 	}
 
 	public static zCurrentUser instance
@@ -36,8 +38,13 @@ public class zCurrentUser : zUser
 		return CParseWrapper.IsLoggedIn && isConnected;
 	}
 
+	/// <summary>
+	/// The server copy is kept on the device too, so what a later start sends up holds every key the
+	/// player has, not only those set in that run.
+	/// </summary>
 	public override void save(UserDataStore eStore)
 	{
+		LocalSaveData.setString(SERVER_SAVE_KEY, m_ServerData.ToJSON());
 		base.save(eStore);
 		if ((eStore & UserDataStore.Server) != 0)
 		{
