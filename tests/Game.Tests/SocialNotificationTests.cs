@@ -90,5 +90,36 @@ namespace GameTests
 			Assert.True(Player.Host.Execute("click gift_collect", TextWriter.Null));
 			Assert.Equal(nCoins + 30, Coins());
 		}
+
+		// A lapsed player's reward whose gift popup is still up when the game quits is kept: the next
+		// start offers it again, and it lands once.
+		[Fact]
+		public void ARewardLeftOnItsPopupAtQuitIsOfferedAgainAndLandsOnce()
+		{
+			string sFolder = Path.Combine(Path.GetTempPath(), "social-notification-tests", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(sFolder);
+			zUserManager.Reset();
+			UserWorld.StartPastTheIntro(sFolder);
+			UserWorld.RunUntil(() => CParseWrapper.IsLoggedIn && !Sync.isSyncing && Map.Get != null);
+			Player.Host.Quit();
+			LocalSaveData.setString("PostedLocalNotifications", "lapsed_1d," + DateTime.UtcNow.AddHours(-1).ToString("u"));
+			LocalSaveData.save();
+			zUserManager.Reset();
+			Player.Host.Start(sFolder);
+			UserWorld.RunUntil(() => CParseWrapper.IsLoggedIn && !Sync.isSyncing && UnityEngine.Object.FindObjectsOfType<UIGiftPresent>().Length == 1);
+			Player.Host.Quit();
+
+			zUserManager.Reset();
+			Player.Host.Start(sFolder);
+			UserWorld.RunUntil(() => CParseWrapper.IsLoggedIn && !Sync.isSyncing && UnityEngine.Object.FindObjectsOfType<UIGiftPresent>().Length == 1);
+			EngineLoop.Step(60);
+			int nCoins = Coins();
+			Player.Host.Execute("click gift_collect", TextWriter.Null);
+			Player.Host.Execute("click gift_close", TextWriter.Null);
+			EngineLoop.Step(120);
+
+			Assert.Equal(nCoins + 30, Coins());
+			Assert.Empty(UnityEngine.Object.FindObjectsOfType<UIGiftPresent>());
+		}
 	}
 }

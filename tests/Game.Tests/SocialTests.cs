@@ -266,6 +266,38 @@ namespace GameTests
 			Assert.Equal(2, global::Game.Get.progressTracking.GetLevel(0).progress.stars);
 		}
 
+		// A plain restart of the first device sends up its whole server copy, merged with the server's:
+		// the linked device's login then brings the map reward's hammers and its collected flag.
+		[Fact]
+		public void ARestartKeepsTheWholeServerCopyForTheLinkedDevicesLogin()
+		{
+			string sFirst = Application.persistentDataPath;
+			StartGame(sFirst);
+			ClickConnect();
+			global::Game.Get.progressTracking.RecordResult(0, 3, 7000);
+			StartGame(sFirst);
+			RunUntil(() => UIGlobal.instance.topPopup() != null);
+			EngineLoop.Step(60);
+			Assert.True(Player.Host.Click("gift_collect"));
+			RunUntil(() => !CParseWrapper.User.HasChanges && !CParseWrapper.instance.hasPendingWork);
+			StartGame(sFirst);
+			RunUntil(() => !CParseWrapper.User.HasChanges && !CParseWrapper.instance.hasPendingWork);
+
+			string sSecond = sFirst + "-second";
+			Directory.CreateDirectory(sSecond);
+			foreach (string sServer in new[] { "Facebook", "ParseBackend", "WellezoBackend" })
+			{
+				Directory.CreateSymbolicLink(Path.Combine(sSecond, sServer), Path.Combine(sFirst, sServer));
+			}
+			StartGame(sSecond);
+			ClickConnect();
+			EngineLoop.Step(60);
+
+			Assert.Equal(2, PowerupInventoryEvent.instance.getInv(zFriendFlixUser.GiftTypes.Hammer, false).count);
+			Assert.True(MapRewards.instance.m_LevelRewards[0].isCollected());
+			Assert.Empty(UnityEngine.Object.FindObjectsOfType<UIGiftPresent>());
+		}
+
 		[Fact]
 		public void AGiftSentToAFriendSendsItsPush()
 		{
