@@ -240,6 +240,17 @@ namespace GameTests
 		}
 
 		// A second device is a new data folder beside the first one's server files.
+		static string SecondDevice(string sFirst)
+		{
+			string sSecond = sFirst + "-second";
+			Directory.CreateDirectory(sSecond);
+			foreach (string sServer in new[] { "Facebook", "ParseBackend", "WellezoBackend" })
+			{
+				Directory.CreateSymbolicLink(Path.Combine(sSecond, sServer), Path.Combine(sFirst, sServer));
+			}
+			return sSecond;
+		}
+
 		[Fact]
 		public void ASecondDeviceLoggedInToTheSameFacebookUserGetsTheFirstDevicesCoinsAndProgress()
 		{
@@ -250,13 +261,7 @@ namespace GameTests
 			zFriendFlixUser.acceptGift(zFriendFlixUser.GiftTypes.Coins, 40, false);
 			RunUntil(() => !CParseWrapper.User.HasChanges && !CParseWrapper.instance.hasPendingWork);
 
-			string sSecond = sFirst + "-second";
-			Directory.CreateDirectory(sSecond);
-			foreach (string sServer in new[] { "Facebook", "ParseBackend", "WellezoBackend" })
-			{
-				Directory.CreateSymbolicLink(Path.Combine(sSecond, sServer), Path.Combine(sFirst, sServer));
-			}
-			StartGame(sSecond);
+			StartGame(SecondDevice(sFirst));
 			Assert.Equal(0, global::Game.Get.progressTracking.GetLevel(0).progress.stars);
 			ClickConnect();
 
@@ -283,13 +288,7 @@ namespace GameTests
 			StartGame(sFirst);
 			RunUntil(() => !CParseWrapper.User.HasChanges && !CParseWrapper.instance.hasPendingWork);
 
-			string sSecond = sFirst + "-second";
-			Directory.CreateDirectory(sSecond);
-			foreach (string sServer in new[] { "Facebook", "ParseBackend", "WellezoBackend" })
-			{
-				Directory.CreateSymbolicLink(Path.Combine(sSecond, sServer), Path.Combine(sFirst, sServer));
-			}
-			StartGame(sSecond);
+			StartGame(SecondDevice(sFirst));
 			ClickConnect();
 			EngineLoop.Step(60);
 
