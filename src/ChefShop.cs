@@ -750,7 +750,7 @@ public class ChefShop : MonoBehaviour
     /// <summary>
     /// Shows at most 12 slots. A slot is visible if it is below base lives plus every shop outfit's
     /// hearts (capped at 12). It is filled if below MaxLives, and shows as added if it is between
-    /// MaxLives and MaxLives plus the selected unowned outfit's hearts.
+    /// MaxLives and MaxLives plus the selected unowned outfit's hearts. The total's label reads MaxLives.
     /// </summary>
     private void DisplayTotalHearts()
         {
@@ -773,6 +773,7 @@ public class ChefShop : MonoBehaviour
         nTotalBonusHearts = System.Math.Min(nMaxPossibleHearts, nTotalBonusHearts);
 
         int nTotalMaxHearts = zFriendFlixUser.MaxLives;
+        m_TotalMaxHeartsValueLabel.text = nTotalMaxHearts.ToString();
         int nCurrentBonusHearts = 0;
 
         ChefShopOutfit oOutfit = GetCurrentSelectedOutfit();

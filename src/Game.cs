@@ -310,7 +310,7 @@ public class Game : MonoBehaviour
 		if (puzzleContext == null && selected != null && !selected.isQuest && e.puzzle != null)
 		{
 			PuzzleProgressEvent progress = e.puzzle.progressEvent;
-			Debug.Log("Game: level " + selected.level + (progress.goalAchieved ? " passed with " + Mathf.Max(1, progress.stars) + " stars, score " : " failed, score ") + progress.score + ", " + e.puzzle.movesEvent.movesMade + " of " + (e.puzzle.movesEvent.movesMade + e.puzzle.movesEvent.movesLeft) + " moves");
+			Debug.Log("Game: level " + selected.level + (progress.goalAchieved ? " passed with " + Mathf.Max(1, progress.stars) + " stars, score " : " failed, score ") + progress.score + ", " + (e.puzzle.puzzleLevelData.isTimed ? e.puzzle.timerEvent.timePlayed + " of " + e.puzzle.timerEvent.timeLimit + " seconds" : e.puzzle.movesEvent.movesMade + " of " + (e.puzzle.movesEvent.movesMade + e.puzzle.movesEvent.movesLeft) + " moves"));
 			if (progress.goalAchieved)
 			{
 				progressTracking.RecordResult(selected.levelIndex, Mathf.Max(1, progress.stars), progress.score);
