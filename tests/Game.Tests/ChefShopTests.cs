@@ -37,11 +37,15 @@ namespace GameTests
 			ObstacleRound.Step(() => global::Game.Get.gameState == global::Game.eStates.chefshop, 60);
 			// The shop holds input while its first-visit help would open.
 			EngineLoop.Step(30);
+			// It opens on the equipped (default) outfit; a tap on the gourmet's slot centres and selects it.
+			Assert.Equal("Default", GameObject.Find("Outfit/Name").GetComponent<UILabel>().text);
+			GameFlowTests.Tap(GameObject.Find("Grid/Slot2"));
 			ChefShopManager.ChefOutfit gourmet = ChefShopManager.Get.GetOutfit("gourmet");
+			Assert.Equal("Gourmet", GameObject.Find("Outfit/Name").GetComponent<UILabel>().text);
 			Assert.Equal("+" + gourmet.DailyBonus, GameObject.Find("Outfit/DailyBonus").GetComponent<UILabel>().text);
 
 			// The outfit costs 150: with 100 the wallet refuses and nothing changes.
-			Assert.True(Player.Host.Execute("click confirmBuyCharacter", TextWriter.Null));
+			GameFlowTests.Tap(GameObject.Find("ChefShop/Buy"));
 			ObstacleRound.Step(Settled, 600);
 			EngineLoop.Step(10);
 			Assert.False(zFriendFlixUser.OwnsChefOutfit(zCurrentUser.instance, gourmet.m_Identifier));
@@ -50,10 +54,10 @@ namespace GameTests
 
 			zFriendFlixUser.acceptGift(zFriendFlixUser.GiftTypes.Coins, 100, false, "Test");
 			ObstacleRound.Step(Settled, 600);
-			Assert.True(Player.Host.Execute("click confirmBuyCharacter", TextWriter.Null));
+			GameFlowTests.Tap(GameObject.Find("ChefShop/Buy"));
 			ObstacleRound.Step(() => zFriendFlixUser.OwnsChefOutfit(zCurrentUser.instance, gourmet.m_Identifier) && Settled(), 600);
 			// The hearts and the coin bonus fly to the totals.
-			EngineLoop.Step(120);
+			EngineLoop.Step(180);
 
 			int nOutfit, nVariation;
 			zFriendFlixUser.GetEquippedOutfit(zCurrentUser.instance, out nOutfit, out nVariation);
@@ -62,6 +66,8 @@ namespace GameTests
 			Assert.Null(GameObject.Find("ChefShop/Buy"));
 			Assert.NotNull(GameObject.Find("ChefShop/Equip"));
 			Assert.Equal(gourmet.DailyBonus.ToString(), GameObject.Find("Total/DailyBonus").GetComponent<UILabel>().text);
+			Assert.Equal("6", GameObject.Find("Total/MaxHearts").GetComponent<UILabel>().text);
+			Assert.True(GameObject.Find("Total/heart_slot_6/heart").activeInHierarchy);
 			// The outfit's preview chef cheers; the player's chef is built in the outfit from now on.
 			Chef preview = GameObject.Find("Slot2/pf_local_friend_avatar/position01").GetComponentInChildren<Chef>();
 			Assert.Equal("pf_chef_gourmet_a(Clone)", preview.name);

@@ -214,13 +214,26 @@ namespace GameTests
 			Assert.False(UIGameHUD.get.isPaused);
 			Assert.False(puzzle.inputHeld);
 
+			// The pause screen's buttons take taps at their points: the sound page and back, then quit.
 			Assert.True(Player.Host.Click("pause"));
-			Assert.True(Player.Host.Click("quit"));
-			Assert.True(Player.Host.Click("quit_confirmed"));
+			states = UIGameHUD.get.pauseScreen.GetComponent<PauseScreen_UIStates>();
+			TapPauseScreen("Main/SoundButton");
+			Assert.True(states.IsIn(PauseScreen.sound));
+			TapPauseScreen("Sound/Done");
+			TapPauseScreen("Main/Quit");
+			TapPauseScreen("QuitConfirm/No");
+			Assert.True(states.IsIn(PauseScreen.main));
+			TapPauseScreen("Main/Quit");
+			TapPauseScreen("QuitConfirm/Yes");
 			Assert.True(puzzle.isRoundOver);
 			Assert.False(puzzle.progressEvent.goalAchieved);
 			ObstacleRound.Step(() => global::Game.Get.gameState == global::Game.eStates.map, 600);
 			Assert.Equal(nLives - 1, global::Game.Get.progressTracking.life.lives);
+		}
+
+		static void TapPauseScreen(string sButton)
+		{
+			GameFlowTests.Tap(UIGameHUD.get.pauseScreen.transform.Find(sButton).gameObject);
 		}
 
 		// The pause screen's retry, once confirmed, gives up the round as quit does (a life is lost)
@@ -232,14 +245,33 @@ namespace GameTests
 			int nLives = global::Game.Get.progressTracking.life.lives;
 
 			Assert.True(Player.Host.Click("pause"));
-			Assert.True(Player.Host.Click("retry"));
-			Assert.True(Player.Host.Click("retry_confirmed"));
+			TapPauseScreen("Main/Retry");
+			TapPauseScreen("RetryConfirm/Yes");
 			ObstacleRound.Step(() => puzzle == null && Puzzle.get != null && ObstacleRound.Idle(), 600);
 
 			Assert.Equal(nLives - 1, global::Game.Get.progressTracking.life.lives);
 			Assert.Equal(global::Game.eStates.puzzle, global::Game.Get.gameState);
 			Assert.Equal(0, global::Game.Get.selected.levelIndex);
 			Assert.Equal(20, Puzzle.get.movesEvent.movesLeft);
+		}
+
+		// The timed level after chapter 2's ends, failed, when its time is up; while the pause screen is
+		// up its clock stands still.
+		[Fact]
+		public void TheTimedLevelEndsWhenItsTimeIsUpAndAPauseDoesNotCount()
+		{
+			Puzzle puzzle = ObstacleRound.StartMain(12);
+			int nPlayed = puzzle.timerEvent.timePlayed;
+			Assert.True(Player.Host.Click("pause"));
+			EngineLoop.Step(600);
+			Assert.Equal(nPlayed, puzzle.timerEvent.timePlayed);
+			Assert.True(Player.Host.Click("resume"));
+
+			EngineLoop.Step((59 - nPlayed) * 60);
+			Assert.False(puzzle.isRoundOver);
+			ObstacleRound.Step(() => puzzle.isRoundOver, 120);
+			Assert.False(puzzle.progressEvent.goalAchieved);
+			Assert.Equal(60, puzzle.timerEvent.timePlayed);
 		}
 
 		[Fact]
