@@ -1022,6 +1022,7 @@ public class Cutscene : MonoBehaviour
 				pUIShare.m_ShareType = UIShare.ShareType.Cutscene;
 				pUIShare.m_ShareName = name;
 				pUIShare.m_StageSet = m_StageSet;
+				pUIShare.m_ShareText = m_ShareText;
 			}
 		}
 	}

@@ -4,8 +4,9 @@ using UnityEngine;
 
 /// <summary>
 /// The share screen over a screenshot (a cutscene's, a level end's): its buttons send the share by
-/// Facebook, email or text, "close" takes it away. LoginHelper logs the player in to Facebook
-/// before a share or request that needs it, and waits for it with the busy dialog up meanwhile.
+/// Facebook, email or text, "close" takes it away; a sent share or "close" moves a share scene's
+/// stage on. LoginHelper logs the player in to Facebook before a share or request that needs it,
+/// and waits for it with the busy dialog up meanwhile.
 /// </summary>
 public class UIShare : MonoBehaviour
 {
@@ -61,6 +62,8 @@ public class UIShare : MonoBehaviour
 
 	[NonSerialized]
 	public StageSet m_StageSet;
+	[NonSerialized]
+	public SocialShareText m_ShareText;
 
 	private ShareScreenshotHelper m_Helper;
 	private ZEventBank m_EventBank;
@@ -94,6 +97,7 @@ public class UIShare : MonoBehaviour
 				Share(ShareMessageEvent.MsgType.sms);
 				break;
 			case "close":
+				MoveOn();
 				Destroy(gameObject);
 				break;
 		}
@@ -101,6 +105,28 @@ public class UIShare : MonoBehaviour
 
 	void Share(ShareMessageEvent.MsgType eType)
 	{
-		ZEventSystem.Raise(new ShareMessageEvent(m_ShareName, eType, null, UIGlobal.Localize(m_Subject), UIGlobal.Localize(m_Message), null, null, m_Helper != null, "", null, null, null, true, m_ShareType, m_ShareName));
+		// The scene's share text, where its keys exist, stands in for this screen's subject and message.
+		SocialShareText text = new SocialShareText();
+		text.shareName = m_Subject;
+		text.shareDescription = m_Message;
+		text.Override(m_ShareText);
+		ZEventSystem.Raise(new ShareMessageEvent(m_ShareName, eType, null, UIGlobal.Localize(text.shareName), UIGlobal.Localize(text.shareDescription), text, OnShareDone, m_Helper != null, "", null, null, null, true, m_ShareType, m_ShareName));
+	}
+
+	void OnShareDone(bool bSuccess, string sResult)
+	{
+		if (bSuccess)
+		{
+			MoveOn();
+		}
+	}
+
+	// A share scene's stage moves on once its share screen is done with.
+	void MoveOn()
+	{
+		if (m_StageSet != null)
+		{
+			m_StageSet.Next();
+		}
 	}
 }

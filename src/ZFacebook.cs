@@ -143,6 +143,19 @@ public static class ZFacebook
 		callback(ToList(oRequests));
 	}
 
+	/// <summary>
+	/// Posts the picture with its message to the player's photos; the callback gets the post id,
+	/// or false while logged out.
+	/// </summary>
+	public static void PostPhoto(string sMessage, Texture2D oPicture, Action<bool, string> callback)
+	{
+		string sPostID = IsLoggedIn ? FacebookServer.instance.PostPhoto(Token, sMessage, oPicture != null ? oPicture.width : 0, oPicture != null ? oPicture.height : 0) : null;
+		if (callback != null)
+		{
+			callback(sPostID != null, sPostID);
+		}
+	}
+
 	public static bool DeleteAppRequest(string sRequestID)
 	{
 		return IsLoggedIn && FacebookServer.instance.DeleteRequest(Token, sRequestID);

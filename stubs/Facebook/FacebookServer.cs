@@ -1,6 +1,6 @@
 // Stands in for Facebook itself: the login dialog the SDK opens and the Graph API the game reads
 // (the player, the player's friends, app requests sent between them). It keeps its users,
-// friendships, tokens and requests in memory and in a file under Application.persistentDataPath,
+// friendships, tokens, requests and photo posts in memory and in a file under Application.persistentDataPath,
 // so a later run finds them again. Asked to log in, it logs in this device's user, made on first
 // use; a new device user is made friends with the users the FacebookFriends resource names (a
 // JSON list of names, or of objects with a name: people who play the game too; the friends-server
@@ -34,6 +34,7 @@ namespace FacebookBackend
 		Hashtable m_Friends = new Hashtable();
 		Hashtable m_Tokens = new Hashtable();
 		ArrayList m_Requests = new ArrayList();
+		ArrayList m_Posts = new ArrayList();
 
 		// The server of this device's data folder (a new folder, as a test makes, gets its own).
 		public static FacebookServer instance
@@ -300,6 +301,41 @@ namespace FacebookBackend
 			return false;
 		}
 
+		// Graph: a photo with its message posted to the token's user's photos (the picture is kept
+		// by its size). Gives the post id, or null for a bad token.
+		public string PostPhoto(string sToken, string sMessage, int nWidth, int nHeight)
+		{
+			string sUserId = UserOfToken(sToken);
+			if (sUserId == null)
+			{
+				return null;
+			}
+			Hashtable oPost = new Hashtable();
+			oPost["id"] = sUserId + "_" + (m_Posts.Count + 1);
+			oPost["from"] = sUserId;
+			oPost["message"] = sMessage;
+			oPost["width"] = nWidth;
+			oPost["height"] = nHeight;
+			oPost["created_time"] = DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss") + "+00:00";
+			m_Posts.Add(oPost);
+			Save();
+			return (string)oPost["id"];
+		}
+
+		// The photos a user has posted, oldest first.
+		public ArrayList PostsOf(string sUserId)
+		{
+			ArrayList oPosts = new ArrayList();
+			foreach (Hashtable oPost in m_Posts)
+			{
+				if ((string)oPost["from"] == sUserId)
+				{
+					oPosts.Add(new Hashtable(oPost));
+				}
+			}
+			return oPosts;
+		}
+
 		// The ids of a user's friends (none for an unknown user).
 		public List<string> FriendsOf(string sUserId)
 		{
@@ -344,6 +380,7 @@ namespace FacebookBackend
 			m_Friends = (Hashtable)oState["friends"];
 			m_Tokens = (Hashtable)oState["tokens"];
 			m_Requests = (ArrayList)oState["requests"];
+			m_Posts = oState["posts"] as ArrayList ?? new ArrayList();
 		}
 
 		void Save()
@@ -357,6 +394,7 @@ namespace FacebookBackend
 			oState["friends"] = m_Friends;
 			oState["tokens"] = m_Tokens;
 			oState["requests"] = m_Requests;
+			oState["posts"] = m_Posts;
 			Directory.CreateDirectory(m_Folder);
 			File.WriteAllText(m_StatePath, ZMiniJSON.Encode(oState), Encoding.UTF8);
 		}

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -118,10 +119,16 @@ namespace GameTests
 			puzzle.CheckRoundOver();
 			ObstacleRound.Step(() => game.gameState == global::Game.eStates.outro_cutscene, 600);
 			Assert.NotNull(GameObject.Find("Chapter1End/Scene/Chef"));
-			ObstacleRound.Step(() => game.gameState == global::Game.eStates.map && Map.Get != null, (int)(8f / EngineLoop.FrameTime));
+			// It freezes on its share screen: the Facebook share logs in, posts the scene's photo and moves on.
+			ObstacleRound.Step(() => UnityEngine.Object.FindObjectOfType<UIShare>() != null, (int)(8f / EngineLoop.FrameTime));
+			Assert.True(Player.Host.Execute("click share_facebook", TextWriter.Null));
+			ObstacleRound.Step(() => game.gameState == global::Game.eStates.map && Map.Get != null, 600);
 
+			Hashtable post = (Hashtable)Assert.Single(FacebookBackend.FacebookServer.instance.PostsOf(FacebookBackend.FacebookServer.instance.deviceUserId));
+			Assert.Equal("My sous chef and I just finished our first orders! Come cook with us!", post["message"]);
+			Assert.True((int)post["width"] > 0);
 			Assert.Equal(new[] { global::Game.eStates.outro_cutscene, global::Game.eStates.map }, states.ConvertAll(e => e.state).ToArray());
-			Assert.Equal(new[] { "ChefEnters", "SousChefWaves", "CutsceneEnd" }, steps.FindAll(e => e.gameObject.name == "Scene").ConvertAll(e => e.animatorEvent).ToArray());
+			Assert.Equal(new[] { "ChefEnters", "SousChefWaves", "FreezeFrame" }, steps.FindAll(e => e.gameObject.name == "Scene").ConvertAll(e => e.animatorEvent).ToArray());
 			Assert.False(LevelCutscenes.Get.HasQueuedCutscene());
 			// The moves left, turned into points, earn all three stars.
 			Assert.Equal(3, game.progressTracking.GetLevel(2).progress.stars);
