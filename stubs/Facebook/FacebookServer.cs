@@ -322,20 +322,6 @@ namespace FacebookBackend
 			return (string)oPost["id"];
 		}
 
-		// The photos a user has posted, oldest first.
-		public ArrayList PostsOf(string sUserId)
-		{
-			ArrayList oPosts = new ArrayList();
-			foreach (Hashtable oPost in m_Posts)
-			{
-				if ((string)oPost["from"] == sUserId)
-				{
-					oPosts.Add(new Hashtable(oPost));
-				}
-			}
-			return oPosts;
-		}
-
 		// The ids of a user's friends (none for an unknown user).
 		public List<string> FriendsOf(string sUserId)
 		{

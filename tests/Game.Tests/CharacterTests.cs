@@ -124,7 +124,8 @@ namespace GameTests
 			Assert.True(Player.Host.Execute("click share_facebook", TextWriter.Null));
 			ObstacleRound.Step(() => game.gameState == global::Game.eStates.map && Map.Get != null, 600);
 
-			Hashtable post = (Hashtable)Assert.Single(FacebookBackend.FacebookServer.instance.PostsOf(FacebookBackend.FacebookServer.instance.deviceUserId));
+			Hashtable facebook = (Hashtable)ZMiniJSON.Decode(File.ReadAllText(Path.Combine(folder, "Facebook", "state.json")), ZMiniJSON.EJSONNumberDecoding.eDecodeAsInt);
+			Hashtable post = (Hashtable)Assert.Single((ArrayList)facebook["posts"]);
 			Assert.Equal("My sous chef and I just finished our first orders! Come cook with us!", post["message"]);
 			Assert.True((int)post["width"] > 0);
 			Assert.Equal(new[] { global::Game.eStates.outro_cutscene, global::Game.eStates.map }, states.ConvertAll(e => e.state).ToArray());
