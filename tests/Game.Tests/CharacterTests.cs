@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -132,10 +133,17 @@ namespace GameTests
 			ObstacleRound.Step(() => GameObject.Find("PhotoBooth(Clone)") != null, 600);
 			Assert.True(Player.Host.Execute("click premade", TextWriter.Null));
 			Assert.True(Player.Host.Execute("click head_chosen", TextWriter.Null));
-			ObstacleRound.Step(() => game.gameState == global::Game.eStates.map && Map.Get != null, (int)(8f / EngineLoop.FrameTime));
+			// It freezes on its share screen: the Facebook share logs in, posts the scene's photo and moves on.
+			ObstacleRound.Step(() => UnityEngine.Object.FindObjectOfType<UIShare>() != null, (int)(8f / EngineLoop.FrameTime));
+			Assert.True(Player.Host.Execute("click share_facebook", TextWriter.Null));
+			ObstacleRound.Step(() => game.gameState == global::Game.eStates.map && Map.Get != null, 600);
 
+			Hashtable facebook = (Hashtable)ZMiniJSON.Decode(File.ReadAllText(Path.Combine(folder, "Facebook", "state.json")), ZMiniJSON.EJSONNumberDecoding.eDecodeAsInt);
+			Hashtable post = (Hashtable)Assert.Single((ArrayList)facebook["posts"]);
+			Assert.Equal("My sous chef and I just finished our first orders! Come cook with us!", post["message"]);
+			Assert.True((int)post["width"] > 0);
 			Assert.Equal(new[] { global::Game.eStates.outro_cutscene, global::Game.eStates.map }, states.ConvertAll(e => e.state).ToArray());
-			Assert.Equal(new[] { "ChefEnters", "CutsceneToPhotoBooth", "SousChefWaves", "CutsceneEnd" }, steps.FindAll(e => e.gameObject.name == "Scene").ConvertAll(e => e.animatorEvent).ToArray());
+			Assert.Equal(new[] { "ChefEnters", "CutsceneToPhotoBooth", "SousChefWaves", "FreezeFrame" }, steps.FindAll(e => e.gameObject.name == "Scene").ConvertAll(e => e.animatorEvent).ToArray());
 			Assert.False(LevelCutscenes.Get.HasQueuedCutscene());
 			// The moves left, turned into points, earn all three stars.
 			Assert.Equal(3, game.progressTracking.GetLevel(2).progress.stars);
