@@ -35,8 +35,13 @@ namespace GameTests
 
 			Assert.True(Player.Host.Execute("click showchefshop", TextWriter.Null));
 			ObstacleRound.Step(() => global::Game.Get.gameState == global::Game.eStates.chefshop, 60);
-			// The shop holds input while its first-visit help would open.
+			// The shop holds input before its first-visit help opens.
 			EngineLoop.Step(30);
+			// The first visit opens the help popup on the selected outfit's bonuses; its close takes it away.
+			Assert.Equal("+0", GameObject.Find("HelpPopup(Clone)/Hearts").GetComponent<UILabel>().text);
+			GameFlowTests.Tap(GameObject.Find("HelpPopup(Clone)/Close"));
+			EngineLoop.Step(30);
+			Assert.Null(GameObject.Find("HelpPopup(Clone)"));
 			// It opens on the equipped (default) outfit; a tap on the gourmet's slot centres and selects it.
 			Assert.Equal("Default", GameObject.Find("Outfit/Name").GetComponent<UILabel>().text);
 			GameFlowTests.Tap(GameObject.Find("Grid/Slot2"));
