@@ -157,6 +157,12 @@ public class FriendBuilder : MonoBehaviour
 		{
 			head.ShowCutsceneCharacterHat(m_CutsceneCharacterType);
 		}
+		// A share scene dresses this actor in the face it wears now.
+		CutsceneAnimInfo.ActorInfo info = Game.Get.m_pCurrentCutsceneAnimInfo != null ? Game.Get.m_pCurrentCutsceneAnimInfo.GetActorInfo(m_CutsceneActorID) : null;
+		if (info != null)
+		{
+			info.m_pHeadUserOrPrefab = head.m_User != null ? (object)head.m_User : head.m_pPrefab;
+		}
 	}
 
 	public static RuntimeAnimatorController GetControllerForState(Actor.eParams state)

@@ -133,8 +133,9 @@ namespace GameTests
 			ObstacleRound.Step(() => GameObject.Find("PhotoBooth(Clone)") != null, 600);
 			Assert.True(Player.Host.Execute("click premade", TextWriter.Null));
 			Assert.True(Player.Host.Execute("click head_chosen", TextWriter.Null));
-			// It freezes on its share screen: the Facebook share logs in, posts the scene's photo and moves on.
+			// It freezes on its share screen, its sous chef in the chosen face: the Facebook share logs in, posts the scene's photo and moves on.
 			ObstacleRound.Step(() => UnityEngine.Object.FindObjectOfType<UIShare>() != null, (int)(8f / EngineLoop.FrameTime));
+			Assert.Same(CharacterRes.GetCharacterUser(CharacterType.SousChef), GameObject.Find("ShareScene(Clone)/SousChef/HeadAnchor").GetComponentInChildren<HeadBase>().m_User);
 			Assert.True(Player.Host.Execute("click share_facebook", TextWriter.Null));
 			ObstacleRound.Step(() => game.gameState == global::Game.eStates.map && Map.Get != null, 600);
 
