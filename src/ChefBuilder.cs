@@ -211,12 +211,13 @@ public class ChefBuilder : MonoBehaviour
     }
 
     /// <summary>
-    /// The head always comes from the current user; the body is null when the outfit was used.
+    /// The head comes from the user whose face the chef wears (the one chosen for it in the photo
+    /// booth, else the current user); the body is null when the outfit was used.
     /// </summary>
     public CutsceneAnimInfo.ActorInfo CalcCutsceneAnimActorInfo()
     {
         CutsceneAnimInfo.ActorInfo actorInfo = new CutsceneAnimInfo.ActorInfo();
-        actorInfo.m_pHeadUserOrPrefab = zCurrentUser.instance;
+        actorInfo.m_pHeadUserOrPrefab = m_Chef.headBase.m_User;
 
         actorInfo.m_pBodyPrefab = m_pNonResourceLoadedBodyPrefab;
         // The named default hat is requested only when a stored body had no hat prefab of its own

@@ -157,6 +157,12 @@ public class FriendBuilder : MonoBehaviour
 		{
 			head.ShowCutsceneCharacterHat(m_CutsceneCharacterType);
 		}
+		// A share scene dresses this actor in the new head.
+		CutsceneAnimInfo.ActorInfo info = Game.Get.m_pCurrentCutsceneAnimInfo != null ? Game.Get.m_pCurrentCutsceneAnimInfo.GetActorInfo(m_CutsceneActorID) : null;
+		if (info != null)
+		{
+			info.m_pHeadUserOrPrefab = head.m_User;
+		}
 	}
 
 	public static RuntimeAnimatorController GetControllerForState(Actor.eParams state)

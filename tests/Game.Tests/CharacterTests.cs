@@ -135,6 +135,9 @@ namespace GameTests
 			Assert.True(Player.Host.Execute("click head_chosen", TextWriter.Null));
 			// It freezes on its share screen: the Facebook share logs in, posts the scene's photo and moves on.
 			ObstacleRound.Step(() => UnityEngine.Object.FindObjectOfType<UIShare>() != null, (int)(8f / EngineLoop.FrameTime));
+			// Its share scene's sous chef wears the face chosen in the booth.
+			ObstacleRound.Step(() => GameObject.Find("ShareScene(Clone)/SousChef/HeadAnchor").GetComponentInChildren<HeadBase>() != null, 60);
+			Assert.Same(CharacterRes.GetCharacterUser(CharacterType.SousChef), GameObject.Find("ShareScene(Clone)/SousChef/HeadAnchor").GetComponentInChildren<HeadBase>().m_User);
 			Assert.True(Player.Host.Execute("click share_facebook", TextWriter.Null));
 			ObstacleRound.Step(() => game.gameState == global::Game.eStates.map && Map.Get != null, 600);
 
