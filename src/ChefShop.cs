@@ -14,7 +14,7 @@ public class ChefShop : MonoBehaviour
     /// Identifier of the outfit to center on the next time the shop opens; any negative value means
     /// center on the equipped outfit.
     /// </summary>
-    public static int CenteredOutfitOverride { get; set; }
+    public static int CenteredOutfitOverride { get; set; } = -1;
 
     #endregion
 

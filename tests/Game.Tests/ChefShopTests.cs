@@ -48,6 +48,9 @@ namespace GameTests
 			ChefShopManager.ChefOutfit gourmet = ChefShopManager.Get.GetOutfit("gourmet");
 			Assert.Equal("Gourmet", GameObject.Find("Outfit/Name").GetComponent<UILabel>().text);
 			Assert.Equal("+" + gourmet.DailyBonus, GameObject.Find("Outfit/DailyBonus").GetComponent<UILabel>().text);
+			// An unowned outfit shows what it adds, with the open lock.
+			Assert.NotNull(GameObject.Find("Outfit/DailyBonusAdded"));
+			Assert.NotNull(GameObject.Find("Outfit/OpenLock"));
 
 			// The outfit costs 150: with 100 the wallet refuses and nothing changes.
 			GameFlowTests.Tap(GameObject.Find("ChefShop/Buy"));
@@ -73,6 +76,13 @@ namespace GameTests
 			Assert.Equal(gourmet.DailyBonus.ToString(), GameObject.Find("Total/DailyBonus").GetComponent<UILabel>().text);
 			Assert.Equal("6", GameObject.Find("Total/MaxHearts").GetComponent<UILabel>().text);
 			Assert.True(GameObject.Find("Total/heart_slot_6/heart").activeInHierarchy);
+			// The owned outfit counts in the totals, so its added bonuses are hidden; another unowned one shows them.
+			Assert.Null(GameObject.Find("Outfit/DailyBonusAdded"));
+			Assert.Null(GameObject.Find("Outfit/MaxHearts"));
+			Assert.Null(GameObject.Find("Outfit/OpenLock"));
+			GameFlowTests.Tap(GameObject.Find("Grid/Slot3"));
+			Assert.NotNull(GameObject.Find("Outfit/DailyBonusAdded"));
+			Assert.NotNull(GameObject.Find("Outfit/OpenLock"));
 			// The outfit's preview chef cheers; the player's chef is built in the outfit from now on.
 			Chef preview = GameObject.Find("Slot2/pf_local_friend_avatar/position01").GetComponentInChildren<Chef>();
 			Assert.Equal("pf_chef_gourmet_a(Clone)", preview.name);
