@@ -195,7 +195,8 @@ public class ChefShop : MonoBehaviour
 
         Transform oCenter = null;
 
-        int nCenteredOutfit = nEquippedOutfitIdentifier;
+        // No equipped outfit (-1) means the default outfit, as for the slot icons.
+        int nCenteredOutfit = nEquippedOutfitIdentifier == -1 ? ChefShopManager.DEFAULT_OUTFIT_IDENTIFIER : nEquippedOutfitIdentifier;
         // A non-negative override wins over the equipped outfit and applies to this opening only.
         if (ChefShop.CenteredOutfitOverride >= 0)
             {
