@@ -150,7 +150,8 @@ public class CharacterRes : SimpleRes<CharacterRes>, CDNImportable
 	}
 
 	/// <summary>
-	/// The character already played by the Facebook user with that ID; None when there is none.
+	/// The character already played by the Facebook user with that ID (the user the head pool keeps
+	/// as chosen for it); None when there is none.
 	/// </summary>
 	public static CharacterType CheckForFacebookFriendDuplication(string sFacebookId)
 	{
@@ -160,7 +161,7 @@ public class CharacterRes : SimpleRes<CharacterRes>, CDNImportable
 		}
 		foreach (CharacterType type in Get.CharacterTypes)
 		{
-			zUser user = GetCharacterUser(type);
+			zUser user = Game.Get.headPool.GetCutsceneCharacterUser(type);
 			if (user != null && user.getString(zUser.data.FacebookId, string.Empty, UserDataStore.LocalAndServer) == sFacebookId)
 			{
 				return type;

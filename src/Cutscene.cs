@@ -845,7 +845,9 @@ public class Cutscene : MonoBehaviour
 		{
 			// The other character gets a new empty user, and any of its heads in this scene are
 			// rebuilt.
-			zUser u = CharacterRes.ReplaceWithNewEmptyUser(m_Collision);
+			zUser u = m_Collision == CharacterType.Chef ? zCurrentUser.instance : CharacterRes.ReplaceWithNewEmptyUser(m_Collision);
+			// Kept as its choice; the chef goes back to the player's own user (as in DoCutsceneToPhotobooth).
+			Game.Get.headPool.AddCutsceneCharacterHead(u, m_Collision);
 			FriendBuilder[] friend = this.GetComponentsInChildren<FriendBuilder>(true);
 			for (int i=0; i < friend.Length; i++) 
 			{

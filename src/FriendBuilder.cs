@@ -108,6 +108,8 @@ public class FriendBuilder : MonoBehaviour
 			{
 				info.m_pHeadUserOrPrefab = head.m_User != null ? (object)head.m_User : head.m_pPrefab;
 			}
+			// The hat the head wears (ShowCutsceneCharacterHat), for a share scene to put on.
+			info.m_sHeadAccessory = ChefGuestHeads.Get.GetCharacterHat(m_CutsceneCharacterType, false);
 			Game.Get.m_pCurrentCutsceneAnimInfo.AddActorInfo(m_CutsceneActorID, info);
 		}
 

@@ -99,7 +99,7 @@ public class HeadPool
 		zCurrentUser.instance.setString(CUTSCENE_USER_KEY + CharacterRes.GetCharacterStringFromType(type), user.localID, UserDataStore.LocalAndServer);
 	}
 
-	zUser GetCutsceneCharacterUser(CharacterType type)
+	public zUser GetCutsceneCharacterUser(CharacterType type)
 	{
 		zUser user;
 		if (!m_CharacterUsers.TryGetValue(type, out user) || user == null)

@@ -136,6 +136,7 @@ namespace GameTests
 			// It freezes on its share screen, its sous chef in the chosen face: the Facebook share logs in, posts the scene's photo and moves on.
 			ObstacleRound.Step(() => UnityEngine.Object.FindObjectOfType<UIShare>() != null, (int)(8f / EngineLoop.FrameTime));
 			Assert.Same(CharacterRes.GetCharacterUser(CharacterType.SousChef), GameObject.Find("ShareScene(Clone)/SousChef/HeadAnchor").GetComponentInChildren<HeadBase>().m_User);
+			Assert.NotNull(GameObject.Find("ShareScene(Clone)/SousChef/HeadAnchor/pf_head_base(Clone)/accessories_point/pf_hat_souschef(Clone)"));
 			Assert.True(Player.Host.Execute("click share_facebook", TextWriter.Null));
 			ObstacleRound.Step(() => game.gameState == global::Game.eStates.map && Map.Get != null, 600);
 
@@ -190,10 +191,7 @@ namespace GameTests
 		{
 			string folder = StartFirstRun();
 			ObstacleRound.Step(() => GameObject.Find("PhotoBooth(Clone)") != null, 600);
-			Assert.True(Player.Host.Execute("click facebook", TextWriter.Null));
-			// The Facebook login, then the friends' list: the first friend is chosen.
-			bool bChosen = false;
-			ObstacleRound.Step(() => bChosen = bChosen || Player.Host.Click("friend_chosen"), 1200);
+			ChooseFirstFacebookFriend();
 			string sFriend = zFriendFlixFriendDataManager.instance.friends[0].localID;
 			ObstacleRound.Step(() => global::Game.Get.gameState == global::Game.eStates.puzzle && Puzzle.get != null, 600);
 			Assert.Equal(sFriend, global::Environment.get.GetComponentInChildren<ChefBuilder>().chef.headBase.m_User.localID);
@@ -202,6 +200,60 @@ namespace GameTests
 			Assert.True(Player.Host.Execute("click map point", TextWriter.Null));
 			ObstacleRound.Step(() => Puzzle.get != null && global::Environment.get != null, 600);
 			Assert.Equal(sFriend, global::Environment.get.GetComponentInChildren<ChefBuilder>().chef.headBase.m_User.localID);
+		}
+
+		// The booth's Facebook choice: the Facebook login, then the friends' list: the first friend is chosen.
+		static void ChooseFirstFacebookFriend()
+		{
+			Assert.True(Player.Host.Execute("click facebook", TextWriter.Null));
+			bool bChosen = false;
+			ObstacleRound.Step(() => bChosen = bChosen || Player.Host.Click("friend_chosen"), 1200);
+		}
+
+		[Fact]
+		public void AFacebookFriendWhoPlaysACharacterIsAskedBeforePlayingAnother()
+		{
+			// The first friend, Ana, plays the chef from the intro's booth.
+			string folder = StartFirstRun();
+			ObstacleRound.Step(() => GameObject.Find("PhotoBooth(Clone)") != null, 600);
+			ChooseFirstFacebookFriend();
+			ObstacleRound.Step(() => global::Game.Get.gameState == global::Game.eStates.puzzle, 600);
+			string sAna = zFriendFlixFriendDataManager.instance.friends[0].localID;
+			string sBen = zFriendFlixFriendDataManager.instance.friends[1].localID;
+			global::Game.Get.progressTracking.RecordResult(0, 1, 100);
+			global::Game.Get.progressTracking.RecordResult(1, 1, 100);
+			StartGame(folder);
+			HeadPool pool = global::Game.Get.headPool;
+
+			// Level 3's win plays Chapter1End, whose booth takes Ana again for the sous chef: the
+			// question comes; its cancel brings the friend list back, where Ben is chosen.
+			Assert.True(Player.Host.Execute("click play", TextWriter.Null));
+			ObstacleRound.Step(() => Puzzle.get != null && Puzzle.get.roundStarted, 600);
+			Puzzle.get.puzzleLevelData.collectibleManager.collectible.Collect(Collectible.SpecialCaseCollectible.Dropper, 3);
+			Puzzle.get.CheckRoundOver();
+			ObstacleRound.Step(() => GameObject.Find("PhotoBooth(Clone)") != null, 600);
+			ChooseFirstFacebookFriend();
+			Assert.Equal(Localization.Get("#Overwrite_Facebook_Friend_Chef"), GameObject.Find("OverwriteFacebookDialog(Clone)/Question").GetComponent<UILabel>().text);
+			Assert.True(Player.Host.Execute("click cancel", TextWriter.Null));
+			GameFlowTests.Tap(GameObject.Find("ChooseFacebookPhoto(Clone)/Friends/Friend1"));
+			Assert.Equal(sBen, pool.GetCutsceneCharacterUser(CharacterType.SousChef).localID);
+			Assert.Equal(sAna, pool.GetCutsceneCharacterUser(CharacterType.Chef).localID);
+
+			// The rival's booth before the boss level takes Ana too: overwritten, the chef goes back
+			// to the player's own face, also after a restart.
+			for (int i = 2; i < 10; i++)
+			{
+				global::Game.Get.progressTracking.RecordResult(i, 1, 100);
+			}
+			StartGame(folder);
+			Assert.True(Player.Host.Execute("click play", TextWriter.Null));
+			ObstacleRound.Step(() => GameObject.Find("PhotoBooth(Clone)") != null, 600);
+			ChooseFirstFacebookFriend();
+			Assert.True(Player.Host.Execute("click overwrite", TextWriter.Null));
+			StartGame(folder);
+			Assert.Same(zCurrentUser.instance, global::Game.Get.headPool.GetHeadUser().m_User);
+			Assert.Equal(sAna, global::Game.Get.headPool.GetCharacterHead(CharacterType.Rival).m_User.localID);
+			Assert.Equal(sBen, global::Game.Get.headPool.GetCharacterHead(CharacterType.SousChef).m_User.localID);
 		}
 
 		[Fact]
