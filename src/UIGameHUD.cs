@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// The HUD of a round: the anchors props fly to, the event counters, and the pause button, which opens the
 /// pause screen ("pause"); its main page's "resume" closes it again, its quit confirm's "quit_confirmed" gives up the round,
-/// its retry confirm's "retry_confirmed" gives it up and plays the level again.
+/// its retry confirm's "retry_confirmed" gives it up and plays the level again; its sound page's "toggle_music" and
+/// "toggle_sfx" turn the music and the sounds off and on.
 /// </summary>
 public class UIGameHUD : MonoBehaviour
 {
@@ -84,6 +85,14 @@ public class UIGameHUD : MonoBehaviour
 				{
 					Puzzle.get.QuitRound();
 				}
+				break;
+			case "toggle_music":
+				ZEventSystem.Raise(new ToggleMusicEvent());
+				m_PauseScreen.GetComponentInChildren<UISoundSettings>().Refresh();
+				break;
+			case "toggle_sfx":
+				ZEventSystem.Raise(new ToggleSfxEvent());
+				m_PauseScreen.GetComponentInChildren<UISoundSettings>().Refresh();
 				break;
 			case "retry_confirmed":
 				// A retry gives up the round as a quit does, and the puzzle starts it again.

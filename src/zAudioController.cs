@@ -3,13 +3,15 @@ using UnityEngine;
 
 /// <summary>
 /// Plays the game's sounds by name. A sound is the clip at Resources/Audio/&lt;name&gt; played on an
-/// AudioSource of its own, under the controller object (made on first use). Names listed in
+/// AudioSource of its own, under the controller object (one of the game's systems, else made on first use). Names listed in
 /// m_LoopingSounds loop until stopped; other sounds are dropped when they end. PlaySoundEvent
-/// plays the sound it names.
+/// plays the sound it names. ToggleSfxEvent turns the SFX volume to 0 and back to 1, for the sounds
+/// playing and those to come; the choice is kept in the local save.
 /// </summary>
 public class zAudioController : MonoBehaviour
 {
 	public const string CLIP_PATH = "Audio/";
+	private const string SFX_MUTED_KEY = "SfxMuted";
 
 	/// <summary>
 	/// One playing sound: its sources, its delay, fades, pause and rate.
@@ -242,7 +244,7 @@ public class zAudioController : MonoBehaviour
 			ApplyVolume();
 		}
 
-		private void ApplyVolume()
+		internal void ApplyVolume()
 		{
 			foreach (AudioSource oSource in m_audioSources)
 			{
@@ -330,16 +332,22 @@ public class zAudioController : MonoBehaviour
 		{
 			ms_Instance = this;
 		}
+		if (LocalSaveData.getBool(SFX_MUTED_KEY, false))
+		{
+			m_SFXVolume = 0f;
+		}
 	}
 
 	private void OnEnable()
 	{
 		ZEventSystem.AddListener<PlaySoundEvent>(OnPlaySoundEvent);
+		ZEventSystem.AddListener<ToggleSfxEvent>(OnToggleSfxEvent);
 	}
 
 	private void OnDisable()
 	{
 		ZEventSystem.RemoveListener<PlaySoundEvent>(OnPlaySoundEvent);
+		ZEventSystem.RemoveListener<ToggleSfxEvent>(OnToggleSfxEvent);
 	}
 
 	private void OnDestroy()
@@ -370,6 +378,17 @@ public class zAudioController : MonoBehaviour
 	private void OnPlaySoundEvent(PlaySoundEvent e)
 	{
 		Play(e.soundName);
+	}
+
+	private void OnToggleSfxEvent(ToggleSfxEvent e)
+	{
+		m_SFXVolume = m_SFXVolume > 0f ? 0f : 1f;
+		LocalSaveData.setBool(SFX_MUTED_KEY, m_SFXVolume == 0f);
+		LocalSaveData.save();
+		foreach (zAudioItem oItem in m_Items)
+		{
+			oItem.ApplyVolume();
+		}
 	}
 
 	private zAudioItem PlayItem(string sName, float fVolume, float fDelay, float fFadeIn)

@@ -236,6 +236,34 @@ namespace GameTests
 			GameFlowTests.Tap(UIGameHUD.get.pauseScreen.transform.Find(sButton).gameObject);
 		}
 
+		// The sound page's Music and Sfx show their mute icons; a sound played after is silent, and so is
+		// the title music of an intro played on a later start.
+		[Fact]
+		public void TheSoundPagesMusicAndSfxMuteLaterSoundsAndTheIntrosMusicAlsoAfterARestart()
+		{
+			ObstacleRound.StartMain(0);
+			string folder = Application.persistentDataPath;
+
+			Assert.True(Player.Host.Click("pause"));
+			TapPauseScreen("Main/SoundButton");
+			TapPauseScreen("Sound/Music");
+			TapPauseScreen("Sound/Sfx");
+			Assert.True(UIGameHUD.get.pauseScreen.transform.Find("Sound/MusicMuteIcon").gameObject.activeSelf);
+			Assert.True(UIGameHUD.get.pauseScreen.transform.Find("Sound/SfxMuteIcon").gameObject.activeSelf);
+			Assert.Equal(0f, zAudioController.Play("Swap").m_audioSources[0].volume);
+
+			// A later start that plays the intro again.
+			LocalSaveData.setBool("GameIntroPlayed", false);
+			LocalSaveData.save();
+			zUserManager.Reset();
+			Player.Host.Start(folder);
+			ObstacleRound.Step(() => GameObject.Find("zAudioController/TitleMusic") != null, 600);
+			Assert.False(GameObject.Find("zAudioController/TitleMusic").GetComponent<AudioSource>().isPlaying);
+			Assert.Equal(0f, zAudioController.Play("Swap").m_audioSources[0].volume);
+			// The start's sync is let finish, so the next test's does not wait on it.
+			ObstacleRound.Step(() => CParseWrapper.IsLoggedIn && !Sync.isSyncing, 600);
+		}
+
 		// The pause screen's retry, once confirmed, gives up the round as quit does (a life is lost)
 		// and starts the same level again.
 		[Fact]

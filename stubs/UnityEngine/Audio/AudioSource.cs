@@ -174,9 +174,10 @@ namespace UnityEngine
 			m_Time += step;
 			if (m_Time >= len)
 			{
-				if (m_Loop && len > 0f)
+				// A looping source plays until stopped (also a blank clip's).
+				if (m_Loop)
 				{
-					m_Time %= len;
+					m_Time = len > 0f ? m_Time % len : 0f;
 				}
 				else
 				{
