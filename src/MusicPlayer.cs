@@ -38,6 +38,8 @@ public class MusicPlayer : MonoBehaviour
 		if (e.m_PlayMusic)
 		{
 			m_Music = zAudioController.Play(m_TitleMusic);
+			m_Music.m_bMusic = true;
+			m_Music.ApplyVolume();
 			if (musicMuted)
 			{
 				m_Music.Pause();

@@ -24,6 +24,8 @@ public class zAudioController : MonoBehaviour
 
 		private GameObject m_Object;
 		private float m_fVolume = 1f;
+		// Music (MusicPlayer's) takes the music toggle, not the SFX volume.
+		public bool m_bMusic;
 		private float m_fFade = 1f;
 		private float m_fFadeFrom = 1f;
 		private float m_fFadeTo = 1f;
@@ -248,7 +250,7 @@ public class zAudioController : MonoBehaviour
 		{
 			foreach (AudioSource oSource in m_audioSources)
 			{
-				oSource.volume = m_fVolume * m_fFade * GetAudioSFXVolume();
+				oSource.volume = m_fVolume * m_fFade * (m_bMusic ? 1f : GetAudioSFXVolume());
 			}
 		}
 	}

@@ -259,6 +259,8 @@ namespace GameTests
 			Player.Host.Start(folder);
 			ObstacleRound.Step(() => GameObject.Find("zAudioController/TitleMusic") != null, 600);
 			Assert.False(GameObject.Find("zAudioController/TitleMusic").GetComponent<AudioSource>().isPlaying);
+			// The music is not an SFX: muted sounds leave its volume alone.
+			Assert.Equal(1f, GameObject.Find("zAudioController/TitleMusic").GetComponent<AudioSource>().volume);
 			Assert.Equal(0f, zAudioController.Play("Swap").m_audioSources[0].volume);
 			// The start's sync is let finish, so the next test's does not wait on it.
 			ObstacleRound.Step(() => CParseWrapper.IsLoggedIn && !Sync.isSyncing, 600);
