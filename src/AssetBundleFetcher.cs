@@ -137,7 +137,7 @@ public class AssetBundleFetcher : MonoBehaviour
             Game.Get.ReloadRequested = true;
         }
 
-        if (!ms_bDone)
+        if (!ms_bDone && ms_oLoadingABs == null)
         {
             // spin until complete...
             UpdateLoads();
@@ -164,6 +164,7 @@ public class AssetBundleFetcher : MonoBehaviour
 
         ms_bDone = false;
 
+        ms_aAssetBundles = string.IsNullOrEmpty(ms_sAssetBundles) ? null : ms_sAssetBundles.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
         if (ms_aAssetBundles != null)
         {
             for (int i = 0; i < ms_aAssetBundles.Length; i++)
