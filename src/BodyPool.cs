@@ -141,7 +141,7 @@ public class BodyPool
         {
             // Names with a folder prefix are compared using only the segment after the first
             // slash, so "x/Body" matches a pool whose prefab is "Body".
-            if (pool.m_prefab.name == assetName || assetName.Contains('/') && pool.m_prefab.name == assetName.Split('/')[1])
+            if (assetName != null && (pool.m_prefab.name == assetName || assetName.Contains('/') && pool.m_prefab.name == assetName.Split('/')[1]))
             {
                 body = (BodyBase) pool.Get();
                 break;
