@@ -134,9 +134,8 @@ public class ChefShop : MonoBehaviour
         }
 
     /// <summary>
-    /// The button's m_IntData keeps the scene slot index, not the position in m_oOutfits;
-    /// SelectOutfit uses it as a list index, so the two only agree while no earlier slot is
-    /// skipped.
+    /// The button's m_IntData keeps the slot's position in m_oOutfits, which SelectOutfit uses
+    /// as a list index.
     /// </summary>
     private void BuildOutfitSlot(int nSlotIndex)
         {
@@ -173,7 +172,7 @@ public class ChefShop : MonoBehaviour
                     UIButtonZ oButton = t.gameObject.GetComponentInChildren<UIButtonZ>();
                     if (oButton != null)
                         {
-                        oButton.m_IntData = nSlotIndex;
+                        oButton.m_IntData = m_oOutfits.Count - 1;
                         }
                     }
                 }
