@@ -254,7 +254,7 @@ public class CustomCollection :  UnityEngine.MonoBehaviour
 
                 m_DropDataList.Add(new CustomCollectionDropData());
 
-                m_DropDataList[i].FromJSON(dropDropRateTable);
+                m_DropDataList[m_DropDataList.Count - 1].FromJSON(dropDropRateTable);
             }
         }
 
@@ -272,7 +272,7 @@ public class CustomCollection :  UnityEngine.MonoBehaviour
 
                 tierList.Add(new CustomCollectionInfo());
 
-                tierList[i].FromJSON(tierTable);
+                tierList[tierList.Count - 1].FromJSON(tierTable);
             }
         }
 
@@ -751,9 +751,9 @@ public class CustomCollection :  UnityEngine.MonoBehaviour
                 return pData1.batchFillMoveAmountRemaining.CompareTo(pData2.batchFillMoveAmountRemaining);
             });
 
-            // Unity's int Range leaves out its upper bound, so the roll is 0 to the sum. A roll
-            // equal to the sum matches no entry and keeps the smallest entry.
-            int weightNumber = UnityEngine.Random.Range(0, remainingAmountSum + 1);
+            // Unity's int Range leaves out its upper bound, so the roll is 0 to one below the sum
+            // and always lands on an entry with something left.
+            int weightNumber = UnityEngine.Random.Range(0, remainingAmountSum);
 
             selected = puzzleDropDataSortedNextMoveAmountList[0];
             for (int i = 0; i < puzzleDropDataSortedNextMoveAmountList.Count; i++)
@@ -933,13 +933,13 @@ public class CustomCollection :  UnityEngine.MonoBehaviour
         if (selectedDropData == null)
             return false;
 
-        // A simple drop only goes through while the batch amount still has room, and it uses up
-        // one of that amount.
+        // Once a batch amount has been worked out for this entry, a simple drop only goes through
+        // while that amount still has room, and it uses up one of that amount.
         if (selectedDropData.batchFillMoveAmountRemaining > 0)
         {
             selectedDropData.batchFillMoveAmountRemaining--;
         }
-        else
+        else if (puzzleDropDataSortedNextMoveAmountList.Contains(selectedDropData))
         {
             return false;
         }
