@@ -382,10 +382,11 @@ public class CustomLevelMap : MonoBehaviour, MapNode.MapNodeContext
     void OnRefillMapHearts(RefillMapHearts e)
     {
         // Refilled hearts reopen the pregame popup for the chef's next node, but only when a
-        // pregame screen is set.
+        // pregame screen is set. As at the end of crMoveChefToNode, the target of a walk on a
+        // multi-path map is local to its path and is turned back into a level index.
         if(string.IsNullOrEmpty(m_uiPregameScreenPath) == false)
         {
-            ProcessMessage("map point", m_NextChefNode);
+            ProcessMessage("map point", (m_MultiplePaths && m_CurrChefNode != m_NextChefNode) ? 1 + m_CurrentGoal - (m_MapPath.m_ForCount - m_NextChefNode) : m_NextChefNode);
         }
 
 
@@ -708,7 +709,7 @@ public class CustomLevelMap : MonoBehaviour, MapNode.MapNodeContext
             orderedtrans.Reverse();
             nPathCount += orderedtrans.Count;
         }
-        Chef chef = m_ChefObject.GetComponentInChildren<Chef>();
+        Chef chef = m_ChefObject != null ? m_ChefObject.GetComponentInChildren<Chef>() : null;
         if (chef != null && chefAnimationToPlay != Chef.eParams.None)
         {
             chef.Play(chefAnimationToPlay);
