@@ -192,6 +192,7 @@ public class CustomLevelProgression : MonoBehaviour
 
         JSONHelper.TryGetString(progressionTable, "defaultBackground", ref defaultBackground);
         JSONHelper.TryGetString(progressionTable, "shareBackgrround", ref shareBackground);
+        JSONHelper.TryGetString(progressionTable, "shareBackground", ref shareBackground);
         JSONHelper.TryGetBool(progressionTable, "resetProgressOnLoss", ref resetProgressOnLoss);
 
         JSONHelper.TryGetHashtable(progressionTable, "levelPools", ref this.levelPoolsTable);
