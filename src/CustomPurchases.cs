@@ -25,6 +25,8 @@ public class CustomPurchase
         if (rewards != null)
         {
             // Incoming gifts replace the serialized list rather than being appended to it.
+            if (gifts == null)
+                gifts = new List<CustomGift>();
             gifts.Clear();
             for (int i = 0; i < rewards.Count; i++)
             {
