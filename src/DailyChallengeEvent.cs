@@ -350,12 +350,11 @@ public class DailyChallengeEvent
     public void StartNextChallenge()
     {
         // The index has to advance before ActivateChallengeEvent runs so that the new challenge is
-        // the one activated. At this point the pending flag is still true, so that call skips
-        // activation and calls StartNextChallenge again only if the following day is already
-        // valid. The flag is cleared after that call returns.
+        // the one activated. The pending flag is cleared before that call, so it activates the new
+        // challenge and does not start another one.
         m_nChallengeIndex++;
-        ActivateChallengeEvent();
         m_bPendingNextChallengeWhenDateValid = false;
+        ActivateChallengeEvent();
         SaveDailyChallengeEventProgress();
     }
 
