@@ -111,8 +111,7 @@ public class DailyChallengeEventManager : MonoBehaviour {
 	
 	/// <summary>
 	/// Each event's saved progress is loaded before checking it, since the completed flag comes
-	/// from that save. The loop does not break, so when several events qualify, each is activated
-	/// in turn and the last one stays in m_ActiveEvent.
+	/// from that save. The loop stops at the first qualifying event, which stays in m_ActiveEvent.
 	/// </summary>
 	private void AttemptActivateDailyChallengeEvent() {
 		if (m_ActiveEvent == null) {
@@ -121,6 +120,7 @@ public class DailyChallengeEventManager : MonoBehaviour {
 				if (LiveOpsCommon.IsUserAtMinLevel(dce.m_nMinLevel) && IsInDateRange(dce) && !dce.m_bCompleted) {
 					m_ActiveEvent = dce;
 					dce.ActivateChallengeEvent();
+					break;
 				}
 			}
 		}
