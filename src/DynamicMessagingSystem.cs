@@ -126,11 +126,11 @@ public class DynamicMessagingSystem : MonoBehaviour
 				if(System.DateTime.TryParse(sFirstTimeSeen, out firstTimeSeen)) {
 					firstTimeSeen = !UseLocalTime ? firstTimeSeen : System.TimeZone.CurrentTimeZone.ToLocalTime(firstTimeSeen);
 					
-					// In the duration mode, a message stays in range while the first view plus
-					// DurationToShowHours is still before the hard end. For example, a first view
-					// at 12:00 with 6 hours and a hard end at 20:00 gives 18:00, which is before
-					// 20:00, so it is in range.
-					isFirstTimeInPeriod = (firstTimeSeen.AddHours(DurationToShowHours) < localHardEnd);
+					// In the duration mode, a message stays in range until the hard end while the
+					// first view plus DurationToShowHours is still before the hard end. For
+					// example, a first view at 12:00 with 6 hours and a hard end at 20:00 gives
+					// 18:00, which is before 20:00, so it is in range.
+					isFirstTimeInPeriod = (now < localHardEnd && firstTimeSeen.AddHours(DurationToShowHours) < localHardEnd);
 				} else {
 					isFirstTimeInPeriod = (now < localHardEnd);
 				}
@@ -605,10 +605,9 @@ public class DynamicMessagingSystem : MonoBehaviour
 
             string sID = string.Empty;
             foreach (System.Collections.Hashtable oDict in aSaveArray) {
-                // A single dictionary is cleared and refilled for every record and added to the
-                // array each time, so every entry in aUpdateArray refers to the same dictionary
-                // object.
-                oNewDict.Clear();
+                // A new dictionary is filled for every record and added to the array, so every
+                // entry in aUpdateArray is a separate dictionary object.
+                oNewDict = new System.Collections.Hashtable();
                 sID = string.Empty;
                 if (!oDict.TryExtractValue("UniqueID", out sID)) {
                     oDict.TryExtractValue(MESSAGE_ID_KEY_DEPRECATED, out sID);
@@ -653,8 +652,8 @@ public class DynamicMessagingSystem : MonoBehaviour
 			System.Collections.ArrayList a_Merged_Array = new System.Collections.ArrayList();
 			
 			string sMerged = string.Empty;
-			// Only local records are iterated, so a record that exists only on the server is left
-			// out of the merged result when both sides have data.
+			// Local records are iterated first. Records that exist only on the server are added
+			// to the merged result afterwards.
 			foreach(System.Collections.Hashtable currentItem in aLocalDynamicMessageSaveData) {
 				bool bIsMerged = false;
 				
@@ -722,6 +721,19 @@ public class DynamicMessagingSystem : MonoBehaviour
                     };
 
 					a_Merged_Array.Add(msg_data);
+				}
+			}
+			
+			foreach(System.Collections.Hashtable oServerItem in aServerDynamicMessageSaveData) {
+				bool bInLocal = false;
+				foreach(System.Collections.Hashtable oLocalItem in aLocalDynamicMessageSaveData) {
+					if(string.Equals(oLocalItem.ExtractValue<System.Collections.Hashtable, string>("UniqueID", string.Empty), oServerItem.ExtractValue<System.Collections.Hashtable, string>("UniqueID", string.Empty))) {
+						bInLocal = true;
+						break;
+					}
+				}
+				if(!bInLocal) {
+					a_Merged_Array.Add(oServerItem);
 				}
 			}
 			
