@@ -261,8 +261,8 @@ public class GameEventManager : MonoBehaviour
 			string outputString = string.Empty;
 			Hashtable outputHashtable = new Hashtable();
 
-			// Only local entries are walked. A server entry whose eventID has no local match is
-			// dropped from the output. Entries without an eventID match each other on the empty
+			// Local entries are walked first. A server entry whose eventID has no local match is
+			// appended afterwards. Entries without an eventID match each other on the empty
 			// string.
 			foreach(Hashtable hashLocal in eventLocalArray)
 			{
@@ -302,6 +302,25 @@ public class GameEventManager : MonoBehaviour
 				outputArray.Add(outputHashtable);
 			}
 			
+			foreach(Hashtable hashServer in eventServerArray)
+			{
+				bool found = false;
+				foreach(Hashtable hashLocal in eventLocalArray)
+				{
+					if(string.Equals(
+						hashLocal.ExtractValue<Hashtable, string>("eventID", string.Empty),
+						hashServer.ExtractValue<Hashtable, string>("eventID", string.Empty)))
+					{
+						found = true;
+						break;
+					}
+				}
+				if(found == false)
+				{
+					outputArray.Add(hashServer);
+				}
+			}
+
 			outputString = ZMiniJSON.Encode(outputArray, false);
 
 			oUserData.Add("GameEventSaveData", outputString);
