@@ -378,11 +378,10 @@ public class GameEventMap : MonoBehaviour
 				GameObject oFinalPopup = Prefabber.LoadGameObject(GameEventManager.get.activeEvent.m_Data.m_FinalizePopup);
 				if ( oFinalPopup != null)
 				{
-					// Tracked under availableEvent's name, though the popup comes from
-					// activeEvent. Both are usually the same always-active event.
-					Analytics.TrackCount("game_event", 1, "finalize_popup", GameEventManager.get.availableEvent.m_Data.m_Name);
+					// Tracked under activeEvent's name, the same event the popup comes from.
+					Analytics.TrackCount("game_event", 1, "finalize_popup", GameEventManager.get.activeEvent.m_Data.m_Name);
 
-					GameEventManager.get.availableEvent.FinalizePopupSurfaced();
+					GameEventManager.get.activeEvent.FinalizePopupSurfaced();
 
 					m_LevelMap.ShowPopup(oFinalPopup);
 				}
