@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 
@@ -222,9 +223,9 @@ public class JSONHelper
 		{
 			float fParsed;
 
-			// Goes through text so both double and string values work; parsing uses the current
-			// culture.
-			if(float.TryParse(oFloat.ToString(), out fParsed))
+			// Goes through text so both double and string values work; formatting and parsing use the
+			// invariant culture.
+			if(float.TryParse(Convert.ToString(oFloat, CultureInfo.InvariantCulture), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out fParsed))
 			{
 				fValue = fParsed;
 				return true;
