@@ -242,7 +242,7 @@ public class MapNode : ZPooledGameObject
 				zUser friend = null;
 				bool didFinish = false;
 				
-				m_Context.MapNodeFriendProgressCallback(levelIndex, out friend, out bMultiple);
+				didFinish = m_Context.MapNodeFriendProgressCallback(levelIndex, out friend, out bMultiple);
 		
 				// Show finished content of last level on the last node
 				if ( levelIndex >= (Game.Get.puzzleLevelGame.levelCount - 1) )	//minus one because we want this to show on the second to last node
