@@ -210,12 +210,9 @@ public class OccluderManager : MonoBehaviour
             return;
         }
 
-        // While the manager is disabled a removal is dropped, so the count and indices stay as
-        // they were.
-        if ( Instance.isActiveAndEnabled == false )
-        {
-            return;
-        }
+        // While the manager is disabled the removal still applies; only the end-of-frame upload
+        // is not scheduled.
+        bool bCanUpload = Instance.isActiveAndEnabled;
         
         if ( m_OccluderCount == 0 )
         {
@@ -249,7 +246,7 @@ public class OccluderManager : MonoBehaviour
             
         m_Mesh.SetIndices( m_aIndices, MeshTopology.Triangles, submesh: 0 );
         
-        if ( !m_MeshChanged )
+        if ( !m_MeshChanged && bCanUpload )
         {
             m_MeshChanged = true;
             Instance.StartCoroutine( Instance.crUpdateMesh() );
@@ -283,7 +280,7 @@ public class OccluderManager : MonoBehaviour
                     
         m_MeshChanged = false;
         
-        m_Mesh.Optimize();
+        m_Mesh.OptimizeIndexBuffers();
         // The mesh stays readable, so later writes to its vertices still work.
         m_Mesh.UploadMeshData( markNoLongerReadable: false );
     }

@@ -195,6 +195,10 @@ namespace UnityEngine
 		{
 		}
 
+		public void OptimizeIndexBuffers()
+		{
+		}
+
 		public void UploadMeshData(bool markNoLongerReadable)
 		{
 			if (markNoLongerReadable)
