@@ -135,29 +135,6 @@ public class PuzzleLevelData {
 			}
 		}
 
-		// Build any pieces set from fill make
-		foreach (PieceSetData pp in pieceSets.Values) {
-			for (int i = 0; i < pp.pieceSetBase.m_Pieces.Length; i++) {
-				if (pp.pieceSetBase.m_Pieces[i].m_PieceType == CommonLevelSetRes.ePrefabTypes.FromFill) {
-					string sBaseID = puzzleLevel.m_Fills[0].m_FillLoop[0];
-					PuzzlePieceSet baseSet = pieceSets[sBaseID].pieceSetBase;
-					pp.pieceSetBase.m_Pieces = new PuzzlePieceSet.WeightedPiece[0];
-					int nCopyTo = pp.pieceSetBase.m_Pieces.Length;
-					while (baseSet.m_Inherit != string.Empty) {
-						nCopyTo = pp.pieceSetBase.m_Pieces.Length;
-						Array.Resize(ref pp.pieceSetBase.m_Pieces, pp.pieceSetBase.m_Pieces.Length + baseSet.m_Pieces.Length);
-						Array.Copy(baseSet.m_Pieces, 0, pp.pieceSetBase.m_Pieces, nCopyTo, baseSet.m_Pieces.Length);
-						baseSet = pieceSets[baseSet.m_Inherit].pieceSetBase;
-					}
-
-					nCopyTo = pp.pieceSetBase.m_Pieces.Length;
-					Array.Resize(ref pp.pieceSetBase.m_Pieces, pp.pieceSetBase.m_Pieces.Length + baseSet.m_Pieces.Length);
-					Array.Copy(baseSet.m_Pieces, 0, pp.pieceSetBase.m_Pieces, nCopyTo, baseSet.m_Pieces.Length);
-					break;
-				}
-			}
-		}
-
 		// Create exclusions for the rest of the pieceSets
 		string[] apsExlusions = BuildPieceSetExclusions();
 
@@ -236,6 +213,30 @@ public class PuzzleLevelData {
 			// for them.
 			if (pios.Count > 0) {
 				pieceSets[sid] = new PieceSetData(pios, this, apsExlusions);
+			}
+		}
+
+		// Build any pieces set from fill make
+		foreach (PieceSetData pp in pieceSets.Values) {
+			for (int i = 0; i < pp.pieceSetBase.m_Pieces.Length; i++) {
+				if (pp.pieceSetBase.m_Pieces[i].m_PieceType == CommonLevelSetRes.ePrefabTypes.FromFill) {
+					string sBaseID = puzzleLevel.m_Fills[0].m_FillLoop[0];
+					PuzzlePieceSet baseSet = pieceSets[sBaseID].pieceSetBase;
+					pp.pieceSetBase.m_Pieces = new PuzzlePieceSet.WeightedPiece[0];
+					int nCopyTo = pp.pieceSetBase.m_Pieces.Length;
+					while (baseSet.m_Inherit != string.Empty) {
+						nCopyTo = pp.pieceSetBase.m_Pieces.Length;
+						Array.Resize(ref pp.pieceSetBase.m_Pieces, pp.pieceSetBase.m_Pieces.Length + baseSet.m_Pieces.Length);
+						Array.Copy(baseSet.m_Pieces, 0, pp.pieceSetBase.m_Pieces, nCopyTo, baseSet.m_Pieces.Length);
+						baseSet = setList.Last(l => l.ContainsKey(baseSet.m_Inherit))[baseSet.m_Inherit];
+					}
+
+					nCopyTo = pp.pieceSetBase.m_Pieces.Length;
+					Array.Resize(ref pp.pieceSetBase.m_Pieces, pp.pieceSetBase.m_Pieces.Length + baseSet.m_Pieces.Length);
+					Array.Copy(baseSet.m_Pieces, 0, pp.pieceSetBase.m_Pieces, nCopyTo, baseSet.m_Pieces.Length);
+					pp.BuildPieceSet(this, apsExlusions);
+					break;
+				}
 			}
 		}
 
