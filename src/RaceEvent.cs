@@ -337,13 +337,22 @@ public class RaceEvent
 		}
 	}
 
+	private int GetMaxLevelsRequired()
+	{
+		int maxLevels = 0;
+		foreach (RaceReward reward in m_RaceRewards) {
+			maxLevels = Math.Max(maxLevels, reward.levelsRequired);
+		}
+		return maxLevels;
+	}
+
 	public bool hasLevelsRequired()
 	{
 		// Step 1. Get the starting level index of the race.  Note this is relative to the player and not the map
 		int levelIndex = Game.Get.progressTracking.maxLevel.levelInfo.levelIndex;
 
 		// Step 2. Add to that the levels required needed to green level
-		int endLevelIndex = m_RaceRewards[m_RaceRewards.Count - 1].levelsRequired + levelIndex;
+		int endLevelIndex = GetMaxLevelsRequired() + levelIndex;
 		
 		// Step 3. Check if this is less than the total number of nodes in the map
 		return endLevelIndex < Game.Get.puzzleLevelGame.levelCount;
@@ -359,7 +368,7 @@ public class RaceEvent
 			int levelIndex = Game.Get.progressTracking.maxLevel.levelInfo.levelIndex;
 			
 			// Step 2. Add to that the levels required needed to green level
-			int endLevelIndex = m_RaceRewards[m_RaceRewards.Count - 1].levelsRequired + levelIndex;
+			int endLevelIndex = GetMaxLevelsRequired() + levelIndex;
 			
 			// Step 3. Retrieve the node index
 			int count = 0;
