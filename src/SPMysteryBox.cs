@@ -41,6 +41,7 @@ public class SPMysteryBox : SpecialPiece
 	protected override void Awake()
 	{
 		m_spinningStopped = true;
+		m_introFinished = true;
 		m_piecesToCycle = new List<PuzzlePiece>(8); // 8 is plenty
 	}
 
@@ -55,6 +56,7 @@ public class SPMysteryBox : SpecialPiece
 		
 		// Destroys cycled pieces and stops spin audio if the box is disabled mid-spin.
 		Done();
+		m_introFinished = true;
 	}
 
 	public override void Done()
@@ -68,6 +70,7 @@ public class SPMysteryBox : SpecialPiece
 		}
 		
 		m_piecesToCycle.Clear();
+		m_Disabled.Clear();
 		
 		if (m_spinAudio != null)
 		{
@@ -307,7 +310,7 @@ public class SPMysteryBox : SpecialPiece
 	{
 		// If never started, the full intro runs first; otherwise wait for the running intro to
 		// finish building pieces.
-		if (m_spinningStopped)
+		if (m_spinningStopped && m_introFinished)
 		{
 			yield return StartCoroutine(crStartSpinning());
 		}
