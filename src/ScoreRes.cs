@@ -86,9 +86,8 @@ public class ScoreRes : SimpleRes<ScoreRes>
                 break;
             case PuzzlePieceMod.eTypes.FatRowClear:
             case PuzzlePieceMod.eTypes.FatColumnClear:
-                // The divisor is half of m_RowColFirstPieceDestroyed, so a value of 0 or 1 for
-                // that field divides by zero here.
-                bonusMatches = ((count - 1)/2)/(m_RowColFirstPieceDestroyed/2);
+                // Halved once more, as for the row and column clear.
+                bonusMatches = ((count - 1)/2)/2;
                 score = (m_RowColFirstPieceDestroyed + (m_RowColFirstPieceDestroyed/2)*bonusMatches)*2*bonusMatches;
                 break;
             case PuzzlePieceMod.eTypes.TripleRowClear:
