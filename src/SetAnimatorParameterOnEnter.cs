@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 public class SetAnimatorParameterOnEnter : StateMachineBehaviour
@@ -37,9 +38,9 @@ public class SetAnimatorParameterOnEnter : StateMachineBehaviour
                 break;
             case ParameterType.pFLOAT:
                 float floatValue = 0;
-                // TryParse uses the current culture, so decimal separators depend on the device.
+                // TryParse uses the invariant culture, so the decimal separator is always a dot.
                 // Unparsable text is skipped silently.
-                if (float.TryParse(m_Value, out floatValue))
+                if (float.TryParse(m_Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out floatValue))
                 {
                     animator.SetFloat(m_Parameter, floatValue);
                 }
