@@ -3,6 +3,7 @@ using UnityEngine;
 public class UICustomCollectionLaunchPopup : MonoBehaviour
 {
     public UILabel m_QuantizedDescription;
+    private string m_DescriptionKey;
 
 
     void OnEnable()
@@ -15,9 +16,12 @@ public class UICustomCollectionLaunchPopup : MonoBehaviour
                 if ( gameEvent.m_CustomCollection != null )
                 {
                     CustomCollectionInfo tierData = gameEvent.m_CustomCollection.GetActiveTierData();
-                    // The label's own text is the localization key, so after the first enable it
-                    // holds the formatted text rather than the key.
-                    m_QuantizedDescription.text = UIGlobal.Localize( m_QuantizedDescription.text, tierData.requiredCollectibleAmount );
+                    // The label's own text is the localization key, so it is kept before the
+                    // first enable replaces it with the formatted text.
+                    if ( m_DescriptionKey == null )
+                        m_DescriptionKey = m_QuantizedDescription.text;
+                    if ( tierData != null )
+                        m_QuantizedDescription.text = UIGlobal.Localize( m_DescriptionKey, tierData.requiredCollectibleAmount );
                 }
             }
         }
