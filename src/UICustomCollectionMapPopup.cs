@@ -23,6 +23,8 @@ public class UICustomCollectionMapPopup : MonoBehaviour
 
     private LayoutInfo          m_activeLayout;
     private GameEvent           currentEvent;
+    private List<GameObject>    m_spawnedObjects = new List<GameObject>();
+    private Dictionary<UILabel, string> m_labelKeys = new Dictionary<UILabel, string>();
     public List<LayoutInfo>     m_Layouts = new List<LayoutInfo>();
 
     void OnEnable()
@@ -30,13 +32,17 @@ public class UICustomCollectionMapPopup : MonoBehaviour
         currentEvent = GameEventManager.get.activeEvent;
         if (currentEvent != null && currentEvent.m_CustomCollection != null) {
             // Every layout is hidden; the last one whose tier count matches the event is kept.
-            // With none matching, m_activeLayout stays null and the next line throws.
+            // With none matching, nothing is shown.
+            m_activeLayout = null;
             foreach (LayoutInfo layout in m_Layouts) {
                 layout.m_LayoutRoot.SetActive( false );
                 if ( currentEvent.m_CustomCollection.tierList.Count == layout.m_EventTierAmountToEnable ) {
                     m_activeLayout = layout;
                 }
             }
+
+            if (m_activeLayout == null)
+                return;
 
             m_activeLayout.m_LayoutRoot.SetActive( true );
 
@@ -45,8 +51,8 @@ public class UICustomCollectionMapPopup : MonoBehaviour
     }
 
     /// <summary>
-    /// Each call adds new tier markers and gifts as children, so calling it twice leaves
-    /// duplicates.
+    /// Each call adds new tier markers and gifts as children, replacing those added by the
+    /// previous call.
     /// </summary>
     void UpdateProgress()
     {
@@ -55,6 +61,10 @@ public class UICustomCollectionMapPopup : MonoBehaviour
         List<int> collectedTotalsPerTier  = new List<int>();
         List<string> tierRewardIds = new List<string>();
         int totalItemsCollected = 0;
+
+        foreach (GameObject spawned in m_spawnedObjects)
+            NGUITools.Destroy(spawned);
+        m_spawnedObjects.Clear();
 
         
         foreach(CollectionTierProgress p in currentEvent.m_Progress.collectionTierProgressList)
@@ -102,6 +112,7 @@ public class UICustomCollectionMapPopup : MonoBehaviour
             percentageComplete = (float)amount / (float)requiredItemsToCompleteEvent;
 
             GameObject tierMarker = NGUITools.AddChild( m_activeLayout.m_ProgressBar, m_activeLayout.m_BarTierMarkerPrefab );
+            m_spawnedObjects.Add(tierMarker);
             // Bounds are measured again after each child is added, since the new marker may change
             // the bar's measured width.
             progressBarSize = NGUIMath.CalculateRelativeWidgetBounds( m_activeLayout.m_ProgressBar.transform );
@@ -118,7 +129,13 @@ public class UICustomCollectionMapPopup : MonoBehaviour
 
         if (m_activeLayout.m_ItemsCollectedThisTier != null)
         {
-            m_activeLayout.m_ItemsCollectedThisTier.text = UIGlobal.Localize( m_activeLayout.m_ItemsCollectedThisTier.text, totalItemsCollected, requiredItemsToCompleteEvent );
+            string labelKey;
+            if (!m_labelKeys.TryGetValue(m_activeLayout.m_ItemsCollectedThisTier, out labelKey))
+            {
+                labelKey = m_activeLayout.m_ItemsCollectedThisTier.text;
+                m_labelKeys[m_activeLayout.m_ItemsCollectedThisTier] = labelKey;
+            }
+            m_activeLayout.m_ItemsCollectedThisTier.text = UIGlobal.Localize( labelKey, totalItemsCollected, requiredItemsToCompleteEvent );
         }
 
         //build gifts
@@ -126,6 +143,7 @@ public class UICustomCollectionMapPopup : MonoBehaviour
             CustomCollectionTierGift.TierGiftSettings giftSettings = m_activeLayout.m_TierGifts[iGift];
 
             GameObject giftRoot = NGUITools.AddChild( giftSettings.m_GiftTransform, giftSettings.m_GiftPrefab );
+            m_spawnedObjects.Add(giftRoot);
             CustomCollectionTierGift giftController = giftRoot.GetComponent<CustomCollectionTierGift>();
             giftController.SetupGift( 
                     giftSettings.m_TierToOpenAt,

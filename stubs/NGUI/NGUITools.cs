@@ -23,6 +23,20 @@ public static class NGUITools
 		return go;
 	}
 
+	// Takes obj off its parent at once, so the parent's children no longer count it, and destroys it.
+	public static void Destroy(Object obj)
+	{
+		GameObject go = obj as GameObject;
+		if (go != null)
+		{
+			go.transform.parent = null;
+		}
+		if (obj != null)
+		{
+			Object.Destroy(obj);
+		}
+	}
+
 	public static void SetActive(GameObject go, bool state)
 	{
 		if (go != null)
