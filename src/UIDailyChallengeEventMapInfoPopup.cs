@@ -56,6 +56,10 @@ public class UIDailyChallengeEventMapInfoPopup : MonoBehaviour {
 			}
 		}
 		
+		if (m_activeLayout == null) {
+			return;
+		}
+		
 		m_activeLayout.m_LayoutRoot.SetActive(true);
 		
 		for (int i = 0; i < m_activeLayout.m_RewardChests.Count; ++i) {
