@@ -11,6 +11,6 @@ public class UIEditorObject : MonoBehaviour
 		bActive = m_ShowInWebplayer;
 #endif
 
-		NGUITools.SetActive(gameObject, !bActive);
+		NGUITools.SetActive(gameObject, bActive);
 	}
 }
