@@ -27,7 +27,7 @@ public class UIPurchaseContentsRandomItems : MonoBehaviour
         AIUtils.Shuffle(m_AllMarkers);
 
         // Randomizes the remaining items
-        int maxItems = Mathf.Min(bags.Count - rewards.Count, m_AllMarkers.Length);
+        int maxItems = Mathf.Min(bags.Count + rewards.Count, m_AllMarkers.Length);
         int markerIndex = 0;
         for (; markerIndex < rewards.Count; ++markerIndex)
         {
