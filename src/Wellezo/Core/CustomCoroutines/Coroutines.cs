@@ -90,30 +90,29 @@ namespace Wellezo.Core.CustomCoroutines
         /// </summary>
         public IEnumerator Exclusive()
         {
-            Type parentType = runningCoroutine.Parent.WrappedEnum.GetType();
+            CustomCoroutine parent = runningCoroutine.Parent;
+            Type parentType = parent.WrappedEnum.GetType();
 
-            if (exclusiveCoroutines.ContainsKey(parentType))
+            while (exclusiveCoroutines.ContainsKey(parentType))
             {
                 CustomCoroutine waitForCoroutine = exclusiveCoroutines[parentType];
                 WaitForNotify notify = new WaitForNotify();
 
-                // A later caller of the same type waits until the holder finishes. It does not
-                // take the slot itself afterwards, so several waiters can resume together.
+                // A later caller of the same type waits until the holder finishes. It then checks
+                // again and takes the slot only once it is free.
                 waitForCoroutine.Finally(() => {
                     notify.Notify();
                 });
 
                 yield return notify;
             }
-            else
-            {
-                exclusiveCoroutines[parentType] = runningCoroutine.Parent;
-                // The slot is freed on any finish, including errors and timeouts, so one failure
-                // cannot block the type for good.
-                runningCoroutine.Parent.Finally(() => {
-                    exclusiveCoroutines.Remove(parentType);
-                });
-            }
+
+            exclusiveCoroutines[parentType] = parent;
+            // The slot is freed on any finish, including errors and timeouts, so one failure
+            // cannot block the type for good.
+            parent.Finally(() => {
+                exclusiveCoroutines.Remove(parentType);
+            });
         }
 
         public void Dispose()
