@@ -464,40 +464,46 @@ namespace Wellezo.Core.Util
                 // Each pass takes up to MaxBatchSize jobs. Draining stops once
                 // MaxConcurrentBatches batches are running, for example 10 jobs, size 4 and limit
                 // 2 send 4 and 4 and keep 2.
-                while (jobsToDrain.Count > 0 && numRunning < MaxConcurrentBatches)
+                try
                 {
-                    jobs = PrepareBatch(jobsToDrain);
-                    cancelableJobs = ToCancelableJobs(jobs);
-
-                    var onBeforeBatch = beforeBatch;
-                    if(onBeforeBatch != null)
+                    while (jobsToDrain.Count > 0 && numRunning < MaxConcurrentBatches)
                     {
-                        var args = new JobBatchEventArgs<TJob>(cancelableJobs);
-                        onBeforeBatch(this, args);
-                        jobs = FilterOutCanceledJobs(cancelableJobs, jobs);
+                        jobs = PrepareBatch(jobsToDrain);
+                        cancelableJobs = ToCancelableJobs(jobs);
+
+                        var onBeforeBatch = beforeBatch;
+                        if(onBeforeBatch != null)
+                        {
+                            var args = new JobBatchEventArgs<TJob>(cancelableJobs);
+                            onBeforeBatch(this, args);
+                            jobs = FilterOutCanceledJobs(cancelableJobs, jobs);
+                        }
+
+                        // Set even when every job in the batch was canceled, so a fully canceled batch
+                        // still restarts the interval.
+                        startedBatch = true;
+
+                        if (jobs.Count > 0)
+                        {
+                            RunBatch(jobs);
+                        }
                     }
-
-                    // Set even when every job in the batch was canceled, so a fully canceled batch
-                    // still restarts the interval.
-                    startedBatch = true;
-
-                    if (jobs.Count > 0)
+                }
+                finally
+                {
+                    // Anything that wasn't sent needs to get added back in
+                    while (queuedJobs.Count > 0)
                     {
-                        RunBatch(jobs);
+                        jobsToDrain.Enqueue(queuedJobs.Dequeue());
                     }
+                    queuedJobs = jobsToDrain;
+                    updating = false;
                 }
 
                 if (startedBatch)
                 {
                     timeOfLastBatch = currentTime;
                 }
-
-                // Anything that wasn't sent needs to get added back in
-                while (queuedJobs.Count > 0)
-                {
-                    jobsToDrain.Enqueue(queuedJobs.Dequeue());
-                }
-                queuedJobs = jobsToDrain;
             }
 
             updating = false;
