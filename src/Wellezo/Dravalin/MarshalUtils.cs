@@ -57,8 +57,8 @@ namespace Wellezo.Dravalin
         }
 
         /// <summary>
-        /// Elements are unboxed straight to IntPtr. Any other boxed type, numbers included, throws
-        /// InvalidCastException.
+        /// Elements that are boxed IntPtr are kept as they are. Any other element goes through
+        /// Convert.ToInt64, so the decoded numbers (long or double) become pointers.
         /// </summary>
         public static List<System.IntPtr> DecodeObjectToListOfPointer(object jsonObject)
         {
@@ -67,7 +67,7 @@ namespace Wellezo.Dravalin
 
             foreach (object o in objectList)
             {
-                pointerList.Add((System.IntPtr)o);
+                pointerList.Add(o is System.IntPtr ? (System.IntPtr)o : new System.IntPtr(System.Convert.ToInt64(o)));
             }
 
             return pointerList;
