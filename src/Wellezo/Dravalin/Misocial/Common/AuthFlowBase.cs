@@ -310,10 +310,10 @@ namespace Wellezo.Dravalin.Misocial.Common
                             if (task.Result.IsSuccessful)
                             {
                                 loggedInChannels.Add(curChannel);
-                                // SetResult throws if this source was already completed;
-                                // Disconnect replaces the source, so a channel must be
-                                // disconnected before it can be marked logged in again.
-                                channelTasks[curChannel].SetResult(true);
+                                // TrySetResult leaves a source that was already completed as it is;
+                                // Disconnect replaces the source so later waiters block until the
+                                // next login.
+                                channelTasks[curChannel].TrySetResult(true);
 
                                 if (channelLoggedIn != null)
                                 {
