@@ -125,9 +125,14 @@ namespace Wellezo.Dravalin.Misocial.Common
                 // Otherwise, assign the default pid to the channel.
                 return AssignPlayerId(defaultPid).CallbackOrForwardErrors<Result<AssignPlayerIdError>, Result>((Task<Result<AssignPlayerIdError>> assignTask) =>
                 {
-                    // Return ssignment might have failed, in this case it is not fatal
+                    // Assignment might have failed, in this case it is not fatal
                     // as we still have a valid default pid setup.
-                    return assignTask.Result;
+                    if (!assignTask.Result.IsSuccessful)
+                    {
+                        Session.SetPlayerId(defaultPid);
+                    }
+                    assignTask.Result.ResetErrorCheck();
+                    return Result.Success();
                 });
             });
         }
