@@ -11,7 +11,7 @@ namespace Wellezo.Dravalin.Misocial.Common
 {
     /// <summary>
     /// Polls the auth flow on a fixed interval, reconnecting dropped channels, and runs one-time
-    /// tracking setup the first time a service session exists.
+    /// tracking setup the first time a service session exists after monitoring begins.
     /// </summary>
     public class LoginMonitor : LoginMonitorBase
     {
@@ -107,6 +107,7 @@ namespace Wellezo.Dravalin.Misocial.Common
             authFlow = null;
 
             // reset it so that a subsequently unlocked account can self-restore
+            servicesAvailable = false;
             servicesReadyTaskSource = new TaskCompletionSource<bool>();
         }
 
@@ -126,51 +127,21 @@ namespace Wellezo.Dravalin.Misocial.Common
             return TaskUtil.RunExclusively(() =>
             {
                 TaskCompletionSource<bool> src = new TaskCompletionSource<bool>();
-                // When every channel is already logged in nothing runs, so the one-time setup
-                // below only happens after a reconnect pass.
-                if (!AuthFlow.AllLoggedIn)
+                IAuthFlow flow = AuthFlow;
+                // When every channel is already logged in no reconnect runs, and the one-time
+                // setup is attempted directly.
+                if (!flow.AllLoggedIn)
                 {
-                    AuthFlow.ReconnectAll().Callback(reconnectAllTask =>
+                    flow.ReconnectAll().Callback(reconnectAllTask =>
                     {
                         // LoginCompleted fires after each reconnect that ends with all channels
                         // in, so it can fire more than once.
-                        if (AuthFlow.AllLoggedIn && LoginCompleted != null)
+                        if (flow.AllLoggedIn && LoginCompleted != null)
                         {
                             LoginCompleted(this, EventArgs.Empty);
                         }
 
-                        // One-time post-login initialization
-                        if (!servicesAvailable && serviceClient.Session != null)
-                        {
-                            servicesAvailable = true;
-
-                            Taxonomy taxonomy = new Taxonomy(settings.GameSkuVersion, DeviceInfo.OperatingSystem, DeviceInfo.DeviceModel);
-                            trackService.LogAssociate("device_session", DeviceInfo.DeviceUniqueIdentifier, taxonomy).IgnoreErrors();
-
-                            // The persisted flag makes the install event go out once per
-                            // preference store, not once per launch.
-                            int installCount = preferences.GetInt(InstallFlagKey, 0);
-                            if (installCount == 0)
-                            {
-                                // The flag is written before the log call, so a failed install log
-                                // is not retried.
-                                preferences.SetInt(InstallFlagKey, 1);
-                                trackService.LogInstall("direct").IgnoreErrors();
-                            }
-                            trackService.LogVisit(false, null, "direct").IgnoreErrors();
-
-                            // Guards against SetResult throwing when the source is already
-                            // completed.
-                            if (!servicesReadyTaskSource.Task.IsCompleted)
-                            {
-                                servicesReadyTaskSource.SetResult(true);
-                            }
-
-                            if (ServicesAvailable != null)
-                            {
-                                ServicesAvailable(this, EventArgs.Empty);
-                            }
-                        }
+                        InitializeServicesOnce();
 
                         // Completing here releases the exclusive lock taken by RunExclusively; it
                         // runs regardless of reconnect outcome.
@@ -179,10 +150,47 @@ namespace Wellezo.Dravalin.Misocial.Common
                 }
                 else
                 {
+                    InitializeServicesOnce();
                     src.SetResult(true);
                 }
                 return src.Task;
             });
+        }
+
+        private void InitializeServicesOnce()
+        {
+            // One-time post-login initialization
+            if (!servicesAvailable && serviceClient.Session != null)
+            {
+                servicesAvailable = true;
+
+                Taxonomy taxonomy = new Taxonomy(settings.GameSkuVersion, DeviceInfo.OperatingSystem, DeviceInfo.DeviceModel);
+                trackService.LogAssociate("device_session", DeviceInfo.DeviceUniqueIdentifier, taxonomy).IgnoreErrors();
+
+                // The persisted flag makes the install event go out once per
+                // preference store, not once per launch.
+                int installCount = preferences.GetInt(InstallFlagKey, 0);
+                if (installCount == 0)
+                {
+                    // The flag is written before the log call, so a failed install log
+                    // is not retried.
+                    preferences.SetInt(InstallFlagKey, 1);
+                    trackService.LogInstall("direct").IgnoreErrors();
+                }
+                trackService.LogVisit(false, null, "direct").IgnoreErrors();
+
+                // Guards against SetResult throwing when the source is already
+                // completed.
+                if (!servicesReadyTaskSource.Task.IsCompleted)
+                {
+                    servicesReadyTaskSource.SetResult(true);
+                }
+
+                if (ServicesAvailable != null)
+                {
+                    ServicesAvailable(this, EventArgs.Empty);
+                }
+            }
         }
 
         private void MonitoringLoop()
