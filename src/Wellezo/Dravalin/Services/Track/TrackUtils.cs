@@ -134,7 +134,7 @@ namespace Wellezo.Dravalin.Services.Track
 			// The birthdate is sent as a calendar date in "yyyy-MM-dd" form rather than as a
 			// timestamp, so the time of day is dropped.
 			if(birthdate != null)
-            json.Put("birthdate", ((DateTime)birthdate).ToString("yyyy-MM-dd"));
+            json.Put("birthdate", ((DateTime)birthdate).ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture));
 		}
 	
         /// <summary>
