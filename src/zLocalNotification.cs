@@ -124,6 +124,11 @@ public class zLocalNotification : MonoBehaviour {
       m_CurrentLevelFailCount   = pOther.m_CurrentLevelFailCount;
       m_DayWinCount             = pOther.m_DayWinCount;
       m_MaxDayWinCount          = pOther.m_MaxDayWinCount;
+      m_MinLevel                = pOther.m_MinLevel;
+      m_MaxLevel                = pOther.m_MaxLevel;
+      m_LocalHourStart          = pOther.m_LocalHourStart;
+      m_LocalHourEnd            = pOther.m_LocalHourEnd;
+      m_ExclusiveDay            = pOther.m_ExclusiveDay;
       m_ExcludedIDs             = new List<System.String>( pOther.m_ExcludedIDs);
       m_Qualifications          = new List<System.String>( pOther.m_Qualifications);
       m_Rewards                 = new RewardSet( pOther.m_Rewards);
@@ -266,7 +271,7 @@ public class zLocalNotification : MonoBehaviour {
       for ( System.Int32 checkTime = 0; checkTime < zLocalNotification.instance.m_NotificationGlobalExclusionTime.Count; checkTime = checkTime + 2) {
         if(globalCheckTimeUTC.Hour >=  zLocalNotification.instance.m_NotificationGlobalExclusionTime[checkTime] && zLocalNotification.instance.m_NotificationGlobalExclusionTime[checkTime +1] < zLocalNotification.instance.m_NotificationGlobalExclusionTime[checkTime]){
           fireDate = fireDate.AddMinutes(60-globalCheckTimeUTC.Minute);
-          fireDate = fireDate.AddHours(24 - globalCheckTimeUTC.Hour);
+          fireDate = fireDate.AddHours(24 - globalCheckTimeUTC.Hour - 1 + zLocalNotification.instance.m_NotificationGlobalExclusionTime[checkTime +1]);
         }
         // This check runs for every pair regardless of the first, and it reads the hour captured
         // before any shift, so a date already moved by the first check can be moved again by the
