@@ -93,7 +93,7 @@ public class zNanigansWebClient : MonoBehaviour
     }
 
     /// <summary>
-    /// The queue URL is built from ToString on each value, so fValue is written in the current
+    /// The queue URL is built from ToString on each value, so fValue is written in the invariant
     /// culture's number format and a null sSku or sCurrency throws. A unique id is sent only when
     /// it is non-empty.
     /// </summary>
@@ -106,7 +106,7 @@ public class zNanigansWebClient : MonoBehaviour
             dict.Add("name", "main");
             dict.Add("sku", sSku);
             dict.Add("qty", nQuantity);
-            dict.Add("value", fValue);
+            dict.Add("value", fValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
             dict.Add("currency", sCurrency);
             if (m_sCustomerID != null)
             {
@@ -235,13 +235,17 @@ public class zNanigansWebClient : MonoBehaviour
     }
 
     /// <summary>
-    /// Cached on first use. If the Facebook app id is still null at that point, the prefix holds it
-    /// empty for the rest of the session.
+    /// Cached on first use once the Facebook app id is set. Until then it is rebuilt on each call
+    /// with the id empty.
     /// </summary>
     private string GetCommonUrlPrefix()
     {
         if (null == m_sCommonUrlPrefix)
         {
+            if (null == ZFacebook.AppId)
+            {
+                return BASE_URL + "?fb_app_id=" + ZFacebook.AppId + "&app_id=" + m_ApplicationID;
+            }
             m_sCommonUrlPrefix = BASE_URL + "?fb_app_id=" + ZFacebook.AppId + "&app_id=" + m_ApplicationID;
         }
 
