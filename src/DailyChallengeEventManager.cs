@@ -145,7 +145,7 @@ public class DailyChallengeEventManager : MonoBehaviour {
 	/// Merges the saved event list from device and server into oUserData. With both present, each
 	/// local row is matched to a server row by UniqueID: progress per challenge and ChallengeIndex
 	/// take the larger value, and each flag is true if either side has it. Server rows with no
-	/// local match are dropped. With only one side present, its string is copied unchanged.
+	/// local match are kept as they are. With only one side present, its string is copied unchanged.
 	/// </summary>
 	public static void MergeChallengeData(ZUserData oLocalData, ZUserData oServerData, Dictionary<string, object> oUserData) {
 		string challengeSaveDataLocal = oLocalData.getString("DailyChallengeEventSaveData", string.Empty);
@@ -289,6 +289,19 @@ public class DailyChallengeEventManager : MonoBehaviour {
 				};
 				
 				finalSaveList.Add(saveDataRow);
+			}
+			
+			foreach (zHashtable saveDataServer in saveDataListServer) {
+				bool bFoundLocal = false;
+				foreach (zHashtable saveDataLocal in saveDataListLocal) {
+					if (string.Equals(saveDataLocal.ExtractValue("UniqueID", string.Empty), saveDataServer.ExtractValue("UniqueID", string.Empty))) {
+						bFoundLocal = true;
+						break;
+					}
+				}
+				if (!bFoundLocal) {
+					finalSaveList.Add(saveDataServer);
+				}
 			}
 			
 			finalSaveString = ZMiniJSON.Encode(finalSaveList, false);
