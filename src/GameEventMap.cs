@@ -535,7 +535,7 @@ public class GameEventMap : MonoBehaviour
 		{
 			if (evt.IsComplete())
 			{
-				Analytics.TrackCount("game_event", 1, "completed", GameEventManager.get.availableEvent.m_Data.m_Name);
+				Analytics.TrackCount("game_event", 1, "completed", evt.m_Data.m_Name);
 
 				// Both counters go up each time a save sees the event complete.
 				evt.m_Progress.completedCount++;
