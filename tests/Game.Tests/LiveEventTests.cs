@@ -144,6 +144,37 @@ namespace GameTests
 			Assert.True(oEvent.m_bPendingGoldReward);
 		}
 
+		[Fact]
+		public void ADailyChallengeWaitingForItsDayStartsJustTheNextOneWhenThePlayerComesBackDaysLater()
+		{
+			Hashtable oReward = new Hashtable { { "RewardType", "Coins" }, { "RewardQuantity", 10.0 }, { "RewardPercentage", 100.0 } };
+			Hashtable oChallenge = new Hashtable { { "StatType", "SendFriendHearts" }, { "RequiredAmount", 3.0 } };
+			// The first challenge's reward was collected; the second waited for its day, and two days went by.
+			zCurrentUser.instance.setString("DailyChallengeEventSaveData", "[{\"UniqueID\":\"hearts_week\",\"SystemVersion\":1,\"ChallengeIndex\":0,\"PendingNextChallengeWhenDateValid\":true}]", UserDataStore.LocalAndServer);
+			new GameObject("Systems").AddComponent<DailyChallengeEventManager>();
+			LiveEventConfig.Load(new Hashtable
+			{
+				{ "DailyChallengeEventLevels", null },
+				{ "DailyChallengeEventHearts", new Hashtable
+					{
+						{ "SystemVersion", 1.0 },
+						{ "UniqueID", "hearts_week" },
+						{ "StartDate", LiveEventConfig.Local(TimeSpan.FromHours(-49)) },
+						{ "EndDate", LiveEventConfig.Local(TimeSpan.FromDays(6)) },
+						{ "Challenges", new ArrayList { oChallenge, oChallenge, oChallenge } },
+						{ "EventCompleteRewardAmount", 1.0 },
+						{ "NormalRewards", new ArrayList { oReward } },
+						{ "GoldRewards", new ArrayList { oReward } },
+					}
+				},
+			});
+
+			DailyChallengeEvent oEvent = DailyChallengeEventManager.instance.m_ActiveEvent;
+			Assert.Equal(1, oEvent.GetChallengeIndex());
+			StatWatcherManager.instance.ReportStat(Stat.StatType.SendFriendHearts, 2);
+			Assert.Equal(2.0, oEvent.GetCurrentChallenge().m_dCurrentAmount);
+		}
+
 		private static Hashtable Sale(string sSaleID, TimeSpan oStart, TimeSpan oEnd)
 		{
 			return new Hashtable
