@@ -211,5 +211,22 @@ namespace GameTests
 				Assert.Equal(expected[i][1], zUser.getInt(level[1]));
 			}
 		}
+
+		[Fact]
+		public void SyncMergesEachDynamicMessagesViewsAndKeepsThoseOnlyTheServerHas()
+		{
+			ZUserData local = new ZUserData();
+			local.setString("DynamicMessageSaveData", "[{\"UniqueID\":\"sale\",\"NumTimesSeen\":2},{\"UniqueID\":\"welcome\",\"NumTimesSeen\":1}]");
+			ZUserData server = new ZUserData();
+			server.setString("DynamicMessageSaveData", "[{\"UniqueID\":\"sale\",\"NumTimesSeen\":3},{\"UniqueID\":\"news\",\"NumTimesSeen\":4,\"HasReceivedGifts\":true}]");
+			Dictionary<string, object> merged = new Dictionary<string, object>();
+			DynamicMessagingSystem.MergeDynamicMessageData(local, server, merged);
+			string seen = string.Empty;
+			foreach (System.Collections.Hashtable message in (System.Collections.ArrayList)ZMiniJSON.Decode((string)merged["DynamicMessageSaveData"], ZMiniJSON.EJSONNumberDecoding.eDecodeAsDouble))
+			{
+				seen += message["UniqueID"] + ":" + zUser.getInt(message["NumTimesSeen"]) + ":" + message["HasReceivedGifts"] + " ";
+			}
+			Assert.Equal("sale:3:False welcome:1:False news:4:True ", seen);
+		}
 	}
 }
