@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using MatchThree;
@@ -386,6 +387,29 @@ namespace GameTests
 			EngineLoop.Step(40);
 			Assert.Null(UIGlobal.instance.topPopup());
 			Assert.Equal(nHammers + 2, Hammers());
+		}
+
+		[Fact]
+		public void ASyncMergeKeepsTheEventProgressOnlyTheServerHas()
+		{
+			ZUserData oLocal = new ZUserData();
+			oLocal.setString(GameEvent.SAVE_DATA_KEY, "[{\"eventID\":\"Spring\",\"playedCount\":1}]");
+			oLocal.setString("DailyChallengeEventSaveData", "[{\"UniqueID\":\"levels_week\",\"ChallengeIndex\":1}]");
+			ZUserData oServer = new ZUserData();
+			oServer.setString(GameEvent.SAVE_DATA_KEY, "[{\"eventID\":\"Spring\",\"playedCount\":2},{\"eventID\":\"Harvest\",\"playedCount\":5}]");
+			oServer.setString("DailyChallengeEventSaveData", "[{\"UniqueID\":\"levels_week\",\"ChallengeIndex\":0},{\"UniqueID\":\"hearts_week\",\"ChallengeIndex\":2}]");
+			Dictionary<string, object> oMerged = new Dictionary<string, object>();
+			new GameObject("Systems").AddComponent<GameEventManager>().MergeGameEventSaveData(oLocal, oServer, oMerged);
+			DailyChallengeEventManager.MergeChallengeData(oLocal, oServer, oMerged);
+
+			ArrayList oEvents = (ArrayList)ZMiniJSON.Decode((string)oMerged[GameEvent.SAVE_DATA_KEY], ZMiniJSON.EJSONNumberDecoding.eDecodeAsDouble);
+			Assert.Equal(2, oEvents.Count);
+			Assert.Equal("Harvest", ((Hashtable)oEvents[1])["eventID"]);
+			Assert.Equal(5.0, ((Hashtable)oEvents[1])["playedCount"]);
+			ArrayList oChallenges = (ArrayList)ZMiniJSON.Decode((string)oMerged["DailyChallengeEventSaveData"], ZMiniJSON.EJSONNumberDecoding.eDecodeAsDouble);
+			Assert.Equal(2, oChallenges.Count);
+			Assert.Equal("hearts_week", ((Hashtable)oChallenges[1])["UniqueID"]);
+			Assert.Equal(2.0, ((Hashtable)oChallenges[1])["ChallengeIndex"]);
 		}
 	}
 }
