@@ -411,5 +411,15 @@ namespace GameTests
 			Assert.Equal("hearts_week", ((Hashtable)oChallenges[1])["UniqueID"]);
 			Assert.Equal(2.0, ((Hashtable)oChallenges[1])["ChallengeIndex"]);
 		}
+
+		[Fact]
+		public void AMessageSeenBeforeHasNoMapButtonOnceItsHardEndHasPassed()
+		{
+			DateTime oNow = DateTime.UtcNow;
+			DynamicMessagingSystem.DynamicMessage oMessage = new DynamicMessagingSystem.DynamicMessage(1.0, "news", "DurationAndHardEndDate", oNow.AddDays(-5), oNow.AddDays(-4), 24.0, oNow.AddHours(-1), false, 0.0, 1, null, null, null, false, null, true, null, 0);
+			Hashtable oSeen = new Hashtable { { "FirstTimeSeen", oNow.AddDays(-4).ToString() } };
+
+			Assert.False(oMessage.InDateRange(oSeen));
+		}
 	}
 }
