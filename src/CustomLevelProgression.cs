@@ -305,6 +305,8 @@ public class CustomReward
 		JSONHelper.TryGetArray(table, "gifts", ref arrayGifts);
 		if (arrayGifts != null)
 		{
+			if (gifts == null)
+				gifts = new List<CustomGift>();
 			gifts.Clear();
 			for (int i = 0; i < arrayGifts.Count; i++)
 			{
