@@ -356,6 +356,33 @@ namespace GameTests
 		}
 
 		[Fact]
+		public void ACollectionLevelStartsWithTheBadgesItsDropRateGivesNotJustTheForcedOne()
+		{
+			Hashtable oBadge = new Hashtable { { "puzzlePieceBadgePrefab", "GameEvent/CollectionBadge" }, { "value", 1.0 }, { "weight", 1.0 } };
+			LiveEventConfig.StartGame(new Hashtable
+			{
+				{ "GameEventSpring", new Hashtable
+					{
+						{ "Data", new Hashtable { { "Name", "Spring" }, { "EventType", "Collection" }, { "AlwaysActiveWhenAvailable", true }, { "StartDate", LiveEventConfig.Local(TimeSpan.FromDays(-1)) }, { "EndDate", LiveEventConfig.Local(TimeSpan.FromDays(2)) } } },
+						{ "Collection", new Hashtable
+							{
+								{ "dropDataList", new ArrayList { new Hashtable { { "dropDataID", "flower" }, { "fallbackSimpleDropRate", 1.0 }, { "fallbackExpectedCreateAmount", 1.0 }, { "valueData", new ArrayList { oBadge } } } } },
+								{ "tierList", new ArrayList { new Hashtable { { "requiredCollectibleAmount", 1000.0 }, { "dropDataID", "flower" } } } },
+							}
+						},
+					}
+				},
+			});
+			WaitForMap();
+
+			// A drop rate of 1 gives every gem that can take a badge one at the start, not only the
+			// one forced onto a gem when none got a badge.
+			Assert.True(Player.Host.Execute("click map point", TextWriter.Null));
+			ObstacleRound.Step(() => Puzzle.get != null && Puzzle.get.roundStarted, 600);
+			Assert.True(GameEventManager.get.activeEvent.m_CustomCollection.GetPuzzleDropDataList()[0].numGeneratedInPuzzle > 1);
+		}
+
+		[Fact]
 		public void AStarGatedMapRewardIsCollectedOnceItsChapterHasItsStars()
 		{
 			LiveEventConfig.StartGame(new Hashtable());
