@@ -90,5 +90,34 @@ namespace GameTests
 			GameObject restaurant = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Characters/Restaurant"));
 			Assert.Equal("pf_chef_gourmet_a(Clone)", restaurant.GetComponentInChildren<ChefBuilder>().chef.name);
 		}
+
+		[Fact]
+		public void ASlotAfterAHiddenOneSelectsItsOwnOutfit()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "chefshop-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			zUserManager.Reset();
+			UserWorld.StartPastTheIntro(folder);
+			ObstacleRound.Step(() => global::Game.Get.gameState == global::Game.eStates.map && Settled(), 600);
+			// The shop no longer sells the gourmet outfit, so its slot is hidden.
+			ChefShopManager.ChefOutfit gourmet = ChefShopManager.Get.GetOutfit("gourmet");
+			int nGourmet = ChefShopManager.Get.m_Outfits.IndexOf(gourmet);
+			ChefShopManager.Get.m_Outfits.Remove(gourmet);
+			try
+			{
+				Assert.True(Player.Host.Execute("click showchefshop", TextWriter.Null));
+				ObstacleRound.Step(() => global::Game.Get.gameState == global::Game.eStates.chefshop, 60);
+				EngineLoop.Step(30);
+				GameFlowTests.Tap(GameObject.Find("HelpPopup(Clone)/Close"));
+				EngineLoop.Step(30);
+				Assert.Null(GameObject.Find("Grid/Slot2"));
+				GameFlowTests.Tap(GameObject.Find("Grid/Slot3"));
+				Assert.Equal("Pastry", GameObject.Find("Outfit/Name").GetComponent<UILabel>().text);
+			}
+			finally
+			{
+				ChefShopManager.Get.m_Outfits.Insert(nGourmet, gourmet);
+			}
+		}
 	}
 }
