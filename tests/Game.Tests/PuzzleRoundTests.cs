@@ -330,5 +330,23 @@ namespace GameTests
 			Assert.False(analyzer.CalcHasMatches(sb));
 			Assert.Equal(5, puzzle.movesEvent.movesLeft);
 		}
+
+		[Fact]
+		public void ASetFromTheFillGetsTheFillsPieces()
+		{
+			PuzzleLevel level = Resources.Load<PuzzleLevel>("Levels/Obstacles/Egg");
+			PuzzlePieceSet baskets = level.m_Sets[0];
+			baskets.m_Pieces = new[] { new PuzzlePieceSet.WeightedPiece { m_PieceType = CommonLevelSetRes.ePrefabTypes.FromFill } };
+			try
+			{
+				Puzzle puzzle = ObstacleRound.Start("Levels/Obstacles/Egg");
+				// The baskets' set takes the fill's pieces, so it deals the fill's six colours.
+				Assert.Equal(6, puzzle.puzzleLevelData.GetPieceSetData("B").matchingTypes.Count);
+			}
+			finally
+			{
+				Resources.UnloadAsset(level);
+			}
+		}
 	}
 }
