@@ -110,5 +110,31 @@ namespace GameTests
 			Assert.Null(piece.GetComponentInChildren<SPMysteryBox>());
 			Assert.Equal(chosen, piece.m_MatchingPieceType);
 		}
+
+		[Fact]
+		public void AMysteryBoxMatchedBeforeItOpensSpinsOnePieceOnEachPoint()
+		{
+			Puzzle puzzle = ObstacleRound.StartMain(3);
+			PuzzlePiece box = puzzle.allPieces.Find(pp => pp.GetComponentInChildren<SPMysteryBox>() != null);
+			SPMysteryBox sp = box.GetComponentInChildren<SPMysteryBox>();
+			// Matched while it still waits to open: it opens once, with one piece on each point.
+			Assert.False(sp.m_spinningCube.activeSelf);
+			CBoardAnalyzer.CPotentialMatch pm = ObstacleRound.FindMove(bs => bs.coordinates == box.coordinates);
+			ObstacleRound.Swipe(pm.m_crFrom, pm.m_crTo, false);
+			int nMost = 0;
+			ObstacleRound.Step(() =>
+			{
+				if (box == null)
+				{
+					return true;
+				}
+				foreach (Transform t in sp.m_pieceAttachPoints)
+				{
+					nMost = Mathf.Max(nMost, t.GetComponentsInChildren<PuzzlePiece>().Length);
+				}
+				return false;
+			}, 300);
+			Assert.Equal(1, nMost);
+		}
 	}
 }
