@@ -1,4 +1,5 @@
 using System.IO;
+using Wellezo.Dravalin.Misocial.Common;
 using Wellezo.Dravalin.Services.Auth;
 using Wellezo.Dravalin.Services.Common;
 using Xunit;
@@ -57,6 +58,22 @@ namespace GameTests
 
 			Assert.NotEqual(first.m_Client.Session.Zid, other.m_Client.Session.Zid);
 			Assert.NotEqual(first.m_Client.Session.PlayerId, other.m_Client.Session.PlayerId);
+		}
+
+		// Monitoring ended and begun again over the flow, still logged in, brings the services back.
+		[Fact]
+		public void MonitoringBegunAgainMakesTheServicesAvailableAgain()
+		{
+			SdkServices sdk = new SdkServices(SdkServices.NewFolder(), new SdkPreferences());
+			IAuthFlow flow = sdk.LogIn();
+			sdk.m_Monitor.EndMonitoring();
+
+			sdk.m_Monitor.BeginMonitoring(flow);
+			bool available = sdk.m_Monitor.WaitForServices().Wait(SdkServices.Wait);
+			sdk.m_Monitor.EndMonitoring();
+
+			Assert.True(available);
+			Assert.Equal(2, sdk.m_ServicesAvailable);
 		}
 	}
 }
