@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using RenrobexBackend;
 using UnityEngine;
@@ -120,6 +121,27 @@ namespace GameTests
 
 			Assert.Equal(nCoins + 30, Coins());
 			Assert.Empty(UnityEngine.Object.FindObjectsOfType<UIGiftPresent>());
+		}
+
+		// A lapsed player's reminder due late in the evening, inside a quiet window that runs past
+		// midnight (22:00 to 08:00), is put off to the window's end the next morning.
+		[Fact]
+		public void AReminderDueInsideQuietHoursThatRunPastMidnightIsPutOffToTheirEnd()
+		{
+			string sFolder = Path.Combine(Path.GetTempPath(), "social-notification-tests", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(sFolder);
+			zUserManager.Reset();
+			Player.Host.Start(sFolder);
+			EngineLoop.Step(5);
+			zLocalNotification.instance.m_NotificationGlobalExclusionTime = new List<int> { 22, 8 };
+			DateTime oEvening = DateTime.Today.AddDays(1).AddHours(23.5);
+			zLocalNotification.instance.m_NotificationGroupList[0].m_Notifications.Find(n => n.m_ID == "lapsed_1d").m_AddDays = (float)(oEvening - DateTime.Now).TotalDays;
+
+			EngineLoop.SendToAll("OnApplicationPause", true);
+
+			string sPosted = Array.Find(LocalSaveData.getString("PostedLocalNotifications", string.Empty).Split('|'), s => s.StartsWith("lapsed_1d,"));
+			DateTime oFireDate = DateTime.Parse(sPosted.Split(',')[1], CultureInfo.InvariantCulture);
+			Assert.Equal(oEvening.Date.AddDays(1).AddHours(8), oFireDate, TimeSpan.FromMinutes(1));
 		}
 	}
 }
