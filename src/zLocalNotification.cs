@@ -918,7 +918,7 @@ public class zLocalNotification : MonoBehaviour {
       DateTime   oFiredDate;
       // A saved group no longer in the list credits nothing, but its notifications are still
       // cancelled.
-      if ( pGroup != null && System.DateTime.TryParse( sFields[1], out oFiredDate)) {
+      if ( pGroup != null && System.DateTime.TryParse( sFields[1], System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out oFiredDate)) {
         System.Single fHoursLapsed = ( Single)( System.DateTime.Now - oFiredDate).TotalHours;
         if ( fHoursLapsed > 0) {
           // Per-level copies are saved with a ":" suffix; failing an exact match, the base ID
