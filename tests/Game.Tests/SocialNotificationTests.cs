@@ -143,5 +143,33 @@ namespace GameTests
 			DateTime oFireDate = DateTime.Parse(sPosted.Split(',')[1], CultureInfo.InvariantCulture);
 			Assert.Equal(oEvening.Date.AddDays(1).AddHours(8), oFireDate, TimeSpan.FromMinutes(1));
 		}
+
+		// On a device whose calendar is not the Gregorian one (Thai), the reminders posted at a pause
+		// and not yet due are cancelled at the resume without their rewards.
+		[Fact]
+		public void AResumeOnADeviceWithAnotherCalendarCreditsNoReminderNotYetDue()
+		{
+			string sFolder = Path.Combine(Path.GetTempPath(), "social-notification-tests", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(sFolder);
+			zUserManager.Reset();
+			Player.Host.Start(sFolder);
+			EngineLoop.Step(5);
+			EngineLoop.SendToAll("OnApplicationPause", true);
+			Analytics.sent.Clear();
+
+			CultureInfo oCulture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+			try
+			{
+				EngineLoop.SendToAll("OnApplicationPause", false);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = oCulture;
+			}
+
+			Assert.Empty(Analytics.sent.FindAll(e => (string)e["call"] == "TrackMessage" && (string)e["state"] == "fired"));
+			Assert.Empty(RenrobexNotifications.instance.scheduled);
+		}
 	}
 }
