@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using MatchThree;
@@ -447,6 +448,26 @@ namespace GameTests
 			Hashtable oSeen = new Hashtable { { "FirstTimeSeen", oNow.AddDays(-4).ToString() } };
 
 			Assert.False(oMessage.InDateRange(oSeen));
+		}
+
+		// A collection's drop rate given as text ("0.5") is read the same on a device whose decimal
+		// separator is a comma (German), as is one given as a number.
+		[Fact]
+		public void ACollectionsDropRatesAreReadAlikeOnADeviceWithACommaDecimalSeparator()
+		{
+			CultureInfo oCulture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				CustomCollectionDropData oDropData = new CustomCollectionDropData();
+				oDropData.FromJSON(new Hashtable { { "fallbackSimpleDropRate", "0.5" }, { "fallbackExpectedCreateAmount", 1.5 } });
+				Assert.Equal(0.5f, oDropData.fallbackSimpleDropRate);
+				Assert.Equal(1.5f, oDropData.fallbackExpectedCreateAmount);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = oCulture;
+			}
 		}
 	}
 }
