@@ -825,7 +825,7 @@ public class CustomLevelMap : MonoBehaviour, MapNode.MapNodeContext
                 }
 
                 // how many events has the player done
-                Analytics.TrackCount("game_event", 1, "completed", GameEventManager.@get.availableEvent.m_Data.m_Name, null, null, null, null);
+                Analytics.TrackCount("game_event", 1, "completed", eventCurrent.m_Data.m_Name, null, null, null, null);
 
                 eventCurrent.m_Progress.purchasedContent.Clear();
                 eventCurrent.m_Progress.completedCount++;
