@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 // The round: Puzzle's start and end, the board's layout and lookups, input, hits, breaking, fill
-// and the end-of-round check. The match-three steps are in Puzzle.cs and Puzzle.2.cs.
+// and the end-of-round check. The match-three steps are in Puzzle.cs and Puzzle.MovesAndFill.cs.
 public partial class Puzzle
 {
 	public class HitInfo
