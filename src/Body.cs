@@ -93,7 +93,7 @@ public class Body : AnimatorUtils
 			return null;
 		}
 		Transform tAnchor = GetAnchor(joint);
-		GameObject go = (GameObject)Instantiate(prefab, tAnchor, false);
+		GameObject go = Instantiate(prefab, tAnchor, false);
 		go.transform.localPosition = Vector3.zero;
 		go.transform.localRotation = Quaternion.identity;
 		go.transform.localScale = prefab.transform.localScale * fScale;

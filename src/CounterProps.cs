@@ -47,7 +47,7 @@ public class CounterProps : MonoBehaviour
 		{
 			return null;
 		}
-		GameObject prop = (GameObject)Instantiate(prefab, transform, false);
+		GameObject prop = Instantiate(prefab, transform, false);
 		prop.transform.localPosition = m_PropSpacing * Count;
 		m_Props.Add(prop);
 		ZEventSystem.Raise(new CounterPropUpdateEvent(Count));

@@ -106,7 +106,7 @@ public class FriendBuilder : MonoBehaviour
 			HeadBase head = m_Actor.headBase;
 			if (head != null)
 			{
-				info.m_pHeadUserOrPrefab = head.m_User != null ? (object)head.m_User : head.m_pPrefab;
+				info.m_pHeadUserOrPrefab = head.m_User != null ? head.m_User : head.m_pPrefab;
 			}
 			// The hat the head wears (ShowCutsceneCharacterHat), for a share scene to put on.
 			info.m_sHeadAccessory = ChefGuestHeads.Get.GetCharacterHat(m_CutsceneCharacterType, false);
@@ -163,7 +163,7 @@ public class FriendBuilder : MonoBehaviour
 		CutsceneAnimInfo.ActorInfo info = Game.Get.m_pCurrentCutsceneAnimInfo != null ? Game.Get.m_pCurrentCutsceneAnimInfo.GetActorInfo(m_CutsceneActorID) : null;
 		if (info != null)
 		{
-			info.m_pHeadUserOrPrefab = head.m_User != null ? (object)head.m_User : head.m_pPrefab;
+			info.m_pHeadUserOrPrefab = head.m_User != null ? head.m_User : head.m_pPrefab;
 		}
 	}
 

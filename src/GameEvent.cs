@@ -363,7 +363,7 @@ public class GameEvent
 			GameObject oPrefab = Prefabber.LoadGameObject(m_Data.m_SettingsPrefab);
 			if (oPrefab != null)
 			{
-				m_Settings = (GameObject)UnityEngine.Object.Instantiate(oPrefab, oParent);
+				m_Settings = UnityEngine.Object.Instantiate(oPrefab, oParent);
 			}
 		}
 

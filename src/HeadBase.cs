@@ -68,7 +68,7 @@ public class HeadBase : MonoBehaviour
 		{
 			return null;
 		}
-		GameObject go = (GameObject)Instantiate(prefab, accessoryAnchor, false);
+		GameObject go = Instantiate(prefab, accessoryAnchor, false);
 		go.layer = gameObject.layer;
 		m_Accessaries.Add(go);
 		return go;

@@ -184,7 +184,7 @@ public class HeadPool
 		}
 		if (head == null)
 		{
-			GameObject go = (GameObject)Object.Instantiate(prefab, m_tParent, false);
+			GameObject go = Object.Instantiate(prefab, m_tParent, false);
 			head = go.GetComponent<HeadBase>();
 			head.m_pPrefab = prefab;
 			head.pool = this;

@@ -31,15 +31,15 @@ public static class Prefabber
 		GameObject go;
 		if (tParent == null)
 		{
-			go = (GameObject)Object.Instantiate(prefab);
+			go = Object.Instantiate(prefab);
 		}
 		else if (bAttach)
 		{
-			go = (GameObject)Object.Instantiate(prefab, tParent, false);
+			go = Object.Instantiate(prefab, tParent, false);
 		}
 		else
 		{
-			go = (GameObject)Object.Instantiate(prefab, tParent.position, tParent.rotation * prefab.transform.localRotation);
+			go = Object.Instantiate(prefab, tParent.position, tParent.rotation * prefab.transform.localRotation);
 		}
 		if (tParent != null && bUseParentLayer)
 		{

@@ -215,7 +215,7 @@ public class PuzzlePiece : MonoBehaviour
 		}
 		if (specialPieceLogicMod != null)
 		{
-			Destroy(specialPieceLogicMod.gameObject == gameObject ? (UnityEngine.Object)specialPieceLogicMod : specialPieceLogicMod.gameObject);
+			Destroy(specialPieceLogicMod.gameObject == gameObject ? specialPieceLogicMod : specialPieceLogicMod.gameObject);
 		}
 		GameObject go = Instantiate(spPrefab, transform, false);
 		go.name = spPrefab.name;

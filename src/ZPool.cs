@@ -144,7 +144,7 @@ public class ZPool : IEnumerable<ZPooledGameObject>
 			Debug.LogError("ZPool: no prefab");
 			return null;
 		}
-		GameObject go = (GameObject)Object.Instantiate(m_prefab, m_tParent, false);
+		GameObject go = Object.Instantiate(m_prefab, m_tParent, false);
 		ZPooledGameObject zp = go.GetComponent<ZPooledGameObject>();
 		if (zp == null)
 		{

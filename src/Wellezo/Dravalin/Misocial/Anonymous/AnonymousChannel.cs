@@ -90,7 +90,7 @@ namespace Wellezo.Dravalin.Misocial.Anonymous
                 };
                 store.Save(credentials);
 
-                Pid? playerId = registered.PlayerId != default(Pid) ? (Pid?)registered.PlayerId : null;
+                Pid? playerId = registered.PlayerId != default(Pid) ? registered.PlayerId : null;
                 return IssueToken(credentials).CallbackOrForwardErrors(tokenTask => Connected(credentials, tokenTask.Result, playerId));
             });
         }
