@@ -80,13 +80,13 @@ public static class AnimatorExtensions
     /// </summary>
     public static void IncrementInteger(this Animator animator, string parameterName)
     {
-        int num = animator.GetInteger(parameterName);
-        animator.SetInteger(parameterName, num + 1);
+        int value = animator.GetInteger(parameterName);
+        animator.SetInteger(parameterName, value + 1);
     }
 
     public static void DecrementInteger(this Animator animator, string parameterName)
     {
-        int num = animator.GetInteger(parameterName);
-        animator.SetInteger(parameterName, num - 1);
+        int value = animator.GetInteger(parameterName);
+        animator.SetInteger(parameterName, value - 1);
     }
 }

@@ -59,45 +59,45 @@ public class UICharacterSelectGrid : MonoBehaviour
 
 	protected void RepositionVariableSize(List<Transform> children)
 	{
-		float num = 0f;
-		Bounds[] array = new Bounds[children.Count];
-		float num2 = 0f;
+		float offset = 0f;
+		Bounds[] allBounds = new Bounds[children.Count];
+		float totalWidth = 0f;
 		for (int i = 0; i < children.Count; i++)
 		{
 			Transform transform = children[i];
-			Bounds bounds = (array[i] = NGUIMath.CalculateRelativeWidgetBounds(transform, !hideInactive));
-			num2 += bounds.max.x - bounds.min.x + padding.x;
+			Bounds bounds = (allBounds[i] = NGUIMath.CalculateRelativeWidgetBounds(transform, !hideInactive));
+			totalWidth += bounds.max.x - bounds.min.x + padding.x;
 		}
 		// Starts half the total width to the left, so the row is centred on this transform.
-		num = (0f - num2) * 0.5f;
+		offset = (0f - totalWidth) * 0.5f;
 		for (int j = 0; j < children.Count; j++)
 		{
-			Transform transform2 = children[j];
-			Bounds bounds2 = array[j];
-			Vector3 localPosition = transform2.localPosition;
+			Transform child = children[j];
+			Bounds childBounds = allBounds[j];
+			Vector3 localPosition = child.localPosition;
 			// Places each child so its bounds' left edge sits at the running offset. For two
 			// 100-wide children with centre 0 and padding 10, the total is 220 and the offset
 			// starts at -110, giving x = -60 and x = 50.
-			localPosition.x = num + bounds2.extents.x - bounds2.center.x;
-			num += bounds2.max.x - bounds2.min.x + padding.x;
-			transform2.localPosition = localPosition;
+			localPosition.x = offset + childBounds.extents.x - childBounds.center.x;
+			offset += childBounds.max.x - childBounds.min.x + padding.x;
+			child.localPosition = localPosition;
 		}
 		for (int k = 0; k < children.Count; k++)
 		{
-			float num3 = 3.5f;
-			float num4 = 2.25f;
-			float num5 = 0.6f;
+			float distanceScale = 3.5f;
+			float maxScale = 2.25f;
+			float minScale = 0.6f;
 			// The world-space distance from the parent's centre is capped at 1.
-			float f = Mathf.Abs(base.transform.parent.position.x - children[k].gameObject.transform.position.x);
-			float value = Mathf.Min(Mathf.Abs(f), 1f);
+			float distance = Mathf.Abs(base.transform.parent.position.x - children[k].gameObject.transform.position.x);
+			float value = Mathf.Min(Mathf.Abs(distance), 1f);
 			// Lerp clamps t, so any distance of 1/3.5 (about 0.286) or more gives the minimum
 			// scale of 0.6. A distance of 0.1 gives t = 0.35 and a scale of about 1.67.
-			float num6 = value * num3;
-			float num7 = Mathf.Lerp(num4, num5, num6);
-			Transform transform3 = children[k].FindChild("pf_local_friend_avatar");
-			if (transform3 != null)
+			float t = value * distanceScale;
+			float scale = Mathf.Lerp(maxScale, minScale, t);
+			Transform avatar = children[k].FindChild("pf_local_friend_avatar");
+			if (avatar != null)
 			{
-				transform3.localScale = new Vector3(num7, num7, num7);
+				avatar.localScale = new Vector3(scale, scale, scale);
 			}
 		}
 	}
@@ -176,17 +176,17 @@ public class UICharacterSelectGrid : MonoBehaviour
 	public GameObject GetCenterMostChild()
 	{
 		GameObject result = null;
-		float num = 0f;
+		float bestDistance = 0f;
 		for (int i = 0; i < children.Count; i++)
 		{
-			float num2 = Mathf.Abs(base.transform.parent.position.x - children[i].gameObject.transform.position.x);
-			float valueScaleLinear = Mathf.Min(Mathf.Abs(num2), 1f);
+			float distance = Mathf.Abs(base.transform.parent.position.x - children[i].gameObject.transform.position.x);
+			float valueScaleLinear = Mathf.Min(Mathf.Abs(distance), 1f);
 			// Distances are capped at 1, so every child 1 or more units away ties, and the first
 			// such child wins. Ties always keep the earlier child.
-			if (result == null || valueScaleLinear < num)
+			if (result == null || valueScaleLinear < bestDistance)
 			{
 				result = children[i].gameObject;
-				num = valueScaleLinear;
+				bestDistance = valueScaleLinear;
 			}
 		}
 		return result;

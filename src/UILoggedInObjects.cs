@@ -95,19 +95,19 @@ public class UILoggedInObjects : MonoBehaviour
 			// An object shows only if its list holds the current state and every config key equals
 			// its m_IsSet value, read with false as the default. An empty config list adds no
 			// condition.
-			bool flag = stateDependentObject.m_OnStates.Contains(loggedInState);
-			if (flag)
+			bool show = stateDependentObject.m_OnStates.Contains(loggedInState);
+			if (show)
 			{
 				foreach (ConfigSet configState in stateDependentObject.m_ConfigStates)
 				{
 					if (Config.getValue(configState.m_Key, false) != configState.m_IsSet)
 					{
-						flag = false;
+						show = false;
 						break;
 					}
 				}
 			}
-			UIGlobal.setActiveSafe(stateDependentObject.m_GameObject, flag);
+			UIGlobal.setActiveSafe(stateDependentObject.m_GameObject, show);
 		}
 		if (m_Callback != null)
 		{
