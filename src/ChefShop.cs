@@ -377,10 +377,10 @@ public class ChefShop : MonoBehaviour
                 s_CommandIndices.Add("cancelChefShopHelp", 5);
                 s_CommandIndices.Add("backbutton", 6);
             }
-            int num;
-            if (s_CommandIndices.TryGetValue(cmd, out num))
+            int nCommandIndex;
+            if (s_CommandIndices.TryGetValue(cmd, out nCommandIndex))
                 {
-                switch (num)
+                switch (nCommandIndex)
                     {
                     case 0: // equip outfit
                         {
