@@ -382,10 +382,11 @@ public class CustomLevelMap : MonoBehaviour, MapNode.MapNodeContext
     void OnRefillMapHearts(RefillMapHearts e)
     {
         // Refilled hearts reopen the pregame popup for the chef's next node, but only when a
-        // pregame screen is set.
+        // pregame screen is set. As at the end of crMoveChefToNode, the target of a walk on a
+        // multi-path map is local to its path and is turned back into a level index.
         if(string.IsNullOrEmpty(m_uiPregameScreenPath) == false)
         {
-            ProcessMessage("map point", m_NextChefNode);
+            ProcessMessage("map point", (m_MultiplePaths && m_CurrChefNode != m_NextChefNode) ? 1 + m_CurrentGoal - (m_MapPath.m_ForCount - m_NextChefNode) : m_NextChefNode);
         }
 
 
@@ -708,7 +709,7 @@ public class CustomLevelMap : MonoBehaviour, MapNode.MapNodeContext
             orderedtrans.Reverse();
             nPathCount += orderedtrans.Count;
         }
-        Chef chef = m_ChefObject.GetComponentInChildren<Chef>();
+        Chef chef = m_ChefObject != null ? m_ChefObject.GetComponentInChildren<Chef>() : null;
         if (chef != null && chefAnimationToPlay != Chef.eParams.None)
         {
             chef.Play(chefAnimationToPlay);
@@ -824,7 +825,7 @@ public class CustomLevelMap : MonoBehaviour, MapNode.MapNodeContext
                 }
 
                 // how many events has the player done
-                Analytics.TrackCount("game_event", 1, "completed", GameEventManager.@get.availableEvent.m_Data.m_Name, null, null, null, null);
+                Analytics.TrackCount("game_event", 1, "completed", eventCurrent.m_Data.m_Name, null, null, null, null);
 
                 eventCurrent.m_Progress.purchasedContent.Clear();
                 eventCurrent.m_Progress.completedCount++;

@@ -192,6 +192,7 @@ public class CustomLevelProgression : MonoBehaviour
 
         JSONHelper.TryGetString(progressionTable, "defaultBackground", ref defaultBackground);
         JSONHelper.TryGetString(progressionTable, "shareBackgrround", ref shareBackground);
+        JSONHelper.TryGetString(progressionTable, "shareBackground", ref shareBackground);
         JSONHelper.TryGetBool(progressionTable, "resetProgressOnLoss", ref resetProgressOnLoss);
 
         JSONHelper.TryGetHashtable(progressionTable, "levelPools", ref this.levelPoolsTable);
@@ -304,6 +305,8 @@ public class CustomReward
 		JSONHelper.TryGetArray(table, "gifts", ref arrayGifts);
 		if (arrayGifts != null)
 		{
+			if (gifts == null)
+				gifts = new List<CustomGift>();
 			gifts.Clear();
 			for (int i = 0; i < arrayGifts.Count; i++)
 			{

@@ -111,8 +111,7 @@ public class DailyChallengeEventManager : MonoBehaviour {
 	
 	/// <summary>
 	/// Each event's saved progress is loaded before checking it, since the completed flag comes
-	/// from that save. The loop does not break, so when several events qualify, each is activated
-	/// in turn and the last one stays in m_ActiveEvent.
+	/// from that save. The loop stops at the first qualifying event, which stays in m_ActiveEvent.
 	/// </summary>
 	private void AttemptActivateDailyChallengeEvent() {
 		if (m_ActiveEvent == null) {
@@ -121,6 +120,7 @@ public class DailyChallengeEventManager : MonoBehaviour {
 				if (LiveOpsCommon.IsUserAtMinLevel(dce.m_nMinLevel) && IsInDateRange(dce) && !dce.m_bCompleted) {
 					m_ActiveEvent = dce;
 					dce.ActivateChallengeEvent();
+					break;
 				}
 			}
 		}
@@ -145,7 +145,7 @@ public class DailyChallengeEventManager : MonoBehaviour {
 	/// Merges the saved event list from device and server into oUserData. With both present, each
 	/// local row is matched to a server row by UniqueID: progress per challenge and ChallengeIndex
 	/// take the larger value, and each flag is true if either side has it. Server rows with no
-	/// local match are dropped. With only one side present, its string is copied unchanged.
+	/// local match are kept as they are. With only one side present, its string is copied unchanged.
 	/// </summary>
 	public static void MergeChallengeData(ZUserData oLocalData, ZUserData oServerData, Dictionary<string, object> oUserData) {
 		string challengeSaveDataLocal = oLocalData.getString("DailyChallengeEventSaveData", string.Empty);
@@ -289,6 +289,19 @@ public class DailyChallengeEventManager : MonoBehaviour {
 				};
 				
 				finalSaveList.Add(saveDataRow);
+			}
+			
+			foreach (zHashtable saveDataServer in saveDataListServer) {
+				bool bFoundLocal = false;
+				foreach (zHashtable saveDataLocal in saveDataListLocal) {
+					if (string.Equals(saveDataLocal.ExtractValue("UniqueID", string.Empty), saveDataServer.ExtractValue("UniqueID", string.Empty))) {
+						bFoundLocal = true;
+						break;
+					}
+				}
+				if (!bFoundLocal) {
+					finalSaveList.Add(saveDataServer);
+				}
 			}
 			
 			finalSaveString = ZMiniJSON.Encode(finalSaveList, false);

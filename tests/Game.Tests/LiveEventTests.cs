@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using MatchThree;
@@ -142,6 +144,37 @@ namespace GameTests
 
 			Assert.Equal(3.0, oChallenge.m_dCurrentAmount);
 			Assert.True(oEvent.m_bPendingGoldReward);
+		}
+
+		[Fact]
+		public void ADailyChallengeWaitingForItsDayStartsJustTheNextOneWhenThePlayerComesBackDaysLater()
+		{
+			Hashtable oReward = new Hashtable { { "RewardType", "Coins" }, { "RewardQuantity", 10.0 }, { "RewardPercentage", 100.0 } };
+			Hashtable oChallenge = new Hashtable { { "StatType", "SendFriendHearts" }, { "RequiredAmount", 3.0 } };
+			// The first challenge's reward was collected; the second waited for its day, and two days went by.
+			zCurrentUser.instance.setString("DailyChallengeEventSaveData", "[{\"UniqueID\":\"hearts_week\",\"SystemVersion\":1,\"ChallengeIndex\":0,\"PendingNextChallengeWhenDateValid\":true}]", UserDataStore.LocalAndServer);
+			new GameObject("Systems").AddComponent<DailyChallengeEventManager>();
+			LiveEventConfig.Load(new Hashtable
+			{
+				{ "DailyChallengeEventLevels", null },
+				{ "DailyChallengeEventHearts", new Hashtable
+					{
+						{ "SystemVersion", 1.0 },
+						{ "UniqueID", "hearts_week" },
+						{ "StartDate", LiveEventConfig.Local(TimeSpan.FromHours(-49)) },
+						{ "EndDate", LiveEventConfig.Local(TimeSpan.FromDays(6)) },
+						{ "Challenges", new ArrayList { oChallenge, oChallenge, oChallenge } },
+						{ "EventCompleteRewardAmount", 1.0 },
+						{ "NormalRewards", new ArrayList { oReward } },
+						{ "GoldRewards", new ArrayList { oReward } },
+					}
+				},
+			});
+
+			DailyChallengeEvent oEvent = DailyChallengeEventManager.instance.m_ActiveEvent;
+			Assert.Equal(1, oEvent.GetChallengeIndex());
+			StatWatcherManager.instance.ReportStat(Stat.StatType.SendFriendHearts, 2);
+			Assert.Equal(2.0, oEvent.GetCurrentChallenge().m_dCurrentAmount);
 		}
 
 		private static Hashtable Sale(string sSaleID, TimeSpan oStart, TimeSpan oEnd)
@@ -324,6 +357,33 @@ namespace GameTests
 		}
 
 		[Fact]
+		public void ACollectionLevelStartsWithTheBadgesItsDropRateGivesNotJustTheForcedOne()
+		{
+			Hashtable oBadge = new Hashtable { { "puzzlePieceBadgePrefab", "GameEvent/CollectionBadge" }, { "value", 1.0 }, { "weight", 1.0 } };
+			LiveEventConfig.StartGame(new Hashtable
+			{
+				{ "GameEventSpring", new Hashtable
+					{
+						{ "Data", new Hashtable { { "Name", "Spring" }, { "EventType", "Collection" }, { "AlwaysActiveWhenAvailable", true }, { "StartDate", LiveEventConfig.Local(TimeSpan.FromDays(-1)) }, { "EndDate", LiveEventConfig.Local(TimeSpan.FromDays(2)) } } },
+						{ "Collection", new Hashtable
+							{
+								{ "dropDataList", new ArrayList { new Hashtable { { "dropDataID", "flower" }, { "fallbackSimpleDropRate", 1.0 }, { "fallbackExpectedCreateAmount", 1.0 }, { "valueData", new ArrayList { oBadge } } } } },
+								{ "tierList", new ArrayList { new Hashtable { { "requiredCollectibleAmount", 1000.0 }, { "dropDataID", "flower" } } } },
+							}
+						},
+					}
+				},
+			});
+			WaitForMap();
+
+			// A drop rate of 1 gives every gem that can take a badge one at the start, not only the
+			// one forced onto a gem when none got a badge.
+			Assert.True(Player.Host.Execute("click map point", TextWriter.Null));
+			ObstacleRound.Step(() => Puzzle.get != null && Puzzle.get.roundStarted, 600);
+			Assert.True(GameEventManager.get.activeEvent.m_CustomCollection.GetPuzzleDropDataList()[0].numGeneratedInPuzzle > 1);
+		}
+
+		[Fact]
 		public void AStarGatedMapRewardIsCollectedOnceItsChapterHasItsStars()
 		{
 			LiveEventConfig.StartGame(new Hashtable());
@@ -355,6 +415,59 @@ namespace GameTests
 			EngineLoop.Step(40);
 			Assert.Null(UIGlobal.instance.topPopup());
 			Assert.Equal(nHammers + 2, Hammers());
+		}
+
+		[Fact]
+		public void ASyncMergeKeepsTheEventProgressOnlyTheServerHas()
+		{
+			ZUserData oLocal = new ZUserData();
+			oLocal.setString(GameEvent.SAVE_DATA_KEY, "[{\"eventID\":\"Spring\",\"playedCount\":1}]");
+			oLocal.setString("DailyChallengeEventSaveData", "[{\"UniqueID\":\"levels_week\",\"ChallengeIndex\":1}]");
+			ZUserData oServer = new ZUserData();
+			oServer.setString(GameEvent.SAVE_DATA_KEY, "[{\"eventID\":\"Spring\",\"playedCount\":2},{\"eventID\":\"Harvest\",\"playedCount\":5}]");
+			oServer.setString("DailyChallengeEventSaveData", "[{\"UniqueID\":\"levels_week\",\"ChallengeIndex\":0},{\"UniqueID\":\"hearts_week\",\"ChallengeIndex\":2}]");
+			Dictionary<string, object> oMerged = new Dictionary<string, object>();
+			new GameObject("Systems").AddComponent<GameEventManager>().MergeGameEventSaveData(oLocal, oServer, oMerged);
+			DailyChallengeEventManager.MergeChallengeData(oLocal, oServer, oMerged);
+
+			ArrayList oEvents = (ArrayList)ZMiniJSON.Decode((string)oMerged[GameEvent.SAVE_DATA_KEY], ZMiniJSON.EJSONNumberDecoding.eDecodeAsDouble);
+			Assert.Equal(2, oEvents.Count);
+			Assert.Equal("Harvest", ((Hashtable)oEvents[1])["eventID"]);
+			Assert.Equal(5.0, ((Hashtable)oEvents[1])["playedCount"]);
+			ArrayList oChallenges = (ArrayList)ZMiniJSON.Decode((string)oMerged["DailyChallengeEventSaveData"], ZMiniJSON.EJSONNumberDecoding.eDecodeAsDouble);
+			Assert.Equal(2, oChallenges.Count);
+			Assert.Equal("hearts_week", ((Hashtable)oChallenges[1])["UniqueID"]);
+			Assert.Equal(2.0, ((Hashtable)oChallenges[1])["ChallengeIndex"]);
+		}
+
+		[Fact]
+		public void AMessageSeenBeforeHasNoMapButtonOnceItsHardEndHasPassed()
+		{
+			DateTime oNow = DateTime.UtcNow;
+			DynamicMessagingSystem.DynamicMessage oMessage = new DynamicMessagingSystem.DynamicMessage(1.0, "news", "DurationAndHardEndDate", oNow.AddDays(-5), oNow.AddDays(-4), 24.0, oNow.AddHours(-1), false, 0.0, 1, null, null, null, false, null, true, null, 0);
+			Hashtable oSeen = new Hashtable { { "FirstTimeSeen", oNow.AddDays(-4).ToString() } };
+
+			Assert.False(oMessage.InDateRange(oSeen));
+		}
+
+		// A collection's drop rate given as text ("0.5") is read the same on a device whose decimal
+		// separator is a comma (German), as is one given as a number.
+		[Fact]
+		public void ACollectionsDropRatesAreReadAlikeOnADeviceWithACommaDecimalSeparator()
+		{
+			CultureInfo oCulture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				CustomCollectionDropData oDropData = new CustomCollectionDropData();
+				oDropData.FromJSON(new Hashtable { { "fallbackSimpleDropRate", "0.5" }, { "fallbackExpectedCreateAmount", 1.5 } });
+				Assert.Equal(0.5f, oDropData.fallbackSimpleDropRate);
+				Assert.Equal(1.5f, oDropData.fallbackExpectedCreateAmount);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = oCulture;
+			}
 		}
 	}
 }
