@@ -16,4 +16,22 @@ public static List<T> ToList<T> (this ArrayList arrayList) {
   list.Add (instance);
  return list;
 }
+
+/// <summary>
+/// Adds to merged each table of serverList whose idKey value no table of localList holds: the
+/// sync merges keep the saved entries that only the server has.
+/// </summary>
+public static void AddEntriesMissingFrom(this ArrayList serverList, ArrayList localList, string idKey, ArrayList merged) {
+ foreach (Hashtable serverEntry in serverList) {
+  bool inLocal = false;
+  foreach (Hashtable localEntry in localList) {
+   if (string.Equals(localEntry.ExtractValue(idKey, string.Empty), serverEntry.ExtractValue(idKey, string.Empty))) {
+    inLocal = true;
+    break;
+   }
+  }
+  if (!inLocal)
+   merged.Add (serverEntry);
+ }
+}
 }

@@ -291,18 +291,7 @@ public class DailyChallengeEventManager : MonoBehaviour {
 				finalSaveList.Add(saveDataRow);
 			}
 			
-			foreach (zHashtable saveDataServer in saveDataListServer) {
-				bool bFoundLocal = false;
-				foreach (zHashtable saveDataLocal in saveDataListLocal) {
-					if (string.Equals(saveDataLocal.ExtractValue("UniqueID", string.Empty), saveDataServer.ExtractValue("UniqueID", string.Empty))) {
-						bFoundLocal = true;
-						break;
-					}
-				}
-				if (!bFoundLocal) {
-					finalSaveList.Add(saveDataServer);
-				}
-			}
+			saveDataListServer.AddEntriesMissingFrom(saveDataListLocal, "UniqueID", finalSaveList);
 			
 			finalSaveString = ZMiniJSON.Encode(finalSaveList, false);
 			

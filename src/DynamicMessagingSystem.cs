@@ -724,18 +724,7 @@ public class DynamicMessagingSystem : MonoBehaviour
 				}
 			}
 			
-			foreach(System.Collections.Hashtable oServerItem in aServerDynamicMessageSaveData) {
-				bool bInLocal = false;
-				foreach(System.Collections.Hashtable oLocalItem in aLocalDynamicMessageSaveData) {
-					if(string.Equals(oLocalItem.ExtractValue<System.Collections.Hashtable, string>("UniqueID", string.Empty), oServerItem.ExtractValue<System.Collections.Hashtable, string>("UniqueID", string.Empty))) {
-						bInLocal = true;
-						break;
-					}
-				}
-				if(!bInLocal) {
-					a_Merged_Array.Add(oServerItem);
-				}
-			}
+			aServerDynamicMessageSaveData.AddEntriesMissingFrom(aLocalDynamicMessageSaveData, "UniqueID", a_Merged_Array);
 			
 			sMerged = ZMiniJSON.Encode(a_Merged_Array);
 			oUserData.Add("DynamicMessageSaveData", sMerged);

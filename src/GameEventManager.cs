@@ -302,24 +302,7 @@ public class GameEventManager : MonoBehaviour
 				outputArray.Add(outputHashtable);
 			}
 			
-			foreach(Hashtable hashServer in eventServerArray)
-			{
-				bool found = false;
-				foreach(Hashtable hashLocal in eventLocalArray)
-				{
-					if(string.Equals(
-						hashLocal.ExtractValue<Hashtable, string>("eventID", string.Empty),
-						hashServer.ExtractValue<Hashtable, string>("eventID", string.Empty)))
-					{
-						found = true;
-						break;
-					}
-				}
-				if(found == false)
-				{
-					outputArray.Add(hashServer);
-				}
-			}
+			eventServerArray.AddEntriesMissingFrom(eventLocalArray, "eventID", outputArray);
 
 			outputString = ZMiniJSON.Encode(outputArray, false);
 
