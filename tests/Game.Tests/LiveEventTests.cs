@@ -40,6 +40,34 @@ namespace GameTests
 			return new Hashtable { { "Data", oData } };
 		}
 
+		// A week of daily challenges, one a day from oStart, each to send three friend hearts.
+		private static void LoadHeartsWeek(TimeSpan oStart, int nChallenges)
+		{
+			Hashtable oReward = new Hashtable { { "RewardType", "Coins" }, { "RewardQuantity", 10.0 }, { "RewardPercentage", 100.0 } };
+			ArrayList aChallenges = new ArrayList();
+			for (int i = 0; i < nChallenges; i++)
+			{
+				aChallenges.Add(new Hashtable { { "StatType", "SendFriendHearts" }, { "RequiredAmount", 3.0 } });
+			}
+			new GameObject("Systems").AddComponent<DailyChallengeEventManager>();
+			LiveEventConfig.Load(new Hashtable
+			{
+				{ "DailyChallengeEventLevels", null },
+				{ "DailyChallengeEventHearts", new Hashtable
+					{
+						{ "SystemVersion", 1.0 },
+						{ "UniqueID", "hearts_week" },
+						{ "StartDate", LiveEventConfig.Local(oStart) },
+						{ "EndDate", LiveEventConfig.Local(TimeSpan.FromDays(6)) },
+						{ "Challenges", aChallenges },
+						{ "EventCompleteRewardAmount", 1.0 },
+						{ "NormalRewards", new ArrayList { oReward } },
+						{ "GoldRewards", new ArrayList { oReward } },
+					}
+				},
+			});
+		}
+
 		private static GameEvent FindEvent(string sName)
 		{
 			return GameEventManager.get.events.Find(e => e.m_Data.m_Name == sName);
@@ -111,24 +139,7 @@ namespace GameTests
 		[Fact]
 		public void ADailyChallengeCountsTheStatItsConfigNamesAndCompletes()
 		{
-			Hashtable oReward = new Hashtable { { "RewardType", "Coins" }, { "RewardQuantity", 10.0 }, { "RewardPercentage", 100.0 } };
-			new GameObject("Systems").AddComponent<DailyChallengeEventManager>();
-			LiveEventConfig.Load(new Hashtable
-			{
-				{ "DailyChallengeEventLevels", null },
-				{ "DailyChallengeEventHearts", new Hashtable
-					{
-						{ "SystemVersion", 1.0 },
-						{ "UniqueID", "hearts_week" },
-						{ "StartDate", LiveEventConfig.Local(TimeSpan.FromHours(-1)) },
-						{ "EndDate", LiveEventConfig.Local(TimeSpan.FromDays(6)) },
-						{ "Challenges", new ArrayList { new Hashtable { { "StatType", "SendFriendHearts" }, { "RequiredAmount", 3.0 } } } },
-						{ "EventCompleteRewardAmount", 1.0 },
-						{ "NormalRewards", new ArrayList { oReward } },
-						{ "GoldRewards", new ArrayList { oReward } },
-					}
-				},
-			});
+			LoadHeartsWeek(TimeSpan.FromHours(-1), 1);
 
 			DailyChallengeEvent oEvent = DailyChallengeEventManager.instance.m_ActiveEvent;
 			Assert.NotNull(oEvent);
@@ -149,27 +160,9 @@ namespace GameTests
 		[Fact]
 		public void ADailyChallengeWaitingForItsDayStartsJustTheNextOneWhenThePlayerComesBackDaysLater()
 		{
-			Hashtable oReward = new Hashtable { { "RewardType", "Coins" }, { "RewardQuantity", 10.0 }, { "RewardPercentage", 100.0 } };
-			Hashtable oChallenge = new Hashtable { { "StatType", "SendFriendHearts" }, { "RequiredAmount", 3.0 } };
 			// The first challenge's reward was collected; the second waited for its day, and two days went by.
 			zCurrentUser.instance.setString("DailyChallengeEventSaveData", "[{\"UniqueID\":\"hearts_week\",\"SystemVersion\":1,\"ChallengeIndex\":0,\"PendingNextChallengeWhenDateValid\":true}]", UserDataStore.LocalAndServer);
-			new GameObject("Systems").AddComponent<DailyChallengeEventManager>();
-			LiveEventConfig.Load(new Hashtable
-			{
-				{ "DailyChallengeEventLevels", null },
-				{ "DailyChallengeEventHearts", new Hashtable
-					{
-						{ "SystemVersion", 1.0 },
-						{ "UniqueID", "hearts_week" },
-						{ "StartDate", LiveEventConfig.Local(TimeSpan.FromHours(-49)) },
-						{ "EndDate", LiveEventConfig.Local(TimeSpan.FromDays(6)) },
-						{ "Challenges", new ArrayList { oChallenge, oChallenge, oChallenge } },
-						{ "EventCompleteRewardAmount", 1.0 },
-						{ "NormalRewards", new ArrayList { oReward } },
-						{ "GoldRewards", new ArrayList { oReward } },
-					}
-				},
-			});
+			LoadHeartsWeek(TimeSpan.FromHours(-49), 3);
 
 			DailyChallengeEvent oEvent = DailyChallengeEventManager.instance.m_ActiveEvent;
 			Assert.Equal(1, oEvent.GetChallengeIndex());

@@ -25,6 +25,16 @@ namespace GameTests
 			return nCoins;
 		}
 
+		// A first start of the game on a data folder of its own.
+		static void StartOnANewFolder()
+		{
+			string sFolder = Path.Combine(Path.GetTempPath(), "social-notification-tests", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(sFolder);
+			zUserManager.Reset();
+			Player.Host.Start(sFolder);
+			EngineLoop.Step(5);
+		}
+
 		static int RequestCode(RenrobexNotifications oDevice, string sId)
 		{
 			foreach (KeyValuePair<int, string[]> oEntry in oDevice.scheduled)
@@ -44,11 +54,7 @@ namespace GameTests
 		[Fact]
 		public void APauseSchedulesNotificationsAndTheResumeCreditsTheFiredOneAndCancelsTheOther()
 		{
-			string sFolder = Path.Combine(Path.GetTempPath(), "social-notification-tests", Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(sFolder);
-			zUserManager.Reset();
-			Player.Host.Start(sFolder);
-			EngineLoop.Step(5);
+			StartOnANewFolder();
 
 			EngineLoop.SendToAll("OnApplicationPause", true);
 
@@ -128,11 +134,7 @@ namespace GameTests
 		[Fact]
 		public void AReminderDueInsideQuietHoursThatRunPastMidnightIsPutOffToTheirEnd()
 		{
-			string sFolder = Path.Combine(Path.GetTempPath(), "social-notification-tests", Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(sFolder);
-			zUserManager.Reset();
-			Player.Host.Start(sFolder);
-			EngineLoop.Step(5);
+			StartOnANewFolder();
 			zLocalNotification.instance.m_NotificationGlobalExclusionTime = new List<int> { 22, 8 };
 			DateTime oEvening = DateTime.Today.AddDays(1).AddHours(23.5);
 			zLocalNotification.instance.m_NotificationGroupList[0].m_Notifications.Find(n => n.m_ID == "lapsed_1d").m_AddDays = (float)(oEvening - DateTime.Now).TotalDays;
@@ -149,11 +151,7 @@ namespace GameTests
 		[Fact]
 		public void AResumeOnADeviceWithAnotherCalendarCreditsNoReminderNotYetDue()
 		{
-			string sFolder = Path.Combine(Path.GetTempPath(), "social-notification-tests", Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(sFolder);
-			zUserManager.Reset();
-			Player.Host.Start(sFolder);
-			EngineLoop.Step(5);
+			StartOnANewFolder();
 			EngineLoop.SendToAll("OnApplicationPause", true);
 			Analytics.sent.Clear();
 
