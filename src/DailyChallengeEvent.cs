@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 //THE DailyChallengeEvent gives the user a series of challenges, a new one becoming available each day
@@ -395,10 +396,11 @@ public class DailyChallengeEvent
         //Keep trying to add a reward until we find one that isn't in the list already
         while (bFoundUniqueReward == false)
         {
-            // Random.Range with floats includes both ends, so fRand falls in 1..100 and each
-            // reward's RewardPercentage acts as a cumulative slice of that range. For example,
+            // Random.Range with floats includes both ends, so fRand falls in 1..100 (1..sum when
+            // the percentages sum past 100, so that every reward can be drawn) and each reward's
+            // RewardPercentage acts as a cumulative slice of that range. For example,
             // percentages 50, 30, 20 give slices up to 50, up to 80 and up to 100.
-            float fRand = UnityEngine.Random.Range(1.0f, 100.0f);
+            float fRand = UnityEngine.Random.Range(1.0f, (float)Math.Max(100.0, DCRList.Sum(r => r.m_dRewardPercentage)));
             int i;
             double dMaxPercentage = 0;
             for (i = 0; i < DCRList.Count; i++)

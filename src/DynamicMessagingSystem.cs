@@ -126,11 +126,10 @@ public class DynamicMessagingSystem : MonoBehaviour
 				if(System.DateTime.TryParse(sFirstTimeSeen, out firstTimeSeen)) {
 					firstTimeSeen = !UseLocalTime ? firstTimeSeen : System.TimeZone.CurrentTimeZone.ToLocalTime(firstTimeSeen);
 					
-					// In the duration mode, a message stays in range until the hard end while the
-					// first view plus DurationToShowHours is still before the hard end. For
-					// example, a first view at 12:00 with 6 hours and a hard end at 20:00 gives
-					// 18:00, which is before 20:00, so it is in range.
-					isFirstTimeInPeriod = (now < localHardEnd && firstTimeSeen.AddHours(DurationToShowHours) < localHardEnd);
+					// In the duration mode, a message stays in range for DurationToShowHours after
+					// the first view, and never past the hard end. For example, a first view at
+					// 12:00 with 6 hours and a hard end at 20:00 keeps it in range until 18:00.
+					isFirstTimeInPeriod = (now < localHardEnd && now < firstTimeSeen.AddHours(DurationToShowHours));
 				} else {
 					isFirstTimeInPeriod = (now < localHardEnd);
 				}
@@ -255,10 +254,9 @@ public class DynamicMessagingSystem : MonoBehaviour
                         if (DateTime.TryParse(sFirstTimeSeen, out firstTimeSeen)) { }
                         firstTimeSeen = !dm.UseLocalTime ? firstTimeSeen : TimeZone.CurrentTimeZone.ToLocalTime(firstTimeSeen);
 
-                        // If FirstTimeSeen is empty or cannot be parsed, firstTimeSeen stays
-                        // DateTime.MinValue, so the duration test passes whenever the hard end
-                        // date is later than MinValue plus DurationToShowHours.
-                        if (isInValidPeriod || firstTimeSeen.AddHours(dm.DurationToShowHours) < localHardEnd) {
+                        // A message not yet viewed (empty FirstTimeSeen) has not begun its
+                        // duration, so it stays eligible until the hard end.
+                        if (isInValidPeriod || string.IsNullOrEmpty(sFirstTimeSeen) || now < firstTimeSeen.AddHours(dm.DurationToShowHours)) {
                             int numShows = messageDict.ExtractValue<System.Collections.Hashtable, int>(NUM_TIMES_SEEN_KEY, 0);
                             if (numShows < dm.TotalTimesToShow) {
                                 string sLastTimeSeen = messageDict.ExtractValue<System.Collections.Hashtable, string>(LAST_TIME_SEEN_KEY, string.Empty);

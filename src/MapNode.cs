@@ -408,7 +408,7 @@ public class MapNode : ZPooledGameObject
 					foreach ( ViralGateLock vgl in m_ViralGateLocks )
 					{
 						// Player is past this gate: show the check; otherwise the lock.
-						bool fullyUnlocked = levelIndex < maxLevel.levelInfo.levelIndex;
+						bool fullyUnlocked = maxLevel != null && levelIndex < maxLevel.levelInfo.levelIndex;
 						
 						UIGlobal.setActiveSafe( vgl.m_GameObject, 	true );
 						UIGlobal.setActiveSafe( vgl.m_Reminder, 	false );

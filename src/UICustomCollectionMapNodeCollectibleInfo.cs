@@ -30,9 +30,6 @@ public class UICustomCollectionMapNodeCollectibleInfo : MonoBehaviour
     void OnDisable()
     {
         m_EventBank.RemoveAll();
-        // Reset on disable means a node re-enabled without a new Setup call shows nothing until
-        // Setup is called again.
-        m_nLevelIndex = -1;
     }
 
     void OnGameEventStateUpdatedEvent( GameEventStateUpdatedEvent e )

@@ -60,19 +60,17 @@ public class UICustomCollectionReward : MonoBehaviour
                 {
 					int numCollected    = 0;
 					int numTotalInRound = 0;
-					// The refs are passed in reverse order from the other callers, so
-					// numTotalInRound gets the first value and numCollected the second.
-					GameEventManager.get.activeEvent.m_CustomCollection.GetTotalCollectedAndCollectionItemsUpToTier( ref numTotalInRound, ref numCollected, ( m_Tier - 1 ) );
+					GameEventManager.get.activeEvent.m_CustomCollection.GetTotalCollectedAndCollectionItemsUpToTier( ref numCollected, ref numTotalInRound, ( m_Tier - 1 ) );
 					UIGlobal.setLabelTextSafe( rewardInfo.m_TeacupAmountNotCollected, numCollected.ToString() );
 					if ( numCollected < numTotalInRound )
 					{
-						UIGlobal.setActiveSafe( rewardInfo.m_TeacupCollectionComplete, true );
-						UIGlobal.setActiveSafe( rewardInfo.m_TeacupAmountNotCollected, false );
+						UIGlobal.setActiveSafe( rewardInfo.m_TeacupCollectionComplete, false );
+						UIGlobal.setActiveSafe( rewardInfo.m_TeacupAmountNotCollected, true );
 					}
 					else
 					{
-						UIGlobal.setActiveSafe( rewardInfo.m_TeacupCollectionComplete, false );
-						UIGlobal.setActiveSafe( rewardInfo.m_TeacupAmountNotCollected, true );
+						UIGlobal.setActiveSafe( rewardInfo.m_TeacupCollectionComplete, true );
+						UIGlobal.setActiveSafe( rewardInfo.m_TeacupAmountNotCollected, false );
 					}
                     UIGlobal.setActiveSafe( rewardInfo.m_ItemParent, true );
                     UIGlobal.setActiveSafe( rewardInfo.m_TeacupAmountEnable, true );

@@ -40,8 +40,9 @@ namespace GameTests
 			return new Hashtable { { "Data", oData } };
 		}
 
-		// A week of daily challenges, one a day from oStart, each to send three friend hearts.
-		private static void LoadHeartsWeek(TimeSpan oStart, int nChallenges)
+		// A week of daily challenges, one a day from oStart, each to send three friend hearts; the
+		// gold reward gives one of aGoldRewards, or all of them when they are given.
+		private static void LoadHeartsWeek(TimeSpan oStart, int nChallenges, ArrayList aGoldRewards = null)
 		{
 			Hashtable oReward = new Hashtable { { "RewardType", "Coins" }, { "RewardQuantity", 10.0 }, { "RewardPercentage", 100.0 } };
 			ArrayList aChallenges = new ArrayList();
@@ -60,9 +61,9 @@ namespace GameTests
 						{ "StartDate", LiveEventConfig.Local(oStart) },
 						{ "EndDate", LiveEventConfig.Local(TimeSpan.FromDays(6)) },
 						{ "Challenges", aChallenges },
-						{ "EventCompleteRewardAmount", 1.0 },
+						{ "EventCompleteRewardAmount", aGoldRewards != null ? (double)aGoldRewards.Count : 1.0 },
 						{ "NormalRewards", new ArrayList { oReward } },
-						{ "GoldRewards", new ArrayList { oReward } },
+						{ "GoldRewards", aGoldRewards ?? new ArrayList { oReward } },
 					}
 				},
 			});
@@ -155,6 +156,26 @@ namespace GameTests
 
 			Assert.Equal(3.0, oChallenge.m_dCurrentAmount);
 			Assert.True(oEvent.m_bPendingGoldReward);
+		}
+
+		// Two gold rewards at 100 percent each sum past 100: asked for both, the gold reward gives both.
+		[Fact]
+		public void AGoldRewardAskingForEveryRewardGivesThemAllThoughTheirPercentagesSumPast100()
+		{
+			LoadHeartsWeek(TimeSpan.FromHours(-1), 1, new ArrayList
+			{
+				new Hashtable { { "RewardType", "Coins" }, { "RewardQuantity", 10.0 }, { "RewardPercentage", 100.0 } },
+				new Hashtable { { "RewardType", "Hammer" }, { "RewardQuantity", 3.0 }, { "RewardPercentage", 100.0 } },
+			});
+			UIGlobal oUI = new GameObject("UIGlobal").AddComponent<UIGlobal>();
+			oUI.m_GiftPopupPrefab = null;
+			DailyChallengeEvent oEvent = DailyChallengeEventManager.instance.m_ActiveEvent;
+			StatWatcherManager.instance.ReportStat(Stat.StatType.SendFriendHearts, 3);
+			int nHammers = Hammers();
+
+			Assert.True(System.Threading.Tasks.Task.Run(() => oEvent.CollectGoldReward()).Wait(TimeSpan.FromSeconds(10)));
+			oUI.ShowQueuedGifts();
+			Assert.Equal(nHammers + 3, Hammers());
 		}
 
 		[Fact]
@@ -434,13 +455,16 @@ namespace GameTests
 		}
 
 		[Fact]
-		public void AMessageSeenBeforeHasNoMapButtonOnceItsHardEndHasPassed()
+		public void AMessageSeenBeforeHasNoMapButtonOnceItsHardEndOrItsDurationHasPassed()
 		{
 			DateTime oNow = DateTime.UtcNow;
 			DynamicMessagingSystem.DynamicMessage oMessage = new DynamicMessagingSystem.DynamicMessage(1.0, "news", "DurationAndHardEndDate", oNow.AddDays(-5), oNow.AddDays(-4), 24.0, oNow.AddHours(-1), false, 0.0, 1, null, null, null, false, null, true, null, 0);
 			Hashtable oSeen = new Hashtable { { "FirstTimeSeen", oNow.AddDays(-4).ToString() } };
+			DynamicMessagingSystem.DynamicMessage oLasting = new DynamicMessagingSystem.DynamicMessage(1.0, "news", "DurationAndHardEndDate", oNow.AddDays(-5), oNow.AddDays(-4), 24.0, oNow.AddDays(2), false, 0.0, 1, null, null, null, false, null, true, null, 0);
 
 			Assert.False(oMessage.InDateRange(oSeen));
+			Assert.False(oLasting.InDateRange(new Hashtable { { "FirstTimeSeen", oNow.AddHours(-30).ToString() } }));
+			Assert.True(oLasting.InDateRange(new Hashtable { { "FirstTimeSeen", oNow.AddHours(-20).ToString() } }));
 		}
 
 		// A collection's drop rate given as text ("0.5") is read the same on a device whose decimal

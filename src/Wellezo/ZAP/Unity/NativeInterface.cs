@@ -250,6 +250,11 @@ namespace Wellezo.ZAP.Unity
             ZapNativeLibrary.SetTargeting(handle.Value, "gwfId", value);
         }
 
+        public static void SetGwfToken(NativeHandle handle, string value)
+        {
+            ZapNativeLibrary.SetTargeting(handle.Value, "gwfToken", value);
+        }
+
         public static void SetUserAuthInfo(NativeHandle handle, string snId, string snZid, string snAuthToken)
         {
             ZapNativeLibrary.SetTargeting(handle.Value, "snId", snId);

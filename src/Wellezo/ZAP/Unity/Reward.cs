@@ -41,8 +41,7 @@ namespace Wellezo.ZAP.Unity
     }
 	
     /// <summary>
-    /// Unlike the ad classes, this finalizer frees the native reward. It does not remove the map
-    /// entry, which stays until it is overwritten or the program ends.
+    /// Unlike the ad classes, this finalizer frees the native reward, and its map entry with it.
     /// </summary>
     ~Reward ()
     {
@@ -61,9 +60,8 @@ namespace Wellezo.ZAP.Unity
         return;
       }
       
-      // The entry in ExistingRewards is left in place, but its weak target stops resolving once
-      // this object is collected.
       NativeInterface.DestroyReward (Handle);
+      ExistingRewards.Remove (Handle);
       disposed = true;
     }
     
@@ -76,8 +74,6 @@ namespace Wellezo.ZAP.Unity
       if (existingReward == null) {
         existingReward = new Reward();
         existingReward.Handle = handle;
-        // Dictionary.Add throws on a duplicate key, so re-adding a handle whose stale entry is
-        // still present throws an ArgumentException.
         ExistingRewards.Add(handle, existingReward);
       }
       

@@ -86,9 +86,7 @@ namespace Wellezo.ZAP.Unity
     /// Set the Gwf session token of the currently logged in Gwf User
     public string GwfToken {
       set {
-        // This setter calls SetGwfId, the same native call as GwfId, so setting it overwrites the
-        // stored Gwf id.
-        NativeInterface.SetGwfId(Handle, value);
+        NativeInterface.SetGwfToken(Handle, value);
       }
     }
     
