@@ -393,6 +393,7 @@ public class DailyChallengeEvent
     private void AddUniqueReward(ref List<DailyChallengeReward> rewardIndices, List<DailyChallengeReward> DCRList)
     {
         bool bFoundUniqueReward = false;
+        float fRandMax = (float)Math.Max(100.0, DCRList.Sum(r => r.m_dRewardPercentage));
         //Keep trying to add a reward until we find one that isn't in the list already
         while (bFoundUniqueReward == false)
         {
@@ -400,7 +401,7 @@ public class DailyChallengeEvent
             // the percentages sum past 100, so that every reward can be drawn) and each reward's
             // RewardPercentage acts as a cumulative slice of that range. For example,
             // percentages 50, 30, 20 give slices up to 50, up to 80 and up to 100.
-            float fRand = UnityEngine.Random.Range(1.0f, (float)Math.Max(100.0, DCRList.Sum(r => r.m_dRewardPercentage)));
+            float fRand = UnityEngine.Random.Range(1.0f, fRandMax);
             int i;
             double dMaxPercentage = 0;
             for (i = 0; i < DCRList.Count; i++)
